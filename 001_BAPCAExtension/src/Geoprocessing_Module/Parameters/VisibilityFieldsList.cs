@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Xml.Serialization;
+
+namespace dalraRa.Analysis
+{
+    [XmlRootAttribute("VISIBILITYFIELDSLISTS")]
+    public class FieldsList : List<FieldList>
+    {
+    }
+}
