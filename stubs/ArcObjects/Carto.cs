@@ -1,0 +1,115 @@
+// Stand-in for the host map program's object model (ArcObjects, ESRI.ArcGIS.Carto): the map with its layers,
+// feature layers over the stand-in's feature classes, and their selections.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+
+namespace ESRI.ArcGIS.Carto
+{
+    public interface ILayer
+    {
+        string Name { get; set; }
+        bool Valid { get; }
+        bool Visible { get; set; }
+    }
+
+    public interface IFeatureLayer : ILayer
+    {
+        IFeatureClass FeatureClass { get; set; }
+    }
+
+    public interface IGeoFeatureLayer : IFeatureLayer
+    {
+        IFeatureClass DisplayFeatureClass { get; }
+    }
+
+    public interface IFeatureSelection
+    {
+        ISelectionSet SelectionSet { get; set; }
+        void Clear();
+    }
+
+    public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata
+    {
+        private IFeatureClass m_featureClass;
+        private ISelectionSet m_selection;
+
+        public FeatureLayerClass() { Visible = true; }
+
+        public string Name { get; set; }
+        public bool Valid { get { return m_featureClass != null; } }
+        public bool Visible { get; set; }
+
+        public IFeatureClass FeatureClass
+        {
+            get { return m_featureClass; }
+            set
+            {
+                m_featureClass = value;
+                if (Name == null && value != null)
+                    Name = value.AliasName;
+                m_selection = null;
+            }
+        }
+
+        public IFeatureClass DisplayFeatureClass { get { return m_featureClass; } }
+
+        public ISelectionSet SelectionSet
+        {
+            get { return m_selection ?? (m_featureClass == null ? null : new SelectionSetClass(m_featureClass)); }
+            set { m_selection = value; }
+        }
+
+        public void Clear() { m_selection = null; }
+
+        /// <summary>Selects the features with the given object IDs.</summary>
+        public void SelectFeatures(params int[] oids)
+        {
+            SelectionSetClass set = new SelectionSetClass(m_featureClass);
+            foreach (int oid in oids)
+                set.Add(oid);
+            m_selection = set;
+        }
+
+        // ITableFields: the layer's fields are its feature class's.
+        public int FieldCount { get { return m_featureClass == null ? 0 : m_featureClass.Fields.FieldCount; } }
+        public IField get_Field(int index) { return m_featureClass.Fields.get_Field(index); }
+        public int FindField(string name) { return m_featureClass == null ? -1 : m_featureClass.Fields.FindField(name); }
+
+        // IDataset, IGeoDataset, IMetadata: those of the feature class.
+        string IDataset.Name { get { return ((IDataset)m_featureClass).Name; } }
+        public string BrowseName { get { return Name; } set { Name = value; } }
+        public IWorkspace Workspace { get { return ((IDataset)m_featureClass).Workspace; } }
+        public ISpatialReference SpatialReference { get { return m_featureClass.SpatialReference; } }
+        public IEnvelope Extent { get { return m_featureClass.Extent; } }
+        public IPropertySet Metadata
+        {
+            get { return ((IMetadata)m_featureClass).Metadata; }
+            set { ((IMetadata)m_featureClass).Metadata = value; }
+        }
+    }
+
+    public interface IMap
+    {
+        string Name { get; set; }
+        int LayerCount { get; }
+        ILayer get_Layer(int index);
+        void AddLayer(ILayer layer);
+        void DeleteLayer(ILayer layer);
+    }
+
+    public class MapClass : IMap
+    {
+        private readonly List<ILayer> m_layers = new List<ILayer>();
+        public MapClass() { Name = "Layers"; }
+        public string Name { get; set; }
+        public int LayerCount { get { return m_layers.Count; } }
+        public ILayer get_Layer(int index) { return m_layers[index]; }
+        public void AddLayer(ILayer layer) { m_layers.Insert(0, layer); }
+        public void DeleteLayer(ILayer layer) { m_layers.Remove(layer); }
+        public IEnumerable<ILayer> Layers { get { return m_layers; } }
+    }
+}

@@ -1,0 +1,77 @@
+// Stand-in for the host map program's object model (ArcObjects: ESRI.ArcGIS.Framework, ArcMapUI, Catalog,
+// Geoprocessing): the application with its document and focus map, the catalog's object names, the cursor.
+using System;
+using ESRI.ArcGIS.Carto;
+
+namespace ESRI.ArcGIS.Framework
+{
+    public interface IDocument
+    {
+        string Title { get; }
+    }
+
+    public interface IApplication
+    {
+        int hWnd { get; }
+        string Caption { get; set; }
+        IDocument Document { get; }
+    }
+
+    /// <summary>The map program: one map document whose focus map holds the layers.</summary>
+    public class ApplicationClass : IApplication
+    {
+        public ApplicationClass() { Caption = "ArcMap"; Document = new ArcMapUI.MxDocumentClass(); }
+        public int hWnd { get { return 0; } }
+        public string Caption { get; set; }
+        public IDocument Document { get; private set; }
+    }
+
+    public interface IMouseCursor
+    {
+        void SetCursor(object cursor);
+    }
+
+    public class MouseCursorClass : IMouseCursor
+    {
+        public void SetCursor(object cursor) { }
+    }
+}
+
+namespace ESRI.ArcGIS.ArcMapUI
+{
+    public interface IMxDocument : ESRI.ArcGIS.Framework.IDocument
+    {
+        IMap FocusMap { get; set; }
+    }
+
+    public class MxDocumentClass : IMxDocument
+    {
+        public MxDocumentClass() { FocusMap = new MapClass(); }
+        public string Title { get { return "Untitled"; } }
+        public IMap FocusMap { get; set; }
+    }
+}
+
+namespace ESRI.ArcGIS.Catalog
+{
+    public interface IGxObject
+    {
+        string Name { get; }
+        string FullName { get; }
+        bool IsValid { get; }
+    }
+
+    public interface IGxObjectUI
+    {
+        int SmallImage { get; }
+    }
+}
+
+namespace ESRI.ArcGIS.Geoprocessing
+{
+    /// <summary>The geoprocessing engine's result of a tool run.</summary>
+    public interface IGeoProcessorResult
+    {
+        object ReturnValue { get; }
+    }
+}

@@ -1,0 +1,125 @@
+// Stand-in for the host map program's object model (ArcObjects, ESRI.ArcGIS.esriSystem): property sets, UIDs,
+// arrays and units, kept in memory.
+using System;
+using System.Collections.Generic;
+
+namespace ESRI.ArcGIS.esriSystem
+{
+    public interface IClone
+    {
+        IClone Clone();
+        bool IsEqual(IClone other);
+    }
+
+    public interface IPropertySet
+    {
+        int Count { get; }
+        object GetProperty(string name);
+        void SetProperty(string name, object value);
+        void RemoveProperty(string name);
+        void GetAllProperties(out object names, out object values);
+    }
+
+    /// <summary>Named values; reading a name that was never set fails, as in the host.</summary>
+    public class PropertySetClass : IPropertySet, IClone
+    {
+        private readonly Dictionary<string, object> m_values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+        private readonly List<string> m_order = new List<string>();
+
+        public int Count { get { return m_order.Count; } }
+
+        public object GetProperty(string name)
+        {
+            object value;
+            if (name == null || !m_values.TryGetValue(name, out value))
+                throw new ArgumentException("Property not found: " + name);
+            return value;
+        }
+
+        public void SetProperty(string name, object value)
+        {
+            if (!m_values.ContainsKey(name))
+                m_order.Add(name);
+            m_values[name] = value;
+        }
+
+        public void RemoveProperty(string name)
+        {
+            if (m_values.Remove(name))
+                m_order.RemoveAll(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public void GetAllProperties(out object names, out object values)
+        {
+            names = m_order.ToArray();
+            object[] v = new object[m_order.Count];
+            for (int i = 0; i < v.Length; i++)
+                v[i] = m_values[m_order[i]];
+            values = v;
+        }
+
+        public IClone Clone()
+        {
+            PropertySetClass copy = new PropertySetClass();
+            foreach (string n in m_order)
+                copy.SetProperty(n, m_values[n]);
+            return copy;
+        }
+
+        public bool IsEqual(IClone other)
+        {
+            PropertySetClass o = other as PropertySetClass;
+            if (o == null || o.Count != Count)
+                return false;
+            foreach (string n in m_order)
+            {
+                object v;
+                if (!o.m_values.TryGetValue(n, out v) || !Equals(v, m_values[n]))
+                    return false;
+            }
+            return true;
+        }
+    }
+
+    public interface IUID
+    {
+        object Value { get; set; }
+    }
+
+    public class UIDClass : IUID
+    {
+        public object Value { get; set; }
+    }
+
+    public interface IArray
+    {
+        int Count { get; }
+        object get_Element(int index);
+        void Add(object element);
+    }
+
+    public class ArrayClass : IArray
+    {
+        private readonly List<object> m_items = new List<object>();
+        public int Count { get { return m_items.Count; } }
+        public object get_Element(int index) { return m_items[index]; }
+        public void Add(object element) { m_items.Add(element); }
+    }
+
+    public enum esriUnits
+    {
+        esriUnknownUnits = 0,
+        esriInches = 1,
+        esriPoints = 2,
+        esriFeet = 3,
+        esriYards = 4,
+        esriMiles = 5,
+        esriNauticalMiles = 6,
+        esriMillimeters = 7,
+        esriCentimeters = 8,
+        esriMeters = 9,
+        esriKilometers = 10,
+        esriDecimalDegrees = 11,
+        esriDecimeters = 12
+    }
+}

@@ -1,0 +1,40 @@
+// Stand-in for the product's native shared library (BAShared): the Win32 message box the pages call.
+using System;
+using System.Windows.Forms;
+
+namespace BAShared
+{
+}
+
+namespace BAShared.BAControls
+{
+    public static class Win32
+    {
+        [Flags]
+        public enum MessageBoxFlags
+        {
+            Ok = 0x0,
+            OkCancel = 0x1,
+            YesNoCancel = 0x3,
+            YesNo = 0x4,
+            Error = 0x10,
+            Question = 0x20,
+            Warning = 0x30,
+            Information = 0x40
+        }
+
+        /// <summary>Who answers a message box instead of the user (text, caption, flags) → IDOK/IDYES/IDNO…;
+        /// null shows the box.</summary>
+        public static Func<string, string, int, int> Answer;
+
+        /// <summary>Shows a Win32-style message box and returns the button pressed (1 OK, 2 Cancel, 6 Yes, 7 No).</summary>
+        public static int MessageBox(IntPtr hWnd, string text, string caption, int flags)
+        {
+            if (Answer != null)
+                return Answer(text, caption, flags);
+            MessageBoxButtons buttons = (MessageBoxButtons)(flags & 0xF);
+            MessageBoxIcon icon = (MessageBoxIcon)(flags & 0xF0);
+            return (int)System.Windows.Forms.MessageBox.Show(text, caption, buttons, icon);
+        }
+    }
+}

@@ -1,0 +1,332 @@
+// Stand-in for the product's own .NET framework (dalraRa.Common): layers, their BA metadata, datasets, and the
+// parameter types the pages hand to the analyses.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Serialization;
+using BAInterfaces;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.esriSystem;
+using IApplication = ESRI.ArcGIS.Framework.IApplication;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+
+namespace dalraRa.Common
+{
+    /// <summary>Kinds of dataset a layer picker lists.</summary>
+    public enum DatasetTypes
+    {
+        esriFeatureLayer = 0,
+        esriFeatureClass = 1,
+        GeoFeatureLayer = 2,
+        Point = 3,
+        POINT = 4,
+        PointOrPolygon = 5,
+        Table = 6
+    }
+
+    public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2 }
+
+    public static class LayerAndTableChooserDlgFileTypes
+    {
+        public const FileTypes anyType = FileTypes.NotSet;
+    }
+
+    /// <summary>The BA metadata of a layer (kept in its metadata under "Esri/BusinessAnalyst/…").</summary>
+    public class MetadataValues
+    {
+        public const string PREFIX = "Esri/BusinessAnalyst/";
+
+        [Flags]
+        public enum LayerTypes
+        {
+            Unknown = 0,
+            Point = 1,
+            Line = 2,
+            Polygon = 4,
+            Database = 8,
+            Feature = 16,
+            Target = 32,
+            esriAnalysisLayer = 64
+        }
+
+        public enum HullType { Simple = 0, Amoeba = 1, Detailed = 2, Splines = 3 }
+
+        private readonly IFeatureLayer m_layer;
+        private readonly IPropertySet m_metadata;
+
+        public MetadataValues(IFeatureLayer layer)
+        {
+            m_layer = layer;
+            IMetadata md = layer as IMetadata;
+            m_metadata = md == null ? null : md.Metadata;
+        }
+
+        private string Get(string name)
+        {
+            try
+            {
+                object v = m_metadata.GetProperty(PREFIX + name);
+                object[] a = v as object[];
+                return a != null ? (a.Length > 0 ? a[0] as string : null) : v as string;
+            }
+            catch { return null; }
+        }
+
+        /// <summary>The layer's role: Target for stores, esriAnalysisLayer for customers.</summary>
+        public LayerTypes LayerType
+        {
+            get
+            {
+                LayerTypes t;
+                return Enum.TryParse(Get("LayerType") ?? "", out t) ? t : LayerTypes.Unknown;
+            }
+        }
+
+        public string IDField { get { return Get("IDField") ?? Get("StoreIDField") ?? ""; } }
+        public string LinkField { get { return Get("LinkField") ?? ""; } }
+        public string StoreLayerPath { get { return Get("StoreLayerPath"); } }
+        public string StoreLayerName { get { return Get("StoreLayerName"); } }
+        public string CustomerLayerPath { get { return Get("CustomerLayerPath"); } }
+        public string CustomerLayerName { get { return Get("CustomerLayerName"); } }
+
+        /// <summary>The index of the field that names the features: the metadata's, else the first text field
+        /// whose name holds "NAME", else the first text field; -1 if none.</summary>
+        public int FindDisplayNameField()
+        {
+            IFields fields = m_layer.FeatureClass.Fields;
+            string named = Get("NameField");
+            if (named != null && fields.FindField(named) >= 0)
+                return fields.FindField(named);
+            int first = -1;
+            for (int i = 0; i < fields.FieldCount; i++)
+            {
+                IField f = fields.get_Field(i);
+                if (f.Type != esriFieldType.esriFieldTypeString)
+                    continue;
+                if (f.Name.ToUpperInvariant().Contains("NAME"))
+                    return i;
+                if (first < 0)
+                    first = i;
+            }
+            return first;
+        }
+    }
+
+    public static class DBUtilitiesDesktop
+    {
+        public static IFeatureClass OpenFeatureClass(string path)
+        {
+            return new FeatureClassCsv(path);
+        }
+    }
+
+    public static class DBUtilities
+    {
+        /// <summary>Opens a layer from a file: a feature class file becomes a feature layer.</summary>
+        public static ILayer OpenLayerFile(string path)
+        {
+            FeatureLayerClass layer = new FeatureLayerClass();
+            layer.FeatureClass = DBUtilitiesDesktop.OpenFeatureClass(path);
+            return layer;
+        }
+    }
+
+    public static class DatasetUtilities
+    {
+        /// <summary>Whether the dataset has features (the selected ones only, if asked) inside the analysis extent.</summary>
+        public static bool CheckBoundariesInExtent(IDataset dataset, bool selectedOnly, IGeometry extent, bool useAnalysisExtent)
+        {
+            IFeatureLayer layer = dataset as IFeatureLayer;
+            IFeatureClass fc = layer != null ? layer.FeatureClass : dataset as IFeatureClass;
+            if (fc == null)
+                return false;
+            if (extent == null && useAnalysisExtent)
+                extent = ((IBAExtension)Utilities.GetBAExtension(null)).AnalysisExtent;
+            IEnumerable<IFeature> features = fc.Features;
+            IFeatureSelection selection = dataset as IFeatureSelection;
+            if (selectedOnly && selection != null && selection.SelectionSet != null)
+            {
+                ICursor cursor;
+                selection.SelectionSet.Search(null, false, out cursor);
+                List<IFeature> selected = new List<IFeature>();
+                for (IRow r = cursor.NextRow(); r != null; r = cursor.NextRow())
+                    selected.Add((IFeature)r);
+                features = selected;
+            }
+            if (extent == null)
+                return features.Any();
+            SpatialFilterClass filter = new SpatialFilterClass { Geometry = extent };
+            return features.Any(filter.Matches);
+        }
+    }
+
+    public static class UtilitiesDesktop
+    {
+        private static IApplication s_application;
+
+        public static IProjectExplorer ProjectExplorer { get; set; }
+
+        /// <summary>The map program this extension runs in; the host sets it when it loads the extension.</summary>
+        public static IApplication GetApplication() { return s_application; }
+        public static void SetApplication(IApplication application) { s_application = application; }
+
+        /// <summary>"Name (details)" → "Name".</summary>
+        public static string RemovePeranthesis(string text)
+        {
+            int i = text.IndexOf('(');
+            return i < 0 ? text : text.Substring(0, i).Trim();
+        }
+
+        /// <summary>The page's picture: the bitmap embedded beside it under "&lt;type&gt;.bmp", else a blank one.</summary>
+        public static Bitmap GetWizardPageImage(object page)
+        {
+            Type t = page.GetType();
+            for (Type type = t; type != null && type != typeof(object); type = type.BaseType)
+            {
+                System.IO.Stream s = type.Assembly.GetManifestResourceStream(type.FullName + ".bmp");
+                if (s != null)
+                    return new Bitmap(s);
+            }
+            return new Bitmap(176, 140);
+        }
+
+        public static IMetadata GetMetadata(object layer)
+        {
+            return layer as IMetadata;
+        }
+
+        public static string GetFieldNameErrorString(IFieldError error)
+        {
+            switch (error.FieldError)
+            {
+                case esriFieldNameErrorType.esriSQLReservedWord: return "The field name is a reserved word.";
+                case esriFieldNameErrorType.esriDuplicatedWord: return "The field name already exists.";
+                case esriFieldNameErrorType.esriInvalidCharacter: return "The field name holds an invalid character.";
+                case esriFieldNameErrorType.esriInvalidFieldNameLength: return "The field name is too long or empty.";
+                default: return string.Empty;
+            }
+        }
+    }
+
+    public static class WizardUtilities
+    {
+        /// <summary>The distance units a page chose ("PageName.DistanceUnits"), else the wizard's "MeasureUnits", else miles.</summary>
+        public static esriUnits GetDistanceUnits(IPropertySet wizardParams, IPropertySet resultProperties, string pageName)
+        {
+            foreach (Func<object> read in new Func<object>[] { () => wizardParams.GetProperty(pageName + ".DistanceUnits"), () => resultProperties.GetProperty("MeasureUnits") })
+            {
+                try
+                {
+                    object v = read();
+                    if (v != null)
+                        return (esriUnits)Convert.ToInt32(v, CultureInfo.InvariantCulture);
+                }
+                catch { }
+            }
+            return esriUnits.esriMiles;
+        }
+    }
+
+    public static class XMLUtilities
+    {
+        public static string SerializeToXml(object value, Type type)
+        {
+            using (StringWriter writer = new StringWriter(CultureInfo.InvariantCulture))
+            {
+                new XmlSerializer(type).Serialize(writer, value);
+                return writer.ToString();
+            }
+        }
+
+        public static object DeserializeFromXml(string xml, Type type)
+        {
+            using (StringReader reader = new StringReader(xml))
+                return new XmlSerializer(type).Deserialize(reader);
+        }
+    }
+
+    /// <summary>A field to write into, and whether the analysis creates it.</summary>
+    public class FieldNameWithCreationFlagParameter
+    {
+        public FieldNameWithCreationFlagParameter() { }
+        public FieldNameWithCreationFlagParameter(string fieldName, bool createField)
+        {
+            FieldName = fieldName;
+            CreateField = createField;
+        }
+
+        public string FieldName { get; set; }
+        public bool CreateField { get; set; }
+    }
+
+    /// <summary>The distance beyond which customers are left out; not set when Distance is 0.</summary>
+    public class CutoffDistance
+    {
+        public CutoffDistance() { Units = esriUnits.esriMiles; }
+        public CutoffDistance(esriUnits units, double distance) { Units = units; Distance = distance; }
+
+        public esriUnits Units { get; set; }
+        public double Distance { get; set; }
+        public bool IsSet { get { return Distance > 0; } }
+    }
+
+    /// <summary>Ring sizes written "40; 60; 80".</summary>
+    public class StaticRingsCollection
+    {
+        public StaticRingsCollection(ArrayList rings) { Rings = rings ?? new ArrayList(); }
+
+        public StaticRingsCollection(string rings)
+        {
+            Rings = new ArrayList();
+            foreach (string s in rings.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                Rings.Add(double.Parse(s.Trim(), CultureInfo.InvariantCulture));
+        }
+
+        public ArrayList Rings { get; private set; }
+
+        public override string ToString()
+        {
+            return string.Join("; ", Rings.Cast<object>().Select(r => Convert.ToString(r, CultureInfo.InvariantCulture)));
+        }
+    }
+
+    public class RingsDefinition
+    {
+        public RingsDefinition(StaticRingsCollection rings) { Rings = rings; }
+        public StaticRingsCollection Rings { get; private set; }
+        public override string ToString() { return Rings.ToString(); }
+    }
+}
+
+namespace dalraRa.Common.GP
+{
+    public static class GPFunctionUtilities
+    {
+        private static readonly HashSet<string> s_indexes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
+
+        private static string Key(ITable table, string field)
+        {
+            FeatureClassCsv fc = table as FeatureClassCsv;
+            return (fc != null ? fc.Path : ((IDataset)table).Name) + "|" + field;
+        }
+
+        /// <summary>Whether the table has an attribute index on the field (the object ID always has one).</summary>
+        public static bool AttributeIndexExists(ITable table, string field)
+        {
+            return string.Equals(field, "OBJECTID", StringComparison.OrdinalIgnoreCase) || s_indexes.Contains(Key(table, field));
+        }
+
+        public static bool CreateAttributeIndex(ITable table, string field)
+        {
+            if (table.FindField(field) < 0)
+                return false;
+            s_indexes.Add(Key(table, field));
+            return true;
+        }
+    }
+}

@@ -1,0 +1,238 @@
+// Stand-in for the product's own .NET framework (dalraRa.Common): utilities the pages call — culture, the BA
+// extension and its global properties (the active project), messages, string resources, logging.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Windows.Forms;
+using BAInterfaces;
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geodatabase;
+
+namespace dalraRa.Common
+{
+    public enum ItemActions { Create = 1, View = 2, Manage = 3, Assign = 4 }
+
+    public enum AssignTypes { ExistingField = 0, ClosestLocation = 1, TradeAreaBased = 2 }
+
+    public enum DatasetActions { Unknown = 0, New = 1, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7 }
+
+    /// <summary>A named value, as the unit pickers list them.</summary>
+    public class NamedValue
+    {
+        public NamedValue(string name, int value) { Name = name; Value = value; }
+        public string Name { get; private set; }
+        public int Value { get; private set; }
+        public override string ToString() { return Name; }
+    }
+
+    public static class Utilities
+    {
+        private static readonly IBAExtension s_extension = new BAExtensionClass();
+
+        public static NamedValue[] DISTANCE_UNITS_WITH_NAMES
+        {
+            get
+            {
+                return new[]
+                {
+                    new NamedValue("Miles", (int)esriUnits.esriMiles),
+                    new NamedValue("Kilometers", (int)esriUnits.esriKilometers),
+                    new NamedValue("Feet", (int)esriUnits.esriFeet),
+                    new NamedValue("Meters", (int)esriUnits.esriMeters)
+                };
+            }
+        }
+
+        /// <summary>Sets the thread's UI culture to the one the BA settings name (the machine's by default).</summary>
+        public static void InitUICulture()
+        {
+            object culture = BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("UICulture");
+            if (culture is string && ((string)culture).Length > 0)
+                Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo((string)culture);
+        }
+
+        public static object GetBAExtension(object application)
+        {
+            return s_extension;
+        }
+
+        /// <summary>The active BA project's name.</summary>
+        public static string GetProjectProperty(object application)
+        {
+            return BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("ActiveProject") as string;
+        }
+
+        public static IBAProject GetActiveProject(object application)
+        {
+            return Repository.BARepository.Default.GetProject(GetProjectProperty(application));
+        }
+
+        public static int ShowMessage(IntPtr hWnd, string message, int flags)
+        {
+            return BAShared.BAControls.Win32.MessageBox(hWnd, message, RMW.ProductName, flags);
+        }
+
+        public static int ShowMessage(string message, int flags)
+        {
+            return ShowMessage(IntPtr.Zero, message, flags);
+        }
+    }
+
+    public static class MsgUtilities
+    {
+        public static int ShowMessage(IntPtr hWnd, string message, int flags)
+        {
+            return Utilities.ShowMessage(hWnd, message, flags);
+        }
+
+        public static void ShowErrorMessage(IntPtr hWnd, string message)
+        {
+            Utilities.ShowMessage(hWnd, message, (int)MessageBoxIcon.Error);
+        }
+    }
+
+    /// <summary>The BA settings shared by every component (the active project, aliases, culture).</summary>
+    public static class BAPropertiesUtilities
+    {
+        private class GlobalProperties : IBA9PropertySet
+        {
+            private readonly Dictionary<string, object> m_values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
+            public object GetProperty(string name) { object v; return m_values.TryGetValue(name, out v) ? v : null; }
+            public void SetProperty(string name, object value) { m_values[name] = value; }
+        }
+
+        private static readonly IBA9PropertySet s_global = new GlobalProperties();
+
+        public static IBA9PropertySet GetBAGlobalProperties() { return s_global; }
+    }
+
+    /// <summary>Reads a part's strings from its embedded res/localization resources.</summary>
+    public static class RMW
+    {
+        public const string ProductName = "Business Analyst";
+        private static readonly Dictionary<Assembly, ResourceManager> s_managers = new Dictionary<Assembly, ResourceManager>();
+
+        public static string GetStr(string id, object caller)
+        {
+            return GetStr(id, caller as Type ?? caller.GetType());
+        }
+
+        public static string GetStr(string id, Type caller)
+        {
+            // A page of one part may derive from a page of another: look in each assembly up the type chain.
+            for (Type t = caller; t != null; t = t.BaseType)
+            {
+                ResourceManager rm = GetManager(t.Assembly);
+                string text = rm == null ? null : rm.GetString(id);
+                if (text != null)
+                    return text;
+            }
+            return id;
+        }
+
+        private static ResourceManager GetManager(Assembly assembly)
+        {
+            lock (s_managers)
+            {
+                ResourceManager rm;
+                if (!s_managers.TryGetValue(assembly, out rm))
+                {
+                    string name = assembly.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith(".res.localization.resources"));
+                    rm = name == null ? null : new ResourceManager(name.Substring(0, name.Length - ".resources".Length), assembly);
+                    s_managers[assembly] = rm;
+                }
+                return rm;
+            }
+        }
+
+        /// <summary>Puts the customer and store aliases of the BA settings in place of the words "customer" and "store".</summary>
+        public static string ReplaceCustAndStoreToAlias(string text)
+        {
+            if (text == null)
+                return null;
+            IBA9PropertySet settings = BAPropertiesUtilities.GetBAGlobalProperties();
+            string customer = settings.GetProperty("CustomerAlias") as string;
+            string store = settings.GetProperty("StoreAlias") as string;
+            if (!string.IsNullOrEmpty(customer))
+                text = Regex.Replace(text, @"\bcustomer", customer, RegexOptions.IgnoreCase);
+            if (!string.IsNullOrEmpty(store))
+                text = Regex.Replace(text, @"\bstore", store, RegexOptions.IgnoreCase);
+            return text;
+        }
+    }
+
+    public static class Logger
+    {
+        public static void Trace(string message)
+        {
+            System.Diagnostics.Trace.WriteLine(message, "BA");
+        }
+
+        public static void Trace(object value, string category, TraceLevel level)
+        {
+            System.Diagnostics.Trace.WriteLine(value, category);
+        }
+    }
+
+    /// <summary>A window handle as an owner for dialogs.</summary>
+    public class WindowObject : IWin32Window
+    {
+        public WindowObject(int hWnd) { Handle = new IntPtr(hWnd); }
+        public IntPtr Handle { get; private set; }
+    }
+
+    public static class ManageUtilities
+    {
+        /// <summary>Copies every property of source into target, each name prefixed.</summary>
+        public static void CopyProperties(IPropertySet target, IPropertySet source, string prefix)
+        {
+            if (source == null || target == null)
+                return;
+            object names, values;
+            source.GetAllProperties(out names, out values);
+            object[] n = (object[])names, v = (object[])values;
+            for (int i = 0; i < n.Length; i++)
+                target.SetProperty(prefix + n[i], v[i]);
+        }
+    }
+
+    /// <summary>The wizard parameters a project item was made with, and its comments.</summary>
+    public class SessionParameters
+    {
+        public string Comments { get; set; }
+        public IPropertySet Parameters { get; set; }
+    }
+
+    /// <summary>Asks for an item's name and comments.</summary>
+    public class NameCommentsDialog : Form
+    {
+        private readonly TextBox m_name = new TextBox { Location = new Point(12, 28), Width = 300 };
+        private readonly TextBox m_comments = new TextBox { Location = new Point(12, 76), Size = new Size(300, 60), Multiline = true };
+
+        public NameCommentsDialog(string name, string comments)
+        {
+            Text = RMW.ProductName;
+            ClientSize = new Size(324, 180);
+            m_name.Text = name;
+            m_comments.Text = comments;
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new Point(156, 146) };
+            Button cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel, Location = new Point(237, 146) };
+            Controls.AddRange(new Control[] { new Label { Text = "Name:", Location = new Point(12, 8) }, m_name,
+                new Label { Text = "Comments:", Location = new Point(12, 56) }, m_comments, ok, cancel });
+            AcceptButton = ok;
+            CancelButton = cancel;
+        }
+
+        public IBAFolder Folder { get; set; }
+        public string ItemName { get { return m_name.Text; } }
+        public string ItemComments { get { return m_comments.Text; } }
+    }
+}

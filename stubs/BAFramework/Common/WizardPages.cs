@@ -1,0 +1,176 @@
+// Stand-in for the product's own .NET framework (dalraRa.Common): the wizard page base classes and their life
+// cycle. The wizard calls Init once, OnLoad when the page is first shown, OnActivate each time it is shown,
+// OnNext (the page's own check) before leaving it forward, then SavePage, which writes the page's state into the
+// wizard parameters and its results into the result properties.
+using System;
+using System.ComponentModel;
+using System.Drawing;
+using System.Reflection;
+using System.Windows.Forms;
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Framework;
+
+namespace dalraRa.Common
+{
+    /// <summary>The wizard as its pages see it.</summary>
+    public interface IWizard
+    {
+        BaseWizardPage CurrentPage { get; }
+        void EnableNext(bool enable);
+        void EnableFinish(bool enable);
+    }
+
+    /// <summary>A page property kept in the wizard parameters under "PageName.Property".</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class WizardParamPropertyAttribute : Attribute
+    {
+        public object DefaultValue { get; set; }
+    }
+
+    /// <summary>A page property handed to Execute in the result properties, under LinkedTo (or its own name).</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class ResultPropertyAttribute : Attribute
+    {
+        public string LinkedTo { get; set; }
+    }
+
+    /// <summary>A result property that later pages read too, under LinkedTo.</summary>
+    [AttributeUsage(AttributeTargets.Property)]
+    public class SharedResultPropertyAttribute : ResultPropertyAttribute
+    {
+    }
+
+    [ToolboxItem(false)]
+    public class BaseWizardPage : UserControl
+    {
+        protected IApplication m_application;
+        protected IPropertySet m_wizardParams;
+        protected IPropertySet m_resultProperties;
+        private string m_pageName;
+        private string m_hint;
+
+        public BaseWizardPage()
+        {
+            Size = new Size(480, 330);
+        }
+
+        /// <summary>The page's name in the wizard's property sets; the class name unless the component names it.</summary>
+        public string PageName
+        {
+            get { return m_pageName ?? GetType().Name; }
+            set { m_pageName = value; }
+        }
+
+        public string Caption { get; set; }
+
+        public virtual string Hint
+        {
+            get { return m_hint; }
+            set { m_hint = value; }
+        }
+
+        public IWizard Wizard { get; set; }
+
+        /// <summary>Whether the page is walked in the wizard's Manage branch (its values then go under "Manage.").</summary>
+        public bool ManageBranch { get; set; }
+
+        public IPropertySet WizardParams { get { return m_wizardParams; } }
+        public IPropertySet ResultProperties { get { return m_resultProperties; } }
+
+        public virtual void Init(object application, IPropertySet wizardParams, IPropertySet resultProperties)
+        {
+            m_application = application as IApplication;
+            m_wizardParams = wizardParams;
+            m_resultProperties = resultProperties;
+            ReadFromPropertySet(wizardParams);
+            foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                WizardParamPropertyAttribute a = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
+                if (a == null || !p.CanWrite)
+                    continue;
+                object value = a.DefaultValue;
+                try { value = wizardParams.GetProperty(PageName + "." + p.Name); }
+                catch { }
+                if (value != null)
+                    p.SetValue(this, ConvertTo(value, p.PropertyType), null);
+            }
+        }
+
+        public virtual bool OnLoad() { return true; }
+        public virtual bool OnActivate() { return true; }
+        public virtual bool OnNext() { return true; }
+        public virtual bool OnBack() { return true; }
+
+        /// <summary>Writes the page's state and results: what the wizard does after OnNext and on Finish.</summary>
+        public void SavePage()
+        {
+            WriteToPropertySet(m_wizardParams);
+            WriteResults(m_resultProperties);
+            foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                if (!p.CanRead)
+                    continue;
+                if (m_wizardParams != null && Attribute.IsDefined(p, typeof(WizardParamPropertyAttribute)))
+                    m_wizardParams.SetProperty(PageName + "." + p.Name, p.GetValue(this, null));
+                ResultPropertyAttribute r = (ResultPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(ResultPropertyAttribute));
+                if (r != null && m_resultProperties != null)
+                    m_resultProperties.SetProperty(r.LinkedTo ?? p.Name, p.GetValue(this, null));
+            }
+        }
+
+        protected virtual void ReadFromPropertySet(IPropertySet propertySet) { }
+        protected virtual void WriteToPropertySet(IPropertySet propertySet) { }
+        protected virtual void WriteResults(IPropertySet propertySet) { }
+
+        /// <summary>A result written by an earlier page, or null.</summary>
+        protected object GetResultProperty(string name)
+        {
+            try { return m_resultProperties.GetProperty(name); }
+            catch { return null; }
+        }
+
+        private static object ConvertTo(object value, Type type)
+        {
+            if (type.IsInstanceOfType(value))
+                return value;
+            if (type.IsEnum)
+                return Enum.ToObject(type, Convert.ToInt32(value));
+            if (value is Enum)
+                value = Convert.ToInt32(value);
+            return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);
+        }
+    }
+
+    /// <summary>A page with a fixed hint and picture on its left and its own controls on the right.</summary>
+    [ToolboxItem(false)]
+    public class BaseStaticTextImagePage : BaseWizardPage
+    {
+        protected GroupBox groupBox;
+        protected PictureBox bitmapPicBox;
+        protected Label hintLabel;
+
+        public BaseStaticTextImagePage()
+        {
+            Utilities.InitUICulture();
+            groupBox = new GroupBox { Location = new Point(3, 3), Size = new Size(190, 320), FlatStyle = FlatStyle.Popup, TabStop = false, Name = "groupBox" };
+            bitmapPicBox = new PictureBox { Location = new Point(6, 16), Size = new Size(176, 140), SizeMode = PictureBoxSizeMode.Zoom, Name = "bitmapPicBox" };
+            hintLabel = new Label { Location = new Point(6, 164), Size = new Size(176, 150), Name = "hintLabel" };
+            groupBox.Controls.Add(bitmapPicBox);
+            groupBox.Controls.Add(hintLabel);
+            Controls.Add(groupBox);
+        }
+
+        public override string Hint
+        {
+            get { return hintLabel.Text; }
+            set { hintLabel.Text = RMW.ReplaceCustAndStoreToAlias(value); }
+        }
+
+        public override bool OnLoad()
+        {
+            if (bitmapPicBox.Image == null)
+                bitmapPicBox.Image = UtilitiesDesktop.GetWizardPageImage(this);
+            return base.OnLoad();
+        }
+    }
+}

@@ -1,0 +1,359 @@
+// Stand-in for the product's own .NET framework (dalraRa.Controls): the layer and field pickers of the pages.
+// A layer picker lists the focus map's layers of the asked kind; a field picker lists a layer's fields.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using BAInterfaces;
+using dalraRa.Common;
+using dalraRa.Controls.Controls;
+using dalraRa.Controls.GPControls;
+using ESRI.ArcGIS.ArcMapUI;
+using ESRI.ArcGIS.Carto;
+using IApplication = ESRI.ArcGIS.Framework.IApplication;
+using ESRI.ArcGIS.Geodatabase;
+using ESRI.ArcGIS.Geometry;
+
+namespace dalraRa.Controls
+{
+    /// <summary>A picker of one dataset among a list, with an optional "none" entry.</summary>
+    public class SourceGroup : UserControl
+    {
+        protected readonly ComboBox m_combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Fill };
+
+        public SourceGroup()
+        {
+            Height = 21;
+            Controls.Add(m_combo);
+        }
+
+        public object ExclusionItems { get; set; }
+        public string NoneItemText { get; set; }
+        public bool ShowNoneValue { get; set; }
+        public string SelectedPath { get; set; }
+
+        public virtual int SelectedIndex
+        {
+            get { return m_combo.SelectedIndex; }
+            set { if (value < m_combo.Items.Count) m_combo.SelectedIndex = value; }
+        }
+
+        public int ListCount { get { return m_combo.Items.Count; } }
+    }
+
+    /// <summary>Wide WPF combo box that shows its full text as a tool tip.</summary>
+    public class ComboBoxWithAutoToolTip : System.Windows.Controls.ComboBox
+    {
+    }
+
+    public static class ControlUtilities
+    {
+        /// <summary>Selects the first layer whose BA metadata gives it the asked role, else the first layer.</summary>
+        public static void SelectFirstLayer(LayersComboboxCtrl combo, object application, MetadataValues.LayerTypes layerType)
+        {
+            for (int i = 0; i < combo.ListCount; i++)
+            {
+                IFeatureLayer layer = combo.GetLayer(i) as IFeatureLayer;
+                if (layer != null && (new MetadataValues(layer).LayerType & layerType) != 0)
+                {
+                    combo.SelectedIndex = i;
+                    return;
+                }
+            }
+            if (combo.ListCount > 0)
+                combo.SelectedIndex = 0;
+        }
+
+        public static void SelectIDField(TVCombobox combo)
+        {
+            SelectField(combo, n => n == "ID" || n.EndsWith("_ID") || n.EndsWith("ID"));
+        }
+
+        public static void SelectStoreIDField(TVCombobox combo)
+        {
+            SelectField(combo, n => n.Contains("STORE") && n.Contains("ID"), n => n == "ID" || n.EndsWith("ID"));
+        }
+
+        public static void SelectLinkField(TVCombobox combo)
+        {
+            SelectField(combo, n => n.Contains("STORE") && n.Contains("ID"), n => n.EndsWith("ID") && n != "ID");
+        }
+
+        /// <summary>Selects the first field whose upper-case name passes the first test that any field passes, else the first field.</summary>
+        private static void SelectField(TVCombobox combo, params Func<string, bool>[] tests)
+        {
+            foreach (Func<string, bool> test in tests)
+                foreach (string name in combo.FieldNames)
+                    if (test(name.ToUpperInvariant()))
+                    {
+                        combo.SelectedFieldName = name;
+                        return;
+                    }
+            if (combo.FieldsCount > 0)
+                combo.SelectedIndex = 0;
+        }
+    }
+}
+
+namespace dalraRa.Controls.Controls
+{
+    public class LayersComboboxCtrl : SourceGroup
+    {
+        public delegate void SelectedDatasetChanged(object sender, EventArgs e);
+        public event SelectedDatasetChanged OnSelectedDatasetChanged;
+
+        /// <summary>Which layers are listed: geometry bits (MetadataValues.LayerTypes Point, Line, Polygon); 0 leaves it to DatasetType.</summary>
+        public struct FilterType
+        {
+            public const int POINTFEATURELAYER = (int)(MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Feature);
+            private int m_value;
+            public static implicit operator FilterType(int value) { return new FilterType { m_value = value }; }
+            public static implicit operator FilterType(MetadataValues.LayerTypes value) { return (int)value; }
+            public static implicit operator int(FilterType value) { return value.m_value; }
+        }
+
+        public static class FileTypes
+        {
+            public const dalraRa.Common.FileTypes Esri = dalraRa.Common.FileTypes.Esri;
+        }
+
+        private readonly List<ILayer> m_layers = new List<ILayer>();
+        private readonly List<ILayer> m_added = new List<ILayer>();
+        private IApplication m_application;
+        private DatasetTypes m_datasetType;
+        private FilterType m_filter;
+        private ILayer m_selected;
+
+        public LayersComboboxCtrl()
+        {
+            m_combo.SelectedIndexChanged += (s, e) => Select(m_combo.SelectedIndex >= 0 ? m_layers[m_combo.SelectedIndex] : null);
+        }
+
+        public bool BDSOnTop { get; set; }
+        public bool CanOpenFromFile { get; set; }
+        public bool ExpandGroupLayers { get; set; }
+        public dalraRa.Common.FileTypes FileType { get; set; }
+        public int HelpID { get; set; }
+        public string LayerComboName { get; set; }
+
+        public IApplication Application
+        {
+            get { return m_application; }
+            set { m_application = value; Reload(); }
+        }
+
+        public DatasetTypes DatasetType
+        {
+            get { return m_datasetType; }
+            set { m_datasetType = value; Reload(); }
+        }
+
+        public FilterType Filter
+        {
+            get { return m_filter; }
+            set { m_filter = value; Reload(); }
+        }
+
+        public object SelectedDataset { get { return m_selected; } }
+
+        public string SelectedName
+        {
+            get { return m_selected == null ? "" : m_selected.Name; }
+            set
+            {
+                int i = m_layers.FindIndex(l => l.Name == value);
+                if (i >= 0)
+                    m_combo.SelectedIndex = i;
+            }
+        }
+
+        public ILayer GetLayer(int index) { return m_layers[index]; }
+
+        /// <summary>Adds a layer that is not in the map to the list.</summary>
+        public void AddLayer(ILayer layer)
+        {
+            m_added.Add(layer);
+            Reload();
+        }
+
+        private bool Accepts(ILayer layer)
+        {
+            IFeatureLayer fl = layer as IFeatureLayer;
+            if (fl == null || fl.FeatureClass == null)
+                return false;
+            int geometry = (int)m_filter & (int)(MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Line | MetadataValues.LayerTypes.Polygon);
+            if (geometry == 0)
+            {
+                if (m_datasetType == DatasetTypes.Point || m_datasetType == DatasetTypes.POINT)
+                    geometry = (int)MetadataValues.LayerTypes.Point;
+                else if (m_datasetType == DatasetTypes.PointOrPolygon)
+                    geometry = (int)(MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Polygon);
+                else
+                    return true;
+            }
+            switch (fl.FeatureClass.ShapeType)
+            {
+                case esriGeometryType.esriGeometryPoint:
+                case esriGeometryType.esriGeometryMultipoint: return (geometry & (int)MetadataValues.LayerTypes.Point) != 0;
+                case esriGeometryType.esriGeometryPolyline: return (geometry & (int)MetadataValues.LayerTypes.Line) != 0;
+                case esriGeometryType.esriGeometryPolygon: return (geometry & (int)MetadataValues.LayerTypes.Polygon) != 0;
+                default: return false;
+            }
+        }
+
+        private void Reload()
+        {
+            ILayer previous = m_selected;
+            m_layers.Clear();
+            IMxDocument doc = m_application == null ? null : m_application.Document as IMxDocument;
+            IEnumerable<ILayer> layers = m_added.AsEnumerable();
+            if (doc != null)
+                layers = layers.Concat(Enumerable.Range(0, doc.FocusMap.LayerCount).Select(doc.FocusMap.get_Layer));
+            m_layers.AddRange(layers.Where(Accepts));
+            m_combo.BeginUpdate();
+            m_combo.Items.Clear();
+            foreach (ILayer l in m_layers)
+                m_combo.Items.Add(l.Name);
+            m_combo.EndUpdate();
+            int keep = m_layers.IndexOf(previous);
+            if (keep < 0 && m_layers.Count > 0)
+                keep = 0;
+            m_selected = null;
+            m_combo.SelectedIndex = keep;
+            if (keep < 0)
+                Select(null);
+        }
+
+        private void Select(ILayer layer)
+        {
+            bool changed = layer != m_selected;
+            m_selected = layer;
+            FeatureClassCsv fc = layer is IFeatureLayer ? ((IFeatureLayer)layer).FeatureClass as FeatureClassCsv : null;
+            SelectedPath = fc == null ? null : fc.Path;
+            if (changed && OnSelectedDatasetChanged != null)
+                OnSelectedDatasetChanged(this, EventArgs.Empty);
+        }
+    }
+}
+
+namespace dalraRa.Controls.GPControls
+{
+    /// <summary>A picker of one field of a layer or table, of the kinds FieldsFilter allows.</summary>
+    public class TVCombobox : UserControl
+    {
+        public delegate void SelectedFieldChanged(object sender, EventArgs e);
+        public delegate void SelectedIndexChanged();
+        public event SelectedFieldChanged OnSelectedFieldChanged;
+        public event SelectedIndexChanged OnSelectedIndexChanged;
+
+        private const string NONE = "<None>";
+        private readonly ComboBox m_combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Dock = DockStyle.Fill };
+        private readonly List<string> m_names = new List<string>();
+        private ITableFields m_fields;
+        private tvComboBoxFieldsFilters m_filter;
+        private bool m_none;
+
+        public TVCombobox()
+        {
+            Height = 21;
+            Controls.Add(m_combo);
+            m_combo.SelectedIndexChanged += (s, e) =>
+            {
+                if (OnSelectedFieldChanged != null) OnSelectedFieldChanged(this, EventArgs.Empty);
+                if (OnSelectedIndexChanged != null) OnSelectedIndexChanged();
+            };
+        }
+
+        public bool ShowBDSSummarizations { get; set; }
+        public bool ShowSummarizations { get; set; }
+
+        public ITableFields Fields
+        {
+            get { return m_fields; }
+            set { m_fields = value; Reload(); }
+        }
+
+        public tvComboBoxFieldsFilters FieldsFilter
+        {
+            get { return m_filter; }
+            set { m_filter = value; Reload(); }
+        }
+
+        public bool NoneFieldPresent
+        {
+            get { return m_none; }
+            set { m_none = value; Reload(); }
+        }
+
+        /// <summary>The fields listed (the "none" entry left out).</summary>
+        public IEnumerable<string> FieldNames { get { return m_names.Where(n => n != NONE); } }
+
+        public int FieldsCount { get { return FieldNames.Count(); } }
+
+        public int SelectedIndex
+        {
+            get { return m_combo.SelectedIndex; }
+            set { if (value < m_combo.Items.Count) m_combo.SelectedIndex = value; }
+        }
+
+        /// <summary>The chosen field's name, "" when none; setting a name the list lacks clears the choice.</summary>
+        public string SelectedFieldName
+        {
+            get
+            {
+                int i = m_combo.SelectedIndex;
+                return i < 0 || m_names[i] == NONE ? "" : m_names[i];
+            }
+            set
+            {
+                int i = m_names.FindIndex(n => string.Equals(n, value, StringComparison.OrdinalIgnoreCase));
+                m_combo.SelectedIndex = i;
+            }
+        }
+
+        /// <summary>The chosen field as shown (its alias).</summary>
+        public string SelectedName
+        {
+            get { return m_combo.SelectedIndex < 0 ? "" : (string)m_combo.Items[m_combo.SelectedIndex]; }
+            set { m_combo.SelectedIndex = m_combo.Items.IndexOf(value ?? ""); }
+        }
+
+        private bool Accepts(IField field)
+        {
+            esriFieldType t = field.Type;
+            bool integer = t == esriFieldType.esriFieldTypeInteger || t == esriFieldType.esriFieldTypeSmallInteger;
+            bool numeric = integer || t == esriFieldType.esriFieldTypeDouble || t == esriFieldType.esriFieldTypeSingle;
+            switch (m_filter)
+            {
+                case tvComboBoxFieldsFilters.tvAllIntegerFields: return integer;
+                case tvComboBoxFieldsFilters.tvStringFields: return t == esriFieldType.esriFieldTypeString;
+                case tvComboBoxFieldsFilters.tvComboFilterStringAndNumeric: return numeric || t == esriFieldType.esriFieldTypeString;
+                case tvComboBoxFieldsFilters.tvAllNumericFields: return numeric;
+                default: return t != esriFieldType.esriFieldTypeGeometry && t != esriFieldType.esriFieldTypeBlob;
+            }
+        }
+
+        private void Reload()
+        {
+            string previous = SelectedFieldName;
+            m_names.Clear();
+            m_combo.Items.Clear();
+            if (m_none)
+            {
+                m_names.Add(NONE);
+                m_combo.Items.Add(NONE);
+            }
+            if (m_fields != null)
+                for (int i = 0; i < m_fields.FieldCount; i++)
+                {
+                    IField f = m_fields.get_Field(i);
+                    if (!Accepts(f))
+                        continue;
+                    m_names.Add(f.Name);
+                    m_combo.Items.Add(f.AliasName);
+                }
+            SelectedFieldName = previous;
+        }
+    }
+}

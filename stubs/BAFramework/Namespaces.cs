@@ -1,0 +1,4 @@
+// Stand-in for the product's own .NET framework: namespaces the parts import whose members no built job calls yet.
+namespace dalraRa.Metadata { internal static class NamespaceHolder { } }
+namespace dalraRa.Shared { internal static class NamespaceHolder { } }
+namespace dalraRa.Events { internal static class NamespaceHolder { } }

@@ -1,0 +1,70 @@
+using System;
+using System.IO;
+using System.Linq;
+using dalraRa.Common;
+using ESRI.ArcGIS.ArcMapUI;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Framework;
+using ESRI.ArcGIS.Geodatabase;
+
+namespace BATests
+{
+    /// <summary>The map program's stand-in with example/data's layers in its focus map, and what a wizard does to a page.</summary>
+    public class MapFixture : IWizard
+    {
+        public readonly ApplicationClass Application = new ApplicationClass();
+        public bool NextEnabled = true;
+        public bool FinishEnabled;
+
+        public MapFixture(params string[] layers)
+        {
+            foreach (string name in layers.Length > 0 ? layers : new[] { "block_groups", "trade_areas", "customers", "stores" })
+                AddLayer(name);
+        }
+
+        public IMap Map { get { return ((IMxDocument)Application.Document).FocusMap; } }
+
+        public FeatureLayerClass AddLayer(string name)
+        {
+            FeatureLayerClass layer = new FeatureLayerClass();
+            layer.FeatureClass = new FeatureClassCsv(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name + ".csv"));
+            Map.AddLayer(layer);
+            return layer;
+        }
+
+        public FeatureLayerClass Layer(string name)
+        {
+            return (FeatureLayerClass)Enumerable.Range(0, Map.LayerCount).Select(Map.get_Layer).First(l => l.Name == name);
+        }
+
+        /// <summary>Shows the page as the wizard does: Init, then OnLoad and OnActivate.</summary>
+        public T Show<T>(T page, IPropertySet wizardParams = null, IPropertySet results = null) where T : BaseWizardPage
+        {
+            page.Wizard = this;
+            page.CreateControl();
+            page.Init(Application, wizardParams ?? new PropertySetClass(), results ?? new PropertySetClass());
+            page.OnLoad();
+            page.OnActivate();
+            return page;
+        }
+
+        /// <summary>Leaves the page forward as the wizard does; false when the page refuses.</summary>
+        public bool Next(BaseWizardPage page)
+        {
+            if (!NextEnabled || !page.OnNext())
+                return false;
+            page.SavePage();
+            return true;
+        }
+
+        public static T Find<T>(System.Windows.Forms.Control page, string name) where T : System.Windows.Forms.Control
+        {
+            return (T)page.Controls.Find(name, true).Single();
+        }
+
+        public BaseWizardPage CurrentPage { get { return null; } }
+        public void EnableNext(bool enable) { NextEnabled = enable; }
+        public void EnableFinish(bool enable) { FinishEnabled = enable; }
+    }
+}
