@@ -27,3 +27,137 @@ namespace BATests
         }
     }
 }
+
+namespace BATests
+{
+    public class StoreLayerPageRefusalTests
+    {
+        [Fact]
+        public void RefusesWhenNoStoreLiesInTheAnalysisExtent()
+        {
+            MapFixture map = new MapFixture("stores");
+            IBAExtension extension = (IBAExtension)Utilities.GetBAExtension(map.Application);
+            PolygonClass farAway = new PolygonClass();
+            farAway.AddRing(new[] { new[] { 100.0, 100 }, new[] { 110.0, 100 }, new[] { 110.0, 110 }, new[] { 100.0, 100 } });
+            extension.AnalysisExtent = farAway;
+            try
+            {
+                map.Show(new StoreLayerPage());
+                Assert.False(map.NextEnabled);
+                Assert.Contains(map.Messages, m => m.Contains("no stores"));
+            }
+            finally
+            {
+                extension.AnalysisExtent = null;
+            }
+        }
+
+        [Fact]
+        public void ASingleStoreIsChosenByIdOrByName()
+        {
+            MapFixture map = new MapFixture();
+            PropertySetClass results = new PropertySetClass();
+            StoreLayerPage page = map.Show(new StoreLayerPage(), results: results);
+            MapFixture.Find<RadioButton>(page, "optSingleStore").Checked = true;
+            dalraRa.Controls.Controls.FilterValuesCombobox byName = MapFixture.Find<dalraRa.Controls.Controls.FilterValuesCombobox>(page, "cmbStoreName");
+            byName.SelectedValue = "Northside";
+
+            Assert.True(map.Next(page));
+            Assert.Equal("Single_Site", results.GetProperty("StoresWay"));
+            Assert.Equal("2", results.GetProperty("StoresIDValue"));
+        }
+    }
+
+    public class CLAssignFieldPageTests
+    {
+        private static dalraRa.Controls.Controls.LayersComboboxCtrl CustomerLayers(Control page)
+        {
+            return MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(page, "cmbCustLayer");
+        }
+
+        [Fact]
+        public void ExposesTheCustomerPointLayerAndItsTextStoreIdField()
+        {
+            MapFixture map = new MapFixture();
+            PropertySetClass results = new PropertySetClass();
+            CLAssignFieldPage page = map.Show(new CLAssignFieldPage(), results: results);
+            dalraRa.Controls.GPControls.TVCombobox fields = MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(page, "cmbAssignField");
+
+            Assert.Equal(2, CustomerLayers(page).ListCount);
+            Assert.Equal(new[] { "stores", "customers" }, new[] { CustomerLayers(page).GetLayer(0).Name, CustomerLayers(page).GetLayer(1).Name });
+            CustomerLayers(page).SelectedName = "customers";
+            Assert.Equal(new[] { "STORE_ID" }, fields.FieldNames);
+            Assert.True(map.Next(page));
+            Assert.Same(map.Layer("customers"), results.GetProperty("CustomersLayer"));
+            FieldNameWithCreationFlagParameter assign = (FieldNameWithCreationFlagParameter)XMLUtilities.DeserializeFromXml(
+                (string)results.GetProperty("AssignField"), typeof(FieldNameWithCreationFlagParameter));
+            Assert.Equal("STORE_ID", assign.FieldName);
+            Assert.False(assign.CreateField);
+            Assert.Equal(AssignTypes.ExistingField, results.GetProperty("AssignPageSelected"));
+            Assert.False(((CutoffDistance)results.GetProperty("CutoffDistance")).IsSet);
+            Assert.Contains(map.Messages, m => m.Contains("STORE_ID"));
+        }
+
+        [Fact]
+        public void ACutoffDistanceMustBeANonNegativeNumber()
+        {
+            MapFixture map = new MapFixture();
+            PropertySetClass results = new PropertySetClass();
+            CLAssignFieldPage page = map.Show(new CLAssignFieldPage(), results: results);
+            MapFixture.Find<CheckBox>(page, "chkCutoff").Checked = true;
+            TextBox distance = MapFixture.Find<TextBox>(page, "tbCutoffDistance");
+
+            distance.Text = "far";
+            Assert.False(map.NextEnabled);
+            distance.Text = "-1";
+            Assert.False(map.NextEnabled);
+            distance.Text = "2.5";
+            Assert.True(map.NextEnabled);
+            Assert.True(map.Next(page));
+            CutoffDistance cutoff = (CutoffDistance)results.GetProperty("CutoffDistance");
+            Assert.Equal(2.5, cutoff.Distance);
+            Assert.Equal(esriUnits.esriMiles, cutoff.Units);
+        }
+
+        [Fact]
+        public void ClosestStoreAndTradeAreaWaysNeedAPointLayer()
+        {
+            MapFixture map = new MapFixture("customers", "block_groups");
+            PropertySetClass results = new PropertySetClass();
+            results.SetProperty("CurrentOptionName", "Desire Lines");
+            CLAssignFieldPage page = map.Show(new CLAssignFieldPage(), results: results);
+            CustomerLayers(page).SelectedName = "block_groups";
+            Assert.False(MapFixture.Find<RadioButton>(page, "closestLocationOption").Enabled);
+            CustomerLayers(page).SelectedName = "customers";
+            Assert.True(MapFixture.Find<RadioButton>(page, "tradeAreaOption").Enabled);
+        }
+    }
+
+    public class NewFieldPagesTests
+    {
+        [Fact]
+        public void TradeAreaAssignPageRefusesAnEmptyExistingOrInvalidNewFieldName()
+        {
+            MapFixture map = new MapFixture();
+            PropertySetClass results = new PropertySetClass();
+            results.SetProperty("CustomersLayer", map.Layer("customers"));
+            TradeAreaAssignPage page = map.Show(new TradeAreaAssignPage(), results: results);
+            MapFixture.Find<RadioButton>(page, "optNewField").Checked = true;
+            TextBox name = MapFixture.Find<TextBox>(page, "tbNewField");
+
+            foreach (string refused in new[] { "", "SALES", "1ST_STORE" })
+            {
+                name.Text = refused;
+                Assert.False(map.NextEnabled, refused);
+            }
+            name.Text = "ASSIGNED_STORE";
+            Assert.True(map.NextEnabled);
+            Assert.True(map.Next(page));
+            FieldNameWithCreationFlagParameter assign = (FieldNameWithCreationFlagParameter)XMLUtilities.DeserializeFromXml(
+                (string)results.GetProperty("AssignField"), typeof(FieldNameWithCreationFlagParameter));
+            Assert.Equal("ASSIGNED_STORE", assign.FieldName);
+            Assert.True(assign.CreateField);
+            Assert.Equal("STORE_ID", results.GetProperty("TradeAreaLayerIDField"));
+        }
+    }
+}

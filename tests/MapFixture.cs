@@ -8,6 +8,8 @@ using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.Geodatabase;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace BATests
 {
     /// <summary>The map program's stand-in with example/data's layers in its focus map, and what a wizard does to a page.</summary>
@@ -17,8 +19,15 @@ namespace BATests
         public bool NextEnabled = true;
         public bool FinishEnabled;
 
-        public MapFixture(params string[] layers)
+        public readonly System.Collections.Generic.List<string> Messages = new System.Collections.Generic.List<string>();
+
+        /// <summary>A map of the given example/data layers (all of them by default); message boxes are answered
+        /// with <paramref name="answer"/> (6 Yes, 7 No) and recorded.</summary>
+        public MapFixture(params string[] layers) : this(7, layers) { }
+
+        public MapFixture(int answer, params string[] layers)
         {
+            BAShared.BAControls.Win32.Answer = (text, caption, flags) => { Messages.Add(text); return answer; };
             foreach (string name in layers.Length > 0 ? layers : new[] { "block_groups", "trade_areas", "customers", "stores" })
                 AddLayer(name);
         }

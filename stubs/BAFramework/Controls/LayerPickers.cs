@@ -297,7 +297,7 @@ namespace dalraRa.Controls.GPControls
             set { if (value < m_combo.Items.Count) m_combo.SelectedIndex = value; }
         }
 
-        /// <summary>The chosen field's name, "" when none; setting a name the list lacks clears the choice.</summary>
+        /// <summary>The chosen field's name, "" when none; setting a name the list lacks leaves the choice as it is.</summary>
         public string SelectedFieldName
         {
             get
@@ -308,7 +308,8 @@ namespace dalraRa.Controls.GPControls
             set
             {
                 int i = m_names.FindIndex(n => string.Equals(n, value, StringComparison.OrdinalIgnoreCase));
-                m_combo.SelectedIndex = i;
+                if (i >= 0)
+                    m_combo.SelectedIndex = i;
             }
         }
 
@@ -337,6 +338,7 @@ namespace dalraRa.Controls.GPControls
         private void Reload()
         {
             string previous = SelectedFieldName;
+            m_combo.SelectedIndex = -1;
             m_names.Clear();
             m_combo.Items.Clear();
             if (m_none)
@@ -353,7 +355,10 @@ namespace dalraRa.Controls.GPControls
                     m_names.Add(f.Name);
                     m_combo.Items.Add(f.AliasName);
                 }
+            // Keeps the field chosen before where the new list has it, else takes the first.
             SelectedFieldName = previous;
+            if (m_combo.SelectedIndex < 0 && m_combo.Items.Count > 0)
+                m_combo.SelectedIndex = 0;
         }
     }
 }
