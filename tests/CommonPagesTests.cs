@@ -94,7 +94,7 @@ namespace BATests
             Assert.Equal("STORE_ID", assign.FieldName);
             Assert.False(assign.CreateField);
             Assert.Equal(AssignTypes.ExistingField, results.GetProperty("AssignPageSelected"));
-            Assert.False(((CutoffDistance)results.GetProperty("CutoffDistance")).IsSet);
+            Assert.False(((CutoffDistance)results.GetProperty("CutoffDistance")).Cutoff);
             Assert.Contains(map.Messages, m => m.Contains("STORE_ID"));
         }
 
@@ -116,7 +116,7 @@ namespace BATests
             Assert.True(map.Next(page));
             CutoffDistance cutoff = (CutoffDistance)results.GetProperty("CutoffDistance");
             Assert.Equal(2.5, cutoff.Distance);
-            Assert.Equal(esriUnits.esriMiles, cutoff.Units);
+            Assert.Equal(esriUnits.esriMiles, cutoff.MeasureUnit);
         }
 
         [Fact]

@@ -34,6 +34,16 @@ namespace BATests
 
         public IMap Map { get { return ((IMxDocument)Application.Document).FocusMap; } }
 
+        /// <summary>Opens a new BA repository in a temporary folder with its project active, as the host does.</summary>
+        public dalraRa.Repository.BAProject OpenProject()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "ba-tests-" + Guid.NewGuid().ToString("N"));
+            dalraRa.Repository.BARepository.Default = new dalraRa.Repository.BARepository(root);
+            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("ActiveProject", "Test Project");
+            UtilitiesDesktop.SetApplication(Application);
+            return dalraRa.Repository.BARepository.Default.GetProject("Test Project");
+        }
+
         public FeatureLayerClass AddLayer(string name)
         {
             FeatureLayerClass layer = new FeatureLayerClass();

@@ -5,6 +5,7 @@ namespace dalraRa.Reports
 	[Flags, System.Runtime.InteropServices.ComVisible(true), System.Runtime.InteropServices.Guid("8A28EAA3-60AB-4877-855C-B8ABB88146A5")]
 	public enum ReportCreationActions
 	{
+		None = 0,
 		View = 1,
 		Print = 2,
 		Export = 4,

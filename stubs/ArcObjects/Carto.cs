@@ -24,6 +24,56 @@ namespace ESRI.ArcGIS.Carto
     public interface IGeoFeatureLayer : IFeatureLayer
     {
         IFeatureClass DisplayFeatureClass { get; }
+        IFeatureRenderer Renderer { get; set; }
+        IFeatureCursor SearchDisplayFeatures(IQueryFilter filter, bool recycling);
+    }
+
+    public interface IFeatureRenderer { }
+    public interface IRendererFields { int FieldCount { get; } string get_Field(int index); void set_Field(int index, string name); }
+    public interface IChartRenderer : IFeatureRenderer { }
+    public interface IDotDensityRenderer : IFeatureRenderer { }
+    public interface IClassBreaksRenderer : IFeatureRenderer { string Field { get; set; } }
+    public interface IUniqueValueRenderer : IFeatureRenderer { int FieldCount { get; } string get_Field(int index); void set_Field(int index, string name); }
+    public interface IProportionalSymbolRenderer : IFeatureRenderer { string Field { get; set; } }
+    public interface IBivariateRenderer : IFeatureRenderer { IFeatureRenderer MainRenderer { get; } IFeatureRenderer VariationRenderer { get; } }
+    public interface IScaleDependentRenderer : IFeatureRenderer { int RendererCount { get; } object get_Renderer(int index); }
+
+    public enum esriJoinType { esriLeftOuterJoin = 0, esriLeftInnerJoin = 1 }
+
+    /// <summary>A layer's table with the tables joined to it.</summary>
+    public interface IDisplayTable { ITable DisplayTable { get; } }
+
+    public interface IDisplayRelationshipClass
+    {
+        void DisplayRelationshipClass(IRelationshipClass relationshipClass, esriJoinType joinType);
+    }
+
+    /// <summary>How a layer shows a field: its alias and whether it is visible.</summary>
+    public interface IFieldInfo
+    {
+        string Alias { get; set; }
+        bool Visible { get; set; }
+    }
+
+    public class FieldInfoClass : IFieldInfo
+    {
+        public string Alias { get; set; }
+        public bool Visible { get; set; }
+    }
+
+    public interface IEnumLayer
+    {
+        ILayer Next();
+        void Reset();
+    }
+
+    public interface IActiveView
+    {
+        IMap FocusMap { get; }
+    }
+
+    public interface IPageLayout
+    {
     }
 
     public interface IFeatureSelection
@@ -36,6 +86,22 @@ namespace ESRI.ArcGIS.Carto
     {
         private IFeatureClass m_featureClass;
         private ISelectionSet m_selection;
+        private readonly Dictionary<int, IFieldInfo> m_fieldInfos = new Dictionary<int, IFieldInfo>();
+
+        public IFeatureRenderer Renderer { get; set; }
+
+        public IFeatureCursor SearchDisplayFeatures(IQueryFilter filter, bool recycling)
+        {
+            return m_featureClass.Search(filter, recycling);
+        }
+
+        public IFieldInfo get_FieldInfo(int index)
+        {
+            IFieldInfo info;
+            if (!m_fieldInfos.TryGetValue(index, out info))
+                m_fieldInfos[index] = info = new FieldInfoClass { Alias = get_Field(index).AliasName, Visible = true };
+            return info;
+        }
 
         public FeatureLayerClass() { Visible = true; }
 
@@ -94,6 +160,7 @@ namespace ESRI.ArcGIS.Carto
 
     public interface IMap
     {
+        IEnumLayer get_Layers(UID uid, bool recursive);
         string Name { get; set; }
         int LayerCount { get; }
         ILayer get_Layer(int index);
@@ -111,5 +178,17 @@ namespace ESRI.ArcGIS.Carto
         public void AddLayer(ILayer layer) { m_layers.Insert(0, layer); }
         public void DeleteLayer(ILayer layer) { m_layers.Remove(layer); }
         public IEnumerable<ILayer> Layers { get { return m_layers; } }
+
+        /// <summary>The map's layers (every layer of the stand-in is a feature layer, whatever the UID asks).</summary>
+        public IEnumLayer get_Layers(UID uid, bool recursive) { return new EnumLayer(m_layers.ToList()); }
+
+        private class EnumLayer : IEnumLayer
+        {
+            private readonly List<ILayer> m_list;
+            private int m_next;
+            public EnumLayer(List<ILayer> list) { m_list = list; }
+            public ILayer Next() { return m_next < m_list.Count ? m_list[m_next++] : null; }
+            public void Reset() { m_next = 0; }
+        }
     }
 }

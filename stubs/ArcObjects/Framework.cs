@@ -52,6 +52,44 @@ namespace ESRI.ArcGIS.ArcMapUI
     }
 }
 
+namespace ESRI.ArcGIS.ArcMapUI
+{
+    /// <summary>The map program's attribute table window.</summary>
+    public interface ITableWindow
+    {
+        ESRI.ArcGIS.Framework.IApplication Application { get; set; }
+        ESRI.ArcGIS.Geodatabase.ITable Table { get; set; }
+        bool ShowAliasNamesInColumnHeadings { get; set; }
+        ESRI.ArcGIS.GeoDatabaseUI.esriTableSelectionActions TableSelectionAction { get; set; }
+        void Show(bool show);
+    }
+
+    public class TableWindowClass : ITableWindow
+    {
+        public ESRI.ArcGIS.Framework.IApplication Application { get; set; }
+        public ESRI.ArcGIS.Geodatabase.ITable Table { get; set; }
+        public bool ShowAliasNamesInColumnHeadings { get; set; }
+        public ESRI.ArcGIS.GeoDatabaseUI.esriTableSelectionActions TableSelectionAction { get; set; }
+        public bool Visible { get; private set; }
+        public void Show(bool show) { Visible = show; }
+    }
+}
+
+namespace ESRI.ArcGIS.GeoDatabaseUI
+{
+    public enum esriTableSelectionActions { esriDoNothing = 0, esriSelectFeatures = 1 }
+}
+
+namespace ESRI.ArcGIS.Display
+{
+    internal static class NamespaceHolder { }
+}
+
+namespace ESRI.ArcGIS.Version
+{
+    internal static class NamespaceHolder { }
+}
+
 namespace ESRI.ArcGIS.Catalog
 {
     public interface IGxObject

@@ -29,6 +29,7 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         esriSpatialRelUndefined = 0,
         esriSpatialRelIntersects = 1,
+        esriSpatialRelIndexIntersects = 10,
         esriSpatialRelContains = 8,
         esriSpatialRelWithin = 7
     }
@@ -103,6 +104,41 @@ namespace ESRI.ArcGIS.Geodatabase
     /// <summary>Fields of a layer or table, as the host's field pickers read them.</summary>
     public interface ITableFields : IFields
     {
+        ESRI.ArcGIS.Carto.IFieldInfo get_FieldInfo(int index);
+    }
+
+    public interface IFeatureWorkspace
+    {
+        ITable OpenTable(string name);
+    }
+
+    public enum esriRelCardinality { esriRelCardinalityOneToOne = 1, esriRelCardinalityOneToMany = 2, esriRelCardinalityManyToMany = 3 }
+
+    public interface IRelationshipClass
+    {
+        IObjectClass OriginClass { get; }
+        IObjectClass DestinationClass { get; }
+    }
+
+    public interface IMemoryRelationshipClassFactory
+    {
+        IRelationshipClass Open(string name, IObjectClass originClass, string originKey, IObjectClass destinationClass,
+            string destinationKey, string forwardLabel, string backwardLabel, esriRelCardinality cardinality);
+    }
+
+    public class MemoryRelationshipClassFactory : IMemoryRelationshipClassFactory
+    {
+        private class Relationship : IRelationshipClass
+        {
+            public IObjectClass OriginClass { get; set; }
+            public IObjectClass DestinationClass { get; set; }
+        }
+
+        public IRelationshipClass Open(string name, IObjectClass originClass, string originKey, IObjectClass destinationClass,
+            string destinationKey, string forwardLabel, string backwardLabel, esriRelCardinality cardinality)
+        {
+            return new Relationship { OriginClass = originClass, DestinationClass = destinationClass };
+        }
     }
 
     public interface IWorkspaceFactory

@@ -44,6 +44,7 @@ namespace ESRI.ArcGIS.Geometry
 
     public interface IEnvelope : IGeometry
     {
+        void Intersect(IEnvelope other);
         double XMin { get; set; }
         double YMin { get; set; }
         double XMax { get; set; }
@@ -84,6 +85,12 @@ namespace ESRI.ArcGIS.Geometry
         public double YMax { get; set; }
         public override esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryEnvelope; } }
         public override IEnvelope Envelope { get { return this; } }
+        public void Intersect(IEnvelope other)
+        {
+            XMin = Math.Max(XMin, other.XMin); YMin = Math.Max(YMin, other.YMin);
+            XMax = Math.Min(XMax, other.XMax); YMax = Math.Min(YMax, other.YMax);
+        }
+
         public bool Intersects(IEnvelope other)
         {
             return other.XMin <= XMax && other.XMax >= XMin && other.YMin <= YMax && other.YMax >= YMin;

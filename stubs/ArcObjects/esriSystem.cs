@@ -21,8 +21,16 @@ namespace ESRI.ArcGIS.esriSystem
     }
 
     /// <summary>Named values; reading a name that was never set fails, as in the host.</summary>
-    public class PropertySetClass : IPropertySet, IClone
+    public class PropertySetClass : IXmlPropertySet2, IClone
     {
+        public string SimpleGetProperty(string path)
+        {
+            object v;
+            m_values.TryGetValue(path, out v);
+            object[] a = v as object[];
+            return Convert.ToString(a != null && a.Length > 0 ? a[0] : v, System.Globalization.CultureInfo.InvariantCulture);
+        }
+
         private readonly Dictionary<string, object> m_values = new Dictionary<string, object>(StringComparer.OrdinalIgnoreCase);
         private readonly List<string> m_order = new List<string>();
 
@@ -86,9 +94,19 @@ namespace ESRI.ArcGIS.esriSystem
         object Value { get; set; }
     }
 
-    public class UIDClass : IUID
+    public interface UID : IUID
+    {
+    }
+
+    public class UIDClass : UID
     {
         public object Value { get; set; }
+    }
+
+    /// <summary>A property set read as XML paths ("Esri/BusinessAnalyst/LayerType").</summary>
+    public interface IXmlPropertySet2 : IPropertySet
+    {
+        string SimpleGetProperty(string path);
     }
 
     public interface IArray

@@ -4,27 +4,50 @@ using ESRI.ArcGIS.Geometry;
 
 namespace BAInterfaces
 {
-    /// <summary>The map program as the BA extension sees it.</summary>
-    public interface IApplication : ESRI.ArcGIS.Framework.IApplication
-    {
-    }
-
     public interface IBA9ComponentInfo
     {
         string Name { get; }
         string Caption { get; }
         string Hint { get; }
+        string Category { get; }
+        string Subcategory { get; }
+    }
+
+    /// <summary>A component of the BA extension: Init builds its wizard, Execute runs it with the values the pages gave.</summary>
+    public interface IBA9Component
+    {
+        int Init(object application, IPropertySet propertySet);
+        void Execute(IPropertySet resultProperties, IPropertySet wizardParams);
+    }
+
+    /// <summary>A node of a component's page tree: a page, or a delegate that creates its page when reached.</summary>
+    public interface IBA9WizardPage
+    {
+        /// <summary>Adds the page that follows this one when the wizard property <paramref name="propertyName"/>
+        /// equals <paramref name="propertyValue"/> (always, when the name is empty).</summary>
+        void AddPage(IBA9WizardPage page, string propertyName, object propertyValue);
     }
 
     public interface IBAExtension
     {
         /// <summary>The analysis extent, or null for the whole map.</summary>
         IGeometry AnalysisExtent { get; set; }
+
+        /// <summary>The project the BA settings name active.</summary>
+        IBAProject ActiveProject { get; }
     }
 
-    public class BAExtensionClass : IBAExtension
+    /// <summary>The BA settings: global ones and those of each data set.</summary>
+    public interface IBA9Properties
     {
-        public IGeometry AnalysisExtent { get; set; }
+        IBA9PropertySet GlobalProperties { get; }
+        IBA9PropertySet get_DatasetProperties(string datasetID);
+    }
+
+    /// <summary>Hands out the map program the extension runs in.</summary>
+    public interface IBA9AppRefProvider
+    {
+        object application { get; }
     }
 
     public interface IBA9PropertySet
@@ -42,6 +65,32 @@ namespace BAInterfaces
     {
         string ProjectName { get; }
         string Path { get; }
+        IBAReportsFolder ReportsFolder { get; }
+        IBAFolder SegmentationAnalysesFolder { get; }
+        IBADeferredTasksStorage DeferredTasksStorage { get; }
+    }
+
+    public interface IBARepository
+    {
+        IBAProject GetProject(string name);
+    }
+
+    public interface IBAReportsFolder : IBAFolder
+    {
+    }
+
+    /// <summary>The batch tasks put off for later.</summary>
+    public interface IBADeferredTasksStorage
+    {
+        bool ItemExists(string name);
+    }
+
+    public enum esriBAExtType
+    {
+        BAExtUnknown = 0,
+        BAExtXLSDocument = 1,
+        BAExtGDBFeatureClass = 2,
+        BAExtMDBFeatureClass = 3
     }
 
     public interface IBAFolder
@@ -85,9 +134,5 @@ namespace BAInterfaces
 
 namespace BAExceptions
 {
-    /// <summary>A failure the BA libraries report to the user.</summary>
-    public class BAException : System.Exception
-    {
-        public BAException(string message) : base(message) { }
-    }
+    internal static class NamespaceHolder { }
 }

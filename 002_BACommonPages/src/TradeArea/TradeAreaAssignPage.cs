@@ -244,7 +244,7 @@ namespace dalraRa.CommonPages
 
 			cmbTALayer.Application	= m_application;
 			cmbTALayer.DatasetType	= dalraRa.Common.DatasetTypes.POINT;
-			cmbTALayer.Filter		= dalraRa.Controls.Controls.LayersComboboxCtrl.FilterType.POINTFEATURELAYER;
+			cmbTALayer.Filter		= dalraRa.Controls.Controls.LayersComboboxCtrl.FilterType.POLYGONFEATURELAYER;
 			cmbTALayer.ExpandGroupLayers = true;
 			if (m_TALayerName != string.Empty)
 				cmbTALayer.SelectedName = m_TALayerName;

@@ -125,8 +125,35 @@ namespace dalraRa.Common
         }
     }
 
+    public enum WorkspaceTypeEx { Unknown = 0, Shapefile = 1, PersonalGDB = 2, FileGDB = 3, SDE = 4 }
+
     public static class DBUtilities
     {
+        public enum WorkspaceType { PersonalGeodatabase = 0, FileGeodatabase = 1 }
+
+        /// <summary>Opens the folder (or geodatabase) at the path as a workspace of feature class files.</summary>
+        public static IWorkspace OpenWorkspace(string path, WorkspaceType type)
+        {
+            return new CsvWorkspace(path);
+        }
+
+        public static WorkspaceTypeEx GetWorkspaceType(IDataset dataset)
+        {
+            return WorkspaceTypeEx.Unknown;
+        }
+
+        public static string GetFeatureClassPath(IFeatureClass featureClass)
+        {
+            FeatureClassCsv fc = featureClass as FeatureClassCsv;
+            return fc != null ? fc.Path : System.IO.Path.Combine(((IDataset)featureClass).Workspace.PathName, ((IDataset)featureClass).Name);
+        }
+
+        /// <summary>Saves a layer file: the path of the layer's feature class and the layer's name.</summary>
+        public static void SaveLayerFile(IFeatureLayer layer, string path)
+        {
+            File.WriteAllLines(path, new[] { GetFeatureClassPath(layer.FeatureClass), layer.Name });
+        }
+
         /// <summary>Opens a layer from a file: a feature class file becomes a feature layer.</summary>
         public static ILayer OpenLayerFile(string path)
         {
@@ -136,8 +163,20 @@ namespace dalraRa.Common
         }
     }
 
+    /// <summary>A BA data set (the demographic data the reports draw on).</summary>
+    public class BADataset
+    {
+        public string ID { get; set; }
+    }
+
     public static class DatasetUtilities
     {
+        /// <summary>The data set the BA settings name ("CurrentDataset"), the USA one by default.</summary>
+        public static BADataset CurrentDataset
+        {
+            get { return new BADataset { ID = BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("CurrentDataset") as string ?? "USA" }; }
+        }
+
         /// <summary>Whether the dataset has features (the selected ones only, if asked) inside the analysis extent.</summary>
         public static bool CheckBoundariesInExtent(IDataset dataset, bool selectedOnly, IGeometry extent, bool useAnalysisExtent)
         {
@@ -168,6 +207,10 @@ namespace dalraRa.Common
     public static class UtilitiesDesktop
     {
         private static IApplication s_application;
+
+        public static bool IsGeoprocessingBackgroundEnabled { get { return false; } }
+
+        public static string GetErrorMessage(Exception ex) { return ex.Message; }
 
         public static IProjectExplorer ProjectExplorer { get; set; }
 
@@ -215,6 +258,9 @@ namespace dalraRa.Common
 
     public static class WizardUtilities
     {
+        /// <summary>The value a GP tool takes for "no field".</summary>
+        public const string NoneStringLowercased = "none";
+
         /// <summary>The distance units a page chose ("PageName.DistanceUnits"), else the wizard's "MeasureUnits", else miles.</summary>
         public static esriUnits GetDistanceUnits(IPropertySet wizardParams, IPropertySet resultProperties, string pageName)
         {
@@ -264,15 +310,15 @@ namespace dalraRa.Common
         public bool CreateField { get; set; }
     }
 
-    /// <summary>The distance beyond which customers are left out; not set when Distance is 0.</summary>
+    /// <summary>The distance beyond which customers are left out, when Cutoff is set.</summary>
     public class CutoffDistance
     {
-        public CutoffDistance() { Units = esriUnits.esriMiles; }
-        public CutoffDistance(esriUnits units, double distance) { Units = units; Distance = distance; }
+        public CutoffDistance() { MeasureUnit = esriUnits.esriMiles; }
+        public CutoffDistance(esriUnits units, double distance) { MeasureUnit = units; Distance = distance; Cutoff = true; }
 
-        public esriUnits Units { get; set; }
+        public bool Cutoff { get; set; }
+        public esriUnits MeasureUnit { get; set; }
         public double Distance { get; set; }
-        public bool IsSet { get { return Distance > 0; } }
     }
 
     /// <summary>Ring sizes written "40; 60; 80".</summary>
@@ -305,28 +351,5 @@ namespace dalraRa.Common
 
 namespace dalraRa.Common.GP
 {
-    public static class GPFunctionUtilities
-    {
-        private static readonly HashSet<string> s_indexes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-
-        private static string Key(ITable table, string field)
-        {
-            FeatureClassCsv fc = table as FeatureClassCsv;
-            return (fc != null ? fc.Path : ((IDataset)table).Name) + "|" + field;
-        }
-
-        /// <summary>Whether the table has an attribute index on the field (the object ID always has one).</summary>
-        public static bool AttributeIndexExists(ITable table, string field)
-        {
-            return string.Equals(field, "OBJECTID", StringComparison.OrdinalIgnoreCase) || s_indexes.Contains(Key(table, field));
-        }
-
-        public static bool CreateAttributeIndex(ITable table, string field)
-        {
-            if (table.FindField(field) < 0)
-                return false;
-            s_indexes.Add(Key(table, field));
-            return true;
-        }
-    }
+    internal static class NamespaceHolder { }
 }

@@ -20,7 +20,16 @@ namespace dalraRa.Common
 {
     public enum ItemActions { Create = 1, View = 2, Manage = 3, Assign = 4 }
 
-    public enum AssignTypes { ExistingField = 0, ClosestLocation = 1, TradeAreaBased = 2 }
+    /// <summary>How customers get their store: the pages name the ways one way, the reports the other.</summary>
+    public enum AssignTypes
+    {
+        ExistingField = 0,
+        ClosestLocation = 1,
+        TradeAreaBased = 2,
+        UseExistingField = ExistingField,
+        UseClosestLocations = ClosestLocation,
+        UseTradeAreas = TradeAreaBased
+    }
 
     public enum DatasetActions { Unknown = 0, New = 1, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7 }
 
@@ -59,9 +68,52 @@ namespace dalraRa.Common
                 Thread.CurrentThread.CurrentUICulture = new System.Globalization.CultureInfo((string)culture);
         }
 
-        public static object GetBAExtension(object application)
+        public static IBAExtension GetBAExtension(object application)
         {
             return s_extension;
+        }
+
+        public static IBAExtension GetBAExtension()
+        {
+            return s_extension;
+        }
+
+        public static ESRI.ArcGIS.Geometry.IGeometry GetCurrentAnalysisExtent()
+        {
+            return s_extension.AnalysisExtent;
+        }
+
+        public static ESRI.ArcGIS.Geometry.IGeometry GetAnalysisExtent(ESRI.ArcGIS.Geoprocessing.IGPEnvironmentManager envMgr)
+        {
+            return s_extension.AnalysisExtent;
+        }
+
+        /// <summary>Whether the layer is a BA data store layer (its BA metadata says "BDS").</summary>
+        public static bool IsLayerBDS(ESRI.ArcGIS.Carto.ILayer layer)
+        {
+            ESRI.ArcGIS.Geodatabase.IMetadata md = layer as ESRI.ArcGIS.Geodatabase.IMetadata;
+            return md != null && ((IXmlPropertySet2)md.Metadata).SimpleGetProperty(MetadataValues.PREFIX + "LayerType") == "BDS";
+        }
+
+        public static string SerializeToXml(object value)
+        {
+            return value == null ? null : XMLUtilities.SerializeToXml(value, value.GetType());
+        }
+
+        /// <summary>The object the XML holds; the default for no XML.</summary>
+        public static T DeserializeFromXml<T>(string xml)
+        {
+            return string.IsNullOrEmpty(xml) ? default(T) : (T)XMLUtilities.DeserializeFromXml(xml, typeof(T));
+        }
+
+        public static void ShowErrorMessage(string message)
+        {
+            MsgUtilities.ShowErrorMessage(IntPtr.Zero, message);
+        }
+
+        public static int ShowMessage(IntPtr hWnd, string message, MessageBoxIcon icon)
+        {
+            return ShowMessage(hWnd, message, (int)icon);
         }
 
         /// <summary>The active BA project's name.</summary>
@@ -93,6 +145,11 @@ namespace dalraRa.Common
             return Utilities.ShowMessage(hWnd, message, flags);
         }
 
+        public static int ShowMessage(ESRI.ArcGIS.Framework.IApplication application, string message, int flags)
+        {
+            return Utilities.ShowMessage(new IntPtr(application == null ? 0 : application.hWnd), message, flags);
+        }
+
         public static void ShowErrorMessage(IntPtr hWnd, string message)
         {
             Utilities.ShowMessage(hWnd, message, (int)MessageBoxIcon.Error);
@@ -110,8 +167,17 @@ namespace dalraRa.Common
         }
 
         private static readonly IBA9PropertySet s_global = new GlobalProperties();
+        private static readonly Dictionary<string, IBA9PropertySet> s_datasets = new Dictionary<string, IBA9PropertySet>();
 
         public static IBA9PropertySet GetBAGlobalProperties() { return s_global; }
+
+        public static IBA9PropertySet GetDatasetProperties(string datasetID)
+        {
+            IBA9PropertySet p;
+            if (!s_datasets.TryGetValue(datasetID ?? "", out p))
+                s_datasets[datasetID ?? ""] = p = new GlobalProperties();
+            return p;
+        }
     }
 
     /// <summary>Reads a part's strings from its embedded res/localization resources.</summary>

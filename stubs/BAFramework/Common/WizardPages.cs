@@ -3,12 +3,14 @@
 // OnNext (the page's own check) before leaving it forward, then SavePage, which writes the page's state into the
 // wizard parameters and its results into the result properties.
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
 using System.Reflection;
 using System.Windows.Forms;
 using ESRI.ArcGIS.esriSystem;
-using ESRI.ArcGIS.Framework;
+using IApplication = ESRI.ArcGIS.Framework.IApplication;
+using BAInterfaces;
 
 namespace dalraRa.Common
 {
@@ -40,9 +42,89 @@ namespace dalraRa.Common
     {
     }
 
-    [ToolboxItem(false)]
-    public class BaseWizardPage : UserControl
+    /// <summary>A link of the page tree: the page that follows when the wizard property equals the value.</summary>
+    public class WizardBranch
     {
+        public IBA9WizardPage Page;
+        public string PropertyName;
+        public object Value;
+
+        public bool IsConditional { get { return !string.IsNullOrEmpty(PropertyName); } }
+
+        /// <summary>Whether the property, read from the wizard parameters (else the results), equals the value;
+        /// enums and numbers compare by number.</summary>
+        public bool Holds(IPropertySet wizardParams, IPropertySet results)
+        {
+            object actual;
+            try { actual = wizardParams.GetProperty(PropertyName); }
+            catch
+            {
+                try { actual = results.GetProperty(PropertyName); }
+                catch { return false; }
+            }
+            if (actual == null || Value == null)
+                return actual == Value;
+            if ((actual is Enum || actual is IConvertible && !(actual is string)) && (Value is Enum || Value is IConvertible && !(Value is string)))
+            {
+                try { return Convert.ToDecimal(actual) == Convert.ToDecimal(Value); }
+                catch (FormatException) { }
+            }
+            return string.Equals(Convert.ToString(actual, System.Globalization.CultureInfo.InvariantCulture),
+                Convert.ToString(Value, System.Globalization.CultureInfo.InvariantCulture), StringComparison.OrdinalIgnoreCase);
+        }
+    }
+
+    [ToolboxItem(false)]
+    public class BaseWizardPage : UserControl, IBA9WizardPage
+    {
+        /// <summary>Stands for a page in the tree until the wizard reaches it, then creates it.</summary>
+        public class LightWeightPageDelegate : IBA9WizardPage
+        {
+            private BaseWizardPage m_page;
+            private readonly List<WizardBranch> m_branches = new List<WizardBranch>();
+
+            public LightWeightPageDelegate(Type pageType) { PageType = pageType; }
+
+            public Type PageType { get; private set; }
+            public string Caption { get; set; }
+            public BaseComponent Owner { get; set; }
+            public bool IsCreated { get { return m_page != null; } }
+            public List<WizardBranch> Branches { get { return m_page != null ? m_page.Branches : m_branches; } }
+
+            public void AddPage(IBA9WizardPage page, string propertyName, object propertyValue)
+            {
+                Branches.Add(new WizardBranch { Page = page, PropertyName = propertyName, Value = propertyValue });
+            }
+
+            public BaseWizardPage Page
+            {
+                get
+                {
+                    if (m_page == null)
+                    {
+                        m_page = (BaseWizardPage)Activator.CreateInstance(PageType);
+                        m_page.Caption = Caption;
+                        m_page.Owner = Owner;
+                        m_page.Branches.AddRange(m_branches);
+                    }
+                    return m_page;
+                }
+            }
+        }
+
+        private readonly List<WizardBranch> m_branches = new List<WizardBranch>();
+
+        /// <summary>The pages that may follow this one.</summary>
+        public List<WizardBranch> Branches { get { return m_branches; } }
+
+        /// <summary>The component whose wizard holds the page.</summary>
+        public BaseComponent Owner { get; set; }
+
+        public void AddPage(IBA9WizardPage page, string propertyName, object propertyValue)
+        {
+            m_branches.Add(new WizardBranch { Page = page, PropertyName = propertyName, Value = propertyValue });
+        }
+
         protected IApplication m_application;
         protected IPropertySet m_wizardParams;
         protected IPropertySet m_resultProperties;
@@ -88,11 +170,14 @@ namespace dalraRa.Common
                 WizardParamPropertyAttribute a = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
                 if (a == null || !p.CanWrite)
                     continue;
+                // The stored value, else the default; a property of a reference type is told when it has neither.
                 object value = a.DefaultValue;
                 try { value = wizardParams.GetProperty(PageName + "." + p.Name); }
                 catch { }
                 if (value != null)
                     p.SetValue(this, ConvertTo(value, p.PropertyType), null);
+                else if (!p.PropertyType.IsValueType)
+                    p.SetValue(this, null, null);
             }
         }
 
@@ -127,6 +212,14 @@ namespace dalraRa.Common
         {
             try { return m_resultProperties.GetProperty(name); }
             catch { return null; }
+        }
+
+        /// <summary>Reads a result of an earlier page of the given type; false (and the default) when there is none.</summary>
+        protected bool TryGetResultProperty<T>(string name, out T value)
+        {
+            object v = GetResultProperty(name);
+            value = v is T ? (T)v : default(T);
+            return v is T;
         }
 
         private static object ConvertTo(object value, Type type)

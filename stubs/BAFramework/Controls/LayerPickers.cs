@@ -106,7 +106,7 @@ namespace dalraRa.Controls.Controls
         /// <summary>Which layers are listed: geometry bits (MetadataValues.LayerTypes Point, Line, Polygon); 0 leaves it to DatasetType.</summary>
         public struct FilterType
         {
-            public const int POINTFEATURELAYER = (int)(MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Feature);
+            public const int POLYGONFEATURELAYER = (int)(MetadataValues.LayerTypes.Polygon | MetadataValues.LayerTypes.Feature);
             private int m_value;
             public static implicit operator FilterType(int value) { return new FilterType { m_value = value }; }
             public static implicit operator FilterType(MetadataValues.LayerTypes value) { return (int)value; }

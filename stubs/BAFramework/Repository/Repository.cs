@@ -11,7 +11,7 @@ using ESRI.ArcGIS.esriSystem;
 
 namespace dalraRa.Repository
 {
-    public class BARepository
+    public class BARepository : IBARepository
     {
         private static BARepository s_default;
 
@@ -39,6 +39,11 @@ namespace dalraRa.Repository
         }
 
         public string Root { get; private set; }
+
+        /// <summary>The report templates shared by all projects.</summary>
+        public BAFolder ReportTemplatesFolder { get { return new BAFolder(Root, "Report Templates", null); } }
+
+        IBAProject IBARepository.GetProject(string name) { return GetProject(name); }
 
         public IArray GetProjectsNames()
         {
@@ -74,15 +79,30 @@ namespace dalraRa.Repository
         {
             return new BAFolder(this, name);
         }
+
+        public IBAReportsFolder ReportsFolder { get { return GetFolder("Reports"); } }
+        public IBAFolder SegmentationAnalysesFolder { get { return GetFolder("Segmentation"); } }
+
+        /// <summary>The batch tasks: files of the project's "Tasks" folder.</summary>
+        public IBADeferredTasksStorage DeferredTasksStorage { get { return new TasksStorage(GetFolder("Tasks")); } }
+
+        private class TasksStorage : IBADeferredTasksStorage
+        {
+            private readonly BAFolder m_folder;
+            public TasksStorage(BAFolder folder) { m_folder = folder; }
+            public bool ItemExists(string name) { return m_folder.Children.Any(c => string.Equals(c.Name, name, StringComparison.OrdinalIgnoreCase)); }
+        }
     }
 
-    public class BAFolder : IBAFolder
+    public class BAFolder : IBAReportsFolder
     {
-        public BAFolder(BAProject project, string name)
+        public BAFolder(BAProject project, string name) : this(project.Path, name, project) { }
+
+        internal BAFolder(string parent, string name, BAProject project)
         {
             Project = project;
             Name = name;
-            Path = System.IO.Path.Combine(project.Path, name);
+            Path = System.IO.Path.Combine(parent, name);
             Directory.CreateDirectory(Path);
         }
 
@@ -132,31 +152,36 @@ namespace dalraRa.Repository
         public object Metadata { get; set; }
     }
 
-    /// <summary>A report file of a project's reports folder.</summary>
+    /// <summary>A report of a project's reports folder: a folder with the report file and its ReportMetadata.xml.</summary>
     public class BAReportItem : BAFolderItem, IBAReportItem
     {
-        public class ReportInfo
-        {
-            public string Title { get; set; }
-        }
-
-        public class ReportMetadata
-        {
-            public ReportInfo Report { get; set; }
-        }
-
-        public BAReportItem(BAFolder folder, string path) : base(folder, path)
-        {
-            Metadata = new ReportMetadata { Report = new ReportInfo { Title = Name } };
-        }
+        public BAReportItem(BAFolder folder, string path) : base(folder, path) { }
 
         public static BAReportItem Create(string path)
         {
             return new BAReportItem(null, path);
         }
 
+        public ReportingRuntime.ReportMetadata Metadata
+        {
+            get
+            {
+                try { return ReportingRuntime.ReportMetadata.Deserialize(FullName); }
+                catch (IOException) { return null; }
+            }
+        }
+
+        /// <summary>The report file the metadata names.</summary>
+        public string ReportFilename
+        {
+            get
+            {
+                ReportingRuntime.ReportMetadata m = Metadata;
+                return m == null ? null : System.IO.Path.Combine(FullName, m.Report.FileName);
+            }
+        }
+
         public string ReportPath { get { return FullName; } }
-        public ReportMetadata Metadata { get; private set; }
     }
 
     /// <summary>Edits a multi-layer item's name and comments.</summary>

@@ -20,7 +20,7 @@ using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geometry;
 using ESRI.ArcGIS.Geoprocessing;
 using ESRI.ArcGIS.esriSystem;
-using IApplication = BAInterfaces.IApplication;
+using IApplication = ESRI.ArcGIS.Framework.IApplication;
 
 namespace dalraRa.CommonPages
 {
@@ -824,7 +824,7 @@ namespace dalraRa.CommonPages
 									BAShared.BAControls.Win32.MessageBox(Handle,
 										RMW.GetStr("IDS_FAILED_TO_BUILD_ATTRIBUTE_INDEX", this),
 										RMW.GetStr("IDS_BA", this),
-										(int)Win32.MessageBoxFlags.Ok | (int)Win32.MessageBoxFlags.Warning);
+										(int)BAShared.BAControls.Win32.MessageBoxFlags.Ok | (int)BAShared.BAControls.Win32.MessageBoxFlags.Warning);
 								}
 							}
 						}

@@ -1,0 +1,156 @@
+// Stand-in for the host map program's object model (ArcObjects: ESRI.ArcGIS.Geoprocessing and the
+// esriSystem progress types): GP values, parameters, messages and the tool interface the BA tools implement.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using ESRI.ArcGIS.esriSystem;
+
+namespace ESRI.ArcGIS.esriSystem
+{
+    /// <summary>Lets a long task report progress and be cancelled.</summary>
+    public interface ITrackCancel
+    {
+        bool Continue();
+        void Cancel();
+        object Progressor { get; set; }
+    }
+
+    public interface IStepProgressor
+    {
+        string Message { get; set; }
+        int MinRange { get; set; }
+        int MaxRange { get; set; }
+        int Position { get; set; }
+        void Step();
+        void Show();
+        void Hide();
+    }
+
+    public class CancelTrackerClass : ITrackCancel
+    {
+        private bool m_cancelled;
+        public bool Continue() { return !m_cancelled; }
+        public void Cancel() { m_cancelled = true; }
+        public object Progressor { get; set; }
+    }
+
+    public class StepProgressorClass : IStepProgressor
+    {
+        public string Message { get; set; }
+        public int MinRange { get; set; }
+        public int MaxRange { get; set; }
+        public int Position { get; set; }
+        public bool Visible { get; private set; }
+        public void Step() { Position++; }
+        public void Show() { Visible = true; }
+        public void Hide() { Visible = false; }
+    }
+}
+
+namespace ESRI.ArcGIS.Geoprocessing
+{
+    public interface IGPValue
+    {
+        string GetAsText();
+        IGPMessage SetAsText(string text);
+        bool IsEmpty();
+    }
+
+    public interface IGPMultiValue : IGPValue
+    {
+        int Count { get; }
+        IGPValue get_Value(int index);
+        void AddValue(IGPValue value);
+    }
+
+    public interface IGPDataType
+    {
+        string Name { get; }
+        IGPValue CreateValue(string text);
+    }
+
+    public interface IGPParameter
+    {
+        string Name { get; }
+        string DisplayName { get; }
+        IGPDataType DataType { get; }
+        IGPValue Value { get; set; }
+        bool Required { get; }
+    }
+
+    public interface IGPMessage
+    {
+        int Type { get; }
+        string Description { get; }
+        bool IsError();
+    }
+
+    public interface IGPMessages
+    {
+        int Count { get; }
+        IGPMessage GetMessage(int index);
+        void AddError(int code, string text);
+        void AddMessage(string text);
+        int MaxSeverity { get; }
+    }
+
+    public interface IGPEnvironmentManager
+    {
+    }
+
+    /// <summary>A geoprocessing tool: its parameters, their check, and its run.</summary>
+    public interface IGPFunction
+    {
+        string Name { get; }
+        IArray ParameterInfo { get; }
+        IGPMessages Validate(IArray parameters, bool updateValues, IGPEnvironmentManager envMgr);
+        void Execute(IArray parameters, ITrackCancel trackCancel, IGPEnvironmentManager envMgr, IGPMessages message);
+    }
+
+    public class GPStringClass : IGPValue
+    {
+        public string Value { get; set; }
+        public string GetAsText() { return Value ?? ""; }
+        public IGPMessage SetAsText(string text) { Value = text; return null; }
+        public bool IsEmpty() { return string.IsNullOrEmpty(Value); }
+    }
+
+    public class GPMultiValueClass : IGPMultiValue
+    {
+        private readonly List<IGPValue> m_values = new List<IGPValue>();
+        public int Count { get { return m_values.Count; } }
+        public IGPValue get_Value(int index) { return m_values[index]; }
+        public void AddValue(IGPValue value) { m_values.Add(value); }
+        public string GetAsText() { return string.Join(";", m_values.Select(v => v.GetAsText())); }
+        public IGPMessage SetAsText(string text)
+        {
+            m_values.Clear();
+            foreach (string s in (text ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                m_values.Add(new GPStringClass { Value = s });
+            return null;
+        }
+        public bool IsEmpty() { return m_values.Count == 0; }
+    }
+
+    public class GPMessageClass : IGPMessage
+    {
+        public const int Error = 2;
+        public int Type { get; set; }
+        public string Description { get; set; }
+        public bool IsError() { return Type == Error; }
+    }
+
+    public class GPMessagesClass : IGPMessages
+    {
+        private readonly List<IGPMessage> m_messages = new List<IGPMessage>();
+        public int Count { get { return m_messages.Count; } }
+        public IGPMessage GetMessage(int index) { return m_messages[index]; }
+        public void AddError(int code, string text) { m_messages.Add(new GPMessageClass { Type = GPMessageClass.Error, Description = text }); }
+        public void AddMessage(string text) { m_messages.Add(new GPMessageClass { Description = text }); }
+        public int MaxSeverity { get { return m_messages.Select(m => m.Type).DefaultIfEmpty(0).Max(); } }
+    }
+
+    public class GPEnvironmentManagerClass : IGPEnvironmentManager
+    {
+    }
+}

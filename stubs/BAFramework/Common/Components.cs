@@ -1,0 +1,285 @@
+// Stand-in for the product's own .NET framework (dalraRa.Common): the component base class with its page tree,
+// and the wizard that walks it (WizardSheet, no UI; WizardDialog, its window with Back / Next / Finish / Cancel).
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using System.Windows.Forms;
+using BAInterfaces;
+using ESRI.ArcGIS.esriSystem;
+using IApplication = ESRI.ArcGIS.Framework.IApplication;
+
+namespace dalraRa.Common
+{
+    public abstract class BaseComponent : IBA9Component, IBA9ComponentInfo, IDisposable
+    {
+        protected IApplication m_application;
+        protected IPropertySet m_wizardParams;
+        private readonly List<IBA9WizardPage> m_rootPages = new List<IBA9WizardPage>();
+
+        /// <summary>The first pages of the wizard (the first that holds is shown).</summary>
+        public IList<IBA9WizardPage> RootPages { get { return m_rootPages; } }
+
+        public IPropertySet WizardParams { get { return m_wizardParams; } }
+
+        public virtual int Init(object application, IPropertySet propertySet)
+        {
+            m_application = application as IApplication;
+            m_wizardParams = propertySet ?? new PropertySetClass();
+            m_rootPages.Clear();
+            return 0;
+        }
+
+        public abstract void Execute(IPropertySet resultProperties, IPropertySet wizardParams);
+
+        public IBA9WizardPage AddPage(IBA9WizardPage page, IBA9WizardPage parent, string caption)
+        {
+            return AddPage(page, parent, caption, "", null);
+        }
+
+        /// <summary>Puts the page in the tree after <paramref name="parent"/> (first, when null), followed when the
+        /// wizard property equals the value.</summary>
+        public IBA9WizardPage AddPage(IBA9WizardPage page, IBA9WizardPage parent, string caption, string propertyName, object propertyValue)
+        {
+            BaseWizardPage p = page as BaseWizardPage;
+            BaseWizardPage.LightWeightPageDelegate d = page as BaseWizardPage.LightWeightPageDelegate;
+            if (p != null)
+            {
+                p.Caption = caption;
+                if (p.Owner == null)
+                    p.Owner = this;
+            }
+            else if (d != null)
+            {
+                d.Caption = caption;
+                d.Owner = this;
+            }
+            if (parent == null)
+                m_rootPages.Add(page);
+            else
+                parent.AddPage(page, propertyName, propertyValue);
+            return page;
+        }
+
+        public object GetProperty(string name, IPropertySet propertySet)
+        {
+            return propertySet.GetProperty(name);
+        }
+
+        /// <summary>The window with the online credits a run spent; none, as the portal is not signed in.</summary>
+        public CreditsWindow CreditsWindow { get { return null; } }
+
+        /// <summary>Runs a GP tool with its parameters; its errors are thrown.</summary>
+        protected void ExecuteGPFunction(ITrackCancel trackCancel, ESRI.ArcGIS.Geoprocessing.IGPFunction function, IArray parameters)
+        {
+            ESRI.ArcGIS.Geoprocessing.IGPMessages messages = new ESRI.ArcGIS.Geoprocessing.GPMessagesClass();
+            function.Execute(parameters, trackCancel, new ESRI.ArcGIS.Geoprocessing.GPEnvironmentManagerClass(), messages);
+            GPFunctionUtilities.CheckMessages(messages);
+        }
+
+        public abstract string Name { get; }
+        public abstract string Caption { get; }
+        public virtual string Hint { get { return ""; } }
+        public virtual string Category { get { return ""; } }
+        public virtual string Subcategory { get { return ""; } }
+        public virtual string ParentGUID { get { return ""; } }
+        public virtual uint Index { get { return 0; } }
+        public virtual int Bitmap { get { return 0; } }
+        public virtual int LoadBitmap { get { return 0; } }
+        public virtual string DefaultItemName { get { return null; } }
+        public virtual bool Enabled { get { return true; } }
+
+        public virtual void Dispose() { }
+    }
+
+    /// <summary>Walks a component's page tree: shows a page, runs its check before leaving it, follows the branch
+    /// whose property holds, and on Finish gathers the visited pages' values and runs Execute.</summary>
+    public class WizardSheet : IWizard
+    {
+        private readonly BaseComponent m_component;
+        private readonly object m_application;
+        private readonly List<BaseWizardPage> m_history = new List<BaseWizardPage>();
+        private readonly HashSet<BaseWizardPage> m_initialized = new HashSet<BaseWizardPage>();
+        private bool m_nextEnabled, m_finishEnabled;
+
+        public WizardSheet(BaseComponent component, object application, IPropertySet wizardParams)
+        {
+            m_component = component;
+            m_application = application;
+            WizardParams = wizardParams ?? new PropertySetClass();
+            ResultProperties = new PropertySetClass();
+            component.Init(application, WizardParams);
+        }
+
+        public IPropertySet WizardParams { get; private set; }
+        public IPropertySet ResultProperties { get; private set; }
+        public BaseWizardPage CurrentPage { get { return m_history.Count == 0 ? null : m_history[m_history.Count - 1]; } }
+        public IEnumerable<BaseWizardPage> VisitedPages { get { return m_history; } }
+
+        /// <summary>Raised when the page shown or the buttons' state changes.</summary>
+        public event EventHandler Changed;
+
+        public bool CanGoBack { get { return m_history.Count > 1; } }
+        public bool CanGoNext { get { return m_nextEnabled && HasNextPage; } }
+        public bool CanFinish { get { return m_finishEnabled || (m_nextEnabled && !HasNextPage); } }
+        private bool HasNextPage { get { return CurrentPage != null && CurrentPage.Branches.Count > 0; } }
+
+        public void EnableNext(bool enable) { m_nextEnabled = enable; OnChanged(); }
+        public void EnableFinish(bool enable) { m_finishEnabled = enable; OnChanged(); }
+
+        public void Start()
+        {
+            m_history.Clear();
+            Show(Choose(m_component.RootPages.Select(p => new WizardBranch { Page = p })));
+        }
+
+        /// <summary>Runs the page's check, keeps its values and shows the page that follows; false when refused.</summary>
+        public bool Next()
+        {
+            if (!CanGoNext || !Leave())
+                return false;
+            BaseWizardPage next = Choose(CurrentPage.Branches);
+            if (next == null)
+                return false;
+            Show(next);
+            return true;
+        }
+
+        public bool Back()
+        {
+            if (!CanGoBack || !CurrentPage.OnBack())
+                return false;
+            m_history.RemoveAt(m_history.Count - 1);
+            Enter(CurrentPage);
+            return true;
+        }
+
+        /// <summary>Runs the page's check, gathers every visited page's values and runs Execute; false when refused.</summary>
+        public bool Finish()
+        {
+            if (!CanFinish || !Leave())
+                return false;
+            foreach (BaseWizardPage page in m_history)
+                page.SavePage();
+            m_component.Execute(ResultProperties, WizardParams);
+            return true;
+        }
+
+        private bool Leave()
+        {
+            if (!CurrentPage.OnNext())
+                return false;
+            CurrentPage.SavePage();
+            return true;
+        }
+
+        private BaseWizardPage Choose(IEnumerable<WizardBranch> branches)
+        {
+            List<WizardBranch> all = branches.ToList();
+            WizardBranch chosen = all.FirstOrDefault(b => b.IsConditional && b.Holds(WizardParams, ResultProperties))
+                ?? all.FirstOrDefault(b => !b.IsConditional);
+            if (chosen == null)
+                return null;
+            BaseWizardPage.LightWeightPageDelegate d = chosen.Page as BaseWizardPage.LightWeightPageDelegate;
+            return d != null ? d.Page : (BaseWizardPage)chosen.Page;
+        }
+
+        private void Show(BaseWizardPage page)
+        {
+            if (page == null)
+                return;
+            m_history.Add(page);
+            page.Wizard = this;
+            if (m_initialized.Add(page))
+            {
+                page.CreateControl();
+                page.Init(m_application, WizardParams, ResultProperties);
+            }
+            Enter(page);
+        }
+
+        private void Enter(BaseWizardPage page)
+        {
+            m_nextEnabled = true;
+            m_finishEnabled = false;
+            OnChanged();
+            page.OnLoad();
+            page.OnActivate();
+            OnChanged();
+        }
+
+        private void OnChanged()
+        {
+            if (Changed != null)
+                Changed(this, EventArgs.Empty);
+        }
+    }
+
+    /// <summary>The wizard's window: the page on top, Back / Next / Finish / Cancel below.</summary>
+    public class WizardDialog : Form
+    {
+        private readonly WizardSheet m_sheet;
+        private readonly Panel m_pagePanel = new Panel { Location = new Point(0, 0), Size = new Size(496, 340) };
+        private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton" };
+        private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton" };
+        private readonly Button m_finish = new Button { Text = "Finish", Location = new Point(330, 350), Name = "finishButton" };
+        private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel };
+        private Exception m_error;
+
+        public WizardDialog(WizardSheet sheet, string title)
+        {
+            m_sheet = sheet;
+            Text = title;
+            ClientSize = new Size(496, 384);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = false;
+            StartPosition = FormStartPosition.CenterScreen;
+            Controls.AddRange(new Control[] { m_pagePanel, m_back, m_next, m_finish, m_cancel });
+            CancelButton = m_cancel;
+            m_back.Click += (s, e) => m_sheet.Back();
+            m_next.Click += (s, e) => m_sheet.Next();
+            m_finish.Click += (s, e) => Finish();
+            m_sheet.Changed += (s, e) => UpdateView();
+        }
+
+        /// <summary>What Execute threw, if it failed.</summary>
+        public Exception Error { get { return m_error; } }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            m_sheet.Start();
+        }
+
+        private void Finish()
+        {
+            try
+            {
+                if (m_sheet.Finish())
+                    DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex)
+            {
+                m_error = ex;
+                MsgUtilities.ShowErrorMessage(Handle, ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : ""));
+                DialogResult = DialogResult.Abort;
+            }
+        }
+
+        private void UpdateView()
+        {
+            BaseWizardPage page = m_sheet.CurrentPage;
+            if (page != null && (m_pagePanel.Controls.Count == 0 || m_pagePanel.Controls[0] != page))
+            {
+                m_pagePanel.Controls.Clear();
+                page.Location = new Point(8, 8);
+                m_pagePanel.Controls.Add(page);
+                if (!string.IsNullOrEmpty(page.Caption))
+                    Text = page.Caption;
+            }
+            m_back.Enabled = m_sheet.CanGoBack;
+            m_next.Enabled = m_sheet.CanGoNext;
+            m_finish.Enabled = m_sheet.CanFinish;
+        }
+    }
+}

@@ -1,0 +1,99 @@
+// Stand-in for the product's own .NET framework (dalraRa.Common): exceptions, global settings, file names, and
+// the host's window and application as the reports reach them.
+using System;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using BAInterfaces;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Geometry;
+using ESRI.ArcGIS.Geoprocessing;
+using IApplication = ESRI.ArcGIS.Framework.IApplication;
+
+namespace dalraRa.Common
+{
+    public class BAException : Exception
+    {
+        public BAException(string message) : base(message) { }
+        public BAException(string message, Exception inner) : base(message, inner) { }
+    }
+
+    /// <summary>A failure told to the user as it is.</summary>
+    public class BAUserInfoException : BAException
+    {
+        public BAUserInfoException(string message) : base(message) { }
+    }
+
+    /// <summary>A GP tool's failure, by message code, told to the user.</summary>
+    public class BAGPUserInfoException : BAUserInfoException
+    {
+        public BAGPUserInfoException(int code, object source, string detail)
+            : base("Error " + code + (string.IsNullOrEmpty(detail) ? "" : ": " + detail)) { Code = code; }
+
+        public int Code { get; private set; }
+    }
+
+    /// <summary>The user cancelled the run.</summary>
+    public class CancelException : BAException
+    {
+        public CancelException() : base("Cancelled") { }
+    }
+
+    /// <summary>Excel could not write a report.</summary>
+    public class ExcelException : BAException
+    {
+        public ExcelException(string message) : base(message) { }
+    }
+
+    /// <summary>The BA settings that change what the wizards offer.</summary>
+    public static class GlobalProperties
+    {
+        /// <summary>Whether reports are made with Crystal Reports (export, print) rather than in formats; on unless the settings turn it off.</summary>
+        public static bool EnableCrystalReports
+        {
+            get { return !"false".Equals(BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("EnableCrystalReports") as string, StringComparison.OrdinalIgnoreCase); }
+        }
+    }
+
+    public static class IOUtilities
+    {
+        private static readonly char[] Invalid = "<>:\"/\\|?*".ToCharArray();
+
+        /// <summary>Whether the name can name a file on Windows.</summary>
+        public static bool IsValidFileName(string name)
+        {
+            return !string.IsNullOrWhiteSpace(name) && name.IndexOfAny(Invalid) < 0 && name.All(c => c >= ' ') && !name.EndsWith(".") && !name.EndsWith(" ");
+        }
+    }
+
+    public static class IOUtilitiesDesktop
+    {
+        /// <summary>The base name, or "base_N" with the first N that the folder does not hold yet.</summary>
+        public static string GetDefaultName(IBAFolder folder, string baseName)
+        {
+            string name = baseName;
+            for (int n = 1; Directory.Exists(Path.Combine(folder.Path, name)) || File.Exists(Path.Combine(folder.Path, name)); n++)
+                name = baseName + "_" + n;
+            return name;
+        }
+    }
+
+    public static class Win32
+    {
+        public static bool PathIsDirectoryEmpty(string path)
+        {
+            return !Directory.EnumerateFileSystemEntries(path).Any();
+        }
+    }
+
+    /// <summary>The map program as the reports reach it: its application and main window.</summary>
+    public static class ArcGIS
+    {
+        public static IApplication Application { get { return UtilitiesDesktop.GetApplication(); } }
+
+        public static IWin32Window Window
+        {
+            get { return new WindowObject(Application == null ? 0 : Application.hWnd); }
+        }
+    }
+}

@@ -1,0 +1,265 @@
+// Stand-in for the product's own .NET framework (dalraRa.ReportingRuntime, ReportingCoreBase, ReportTemplates):
+// report metadata kept beside each report, the export formats, and the calls that hand a report to the renderer
+// (the Crystal stand-in, which records or writes what it is asked).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml.Serialization;
+using BAInterfaces;
+using dalraRa.Common;
+using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Geometry;
+using IApplication = ESRI.ArcGIS.Framework.IApplication;
+
+namespace dalraRa.ReportingRuntime
+{
+    public enum ReportShellAction { OpenAction = 0 }
+
+    /// <summary>An export format: its index, name shown and file extension.</summary>
+    public class ExportFormatDescription
+    {
+        public int num;
+        public string DisplayName { get; set; }
+        public string Extension { get; set; }
+        public override string ToString() { return DisplayName; }
+    }
+
+    public class ReportInfo
+    {
+        public string Title { get; set; }
+        public string TemplateName { get; set; }
+        public string FileName { get; set; }
+    }
+
+    public class SubItemInfo
+    {
+        public esriBAExtType Type { get; set; }
+        public string FileName { get; set; }
+    }
+
+    public class SubItemInfoCollection : List<SubItemInfo>
+    {
+        public SubItemInfo get_item(int index) { return this[index]; }
+    }
+
+    public interface IReportMetadata
+    {
+        string SubTitle { get; }
+        ReportInfo Report { get; }
+        SubItemInfoCollection SubItemInfos { get; }
+    }
+
+    /// <summary>What a report folder holds, kept in its ReportMetadata.xml.</summary>
+    public class ReportMetadata : IReportMetadata
+    {
+        public const string FILE_NAME = "ReportMetadata.xml";
+
+        public ReportMetadata()
+        {
+            Report = new ReportInfo();
+            SubItemInfos = new SubItemInfoCollection();
+            ExportedReports = new List<string>();
+        }
+
+        public string SubTitle { get; set; }
+        public ReportInfo Report { get; set; }
+        public SubItemInfoCollection SubItemInfos { get; set; }
+        /// <summary>The report's files in other formats.</summary>
+        public List<string> ExportedReports { get; set; }
+
+        public static ReportMetadata DeserializeFromFile(string path)
+        {
+            using (Stream s = File.OpenRead(path))
+                return (ReportMetadata)new XmlSerializer(typeof(ReportMetadata)).Deserialize(s);
+        }
+
+        public static ReportMetadata Deserialize(string folder)
+        {
+            return DeserializeFromFile(Path.Combine(folder, FILE_NAME));
+        }
+
+        public void Serialize(string folder)
+        {
+            using (Stream s = File.Create(Path.Combine(folder, FILE_NAME)))
+                new XmlSerializer(typeof(ReportMetadata)).Serialize(s, this);
+        }
+    }
+
+    /// <summary>The template a report is made from.</summary>
+    public class ReportTemplateMetadata
+    {
+        public string Name { get; set; }
+    }
+
+    /// <summary>A boundary (trade area, ring…) a report describes.</summary>
+    public interface IBoundaryInfo
+    {
+        string Name { get; }
+    }
+
+    public class BoundaryInfoCollection : List<IBoundaryInfo>
+    {
+    }
+
+    /// <summary>The data gathered for one boundary.</summary>
+    public class BoundaryData
+    {
+        public string AreaID { get; set; }
+    }
+
+    /// <summary>A report template holds macros that the security settings refuse.</summary>
+    public class MacrosSecurityException : BAException
+    {
+        public MacrosSecurityException(string message) : base(message) { }
+    }
+
+    public class ReportFrameworkUtilities
+    {
+        private static readonly ExportFormatDescription[] Formats =
+        {
+            new ExportFormatDescription { num = 0, DisplayName = "Adobe Acrobat (PDF)", Extension = ".pdf" },
+            new ExportFormatDescription { num = 1, DisplayName = "Microsoft Excel (XLS)", Extension = ".xls" },
+            new ExportFormatDescription { num = 2, DisplayName = "Microsoft Word (DOC)", Extension = ".doc" },
+            new ExportFormatDescription { num = 3, DisplayName = "Rich Text Format (RTF)", Extension = ".rtf" }
+        };
+
+        public static readonly int SUPPORTED_FORMATS_COUNT = Formats.Length;
+
+        protected ReportFrameworkUtilities() { }
+
+        public static ExportFormatDescription IndexToFormat(int index)
+        {
+            return Formats[index];
+        }
+
+        public static bool IsMDBPath(string path)
+        {
+            return path != null && path.IndexOf(".mdb", StringComparison.OrdinalIgnoreCase) >= 0;
+        }
+
+        public static CRAXDRT.Application CreateCrystalApplication()
+        {
+            return new CRAXDRT.Application();
+        }
+
+        /// <summary>Exports the report in the format (an index of IndexToFormat) to the path: a file, or a folder
+        /// that gets the report's name; no path exports beside the report.</summary>
+        public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd, bool silent)
+        {
+            ExportFormatDescription f = IndexToFormat(format);
+            string target = string.IsNullOrEmpty(path) ? Path.ChangeExtension(reportFileName, f.Extension)
+                : Directory.Exists(path) ? Path.Combine(path, Path.GetFileNameWithoutExtension(reportFileName) + f.Extension)
+                : path;
+            CRAXDRT.Report report = (CRAXDRT.Report)CreateCrystalApplication().OpenReport(reportFileName, CRAXDRT.CROpenReportMethod.crOpenReportByTempCopy);
+            report.Export(target, f.DisplayName);
+        }
+
+        /// <summary>Deletes the named report from the active project's reports folder.</summary>
+        public static void DeleteReport(string name, IApplication application)
+        {
+            string folder = Path.Combine(Utilities.GetBAExtension().ActiveProject.ReportsFolder.Path, name);
+            if (!string.IsNullOrEmpty(name) && Directory.Exists(folder))
+                Directory.Delete(folder, true);
+        }
+
+        public static void OpenReportFileExactly(string fileName)
+        {
+            StandInLog.Add("Opened " + fileName);
+        }
+
+        /// <summary>Opens each file the report was exported to.</summary>
+        public static bool OpenReportFile(ReportMetadata metadata)
+        {
+            foreach (string f in metadata.ExportedReports)
+                OpenReportFileExactly(f);
+            return metadata.ExportedReports.Count > 0;
+        }
+
+        /// <summary>Has the renderer draw the map images of a report's boundaries.</summary>
+        public static void CreateReportImages(IPageLayout pageLayout, IMap map, BoundaryInfoCollection boundaries, IReportMetadata reportMeta,
+            ReportTemplateMetadata templateMeta, BoundaryData[] data, IGeometry analysisExtent)
+        {
+            StandInLog.Add("Renderer: drew map images of " + boundaries.Count + " boundaries");
+        }
+    }
+
+    /// <summary>Asks where and how reports are exported and printed, and which data layer they use.</summary>
+    public class AdvancedOptionsDlg : Form
+    {
+        private readonly TextBox m_exportPath = new TextBox { Location = new System.Drawing.Point(12, 28), Width = 300 };
+        private readonly ComboBox m_format = new ComboBox { Location = new System.Drawing.Point(12, 76), Width = 300, DropDownStyle = ComboBoxStyle.DropDownList };
+        private readonly TextBox m_printer = new TextBox { Location = new System.Drawing.Point(12, 124), Width = 300 };
+        private readonly NumericUpDown m_copies = new NumericUpDown { Location = new System.Drawing.Point(12, 170), Minimum = 1, Maximum = 99 };
+        private readonly CheckBox m_collate = new CheckBox { Location = new System.Drawing.Point(120, 170), Text = "Collate" };
+
+        public AdvancedOptionsDlg()
+        {
+            Text = "Report options";
+            ClientSize = new System.Drawing.Size(324, 240);
+            for (int i = 0; i < ReportFrameworkUtilities.SUPPORTED_FORMATS_COUNT; i++)
+                m_format.Items.Add(ReportFrameworkUtilities.IndexToFormat(i));
+            Button ok = new Button { Text = "OK", DialogResult = DialogResult.OK, Location = new System.Drawing.Point(237, 206) };
+            Controls.AddRange(new Control[] { new Label { Text = "Export to:", Location = new System.Drawing.Point(12, 8) }, m_exportPath,
+                new Label { Text = "Export format:", Location = new System.Drawing.Point(12, 56) }, m_format,
+                new Label { Text = "Printer:", Location = new System.Drawing.Point(12, 104) }, m_printer, m_copies, m_collate, ok });
+            AcceptButton = ok;
+        }
+
+        public IApplication Application { get; set; }
+        public string DataLayerName { get; set; }
+        public string ExportPath { get { return m_exportPath.Text; } set { m_exportPath.Text = value; } }
+        public int ExportFormat { get { return Math.Max(0, m_format.SelectedIndex); } set { m_format.SelectedIndex = value; } }
+        public string PrinterName { get { return m_printer.Text; } set { m_printer.Text = value; } }
+        public bool CollateCopies { get { return m_collate.Checked; } set { m_collate.Checked = value; } }
+        public short NumberOfCopies { get { return (short)m_copies.Value; } set { m_copies.Value = Math.Max((short)1, value); } }
+
+        /// <summary>The map layer named DataLayerName, if any.</summary>
+        public IFeatureLayer DataLayer
+        {
+            get
+            {
+                ESRI.ArcGIS.ArcMapUI.IMxDocument doc = Application == null ? null : Application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
+                if (doc == null)
+                    return null;
+                return Enumerable.Range(0, doc.FocusMap.LayerCount).Select(doc.FocusMap.get_Layer).OfType<IFeatureLayer>().FirstOrDefault(l => l.Name == DataLayerName);
+            }
+        }
+    }
+}
+
+namespace dalraRa.ReportingCoreBase
+{
+    /// <summary>The files of a report template kept in a folder.</summary>
+    public class FileBasedFileContainer
+    {
+        public FileBasedFileContainer(string folder) { Folder = folder; }
+        public string Folder { get; private set; }
+    }
+}
+
+namespace dalraRa.ReportTemplates
+{
+    /// <summary>A report template's description: its static images among others.</summary>
+    public class FusionReportMeta
+    {
+        public class StaticImage
+        {
+            public string Name { get; set; }
+        }
+
+        public List<StaticImage> StaticImages { get; private set; }
+
+        /// <summary>Reads the template's images: the image files of its folder.</summary>
+        public static FusionReportMeta Deserialize(dalraRa.ReportingCoreBase.FileBasedFileContainer container, object options)
+        {
+            string[] images = { ".png", ".jpg", ".bmp", ".gif" };
+            return new FusionReportMeta
+            {
+                StaticImages = Directory.GetFiles(container.Folder).Where(f => images.Contains(Path.GetExtension(f).ToLowerInvariant()))
+                    .Select(f => new StaticImage { Name = Path.GetFileName(f) }).ToList()
+            };
+        }
+    }
+}

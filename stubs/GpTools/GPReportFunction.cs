@@ -1,0 +1,65 @@
+// Stand-ins for the product's geoprocessing tools (dalraRa.GpFunctions). The engine is not rebuilt: a tool holds
+// and checks its named parameters, and running it writes its output where the caller reads it — for a report
+// tool, a report folder (OutputFolder/ReportName) with a report file listing the tool and its parameter values,
+// one file per requested format, and the ReportMetadata.xml the reports framework reads.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text;
+using dalraRa.Common;
+using dalraRa.ReportingRuntime;
+using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geoprocessing;
+
+namespace dalraRa.GpFunctions
+{
+    public abstract class GPReportFunction : BaseGPFunction
+    {
+        protected GPReportFunction(string name, params string[] parameters) : base(name, parameters) { }
+
+        /// <summary>The folder the last run wrote the report into.</summary>
+        public string ReportFolder { get; private set; }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            string name = ParamsSupport.GetText("ReportName");
+            string title = ParamsSupport.GetText("ReportTitle");
+            ReportFolder = Path.Combine(ParamsSupport.GetText("OutputFolder"), name);
+            Directory.CreateDirectory(ReportFolder);
+
+            StringBuilder text = new StringBuilder();
+            text.AppendLine(Name + " report: " + (title.Length > 0 ? title : name));
+            for (int i = 0; i < ParameterInfo.Count; i++)
+            {
+                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
+                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
+            }
+
+            ReportMetadata metadata = new ReportMetadata { SubTitle = Name };
+            metadata.Report.Title = title.Length > 0 ? title : name;
+            metadata.Report.TemplateName = Name;
+            metadata.Report.FileName = name + ".rpt";
+            File.WriteAllText(Path.Combine(ReportFolder, metadata.Report.FileName), text.ToString());
+            foreach (string format in ParamsSupport.GetText("ReportFormats").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string file = Path.Combine(ReportFolder, name + "." + format);
+                File.WriteAllText(file, text.ToString());
+                metadata.ExportedReports.Add(file);
+            }
+            metadata.Serialize(ReportFolder);
+            messages.AddMessage(Name + " wrote " + ReportFolder);
+            StandInLog.Add("GP tool " + Name + " wrote " + ReportFolder);
+        }
+    }
+
+    /// <summary>The Wind Rose report: customers around each store by direction sector.</summary>
+    public class GPWindRose : GPReportFunction
+    {
+        public GPWindRose()
+            : base("GPWindRose", "InputFeatureLayer*", "IDField*", "SitesFilter", "CustomerLayer*", "InCustomerStoreIDField*",
+                  "CustomerWeightField", "UseSelectedFeatures", "ExcludeOutlyingCustomers", "CutoffDistance", "MeasureUnits",
+                  "NumberOfSectors*", "ReportName*", "ReportTitle", "OutputFolder*", "ReportFormats[]")
+        {
+        }
+    }
+}

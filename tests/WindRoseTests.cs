@@ -1,0 +1,110 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using dalraRa.Common;
+using dalraRa.CommonPages;
+using dalraRa.Reports;
+using ESRI.ArcGIS.esriSystem;
+using Xunit;
+
+namespace BATests
+{
+    public class WindRoseTests
+    {
+        private static T Page<T>(WizardSheet sheet) where T : BaseWizardPage
+        {
+            return Assert.IsType<T>(sheet.CurrentPage);
+        }
+
+        private static string Report(dalraRa.Repository.BAProject project, string name)
+        {
+            return File.ReadAllText(Path.Combine(project.ReportsFolder.Path, name, name + ".rpt"));
+        }
+
+        [Fact]
+        public void TheWizardHandsTheToolTheLayersFieldsSectorsAndNameChosen()
+        {
+            MapFixture map = new MapFixture();
+            dalraRa.Repository.BAProject project = map.OpenProject();
+            WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
+            sheet.Start();
+
+            Page<StoreLayerPage>(sheet);
+            Assert.True(sheet.Next());
+            MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(Page<CLAssignFieldPage>(sheet), "cmbCustLayer").SelectedName = "customers";
+            Assert.True(sheet.Next());
+            MapFixture.Find<TextBox>(Page<WindRoseParametersPage>(sheet), "tbSectorsNumber").Text = "8";
+            Assert.True(sheet.Next());
+            AdvancedReportNamePage namePage = Page<AdvancedReportNamePage>(sheet);
+            MapFixture.Find<TextBox>(namePage, "txtReportName").Text = "";
+            Assert.False(sheet.CanFinish);
+            MapFixture.Find<TextBox>(namePage, "txtReportName").Text = "Rose";
+            MapFixture.Find<CheckBox>(namePage, "chExport").Checked = true;
+            Assert.True(sheet.Finish());
+
+            string report = Report(project, "Rose");
+            Assert.Contains("InputFeatureLayer = stores", report);
+            Assert.Contains("IDField = STORE_ID", report);
+            Assert.Contains("SitesFilter = All_Sites", report);
+            Assert.Contains("CustomerLayer = customers", report);
+            Assert.Contains("InCustomerStoreIDField = STORE_ID", report);
+            Assert.Contains("CustomerWeightField = none", report);
+            Assert.Contains("NumberOfSectors = 8", report);
+            Assert.Contains("OutputFolder = " + project.ReportsFolder.Path, report);
+            Assert.True(File.Exists(Path.Combine(project.ReportsFolder.Path, "Rose", "Rose.pdf")));
+        }
+
+        [Fact]
+        public void ByTradeAreasCustomersGetTheStoreOfTheAreaTheyLieIn()
+        {
+            MapFixture map = new MapFixture();
+            dalraRa.Repository.BAProject project = map.OpenProject();
+            WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
+            sheet.Start();
+            Assert.True(sheet.Next());
+            CLAssignFieldPage assign = Page<CLAssignFieldPage>(sheet);
+            MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(assign, "cmbCustLayer").SelectedName = "customers";
+            MapFixture.Find<RadioButton>(assign, "tradeAreaOption").Checked = true;
+            Assert.True(sheet.Next());
+            TradeAreaAssignPage areas = Page<TradeAreaAssignPage>(sheet);
+            Assert.Equal("trade_areas", MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(areas, "cmbTALayer").SelectedName);
+            MapFixture.Find<RadioButton>(areas, "optNewField").Checked = true;
+            MapFixture.Find<TextBox>(areas, "tbNewField").Text = "TA_STORE";
+            Assert.True(sheet.Next());
+            Page<WindRoseParametersPage>(sheet);
+            Assert.True(sheet.Next());
+            Assert.True(sheet.Finish());
+
+            Assert.Contains("InCustomerStoreIDField = TA_STORE", Report(project, "Wind Rose report"));
+            ESRI.ArcGIS.Geodatabase.IFeatureClass customers = map.Layer("customers").FeatureClass;
+            int assigned = customers.FindField("TA_STORE");
+            Assert.Equal(new object[] { "1", "1", "1", "1", "2", "2", "2", "3", "3", "3", null, null },
+                customers.Features.Select(c => c.get_Value(assigned) is System.DBNull ? null : c.get_Value(assigned)).ToArray());
+        }
+
+        [Fact]
+        public void ByClosestStoreTheNewFieldGetsTheNearestStoresId()
+        {
+            MapFixture map = new MapFixture();
+            map.OpenProject();
+            WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
+            sheet.Start();
+            Assert.True(sheet.Next());
+            CLAssignFieldPage assign = Page<CLAssignFieldPage>(sheet);
+            MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(assign, "cmbCustLayer").SelectedName = "customers";
+            MapFixture.Find<RadioButton>(assign, "closestLocationOption").Checked = true;
+            Assert.True(sheet.Next());
+            NewFieldPage newField = Page<NewFieldPage>(sheet);
+            MapFixture.Find<RadioButton>(newField, "newFieldRadio").Checked = true;
+            MapFixture.Find<TextBox>(newField, "newFieldBox").Text = "NEAREST";
+            Assert.True(sheet.Next());
+            Assert.True(sheet.Next());
+            Assert.True(sheet.Finish());
+
+            ESRI.ArcGIS.Geodatabase.IFeatureClass customers = map.Layer("customers").FeatureClass;
+            int nearest = customers.FindField("NEAREST");
+            Assert.Equal(new[] { "1", "1", "1", "1", "2", "2", "2", "3", "3", "3", "1", "3" },
+                customers.Features.Select(c => c.get_Value(nearest)).ToArray());
+        }
+    }
+}
