@@ -111,6 +111,9 @@ namespace example
                     case "trade_areas":
                         md.SetProperty("Esri/BusinessAnalyst/StoreIDField", new object[] { "STORE_ID" });
                         break;
+                    case "block_groups":
+                        md.SetProperty("Esri/BusinessAnalyst/LayerType", "BDS");
+                        break;
                 }
                 map.AddLayer(layer);   // added on top: loading in reverse keeps the files' order in the map
             }

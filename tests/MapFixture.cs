@@ -48,6 +48,8 @@ namespace BATests
         {
             FeatureLayerClass layer = new FeatureLayerClass();
             layer.FeatureClass = new FeatureClassCsv(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name + ".csv"));
+            if (name == "block_groups")
+                layer.Metadata.SetProperty(MetadataValues.PREFIX + "LayerType", "BDS");
             Map.AddLayer(layer);
             return layer;
         }

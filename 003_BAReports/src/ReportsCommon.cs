@@ -13,7 +13,8 @@ namespace dalraRa.Reports
 		Defered = 0x10,
 		AddRptDataToBoundary = 0x20,
 		Single = 0x40,
-		StitchByBoundary = 0x80
+		StitchByBoundary = 0x80,
+		OpenFileInBrowser = 0x100
 	}
 
 	public enum OutputTypeEnum

@@ -35,6 +35,10 @@ namespace ESRI.ArcGIS.Framework
     {
         public void SetCursor(object cursor) { }
     }
+
+    public class MouseCursor : MouseCursorClass
+    {
+    }
 }
 
 namespace ESRI.ArcGIS.ArcMapUI
@@ -111,5 +115,6 @@ namespace ESRI.ArcGIS.Geoprocessing
     public interface IGeoProcessorResult
     {
         object ReturnValue { get; }
+        ESRI.ArcGIS.esriSystem.esriJobStatus Status { get; }
     }
 }

@@ -124,6 +124,30 @@ namespace ESRI.ArcGIS.esriSystem
         public void Add(object element) { m_items.Add(element); }
     }
 
+    public interface IVariantArray
+    {
+        int Count { get; }
+        object get_Element(int index);
+        void Add(object element);
+    }
+
+    public class VarArrayClass : IVariantArray
+    {
+        private readonly List<object> m_items = new List<object>();
+        public int Count { get { return m_items.Count; } }
+        public object get_Element(int index) { return m_items[index]; }
+        public void Add(object element) { m_items.Add(element); }
+    }
+
+    public enum esriJobStatus
+    {
+        esriJobNew = 0,
+        esriJobSubmitted = 1,
+        esriJobExecuting = 4,
+        esriJobSucceeded = 5,
+        esriJobFailed = 6
+    }
+
     public enum esriUnits
     {
         esriUnknownUnits = 0,

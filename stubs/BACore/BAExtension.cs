@@ -6,8 +6,12 @@ using ESRI.ArcGIS.Geometry;
 
 namespace BAInterfaces
 {
-    public class BAExtensionClass : IBAExtension, IBA9Properties
+    public class BAExtensionClass : IBAExtension, IBA9Properties, IBAComponentManager
     {
+        private readonly IBAComponentProcessor m_processor = new BAComponentProcessor();
+
+        public IBAComponentProcessor ComponentProcessor { get { return m_processor; } }
+
         public IGeometry AnalysisExtent { get; set; }
 
         public IBAProject ActiveProject

@@ -23,6 +23,9 @@ namespace BAInterfaces
     /// <summary>A node of a component's page tree: a page, or a delegate that creates its page when reached.</summary>
     public interface IBA9WizardPage
     {
+        /// <summary>The page's name in the wizard's property sets.</summary>
+        string PageName { get; set; }
+
         /// <summary>Adds the page that follows this one when the wizard property <paramref name="propertyName"/>
         /// equals <paramref name="propertyValue"/> (always, when the name is empty).</summary>
         void AddPage(IBA9WizardPage page, string propertyName, object propertyValue);
@@ -65,6 +68,7 @@ namespace BAInterfaces
     {
         string ProjectName { get; }
         string Path { get; }
+        IBAFolder AnalysesFolder { get; }
         IBAReportsFolder ReportsFolder { get; }
         IBAFolder SegmentationAnalysesFolder { get; }
         IBADeferredTasksStorage DeferredTasksStorage { get; }
@@ -102,9 +106,41 @@ namespace BAInterfaces
     public interface IBAFolderItem
     {
         string Name { get; }
-        string Comments { get; }
-        IPropertySet Parameters { get; }
+        string Comments { get; set; }
+        IPropertySet Parameters { get; set; }
         IBAFolder Folder { get; }
+        void Save();
+    }
+
+    /// <summary>An item's place in the project explorer's categories.</summary>
+    public interface IBACategorizedItem
+    {
+        string ItemTypeCategory { get; set; }
+        string ItemTypeName { get; set; }
+    }
+
+    /// <summary>A task put off to run later, and the outputs it shows when it has run.</summary>
+    public interface IBADeferredTaskItem
+    {
+        void AddOutputToDisplay(string toolName, string parameterName);
+    }
+
+    /// <summary>Runs component processes (scripts on the geoprocessing engine).</summary>
+    public interface IBAComponentProcessor
+    {
+        void Execute(object process);
+    }
+
+    public interface IBAComponentManager
+    {
+        IBAComponentProcessor ComponentProcessor { get; }
+    }
+
+    /// <summary>A saved list of fields, and the fields it shows.</summary>
+    public interface IFieldList
+    {
+        string Name { get; }
+        IArray ListVisibleFields { get; }
     }
 
     public interface IBAMultiLayerItem : IBAFolderItem

@@ -6,6 +6,30 @@ namespace BAShared
 {
 }
 
+namespace BDSLib
+{
+    /// <summary>Reads a BA data store layer's variable descriptions (aliases, categories).</summary>
+    public interface IBDSReader
+    {
+        /// <summary>The data store's summarizations (its variables and how they are apportioned).</summary>
+        object Summarizations { get; }
+    }
+
+    public interface IBDSSummarizations
+    {
+        int FindSummarization(string name);
+        IBDSSummarization GetSum(int index);
+    }
+
+    /// <summary>A variable of the data store: BaseType names what it is apportioned by ("" or GEOM for area).</summary>
+    public interface IBDSSummarization
+    {
+        string Name { get; }
+        string Alias { get; }
+        string BaseType { get; }
+    }
+}
+
 namespace BAShared.BAControls
 {
     public static class Win32

@@ -17,6 +17,9 @@ namespace dalraRa.SharedControls
 
     public class FilterInfo : IFilterInfo
     {
+        /// <summary>How long a filter text must be before it is matched against categories too.</summary>
+        public static int MinFilterLengthToCheckKeyword = 3;
+
         public FilterInfo(string category, string text)
         {
             Category = category;
@@ -67,6 +70,22 @@ namespace dalraRa.SharedControls
         }
 
         public string FilterString { get { return m_text.Text; } set { m_text.Text = value; } }
+
+        /// <summary>Whether the item passes the filter: its text (or, for a long enough filter, its category)
+        /// holds the filter text.</summary>
+        public bool CheckFilter(object item)
+        {
+            string filter = FilterString;
+            if (string.IsNullOrEmpty(filter))
+                return true;
+            System.StringComparison c = MatchCase ? System.StringComparison.Ordinal : System.StringComparison.OrdinalIgnoreCase;
+            IFilterInfo info = item as IFilterInfo;
+            string text = info != null ? info.Text : System.Convert.ToString(item);
+            if (text != null && text.IndexOf(filter, c) >= 0)
+                return true;
+            return info != null && filter.Length >= FilterInfo.MinFilterLengthToCheckKeyword
+                && info.Category != null && info.Category.IndexOf(filter, c) >= 0;
+        }
         public bool MatchCase { get; set; }
         public string Filter { get { return FilterString; } }
     }

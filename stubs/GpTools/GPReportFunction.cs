@@ -63,3 +63,47 @@ namespace dalraRa.GpFunctions
         }
     }
 }
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>Compares two PCA results: writes one report file per requested format into the report folder.</summary>
+    public class GPPCAComparisonReport : BaseGPFunction
+    {
+        public GPPCAComparisonReport()
+            : base("GPPCAComparisonReport", "PCA_ComparisonReport_FirstVcdPath*", "PCA_ComparisonReport_SecondVcdPath*", "PCA_ComparisonReportName*",
+                  "PCA_ComparisonReportTitle", "PCA_ComparisonReportFormats*", "PCAComparisonReport_Folder*")
+        {
+            CreatedFiles = new List<string>();
+        }
+
+        /// <summary>The files the last run wrote.</summary>
+        public List<string> CreatedFiles { get; private set; }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            string folder = ParamsSupport.GetText("PCAComparisonReport_Folder");
+            string name = ParamsSupport.GetText("PCA_ComparisonReportName");
+            Directory.CreateDirectory(folder);
+            StringBuilder text = new StringBuilder(Name + " report: " + ParamsSupport.GetText("PCA_ComparisonReportTitle") + Environment.NewLine);
+            for (int i = 0; i < ParameterInfo.Count; i++)
+            {
+                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
+                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
+            }
+            foreach (string format in ParamsSupport.GetText("PCA_ComparisonReportFormats").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string file = Path.Combine(folder, name + "." + format);
+                File.WriteAllText(file, text.ToString());
+                CreatedFiles.Add(file);
+            }
+            StandInLog.Add("GP tool " + Name + " wrote " + string.Join(", ", CreatedFiles));
+        }
+    }
+
+    /// <summary>The spatial overlay tool's names for how a variable is apportioned.</summary>
+    public class GPSpatialOverlay
+    {
+        public const string BASE_TYPE_NONE = "NONE";
+        public const string BASE_TYPE_GEOM = "GEOM";
+    }
+}

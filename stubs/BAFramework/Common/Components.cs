@@ -15,12 +15,58 @@ namespace dalraRa.Common
     {
         protected IApplication m_application;
         protected IPropertySet m_wizardParams;
+        protected IPropertySet m_resultProperties;
+        protected BaseWizardPage m_firstWizardPage;
         private readonly List<IBA9WizardPage> m_rootPages = new List<IBA9WizardPage>();
 
         /// <summary>The first pages of the wizard (the first that holds is shown).</summary>
         public IList<IBA9WizardPage> RootPages { get { return m_rootPages; } }
 
         public IPropertySet WizardParams { get { return m_wizardParams; } }
+
+        /// <summary>The results the wizard gathers for Execute; the wizard hands them over when it starts.</summary>
+        public IPropertySet ResultProperties
+        {
+            get { return m_resultProperties; }
+            set { m_resultProperties = value; }
+        }
+
+        /// <summary>Reads a result of the wizard of the given type; false when there is none.</summary>
+        protected bool TryGetProperty<T>(string name, ref T value)
+        {
+            return TryGetProperty(name, m_resultProperties, ref value);
+        }
+
+        protected bool TryGetProperty<T>(string name, IPropertySet propertySet, ref T value)
+        {
+            object v;
+            try { v = propertySet.GetProperty(name); }
+            catch (ArgumentException) { return false; }
+            if (!(v is T))
+                return false;
+            value = (T)v;
+            return true;
+        }
+
+        /// <summary>Makes the analysis extent feature class of an analysis item (AnalysisExtent.csv in its folder):
+        /// the BA extension's analysis extent, or no feature when there is none.</summary>
+        public static ESRI.ArcGIS.Geodatabase.IFeatureClass CreateAnalysisExtentFeatureClass(IBAMultiLayerItem item)
+        {
+            string folder = System.IO.Path.GetDirectoryName(item.MainLayerPath);
+            string path = System.IO.Path.Combine(folder, "AnalysisExtent.csv");
+            ESRI.ArcGIS.Geometry.IEnvelope e = Utilities.GetCurrentAnalysisExtent() == null ? null : Utilities.GetCurrentAnalysisExtent().Envelope;
+            System.IO.File.WriteAllText(path, "ID,SHAPE\n" + (e == null ? "" : string.Format(System.Globalization.CultureInfo.InvariantCulture,
+                "1,\"POLYGON (({0} {1}, {2} {1}, {2} {3}, {0} {3}, {0} {1}))\"\n", e.XMin, e.YMin, e.XMax, e.YMax)));
+            return new ESRI.ArcGIS.Geodatabase.FeatureClassCsv(path);
+        }
+
+        protected void ExecuteGPFunction(ESRI.ArcGIS.Geoprocessing.IGPFunction function, IArray parameters)
+        {
+            ExecuteGPFunction(null, function, parameters);
+        }
+
+        /// <summary>Whether the component is left out of the BA menus.</summary>
+        public virtual bool HideFromUI { get { return false; } }
 
         public virtual int Init(object application, IPropertySet propertySet)
         {
@@ -108,6 +154,7 @@ namespace dalraRa.Common
             m_application = application;
             WizardParams = wizardParams ?? new PropertySetClass();
             ResultProperties = new PropertySetClass();
+            component.ResultProperties = ResultProperties;
             component.Init(application, WizardParams);
         }
 

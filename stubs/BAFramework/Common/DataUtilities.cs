@@ -26,10 +26,25 @@ namespace dalraRa.Common
         Point = 3,
         POINT = 4,
         PointOrPolygon = 5,
-        Table = 6
+        Table = 6,
+        ShapeFile = 7,
+        BusinessDataSource = 8
     }
 
-    public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2 }
+    public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2, Shapefile = 3 }
+
+    public static class CBLFileType
+    {
+        public const FileTypes FileShapefiles = FileTypes.Shapefile;
+    }
+
+    /// <summary>Which layers a layer picker lists (geometry bits of MetadataValues.LayerTypes).</summary>
+    public enum Filters
+    {
+        PointLayers = MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Feature,
+        PolygonalLayers = MetadataValues.LayerTypes.Polygon | MetadataValues.LayerTypes.Feature,
+        BDSTablesAndNonStandAloneTables = MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Database
+    }
 
     public static class LayerAndTableChooserDlgFileTypes
     {
@@ -119,6 +134,12 @@ namespace dalraRa.Common
 
     public static class DBUtilitiesDesktop
     {
+        /// <summary>The feature class a layer file names (its first line).</summary>
+        public static string GetMainFeatureClassPathByLayerPath(string layerPath)
+        {
+            return File.ReadLines(layerPath).First();
+        }
+
         public static IFeatureClass OpenFeatureClass(string path)
         {
             return new FeatureClassCsv(path);
@@ -129,7 +150,38 @@ namespace dalraRa.Common
 
     public static class DBUtilities
     {
-        public enum WorkspaceType { PersonalGeodatabase = 0, FileGeodatabase = 1 }
+        public enum WorkspaceType { PersonalGeodatabase = 0, FileGeodatabase = 1, PersonalGDB = PersonalGeodatabase, FileGDB = FileGeodatabase }
+
+        /// <summary>The kind of workspace new analyses are written to: file geodatabases.</summary>
+        public static WorkspaceType GetCurrentWorkspaceType()
+        {
+            return WorkspaceType.FileGDB;
+        }
+
+        public static bool IsFieldNumeric(IField field)
+        {
+            switch (field.Type)
+            {
+                case esriFieldType.esriFieldTypeSmallInteger:
+                case esriFieldType.esriFieldTypeInteger:
+                case esriFieldType.esriFieldTypeSingle:
+                case esriFieldType.esriFieldTypeDouble:
+                    return true;
+                default:
+                    return false;
+            }
+        }
+
+        public static string GetLayerOrFeatureClassPath(IFeatureLayer layer)
+        {
+            return GetFeatureClassPath(layer.FeatureClass);
+        }
+
+        public static string GetDatasetFilePath(IDataset dataset)
+        {
+            IFeatureClass fc = dataset as IFeatureClass;
+            return fc != null ? GetFeatureClassPath(fc) : Path.Combine(dataset.Workspace.PathName, dataset.Name);
+        }
 
         /// <summary>Opens the folder (or geodatabase) at the path as a workspace of feature class files.</summary>
         public static IWorkspace OpenWorkspace(string path, WorkspaceType type)
@@ -172,6 +224,25 @@ namespace dalraRa.Common
     public static class DatasetUtilities
     {
         /// <summary>The data set the BA settings name ("CurrentDataset"), the USA one by default.</summary>
+        /// <summary>Whether the BA data set is installed here (it is, as a layer of the map).</summary>
+        public static bool IsDatasetAvailable { get { return true; } }
+
+        /// <summary>Whether the analyses use the portal's data: not without signing in.</summary>
+        public static bool UseOnlineData { get { return AGOUtilities.SignedInWithOrganizationalAccount && GlobalProperties.PreferOnlineData; } }
+
+        /// <summary>Whether the dataset has at least <paramref name="minCount"/> features inside the analysis extent.</summary>
+        public static bool CheckBoundariesInExtent(IDataset dataset, bool selectedOnly, IGeometry extent, bool useAnalysisExtent, int minCount)
+        {
+            IFeatureLayer layer = dataset as IFeatureLayer;
+            IFeatureClass fc = layer != null ? layer.FeatureClass : dataset as IFeatureClass;
+            if (fc == null)
+                return false;
+            if (extent == null && useAnalysisExtent)
+                extent = Utilities.GetBAExtension().AnalysisExtent;
+            SpatialFilterClass filter = new SpatialFilterClass { Geometry = extent };
+            return fc.Features.Count(filter.Matches) >= minCount;
+        }
+
         public static BADataset CurrentDataset
         {
             get { return new BADataset { ID = BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("CurrentDataset") as string ?? "USA" }; }
@@ -225,6 +296,23 @@ namespace dalraRa.Common
             return i < 0 ? text : text.Substring(0, i).Trim();
         }
 
+        public static Bitmap GetWizardPageImage(object page, string resourceName)
+        {
+            Stream s = page.GetType().Assembly.GetManifestResourceStream(resourceName);
+            return s != null ? new Bitmap(s) : GetWizardPageImage(page);
+        }
+
+        /// <summary>A BA data store field's category (the layer's name).</summary>
+        public static string GetCategory(IField field, BDSLib.IBDSReader reader)
+        {
+            return ((Utilities.BDSReader)reader).Layer.Name;
+        }
+
+        public static int GetVisibleFieldsCount(ITableFields fields)
+        {
+            return Enumerable.Range(0, fields.FieldCount).Count(i => fields.get_FieldInfo(i).Visible);
+        }
+
         /// <summary>The page's picture: the bitmap embedded beside it under "&lt;type&gt;.bmp", else a blank one.</summary>
         public static Bitmap GetWizardPageImage(object page)
         {
@@ -258,6 +346,13 @@ namespace dalraRa.Common
 
     public static class WizardUtilities
     {
+        /// <summary>The units the BA settings name ("DefaultUnits"), else miles.</summary>
+        public static esriUnits GetDefaultUnits()
+        {
+            object units = BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("DefaultUnits");
+            return units == null ? esriUnits.esriMiles : (esriUnits)Convert.ToInt32(units, CultureInfo.InvariantCulture);
+        }
+
         /// <summary>The value a GP tool takes for "no field".</summary>
         public const string NoneStringLowercased = "none";
 

@@ -155,6 +155,10 @@ namespace dalraRa.Common
 
     public static class GPFunctionUtilities
     {
+        public const string MGS_ERROR_ANALYSIS_ALREADY_EXIST = "An analysis with this name already exists in the project.";
+        public const string MSG_SUCCESSEFULL_DEFERED = "The task was deferred; run it from the project's deferred tasks.";
+        public const string MSG_SUCCESSEFULL_MODIFIED_DEFERED = "The deferred task was modified.";
+
         private static readonly HashSet<string> s_indexes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 
         private static string Key(ITable table, string field)
@@ -201,6 +205,13 @@ namespace dalraRa.Common
 
     public static class ProgressorUtilities
     {
+        public static void ShowProgressor(ITrackCancel tracker)
+        {
+            IStepProgressor p = tracker == null ? null : tracker.Progressor as IStepProgressor;
+            if (p != null)
+                p.Show();
+        }
+
         public static void SetMessage(ITrackCancel tracker, string message)
         {
             IStepProgressor p = tracker == null ? null : tracker.Progressor as IStepProgressor;
@@ -227,5 +238,7 @@ namespace dalraRa.Common
     public class CreditsWindow
     {
         public void ShowLastResultsAsync() { }
+        public void ShowAsync(GEClient.CreditConsumptionParameters parameters) { }
+        public void UpdateResultAsync(GEClient.CreditConsumptionParameters parameters) { }
     }
 }

@@ -48,6 +48,16 @@ namespace dalraRa.Common
     /// <summary>The BA settings that change what the wizards offer.</summary>
     public static class GlobalProperties
     {
+        public static bool OnlineTasksUseAltURL { get { return false; } }
+
+        /// <summary>Whether the portal's data is preferred to the local BA data ("PreferOnlineData" setting).</summary>
+        public static bool PreferOnlineData
+        {
+            get { return "true".Equals(BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("PreferOnlineData") as string, StringComparison.OrdinalIgnoreCase); }
+        }
+
+        public static bool DisplayCreditsConsumption { get { return AGOUtilities.SignedInWithOrganizationalAccount; } }
+
         /// <summary>Whether reports are made with Crystal Reports (export, print) rather than in formats; on unless the settings turn it off.</summary>
         public static bool EnableCrystalReports
         {
@@ -55,8 +65,34 @@ namespace dalraRa.Common
         }
     }
 
+    public static class Constants
+    {
+        public const string PCA_COMPARISON_REPORT_TEMPLATE = "PCA Comparison Report";
+    }
+
     public static class IOUtilities
     {
+        /// <summary>The name to number from: the name given, else the template's.</summary>
+        public static string GetNameTemplate(string name, string template)
+        {
+            return string.IsNullOrEmpty(name) ? template : name;
+        }
+
+        /// <summary>The name, or "name_N" with the first N the folder does not hold yet.</summary>
+        public static string GetDefaultName(string folder, string baseName)
+        {
+            string name = baseName;
+            for (int n = 1; Directory.Exists(Path.Combine(folder, name)) || File.Exists(Path.Combine(folder, name)); n++)
+                name = baseName + "_" + n;
+            return name;
+        }
+
+        /// <summary>Whether the extension (".pdf") is one of the formats ("pdf").</summary>
+        public static bool IsOneOfExtensions(string extension, string[] formats)
+        {
+            return formats != null && formats.Any(f => string.Equals("." + f.TrimStart('.'), extension, StringComparison.OrdinalIgnoreCase));
+        }
+
         private static readonly char[] Invalid = "<>:\"/\\|?*".ToCharArray();
 
         /// <summary>Whether the name can name a file on Windows.</summary>
@@ -71,10 +107,7 @@ namespace dalraRa.Common
         /// <summary>The base name, or "base_N" with the first N that the folder does not hold yet.</summary>
         public static string GetDefaultName(IBAFolder folder, string baseName)
         {
-            string name = baseName;
-            for (int n = 1; Directory.Exists(Path.Combine(folder.Path, name)) || File.Exists(Path.Combine(folder.Path, name)); n++)
-                name = baseName + "_" + n;
-            return name;
+            return IOUtilities.GetDefaultName(folder.Path, baseName);
         }
     }
 

@@ -31,7 +31,7 @@ namespace dalraRa.Common
         UseTradeAreas = TradeAreaBased
     }
 
-    public enum DatasetActions { Unknown = 0, New = 1, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7 }
+    public enum DatasetActions { Unknown = 0, New = 1, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8 }
 
     /// <summary>A named value, as the unit pickers list them.</summary>
     public class NamedValue
@@ -76,6 +76,89 @@ namespace dalraRa.Common
         public static IBAExtension GetBAExtension()
         {
             return s_extension;
+        }
+
+        public static object GetApplicationObject()
+        {
+            return UtilitiesDesktop.GetApplication();
+        }
+
+        public static IBAProject GetActiveProject()
+        {
+            return GetActiveProject(null);
+        }
+
+        public static string GetMeasureUnitsName(esriUnits units)
+        {
+            NamedValue unit = DISTANCE_UNITS_WITH_NAMES.FirstOrDefault(u => u.Value == (int)units);
+            return unit != null ? unit.Name : units.ToString().Replace("esri", "");
+        }
+
+        /// <summary>The focus map's BA data store layer, if it has one.</summary>
+        public static ESRI.ArcGIS.Carto.IFeatureLayer GetBDSLayer()
+        {
+            ESRI.ArcGIS.Framework.IApplication app = UtilitiesDesktop.GetApplication();
+            ESRI.ArcGIS.ArcMapUI.IMxDocument doc = app == null ? null : app.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
+            if (doc == null)
+                return null;
+            return Enumerable.Range(0, doc.FocusMap.LayerCount).Select(doc.FocusMap.get_Layer).Where(IsLayerBDS).OfType<ESRI.ArcGIS.Carto.IFeatureLayer>().FirstOrDefault();
+        }
+
+        /// <summary>Reads a BA data store layer: its numeric fields are its summarizations, apportioned by area.</summary>
+        internal class BDSReader : BDSLib.IBDSReader, BDSLib.IBDSSummarizations
+        {
+            public ESRI.ArcGIS.Carto.IFeatureLayer Layer;
+
+            private class Summarization : BDSLib.IBDSSummarization
+            {
+                public string Name { get; set; }
+                public string Alias { get; set; }
+                public string BaseType { get { return "GEOM"; } }
+            }
+
+            public object Summarizations { get { return this; } }
+
+            private IField[] Numeric
+            {
+                get
+                {
+                    IFields f = Layer.FeatureClass.Fields;
+                    return Enumerable.Range(0, f.FieldCount).Select(f.get_Field).Where(DBUtilities.IsFieldNumeric).ToArray();
+                }
+            }
+
+            public int FindSummarization(string name)
+            {
+                return Array.FindIndex(Numeric, f => string.Equals(f.Name, name, StringComparison.OrdinalIgnoreCase));
+            }
+
+            public BDSLib.IBDSSummarization GetSum(int index) { return new Summarization { Name = Numeric[index].Name, Alias = Numeric[index].AliasName }; }
+        }
+
+        public static BDSLib.IBDSReader GetBDSReader(ESRI.ArcGIS.Carto.IFeatureLayer layer)
+        {
+            return new BDSReader { Layer = layer };
+        }
+
+        /// <summary>A BA data store field's alias (its name where it has none).</summary>
+        public static string GetFieldAliasFromBDS(BDSLib.IBDSReader reader, string fieldName)
+        {
+            IFields fields = ((BDSReader)reader).Layer.FeatureClass.Fields;
+            int i = fields.FindField(fieldName);
+            return i < 0 ? fieldName : fields.get_Field(i).AliasName;
+        }
+
+        /// <summary>The layer's features (the selected ones only, when asked and there are any).</summary>
+        public static int GetFeatureCount(ESRI.ArcGIS.Carto.IGeoFeatureLayer layer, bool selectedOnly)
+        {
+            ISelectionSet selection = selectedOnly ? ((ESRI.ArcGIS.Carto.IFeatureSelection)layer).SelectionSet : null;
+            return selection != null && selection.Count > 0 ? selection.Count : layer.FeatureClass.FeatureCount(null);
+        }
+
+        /// <summary>How many letters a filter needs before it is matched against keywords too.</summary>
+        public static int GetFilterMinLengthForKeywords()
+        {
+            return 3;
         }
 
         public static ESRI.ArcGIS.Geometry.IGeometry GetCurrentAnalysisExtent()
@@ -136,6 +219,11 @@ namespace dalraRa.Common
         {
             return ShowMessage(IntPtr.Zero, message, flags);
         }
+
+        public static int ShowMessage(string message)
+        {
+            return ShowMessage(IntPtr.Zero, message, (int)MessageBoxIcon.Information);
+        }
     }
 
     public static class MsgUtilities
@@ -191,6 +279,12 @@ namespace dalraRa.Common
             return GetStr(id, caller as Type ?? caller.GetType());
         }
 
+        /// <summary>The string as written, without putting in the customer and store aliases.</summary>
+        public static string GetStrAsIs(string id, object caller)
+        {
+            return GetStr(id, caller);
+        }
+
         public static string GetStr(string id, Type caller)
         {
             // A page of one part may derive from a page of another: look in each assembly up the type chain.
@@ -237,6 +331,17 @@ namespace dalraRa.Common
 
     public static class Logger
     {
+        /// <summary>Whether the trace category is turned on in the BA settings ("Trace.&lt;category&gt;" = "true").</summary>
+        public static bool IsCategoryEnabled(string category)
+        {
+            return "true".Equals(BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("Trace." + category) as string, StringComparison.OrdinalIgnoreCase);
+        }
+
+        public static void TraceUnconditionally(string message)
+        {
+            System.Diagnostics.Trace.WriteLine(message, "BA");
+        }
+
         public static void Trace(string message)
         {
             System.Diagnostics.Trace.WriteLine(message, "BA");

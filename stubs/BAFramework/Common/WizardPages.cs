@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Drawing;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using ESRI.ArcGIS.esriSystem;
@@ -27,6 +28,9 @@ namespace dalraRa.Common
     public class WizardParamPropertyAttribute : Attribute
     {
         public object DefaultValue { get; set; }
+
+        /// <summary>The name the value is kept under instead of "PageName.Property" (shared by pages).</summary>
+        public string CustomName { get; set; }
     }
 
     /// <summary>A page property handed to Execute in the result properties, under LinkedTo (or its own name).</summary>
@@ -87,6 +91,7 @@ namespace dalraRa.Common
 
             public Type PageType { get; private set; }
             public string Caption { get; set; }
+            public string PageName { get { return m_page != null ? m_page.PageName : PageType.Name; } set { Page.PageName = value; } }
             public BaseComponent Owner { get; set; }
             public bool IsCreated { get { return m_page != null; } }
             public List<WizardBranch> Branches { get { return m_page != null ? m_page.Branches : m_branches; } }
@@ -170,13 +175,13 @@ namespace dalraRa.Common
                 WizardParamPropertyAttribute a = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
                 if (a == null || !p.CanWrite)
                     continue;
-                // The stored value, else the default; a property of a reference type is told when it has neither.
+                // The stored value, else the default; a property that can be null is told when it has neither.
                 object value = a.DefaultValue;
-                try { value = wizardParams.GetProperty(PageName + "." + p.Name); }
+                try { value = wizardParams.GetProperty(a.CustomName ?? PageName + "." + p.Name); }
                 catch { }
                 if (value != null)
                     p.SetValue(this, ConvertTo(value, p.PropertyType), null);
-                else if (!p.PropertyType.IsValueType)
+                else if (!p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null)
                     p.SetValue(this, null, null);
             }
         }
@@ -191,17 +196,43 @@ namespace dalraRa.Common
         {
             WriteToPropertySet(m_wizardParams);
             WriteResults(m_resultProperties);
+            WriteWizardParams();
+            WriteResults();
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!p.CanRead)
                     continue;
-                if (m_wizardParams != null && Attribute.IsDefined(p, typeof(WizardParamPropertyAttribute)))
-                    m_wizardParams.SetProperty(PageName + "." + p.Name, p.GetValue(this, null));
+                WizardParamPropertyAttribute w = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
+                if (m_wizardParams != null && w != null)
+                    m_wizardParams.SetProperty(w.CustomName ?? PageName + "." + p.Name, p.GetValue(this, null));
                 ResultPropertyAttribute r = (ResultPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(ResultPropertyAttribute));
                 if (r != null && m_resultProperties != null)
                     m_resultProperties.SetProperty(r.LinkedTo ?? p.Name, p.GetValue(this, null));
             }
         }
+
+        /// <summary>Whether the trees of field pages show as trees (else as lists), shared by all pages.</summary>
+        public static bool m_blIsTreeView = true;
+
+        /// <summary>Whether the wizard may be resized while the page shows.</summary>
+        public virtual bool IsSizeable { get { return false; } }
+
+        /// <summary>The online credits display; none, as the portal is not signed in.</summary>
+        public CreditsWindow CreditsDisplay { get { return null; } }
+
+        /// <summary>The page that follows this one as things stand now.</summary>
+        public BaseWizardPage QueryNextPage()
+        {
+            WizardBranch branch = m_branches.FirstOrDefault(b => b.IsConditional && b.Holds(m_wizardParams, m_resultProperties))
+                ?? m_branches.FirstOrDefault(b => !b.IsConditional);
+            if (branch == null)
+                return null;
+            LightWeightPageDelegate d = branch.Page as LightWeightPageDelegate;
+            return d != null ? d.Page : (BaseWizardPage)branch.Page;
+        }
+
+        protected virtual void WriteWizardParams() { }
+        protected virtual void WriteResults() { }
 
         protected virtual void ReadFromPropertySet(IPropertySet propertySet) { }
         protected virtual void WriteToPropertySet(IPropertySet propertySet) { }
@@ -224,6 +255,9 @@ namespace dalraRa.Common
 
         private static object ConvertTo(object value, Type type)
         {
+            if (type.IsInstanceOfType(value))
+                return value;
+            type = Nullable.GetUnderlyingType(type) ?? type;
             if (type.IsInstanceOfType(value))
                 return value;
             if (type.IsEnum)
@@ -257,6 +291,13 @@ namespace dalraRa.Common
         {
             get { return hintLabel.Text; }
             set { hintLabel.Text = RMW.ReplaceCustAndStoreToAlias(value); }
+        }
+
+        /// <summary>The page's picture.</summary>
+        public Image Image
+        {
+            get { return bitmapPicBox.Image; }
+            set { bitmapPicBox.Image = value; }
         }
 
         public override bool OnLoad()

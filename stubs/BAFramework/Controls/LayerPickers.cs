@@ -80,6 +80,34 @@ namespace dalraRa.Controls
             SelectField(combo, n => n.Contains("STORE") && n.Contains("ID"), n => n.EndsWith("ID") && n != "ID");
         }
 
+        /// <summary>Selects, in the list or in the tree, the fields whose names the field list holds; returns them.</summary>
+        public static List<FSFields> SelectVisibleFields(ESRI.ArcGIS.esriSystem.IArray listFields, bool listMode, ListView list, C1.Win.C1FlexGrid.C1FlexGrid tree)
+        {
+            HashSet<string> names = new HashSet<string>(Enumerable.Range(0, listFields.Count).Select(i => Convert.ToString(listFields.get_Element(i))), StringComparer.OrdinalIgnoreCase);
+            List<FSFields> selected = new List<FSFields>();
+            if (listMode)
+            {
+                foreach (ListViewItem item in list.Items)
+                {
+                    FSFields f = item.Tag as FSFields;
+                    item.Selected = f != null && names.Contains(f.Name);
+                    if (item.Selected)
+                        selected.Add(f);
+                }
+            }
+            else
+            {
+                for (int i = 0; i < tree.Rows.Count; i++)
+                {
+                    FSFields f = tree.Rows[i].UserData as FSFields;
+                    tree.Rows[i].Selected = f != null && names.Contains(f.Name);
+                    if (tree.Rows[i].Selected)
+                        selected.Add(f);
+                }
+            }
+            return selected;
+        }
+
         /// <summary>Selects the first field whose upper-case name passes the first test that any field passes, else the first field.</summary>
         private static void SelectField(TVCombobox combo, params Func<string, bool>[] tests)
         {
@@ -110,7 +138,12 @@ namespace dalraRa.Controls.Controls
             private int m_value;
             public static implicit operator FilterType(int value) { return new FilterType { m_value = value }; }
             public static implicit operator FilterType(MetadataValues.LayerTypes value) { return (int)value; }
+            public static implicit operator FilterType(Filters value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
+            public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
+            public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }
+            public override bool Equals(object obj) { return obj is FilterType && ((FilterType)obj).m_value == m_value; }
+            public override int GetHashCode() { return m_value; }
         }
 
         public static class FileTypes
@@ -155,7 +188,7 @@ namespace dalraRa.Controls.Controls
             set { m_filter = value; Reload(); }
         }
 
-        public object SelectedDataset { get { return m_selected; } }
+        public IDataset SelectedDataset { get { return m_selected as IDataset; } }
 
         public string SelectedName
         {

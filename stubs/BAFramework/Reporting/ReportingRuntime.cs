@@ -156,6 +156,12 @@ namespace dalraRa.ReportingRuntime
             report.Export(target, f.DisplayName);
         }
 
+        /// <summary>The active project's reports folder.</summary>
+        public static string GetReportFolderPath()
+        {
+            return Utilities.GetBAExtension().ActiveProject.ReportsFolder.Path;
+        }
+
         /// <summary>Deletes the named report from the active project's reports folder.</summary>
         public static void DeleteReport(string name, IApplication application)
         {

@@ -4,7 +4,9 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Windows.Forms;
+using System.Xml.Linq;
 using BAInterfaces;
 using ESRI.ArcGIS.Catalog;
 using ESRI.ArcGIS.esriSystem;
@@ -81,6 +83,8 @@ namespace dalraRa.Repository
         }
 
         public IBAReportsFolder ReportsFolder { get { return GetFolder("Reports"); } }
+        public IBAFolder AnalysesFolder { get { return new BAFolder(this, "Analyses", (f, p) => new BAMultiLayerItem(f, p)); } }
+        public BAFolder SmartVariablesFolder { get { return new BAFolder(this, "Smart Variables", (f, p) => new BASmartVariablesItem(f, p)); } }
         public IBAFolder SegmentationAnalysesFolder { get { return GetFolder("Segmentation"); } }
 
         /// <summary>The batch tasks: files of the project's "Tasks" folder.</summary>
@@ -96,7 +100,15 @@ namespace dalraRa.Repository
 
     public class BAFolder : IBAReportsFolder
     {
+        private readonly Func<BAFolder, string, BAFolderItem> m_createItem = (f, p) => new BAFolderItem(f, p);
+
         public BAFolder(BAProject project, string name) : this(project.Path, name, project) { }
+
+        /// <summary>A project folder whose items are made by <paramref name="createItem"/> from their paths.</summary>
+        public BAFolder(BAProject project, string name, Func<BAFolder, string, BAFolderItem> createItem) : this(project.Path, name, project)
+        {
+            m_createItem = createItem;
+        }
 
         internal BAFolder(string parent, string name, BAProject project)
         {
@@ -115,18 +127,25 @@ namespace dalraRa.Repository
             get
             {
                 return Directory.GetFileSystemEntries(Path).OrderBy(p => p)
-                    .Select(p => new BAFolderItem(this, p));
+                    .Select(p => m_createItem(this, p));
             }
         }
     }
 
-    public class BAFolderItem : IBAFolderItem, IGxObject
+    /// <summary>An item of a project folder: a file, or a folder holding the item's files and its item.xml
+    /// (comments, category and the wizard parameters it was made with).</summary>
+    public class BAFolderItem : IBAFolderItem, IGxObject, IBACategorizedItem
     {
+        public const string ITEM_FILE = "item.xml";
+
         public BAFolderItem(BAFolder folder, string path)
         {
             ParentFolder = folder;
             FullName = path;
             Parameters = new PropertySetClass();
+            string itemFile = System.IO.Path.Combine(path, ITEM_FILE);
+            if (File.Exists(itemFile))
+                Load(itemFile);
         }
 
         public BAFolder ParentFolder { get; private set; }
@@ -134,10 +153,61 @@ namespace dalraRa.Repository
         public BAProject Project { get { return ParentFolder == null ? null : ParentFolder.Project; } }
         public BAProject Parent { get { return Project; } }
         public string FullName { get; private set; }
-        public string Name { get { return Path.GetFileNameWithoutExtension(FullName); } }
+        public string Name { get { return Path.GetFileName(FullName.TrimEnd(Path.DirectorySeparatorChar)); } }
         public bool IsValid { get { return File.Exists(FullName) || Directory.Exists(FullName); } }
         public virtual string Comments { get; set; }
-        public IPropertySet Parameters { get; private set; }
+        public IPropertySet Parameters { get; set; }
+        public string ItemTypeCategory { get; set; }
+        public string ItemTypeName { get; set; }
+
+        /// <summary>Writes the item's folder and its item.xml.</summary>
+        public void Save()
+        {
+            Directory.CreateDirectory(FullName);
+            XElement parameters = new XElement("Parameters");
+            if (Parameters != null)
+            {
+                object names, values;
+                Parameters.GetAllProperties(out names, out values);
+                object[] n = (object[])names, v = (object[])values;
+                for (int i = 0; i < n.Length; i++)
+                    if (v[i] == null || v[i] is string || v[i].GetType().IsPrimitive || v[i] is Enum)
+                        parameters.Add(new XElement("Parameter", new XAttribute("Name", n[i]), new XAttribute("Type", v[i] == null ? "" : v[i].GetType().FullName), Convert.ToString(v[i], CultureInfo.InvariantCulture)));
+            }
+            new XElement("Item", new XAttribute("Name", Name), new XElement("Comments", Comments ?? ""),
+                new XElement("Category", ItemTypeCategory ?? ""), new XElement("TypeName", ItemTypeName ?? ""), parameters)
+                .Save(System.IO.Path.Combine(FullName, ITEM_FILE));
+        }
+
+        private void Load(string itemFile)
+        {
+            XElement item = XElement.Load(itemFile);
+            Comments = (string)item.Element("Comments");
+            ItemTypeCategory = (string)item.Element("Category");
+            ItemTypeName = (string)item.Element("TypeName");
+            foreach (XElement p in item.Element("Parameters").Elements())
+            {
+                Type type = Type.GetType((string)p.Attribute("Type")) ?? typeof(string);
+                Parameters.SetProperty((string)p.Attribute("Name"), type.IsEnum ? Enum.Parse(type, p.Value) : Convert.ChangeType(p.Value, type, CultureInfo.InvariantCulture));
+            }
+        }
+    }
+
+    /// <summary>An analysis item: a folder with the layer file of its main layer (Name.lyr).</summary>
+    public class BAMultiLayerItem : BAFolderItem, IBAMultiLayerItem
+    {
+        public BAMultiLayerItem(BAFolder folder, string path) : base(folder, path) { }
+
+        public string MainLayerPath { get { return System.IO.Path.Combine(FullName, Name + ".lyr"); } }
+    }
+
+    /// <summary>A PCA (smart variables) result: a folder with its variables file and reports.</summary>
+    public class BASmartVariablesItem : BAFolderItem
+    {
+        public BASmartVariablesItem(BAFolder folder, string path) : base(folder, path) { }
+
+        public string FullPath { get { return FullName; } }
+        public string VCDPath { get { return System.IO.Path.Combine(FullName, Name + ".vcd"); } }
     }
 
     public class BAModelParametersItem : BAFolderItem
