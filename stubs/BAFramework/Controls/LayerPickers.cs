@@ -157,6 +157,7 @@ namespace dalraRa.Controls.Controls
         private DatasetTypes m_datasetType;
         private FilterType m_filter;
         private ILayer m_selected;
+        private bool m_reloading;
 
         public LayersComboboxCtrl()
         {
@@ -249,13 +250,22 @@ namespace dalraRa.Controls.Controls
             foreach (ILayer l in m_layers)
                 m_combo.Items.Add(l.Name);
             m_combo.EndUpdate();
+            // The list keeps the layer chosen before, else takes the first; reloading raises no change event.
             int keep = m_layers.IndexOf(previous);
             if (keep < 0 && m_layers.Count > 0)
                 keep = 0;
-            m_selected = null;
-            m_combo.SelectedIndex = keep;
-            if (keep < 0)
-                Select(null);
+            m_reloading = true;
+            try
+            {
+                m_selected = null;
+                m_combo.SelectedIndex = keep;
+                if (keep < 0)
+                    Select(null);
+            }
+            finally
+            {
+                m_reloading = false;
+            }
         }
 
         private void Select(ILayer layer)
@@ -264,7 +274,7 @@ namespace dalraRa.Controls.Controls
             m_selected = layer;
             FeatureClassCsv fc = layer is IFeatureLayer ? ((IFeatureLayer)layer).FeatureClass as FeatureClassCsv : null;
             SelectedPath = fc == null ? null : fc.Path;
-            if (changed && OnSelectedDatasetChanged != null)
+            if (changed && !m_reloading && OnSelectedDatasetChanged != null)
                 OnSelectedDatasetChanged(this, EventArgs.Empty);
         }
     }
