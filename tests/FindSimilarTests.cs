@@ -11,11 +11,6 @@ namespace BATests
 {
     public class FindSimilarTests
     {
-        private static T Page<T>(WizardSheet sheet) where T : BaseWizardPage
-        {
-            return Assert.IsType<T>(sheet.CurrentPage);
-        }
-
         /// <summary>Walks the master page (stores, a 2 mile radius, the first store; or customers' sites with a store as
         /// master site) and the way page.</summary>
         private static WizardSheet Start(MapFixture map, bool principalComponents, bool storeAsMaster = false)
@@ -23,7 +18,7 @@ namespace BATests
             map.OpenProject();
             WizardSheet sheet = new WizardSheet(new FindSimilarComponent(), map.Application, new PropertySetClass());
             sheet.Start();
-            FindSimilarMasterPage master = Page<FindSimilarMasterPage>(sheet);
+            FindSimilarMasterPage master = MapFixture.Page<FindSimilarMasterPage>(sheet);
             if (storeAsMaster)
             {
                 MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(master, "cbPointLayers").SelectedName = "customers";
@@ -35,7 +30,7 @@ namespace BATests
             Assert.False(sheet.CanGoNext);
             radius.Text = "2";
             Assert.True(sheet.Next());
-            FindSimilarWayPage way = Page<FindSimilarWayPage>(sheet);
+            FindSimilarWayPage way = MapFixture.Page<FindSimilarWayPage>(sheet);
             MapFixture.Find<RadioButton>(way, principalComponents ? "rbPCA" : "rbOrd").Checked = true;
             TextBox sites = MapFixture.Find<TextBox>(way, "numOfSitesTextBox");
             sites.Text = "2";
@@ -47,7 +42,7 @@ namespace BATests
 
         private static object[] Finish(WizardSheet sheet, dalraRa.Repository.BAProject project)
         {
-            AnalysisNamePage name = Page<AnalysisNamePage>(sheet);
+            AnalysisNamePage name = MapFixture.Page<AnalysisNamePage>(sheet);
             MapFixture.Find<TextBox>(name, "txtName").Text = "Similar";
             Assert.True(sheet.Finish());
             Assert.True(File.Exists(Path.Combine(project.AnalysesFolder.Path, "Similar", "item.xml")));
@@ -61,7 +56,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             WizardSheet sheet = Start(map, true);
-            SelectSummarizationsPage fields = Page<SelectSummarizationsPage>(sheet);
+            SelectSummarizationsPage fields = MapFixture.Page<SelectSummarizationsPage>(sheet);
             Assert.False(sheet.CanGoNext);
             MapFixture.Find<Button>(fields, "btnAddAll").PerformClick();
             Assert.True(sheet.Next());
@@ -84,9 +79,9 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             WizardSheet sheet = Start(map, true, storeAsMaster: true);
-            MapFixture.Find<Button>(Page<SelectSummarizationsPage>(sheet), "btnAddAll").PerformClick();
+            MapFixture.Find<Button>(MapFixture.Page<SelectSummarizationsPage>(sheet), "btnAddAll").PerformClick();
             Assert.True(sheet.Next());
-            MatchFieldsPage match = Page<MatchFieldsPage>(sheet);
+            MatchFieldsPage match = MapFixture.Page<MatchFieldsPage>(sheet);
             C1.Win.C1FlexGrid.C1FlexGrid left = MapFixture.Find<C1.Win.C1FlexGrid.C1FlexGrid>(match, "leftFG");
             C1.Win.C1FlexGrid.C1FlexGrid right = MapFixture.Find<C1.Win.C1FlexGrid.C1FlexGrid>(match, "rightFG");
             int unmatched = Enumerable.Range(0, left.Rows.Count).Single(i => left.Rows[i].UserData is int);
@@ -107,7 +102,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             WizardSheet sheet = Start(map, false);
-            FindSimilarOrdinaryPage ordinary = Page<FindSimilarOrdinaryPage>(sheet);
+            FindSimilarOrdinaryPage ordinary = MapFixture.Page<FindSimilarOrdinaryPage>(sheet);
             CheckedListBox list = MapFixture.Find<CheckedListBox>(ordinary, "fieldsList");
             Assert.False(sheet.CanGoNext);
             list.SetItemChecked(list.Items.Cast<FSFields>().ToList().FindIndex(f => f.Name == "SALES"), true);

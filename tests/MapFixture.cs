@@ -79,6 +79,12 @@ namespace BATests
             return true;
         }
 
+        /// <summary>The page the wizard shows, which must be a T.</summary>
+        public static T Page<T>(WizardSheet sheet) where T : BaseWizardPage
+        {
+            return Xunit.Assert.IsType<T>(sheet.CurrentPage);
+        }
+
         public static T Find<T>(System.Windows.Forms.Control page, string name) where T : System.Windows.Forms.Control
         {
             return (T)page.Controls.Find(name, true).Single();

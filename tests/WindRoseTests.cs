@@ -11,11 +11,6 @@ namespace BATests
 {
     public class WindRoseTests
     {
-        private static T Page<T>(WizardSheet sheet) where T : BaseWizardPage
-        {
-            return Assert.IsType<T>(sheet.CurrentPage);
-        }
-
         private static string Report(dalraRa.Repository.BAProject project, string name)
         {
             return File.ReadAllText(Path.Combine(project.ReportsFolder.Path, name, name + ".rpt"));
@@ -29,13 +24,13 @@ namespace BATests
             WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
             sheet.Start();
 
-            Page<StoreLayerPage>(sheet);
+            MapFixture.Page<StoreLayerPage>(sheet);
             Assert.True(sheet.Next());
-            MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(Page<CLAssignFieldPage>(sheet), "cmbCustLayer").SelectedName = "customers";
+            MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(MapFixture.Page<CLAssignFieldPage>(sheet), "cmbCustLayer").SelectedName = "customers";
             Assert.True(sheet.Next());
-            MapFixture.Find<TextBox>(Page<WindRoseParametersPage>(sheet), "tbSectorsNumber").Text = "8";
+            MapFixture.Find<TextBox>(MapFixture.Page<WindRoseParametersPage>(sheet), "tbSectorsNumber").Text = "8";
             Assert.True(sheet.Next());
-            AdvancedReportNamePage namePage = Page<AdvancedReportNamePage>(sheet);
+            AdvancedReportNamePage namePage = MapFixture.Page<AdvancedReportNamePage>(sheet);
             MapFixture.Find<TextBox>(namePage, "txtReportName").Text = "";
             Assert.False(sheet.CanFinish);
             MapFixture.Find<TextBox>(namePage, "txtReportName").Text = "Rose";
@@ -62,16 +57,16 @@ namespace BATests
             WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
             sheet.Start();
             Assert.True(sheet.Next());
-            CLAssignFieldPage assign = Page<CLAssignFieldPage>(sheet);
+            CLAssignFieldPage assign = MapFixture.Page<CLAssignFieldPage>(sheet);
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(assign, "cmbCustLayer").SelectedName = "customers";
             MapFixture.Find<RadioButton>(assign, "tradeAreaOption").Checked = true;
             Assert.True(sheet.Next());
-            TradeAreaAssignPage areas = Page<TradeAreaAssignPage>(sheet);
+            TradeAreaAssignPage areas = MapFixture.Page<TradeAreaAssignPage>(sheet);
             Assert.Equal("trade_areas", MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(areas, "cmbTALayer").SelectedName);
             MapFixture.Find<RadioButton>(areas, "optNewField").Checked = true;
             MapFixture.Find<TextBox>(areas, "tbNewField").Text = "TA_STORE";
             Assert.True(sheet.Next());
-            Page<WindRoseParametersPage>(sheet);
+            MapFixture.Page<WindRoseParametersPage>(sheet);
             Assert.True(sheet.Next());
             Assert.True(sheet.Finish());
 
@@ -90,11 +85,11 @@ namespace BATests
             WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
             sheet.Start();
             Assert.True(sheet.Next());
-            CLAssignFieldPage assign = Page<CLAssignFieldPage>(sheet);
+            CLAssignFieldPage assign = MapFixture.Page<CLAssignFieldPage>(sheet);
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(assign, "cmbCustLayer").SelectedName = "customers";
             MapFixture.Find<RadioButton>(assign, "closestLocationOption").Checked = true;
             Assert.True(sheet.Next());
-            NewFieldPage newField = Page<NewFieldPage>(sheet);
+            NewFieldPage newField = MapFixture.Page<NewFieldPage>(sheet);
             MapFixture.Find<RadioButton>(newField, "newFieldRadio").Checked = true;
             MapFixture.Find<TextBox>(newField, "newFieldBox").Text = "NEAREST";
             Assert.True(sheet.Next());

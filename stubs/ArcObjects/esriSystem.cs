@@ -131,12 +131,8 @@ namespace ESRI.ArcGIS.esriSystem
         void Add(object element);
     }
 
-    public class VarArrayClass : IVariantArray
+    public class VarArrayClass : ArrayClass, IVariantArray
     {
-        private readonly List<object> m_items = new List<object>();
-        public int Count { get { return m_items.Count; } }
-        public object get_Element(int index) { return m_items[index]; }
-        public void Add(object element) { m_items.Add(element); }
     }
 
     public enum esriJobStatus
