@@ -67,6 +67,35 @@ namespace ESRI.ArcGIS.Carto
         void Reset();
     }
 
+    /// <summary>A layer over a data source it can let go of.</summary>
+    public interface IDataLayer2
+    {
+        void Disconnect();
+    }
+
+    /// <summary>A layer file (.lyr): the stand-in's hold the feature class path and the layer name, a line each.</summary>
+    public interface ILayerFile
+    {
+        ILayer Layer { get; }
+        void Open(string path);
+        void Close();
+    }
+
+    public class LayerFileClass : ILayerFile
+    {
+        public ILayer Layer { get; private set; }
+
+        public void Open(string path)
+        {
+            string[] lines = System.IO.File.ReadAllLines(path);
+            FeatureLayerClass layer = new FeatureLayerClass { Name = lines.Length > 1 ? lines[1] : null };
+            layer.FeatureClass = new FeatureClassCsv(lines[0]);
+            Layer = layer;
+        }
+
+        public void Close() { }
+    }
+
     public interface IActiveView
     {
         IMap FocusMap { get; }
@@ -82,8 +111,11 @@ namespace ESRI.ArcGIS.Carto
         void Clear();
     }
 
-    public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata
+    public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata, IDataLayer2
     {
+        /// <summary>Lets go of the data source: the layer no longer reads it.</summary>
+        public void Disconnect() { m_featureClass = null; }
+
         private IFeatureClass m_featureClass;
         private ISelectionSet m_selection;
         private readonly Dictionary<int, IFieldInfo> m_fieldInfos = new Dictionary<int, IFieldInfo>();

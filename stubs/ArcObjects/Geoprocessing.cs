@@ -98,6 +98,13 @@ namespace ESRI.ArcGIS.Geoprocessing
     {
     }
 
+    /// <summary>A tool of the engine's toolboxes (a script tool), as its parameters describe it.</summary>
+    public interface IGPTool
+    {
+        string Name { get; }
+        IArray ParameterInfo { get; }
+    }
+
     /// <summary>A geoprocessing tool: its parameters, their check, and its run.</summary>
     public interface IGPFunction
     {

@@ -158,6 +158,8 @@ namespace ESRI.ArcGIS.esriSystem
         esriMeters = 9,
         esriKilometers = 10,
         esriDecimalDegrees = 11,
-        esriDecimeters = 12
+        esriDecimeters = 12,
+        esriMinutes = 100,
+        esriHours = 101
     }
 }

@@ -159,7 +159,15 @@ namespace BAInterfaces
         tvAllIntegerFields = 1,
         tvStringFields = 2,
         tvComboFilterStringAndNumeric = 3,
-        tvAllNumericFields = 4
+        tvAllNumericFields = 4,
+        DOUBLE_FIELDS = 5,
+        EVERY_FIELD = tvfltNone
+    }
+
+    /// <summary>An item kept on disk, that writes itself back.</summary>
+    public interface IBAPersistentItem
+    {
+        void Save();
     }
 
     public static class BAResultProperties

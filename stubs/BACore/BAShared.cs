@@ -62,3 +62,17 @@ namespace BAShared.BAControls
         }
     }
 }
+
+namespace BACommonInterfacesLib
+{
+    /// <summary>How a distance is measured: in a straight line, or along streets by time or by distance.</summary>
+    public enum esriDistanceCalcType
+    {
+        esriStraightLine = 0,
+        esriDriveTime = 1,
+        esriAvgSpeedLimits = 2,
+        esriDistanceCalcTravelTime = esriDriveTime,
+        esriDistanceCalcTravelDistance = esriAvgSpeedLimits,
+        DRIVE_TIME = esriDriveTime
+    }
+}

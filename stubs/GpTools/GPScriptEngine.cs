@@ -17,6 +17,27 @@ namespace dalraRa.GpFunctions
             public esriJobStatus Status { get { return esriJobStatus.esriJobSucceeded; } }
         }
 
+        /// <summary>A script tool of the toolbox: its parameters, set by name and handed to Run in order.</summary>
+        private class GPScriptTool : dalraRa.Common.BaseGPFunction, IGPTool
+        {
+            public GPScriptTool(string name, string[] parameters) : base(name, parameters) { }
+            protected override void Run(ITrackCancel trackCancel, IGPMessages messages) { }
+        }
+
+        private static readonly Dictionary<string, string[]> Tools = new Dictionary<string, string[]>
+        {
+            { "DesireLinesScript", new[] { "InputFeatureLayer*", "IDField*", "NameField", "SitesFilter", "CustomerLayer*", "LinkField*",
+                "UseSelectedFeatures", "ExcludeOutlyingCustomers", "CutoffDistance", "MeasureUnits", "AddDistanceToBusiness",
+                "DistanceCalculateMethod", "MeasureUnitsForDistanceField", "WayToDefineDistanceField", "DesireLinesDistanceField",
+                "BarrierFeatureClasses[]", "OutputFeatureClass*", "in_analysis_extent", "in_assign_type", "TradeAreaLayer",
+                "TradeAreaLayerIDField", "WayToDefineLinkField" } }
+        };
+
+        public static IGPTool FindTool(string name)
+        {
+            return new GPScriptTool(name, Tools[name]);
+        }
+
         /// <summary>The scripts run, in order, with their parameter values.</summary>
         public static readonly List<ScriptRun> Runs = new List<ScriptRun>();
 

@@ -310,6 +310,9 @@ namespace dalraRa.Common
     /// <summary>The page that names the item a component makes: a name the items folder does not hold yet, and comments.</summary>
     public class BaseNamePage : BaseStaticTextImagePage
     {
+        /// <summary>Whether the page offers to put the run off as a batch task (it does not here).</summary>
+        public bool AllowTaskDeferring { get; set; }
+
         protected Label label1 = new Label { Location = new Point(204, 8), Size = new Size(268, 18), Text = "Name:" };
         protected TextBox txtName = new TextBox { Location = new Point(204, 28), Size = new Size(250, 20), Name = "txtName" };
         protected Label label2 = new Label { Location = new Point(204, 58), Size = new Size(268, 18), Text = "Comments:" };
@@ -404,8 +407,8 @@ namespace dalraRa.Common
         private string DefaultName()
         {
             string name = GetResultProperty("DefaultName") as string;
-            if (string.IsNullOrEmpty(name) && Owner != null)
-                name = Owner.DefaultItemName;
+            if (string.IsNullOrEmpty(name) && Owner is BaseComponent)
+                name = ((BaseComponent)Owner).DefaultItemName;
             if (string.IsNullOrEmpty(name))
                 name = "Analysis";
             return Folder == null ? name : IOUtilitiesDesktop.GetDefaultName(Folder, name);

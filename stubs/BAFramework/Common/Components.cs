@@ -112,6 +112,18 @@ namespace dalraRa.Common
             return propertySet.GetProperty(name);
         }
 
+        /// <summary>A result of the wizard.</summary>
+        public object GetProperty(string name)
+        {
+            return m_resultProperties.GetProperty(name);
+        }
+
+        /// <summary>Where the wizard starts: the root pages (the first that holds), else the page the component names first.</summary>
+        public IEnumerable<IBA9WizardPage> StartPages
+        {
+            get { return m_rootPages.Count > 0 ? (IEnumerable<IBA9WizardPage>)m_rootPages : new IBA9WizardPage[] { m_firstWizardPage }; }
+        }
+
         /// <summary>The window with the online credits a run spent; none, as the portal is not signed in.</summary>
         public CreditsWindow CreditsWindow { get { return null; } }
 
@@ -177,7 +189,7 @@ namespace dalraRa.Common
         public void Start()
         {
             m_history.Clear();
-            Show(Choose(m_component.RootPages.Select(p => new WizardBranch { Page = p })));
+            Show(Choose(m_component.StartPages.Select(p => new WizardBranch { Page = p })));
         }
 
         /// <summary>Runs the page's check, keeps its values and shows the page that follows; false when refused.</summary>

@@ -326,6 +326,30 @@ namespace dalraRa.Common
             return new Bitmap(176, 140);
         }
 
+        /// <summary>The barriers drive times go around: none without a street network.</summary>
+        public static IFeatureClass[] GetAllBarrierFeatureClasses()
+        {
+            return new IFeatureClass[0];
+        }
+
+        /// <summary>The geoprocessing tool of the named script, with its parameters.</summary>
+        public static ESRI.ArcGIS.Geoprocessing.IGPTool FindGPTool(string name)
+        {
+            return dalraRa.GpFunctions.GPScriptEngine.FindTool(name);
+        }
+
+        public static void RemoveLayerFromMap(ILayer layer)
+        {
+            ESRI.ArcGIS.ArcMapUI.IMxDocument doc = s_application == null ? null : s_application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
+            if (doc != null)
+                doc.FocusMap.DeleteLayer(layer);
+        }
+
+        public static void AddLayerToDocument(ILayer layer, ESRI.ArcGIS.ArcMapUI.IMxDocument document, bool refresh)
+        {
+            document.FocusMap.AddLayer(layer);
+        }
+
         public static IMetadata GetMetadata(object layer)
         {
             return layer as IMetadata;
@@ -373,6 +397,18 @@ namespace dalraRa.Common
         }
     }
 
+    /// <summary>Hands layers to background geoprocessing as layer files.</summary>
+    public static class BgExecutionHelper
+    {
+        /// <summary>Saves the layer to a layer file in the temporary folder and returns its path.</summary>
+        public static string LayerToString(IFeatureLayer layer)
+        {
+            string path = Path.Combine(Path.GetTempPath(), layer.Name + "_" + Guid.NewGuid().ToString("N") + ".lyr");
+            DBUtilities.SaveLayerFile(layer, path);
+            return path;
+        }
+    }
+
     public static class XMLUtilities
     {
         public static string SerializeToXml(object value, Type type)
@@ -384,7 +420,7 @@ namespace dalraRa.Common
             }
         }
 
-        public static object DeserializeFromXml(string xml, Type type)
+        public static object DeserializeFromXml(this string xml, Type type)
         {
             using (StringReader reader = new StringReader(xml))
                 return new XmlSerializer(type).Deserialize(reader);

@@ -55,6 +55,26 @@ namespace dalraRa.Common
         {
             public GPParametersSupport(IArray parameters) { Parameters = parameters; }
 
+            public GPParametersSupport() { Parameters = new ArrayClass(); }
+
+            /// <summary>Takes a tool's parameters to set.</summary>
+            public void AddRangeParameters(IArray parameters)
+            {
+                for (int i = 0; i < parameters.Count; i++)
+                    Parameters.Add(parameters.get_Element(i));
+            }
+
+            public void SetValueAsText(string name, string text) { SetText(name, text); }
+            public void SetDEFeatureClassValue(string name, string path) { SetText(name, path); }
+            public void SetTravelTimeValue(string name, BACommonInterfacesLib.esriDistanceCalcType type) { SetText(name, type.ToString()); }
+            public void SetDriveTimeMeasureUnitValue(string name, esriUnits units) { SetText(name, units.ToString()); }
+
+            /// <summary>Sets a multi-value parameter to the feature classes' paths.</summary>
+            public void PackFeatureClassArrayToMultiValue(string name, IEnumerable<IFeatureClass> featureClasses)
+            {
+                SetText(name, string.Join(";", featureClasses.Select(DBUtilities.GetFeatureClassPath)));
+            }
+
             public IArray Parameters { get; private set; }
 
             public IGPParameter Name2Parameter(string name)
@@ -116,7 +136,8 @@ namespace dalraRa.Common
             {
                 string n = p.TrimEnd('*');
                 bool multi = n.EndsWith("[]");
-                array.Add(new GPParameterClass { Name = multi ? n.Substring(0, n.Length - 2) : n, Required = p.EndsWith("*"), DataType = new GPDataTypeClass(n, multi) });
+                GPDataTypeClass type = new GPDataTypeClass(n, multi);
+                array.Add(new GPParameterClass { Name = multi ? n.Substring(0, n.Length - 2) : n, Required = p.EndsWith("*"), DataType = type, Value = type.CreateValue("") });
             }
             m_support = new GPParametersSupport(array);
         }

@@ -28,15 +28,18 @@ namespace dalraRa.Common
         TradeAreaBased = 2,
         UseExistingField = ExistingField,
         UseClosestLocations = ClosestLocation,
-        UseTradeAreas = TradeAreaBased
+        UseTradeAreas = TradeAreaBased,
+        atExistingField = ExistingField,
+        atClosest = ClosestLocation,
+        atStandartTradeArea = TradeAreaBased
     }
 
     public enum DatasetActions { Unknown = 0, New = 1, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8 }
 
     /// <summary>A named value, as the unit pickers list them.</summary>
-    public class NamedValue
+    public class ListItem
     {
-        public NamedValue(string name, int value) { Name = name; Value = value; }
+        public ListItem(string name, int value) { Name = name; Value = value; }
         public string Name { get; private set; }
         public int Value { get; private set; }
         public override string ToString() { return Name; }
@@ -46,16 +49,28 @@ namespace dalraRa.Common
     {
         private static readonly IBAExtension s_extension = new BAExtensionClass();
 
-        public static NamedValue[] DISTANCE_UNITS_WITH_NAMES
+        /// <summary>Time units, for drive times.</summary>
+        public static ListItem[] DRIVE_TIME_UNITS_TIME_ONLY
+        {
+            get { return new[] { new ListItem("Minutes", (int)esriUnits.esriMinutes), new ListItem("Hours", (int)esriUnits.esriHours) }; }
+        }
+
+        /// <summary>Whether a street network is installed for drive times: the routing engine is not rebuilt, so none is.</summary>
+        public static bool StreetMapDataIsAvailable()
+        {
+            return false;
+        }
+
+        public static ListItem[] DISTANCE_UNITS_WITH_NAMES
         {
             get
             {
                 return new[]
                 {
-                    new NamedValue("Miles", (int)esriUnits.esriMiles),
-                    new NamedValue("Kilometers", (int)esriUnits.esriKilometers),
-                    new NamedValue("Feet", (int)esriUnits.esriFeet),
-                    new NamedValue("Meters", (int)esriUnits.esriMeters)
+                    new ListItem("Miles", (int)esriUnits.esriMiles),
+                    new ListItem("Kilometers", (int)esriUnits.esriKilometers),
+                    new ListItem("Feet", (int)esriUnits.esriFeet),
+                    new ListItem("Meters", (int)esriUnits.esriMeters)
                 };
             }
         }
@@ -90,7 +105,7 @@ namespace dalraRa.Common
 
         public static string GetMeasureUnitsName(esriUnits units)
         {
-            NamedValue unit = DISTANCE_UNITS_WITH_NAMES.FirstOrDefault(u => u.Value == (int)units);
+            ListItem unit = DISTANCE_UNITS_WITH_NAMES.FirstOrDefault(u => u.Value == (int)units);
             return unit != null ? unit.Name : units.ToString().Replace("esri", "");
         }
 

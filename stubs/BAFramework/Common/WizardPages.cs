@@ -92,7 +92,7 @@ namespace dalraRa.Common
             public Type PageType { get; private set; }
             public string Caption { get; set; }
             public string PageName { get { return m_page != null ? m_page.PageName : PageType.Name; } set { Page.PageName = value; } }
-            public BaseComponent Owner { get; set; }
+            public IBA9Component Owner { get; set; }
             public bool IsCreated { get { return m_page != null; } }
             public List<WizardBranch> Branches { get { return m_page != null ? m_page.Branches : m_branches; } }
 
@@ -123,7 +123,7 @@ namespace dalraRa.Common
         public List<WizardBranch> Branches { get { return m_branches; } }
 
         /// <summary>The component whose wizard holds the page.</summary>
-        public BaseComponent Owner { get; set; }
+        public IBA9Component Owner { get; set; }
 
         public void AddPage(IBA9WizardPage page, string propertyName, object propertyValue)
         {

@@ -374,6 +374,7 @@ namespace dalraRa.Controls.GPControls
                 case tvComboBoxFieldsFilters.tvStringFields: return t == esriFieldType.esriFieldTypeString;
                 case tvComboBoxFieldsFilters.tvComboFilterStringAndNumeric: return numeric || t == esriFieldType.esriFieldTypeString;
                 case tvComboBoxFieldsFilters.tvAllNumericFields: return numeric;
+                case tvComboBoxFieldsFilters.DOUBLE_FIELDS: return t == esriFieldType.esriFieldTypeDouble || t == esriFieldType.esriFieldTypeSingle;
                 default: return t != esriFieldType.esriFieldTypeGeometry && t != esriFieldType.esriFieldTypeBlob;
             }
         }

@@ -238,3 +238,51 @@ namespace dalraRa.Controls.Controls
         }
     }
 }
+
+namespace dalraRa.Controls.Controls
+{
+    /// <summary>How distances are measured: in a straight line, or along streets by time or by distance.</summary>
+    public class DistanceCalculateMethodCtrl : UserControl
+    {
+        public delegate void MethodChangeEventHandler(object sender, EventArgs e);
+        public event MethodChangeEventHandler MethodChange;
+
+        private readonly RadioButton[] m_options =
+        {
+            new RadioButton { Text = "Straight line", Name = "optStraightLine" },
+            new RadioButton { Text = "Drive time", Name = "optDriveTime" },
+            new RadioButton { Text = "Drive distance", Name = "optDriveDistance" }
+        };
+
+        public DistanceCalculateMethodCtrl()
+        {
+            Size = new Size(260, 72);
+            for (int i = 0; i < m_options.Length; i++)
+            {
+                m_options[i].Location = new Point(0, i * 24);
+                m_options[i].Width = 250;
+                m_options[i].CheckedChanged += (s, e) => { if (((RadioButton)s).Checked && MethodChange != null) MethodChange(this, EventArgs.Empty); };
+                Controls.Add(m_options[i]);
+            }
+            m_options[0].Checked = true;
+        }
+
+        public BACommonInterfacesLib.esriDistanceCalcType CalculateMethod
+        {
+            get { return (BACommonInterfacesLib.esriDistanceCalcType)Math.Max(0, Array.FindIndex(m_options, o => o.Checked)); }
+            set { m_options[StraightLineOnly ? 0 : (int)value].Checked = true; }
+        }
+
+        /// <summary>Offers the straight line only (no street network).</summary>
+        public bool StraightLineOnly
+        {
+            get { return !m_options[1].Enabled; }
+            set
+            {
+                m_options[1].Enabled = m_options[2].Enabled = !value;
+                if (value)
+                    m_options[0].Checked = true;
+            }
+        }
+    }
+}

@@ -134,7 +134,7 @@ namespace dalraRa.Repository
 
     /// <summary>An item of a project folder: a file, or a folder holding the item's files and its item.xml
     /// (comments, category and the wizard parameters it was made with).</summary>
-    public class BAFolderItem : IBAFolderItem, IGxObject, IBACategorizedItem
+    public class BAFolderItem : IBAFolderItem, IGxObject, IBACategorizedItem, IBAPersistentItem
     {
         public const string ITEM_FILE = "item.xml";
 
