@@ -161,7 +161,10 @@ namespace BAInterfaces
         tvComboFilterStringAndNumeric = 3,
         tvAllNumericFields = 4,
         DOUBLE_FIELDS = 5,
-        EVERY_FIELD = tvfltNone
+        tvfIDFiledOnly = 6,
+        EVERY_FIELD = tvfltNone,
+        tvcfNumbersAndStrings = tvComboFilterStringAndNumeric,
+        tvcfNumbers = tvAllNumericFields
     }
 
     /// <summary>An item kept on disk, that writes itself back.</summary>

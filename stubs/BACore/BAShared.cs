@@ -73,6 +73,20 @@ namespace BACommonInterfacesLib
         esriAvgSpeedLimits = 2,
         esriDistanceCalcTravelTime = esriDriveTime,
         esriDistanceCalcTravelDistance = esriAvgSpeedLimits,
-        DRIVE_TIME = esriDriveTime
+        DRIVE_TIME = esriDriveTime,
+        STREET_DISTANCE = esriAvgSpeedLimits
+    }
+}
+
+namespace BACommon.FieldInfoCollections
+{
+    internal static class NamespaceHolder { }
+}
+
+namespace BAGpFunctions
+{
+    /// <summary>The product's native library of geoprocessing functions.</summary>
+    public class BAGpFunctionsLibClass
+    {
     }
 }

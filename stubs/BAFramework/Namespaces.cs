@@ -2,3 +2,4 @@
 namespace dalraRa.Metadata { internal static class NamespaceHolder { } }
 namespace dalraRa.Shared { internal static class NamespaceHolder { } }
 namespace dalraRa.Events { internal static class NamespaceHolder { } }
+namespace dalraRa.MapUtilities { internal static class NamespaceHolder { } }

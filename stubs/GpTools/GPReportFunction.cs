@@ -107,3 +107,48 @@ namespace dalraRa.GpFunctions
         public const string BASE_TYPE_GEOM = "GEOM";
     }
 }
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>The New Store (mean store center) tool: writes its output point feature class (the weighted mean
+    /// center of the customers, or of each cluster) and, when asked, its report file.</summary>
+    public class GPNewStore : BaseGPFunction
+    {
+        public const string IN_NEED_REPORT_OUTPUT = "NeedReportOutput";
+        public const string IN_MEAN_POINTS_LAYER = "MeanPointsLayer";
+        public const string IN_REPORT_TITLE = "ReportTitle";
+        public const string OUT_REPORT_FILE = "OutputReportFile";
+        public const string MEAN_STORE_REPORT_FILE = "MeanStoreCenter.rpt";
+        public const string REPORT_TEMPLATE_FOLDER_NAME = "Mean Store Center";
+
+        public GPNewStore()
+            : base("GPNewStore", "CustomerLayer*", "LinkField", "CustomerWeightField", "UseSelectedFeatures", "OutputFeatureClass*",
+                  IN_NEED_REPORT_OUTPUT, "InMakeClusters", "InClustersCount", IN_MEAN_POINTS_LAYER, IN_REPORT_TITLE, OUT_REPORT_FILE,
+                  "InputFeatureLayer", "IDField", "MeasureUnits", "DistanceCalculateMethod", "ReportFormats[]")
+        {
+        }
+
+        /// <summary>Whether the output is shown on the map when it is made.</summary>
+        public bool ShowMap { get; set; }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            StringBuilder text = new StringBuilder();
+            for (int i = 0; i < ParameterInfo.Count; i++)
+            {
+                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
+                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
+            }
+            string output = ParamsSupport.GetText("OutputFeatureClass");
+            Directory.CreateDirectory(Path.GetDirectoryName(output));
+            File.WriteAllText(output, "ID,X,Y" + Environment.NewLine);
+            string report = ParamsSupport.GetText(OUT_REPORT_FILE);
+            if (ParamsSupport.GetText(IN_NEED_REPORT_OUTPUT) == "true" && report.Length > 0)
+            {
+                Directory.CreateDirectory(Path.GetDirectoryName(report));
+                File.WriteAllText(report, Name + " report: " + ParamsSupport.GetText(IN_REPORT_TITLE) + Environment.NewLine + text);
+            }
+            StandInLog.Add("GP tool " + Name + " wrote " + output + Environment.NewLine + text);
+        }
+    }
+}

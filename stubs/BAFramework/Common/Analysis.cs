@@ -32,7 +32,7 @@ namespace dalraRa.Common
     /// <summary>Where a Find Similar field comes from: the sites layer, or the BA data (summed over the site).</summary>
     public enum enumLayerType { Foreground = 0, Sum = 1 }
 
-    public enum TaskTypes { FindSimilar = 0, SpatialOverlay = 1, DesireLines = 2, NewStores = 3, PCAClasses = 4 }
+    public enum TaskTypes { FindSimilar = 0, SpatialOverlay = 1, DesireLines = 2, NewStores = 3, PCAClasses = 4, GPTool = 5 }
 
     /// <summary>A field Find Similar compares sites on, and the tolerance (percent) the ordinary way allows.</summary>
     public class FSFields : dalraRa.SharedControls.IFilterInfo
@@ -238,14 +238,15 @@ namespace dalraRa.Common
     {
         public virtual int LargeBitmap { get { return 0; } }
 
-        /// <summary>The name page's values: the item's name and comments, and whether (and as which task) it is put off.</summary>
-        protected void GetBaseParams(IPropertySet resultProperties, out string itemName, out string comments, out bool deferTask, out string taskName, out bool executeOnline)
+        /// <summary>The name page's values: the item's name and comments, whether (and as which task) it is put off,
+        /// and whether its report is viewed.</summary>
+        protected void GetBaseParams(IPropertySet resultProperties, out string itemName, out string comments, out bool deferTask, out string taskName, out bool viewReport)
         {
             itemName = (string)GetProperty("ItemName", resultProperties);
             comments = Read(resultProperties, "ItemComments", "");
             deferTask = Read(resultProperties, "DeferTask", false);
             taskName = Read(resultProperties, "Deferred Task Name", "");
-            executeOnline = Read(resultProperties, "UseOnlineData", false);
+            viewReport = (Read(resultProperties, "ReportCreationActions", 0) & 1) != 0;
         }
 
         private static T Read<T>(IPropertySet properties, string name, T fallback)
@@ -313,6 +314,9 @@ namespace dalraRa.Common
         /// <summary>Whether the page offers to put the run off as a batch task (it does not here).</summary>
         public bool AllowTaskDeferring { get; set; }
 
+        /// <summary>Whether the page names a New Store (mean store center) analysis.</summary>
+        public bool FromMeanStore { get; set; }
+
         protected Label label1 = new Label { Location = new Point(204, 8), Size = new Size(268, 18), Text = "Name:" };
         protected TextBox txtName = new TextBox { Location = new Point(204, 28), Size = new Size(250, 20), Name = "txtName" };
         protected Label label2 = new Label { Location = new Point(204, 58), Size = new Size(268, 18), Text = "Comments:" };
@@ -327,15 +331,18 @@ namespace dalraRa.Common
             Controls.AddRange(new Control[] { label1, txtName, label2, txtComments, cbCreateReports });
             errorProvider1.ContainerControl = this;
             cbCreateReports.Visible = false;
+            cbCreateReports.CheckedChanged += (s, e) => { if (Wizard != null) UpdateEnabledStatus(); };
             txtName.TextChanged += (s, e) => UpdateEnabledStatus();
             SpecializeDialog();
         }
 
         public bool AllowCreatingReport
         {
-            get { return cbCreateReports.Visible; }
-            set { cbCreateReports.Visible = value; }
+            get { return m_allowCreatingReport; }
+            set { m_allowCreatingReport = cbCreateReports.Visible = value; }
         }
+
+        private bool m_allowCreatingReport;
 
         [WizardParamProperty]
         [ResultProperty(LinkedTo = "ItemName")]
@@ -351,10 +358,12 @@ namespace dalraRa.Common
             get { return txtComments.Text; }
         }
 
+        [WizardParamProperty]
         [ResultProperty(LinkedTo = "CreateReport")]
         public bool CreateReport
         {
-            get { return cbCreateReports.Visible && cbCreateReports.Checked; }
+            get { return m_allowCreatingReport && cbCreateReports.Checked; }
+            set { cbCreateReports.Checked = value; }
         }
 
         protected virtual void SpecializeDialog() { }

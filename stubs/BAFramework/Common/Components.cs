@@ -181,7 +181,17 @@ namespace dalraRa.Common
         public bool CanGoBack { get { return m_history.Count > 1; } }
         public bool CanGoNext { get { return m_nextEnabled && HasNextPage; } }
         public bool CanFinish { get { return m_finishEnabled || (m_nextEnabled && !HasNextPage); } }
-        private bool HasNextPage { get { return CurrentPage != null && CurrentPage.Branches.Count > 0; } }
+        /// <summary>Whether a page follows the current one: a branch that always does, or may (its property is written
+        /// when the page is left), or whose property — one of the page's own values — holds now.</summary>
+        private bool HasNextPage
+        {
+            get
+            {
+                object value;
+                return CurrentPage != null && CurrentPage.Branches.Any(b => !b.IsConditional
+                    || !CurrentPage.TryGetWizardParam(b.PropertyName, out value) || b.Holds(WizardParams, ResultProperties, CurrentPage));
+            }
+        }
 
         public void EnableNext(bool enable) { m_nextEnabled = enable; OnChanged(); }
         public void EnableFinish(bool enable) { m_finishEnabled = enable; OnChanged(); }

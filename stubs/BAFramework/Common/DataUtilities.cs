@@ -28,7 +28,10 @@ namespace dalraRa.Common
         PointOrPolygon = 5,
         Table = 6,
         ShapeFile = 7,
-        BusinessDataSource = 8
+        BusinessDataSource = 8,
+        dalraRaDTPoint = Point,
+        esrigpPoint = Point,
+        esrigpPoints = Point
     }
 
     public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2, Shapefile = 3 }
@@ -66,7 +69,8 @@ namespace dalraRa.Common
             Database = 8,
             Feature = 16,
             Target = 32,
-            esriAnalysisLayer = 64
+            esriAnalysisLayer = 64,
+            SITE_POINT_LAYER = Target
         }
 
         public enum HullType { Simple = 0, Amoeba = 1, Detailed = 2, Splines = 3 }

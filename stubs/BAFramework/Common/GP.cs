@@ -66,6 +66,7 @@ namespace dalraRa.Common
 
             public void SetValueAsText(string name, string text) { SetText(name, text); }
             public void SetDEFeatureClassValue(string name, string path) { SetText(name, path); }
+            public void SetDEFileValue(string name, string path) { SetText(name, path); }
             public void SetTravelTimeValue(string name, BACommonInterfacesLib.esriDistanceCalcType type) { SetText(name, type.ToString()); }
             public void SetDriveTimeMeasureUnitValue(string name, esriUnits units) { SetText(name, units.ToString()); }
 
@@ -179,6 +180,7 @@ namespace dalraRa.Common
         public const string MGS_ERROR_ANALYSIS_ALREADY_EXIST = "An analysis with this name already exists in the project.";
         public const string MSG_SUCCESSEFULL_DEFERED = "The task was deferred; run it from the project's deferred tasks.";
         public const string MSG_SUCCESSEFULL_MODIFIED_DEFERED = "The deferred task was modified.";
+        public const string MSG_ERROR_REPLACE_REPORT = "The existing report could not be replaced.";
 
         private static readonly HashSet<string> s_indexes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 

@@ -22,6 +22,7 @@ namespace dalraRa.Common
     public class BAUserInfoException : BAException
     {
         public BAUserInfoException(string message) : base(message) { }
+        public BAUserInfoException(string message, Exception inner) : base(message, inner) { }
     }
 
     /// <summary>A GP tool's failure, by message code, told to the user.</summary>

@@ -36,6 +36,24 @@ namespace dalraRa.Common
 
     public enum DatasetActions { Unknown = 0, New = 1, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8 }
 
+    /// <summary>The file kinds a layer picker may open, as the older pages name them.</summary>
+    public static class L_UI
+    {
+        public static class eFileType
+        {
+            public const FileTypes None = FileTypes.NotSet;
+        }
+    }
+
+    /// <summary>Builds service areas (drive times) over a street network: the routing engine is not rebuilt, so it cannot.</summary>
+    public static class BAServiceAreaSolversFactory
+    {
+        public static bool CanBuildDriveTime(object network)
+        {
+            return false;
+        }
+    }
+
     /// <summary>A named value, as the unit pickers list them.</summary>
     public class ListItem
     {
@@ -48,6 +66,12 @@ namespace dalraRa.Common
     public static class Utilities
     {
         private static readonly IBAExtension s_extension = new BAExtensionClass();
+
+        /// <summary>Distance and time units, for drive times and distances.</summary>
+        public static ListItem[] DRIVE_TIME_UNITS
+        {
+            get { return DISTANCE_UNITS_WITH_NAMES.Concat(DRIVE_TIME_UNITS_TIME_ONLY).ToArray(); }
+        }
 
         /// <summary>Time units, for drive times.</summary>
         public static ListItem[] DRIVE_TIME_UNITS_TIME_ONLY
@@ -248,9 +272,10 @@ namespace dalraRa.Common
             return Utilities.ShowMessage(hWnd, message, flags);
         }
 
-        public static int ShowMessage(ESRI.ArcGIS.Framework.IApplication application, string message, int flags)
+        public static int ShowMessage(object application, string message, int flags)
         {
-            return Utilities.ShowMessage(new IntPtr(application == null ? 0 : application.hWnd), message, flags);
+            ESRI.ArcGIS.Framework.IApplication app = application as ESRI.ArcGIS.Framework.IApplication;
+            return Utilities.ShowMessage(new IntPtr(app == null ? 0 : app.hWnd), message, flags);
         }
 
         public static void ShowErrorMessage(IntPtr hWnd, string message)
@@ -357,7 +382,7 @@ namespace dalraRa.Common
             System.Diagnostics.Trace.WriteLine(message, "BA");
         }
 
-        public static void Trace(string message)
+        public static void Trace(object message)
         {
             System.Diagnostics.Trace.WriteLine(message, "BA");
         }

@@ -55,16 +55,20 @@ namespace dalraRa.Common
 
         public bool IsConditional { get { return !string.IsNullOrEmpty(PropertyName); } }
 
-        /// <summary>Whether the property, read from the wizard parameters (else the results), equals the value;
+        /// <summary>Whether the property — the page's own value as it stands now, where the page is given and keeps it,
+        /// else read from the wizard parameters (else the results) — equals the value;
         /// enums and numbers compare by number.</summary>
-        public bool Holds(IPropertySet wizardParams, IPropertySet results)
+        public bool Holds(IPropertySet wizardParams, IPropertySet results, BaseWizardPage page = null)
         {
             object actual;
-            try { actual = wizardParams.GetProperty(PropertyName); }
-            catch
+            if (page == null || !page.TryGetWizardParam(PropertyName, out actual))
             {
-                try { actual = results.GetProperty(PropertyName); }
-                catch { return false; }
+                try { actual = wizardParams.GetProperty(PropertyName); }
+                catch
+                {
+                    try { actual = results.GetProperty(PropertyName); }
+                    catch { return false; }
+                }
             }
             if (actual == null || Value == null)
                 return actual == Value;
@@ -229,6 +233,22 @@ namespace dalraRa.Common
                 return null;
             LightWeightPageDelegate d = branch.Page as LightWeightPageDelegate;
             return d != null ? d.Page : (BaseWizardPage)branch.Page;
+        }
+
+        /// <summary>The current value of the page's [WizardParamProperty] kept under the name, if it has one.</summary>
+        public bool TryGetWizardParam(string name, out object value)
+        {
+            foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
+            {
+                WizardParamPropertyAttribute w = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
+                if (w != null && p.CanRead && string.Equals(w.CustomName ?? PageName + "." + p.Name, name, StringComparison.OrdinalIgnoreCase))
+                {
+                    value = p.GetValue(this, null);
+                    return true;
+                }
+            }
+            value = null;
+            return false;
         }
 
         protected virtual void WriteWizardParams() { }

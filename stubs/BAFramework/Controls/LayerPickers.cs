@@ -139,12 +139,17 @@ namespace dalraRa.Controls.Controls
             public static implicit operator FilterType(int value) { return new FilterType { m_value = value }; }
             public static implicit operator FilterType(MetadataValues.LayerTypes value) { return (int)value; }
             public static implicit operator FilterType(Filters value) { return (int)value; }
+            public static implicit operator FilterType(LayerComboFilters value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
             public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
             public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }
             public override bool Equals(object obj) { return obj is FilterType && ((FilterType)obj).m_value == m_value; }
             public override int GetHashCode() { return m_value; }
         }
+
+        /// <summary>Layers the picker keeps to besides their geometry: those that can be edited, in the map's coordinate system.</summary>
+        [Flags]
+        public enum LayerComboFilters { flEditable = 256, flCompatible = 512 }
 
         public static class FileTypes
         {
@@ -168,7 +173,7 @@ namespace dalraRa.Controls.Controls
         public bool CanOpenFromFile { get; set; }
         public bool ExpandGroupLayers { get; set; }
         public dalraRa.Common.FileTypes FileType { get; set; }
-        public int HelpID { get; set; }
+        public uint HelpID { get; set; }
         public string LayerComboName { get; set; }
 
         public IApplication Application
@@ -196,7 +201,7 @@ namespace dalraRa.Controls.Controls
             get { return m_selected == null ? "" : m_selected.Name; }
             set
             {
-                int i = m_layers.FindIndex(l => l.Name == value);
+                int i = m_layers.FindIndex(l => l != null && l.Name == value);
                 if (i >= 0)
                     m_combo.SelectedIndex = i;
             }
@@ -244,11 +249,13 @@ namespace dalraRa.Controls.Controls
             IEnumerable<ILayer> layers = m_added.AsEnumerable();
             if (doc != null)
                 layers = layers.Concat(Enumerable.Range(0, doc.FocusMap.LayerCount).Select(doc.FocusMap.get_Layer));
+            if (ShowNoneValue)
+                m_layers.Add(null);
             m_layers.AddRange(layers.Where(Accepts));
             m_combo.BeginUpdate();
             m_combo.Items.Clear();
             foreach (ILayer l in m_layers)
-                m_combo.Items.Add(l.Name);
+                m_combo.Items.Add(l == null ? NoneItemText ?? "<None>" : l.Name);
             m_combo.EndUpdate();
             // The list keeps the layer chosen before, else takes the first; reloading raises no change event.
             int keep = m_layers.IndexOf(previous);
@@ -375,6 +382,7 @@ namespace dalraRa.Controls.GPControls
                 case tvComboBoxFieldsFilters.tvComboFilterStringAndNumeric: return numeric || t == esriFieldType.esriFieldTypeString;
                 case tvComboBoxFieldsFilters.tvAllNumericFields: return numeric;
                 case tvComboBoxFieldsFilters.DOUBLE_FIELDS: return t == esriFieldType.esriFieldTypeDouble || t == esriFieldType.esriFieldTypeSingle;
+                case tvComboBoxFieldsFilters.tvfIDFiledOnly: return integer || t == esriFieldType.esriFieldTypeString;
                 default: return t != esriFieldType.esriFieldTypeGeometry && t != esriFieldType.esriFieldTypeBlob;
             }
         }

@@ -163,7 +163,7 @@ namespace dalraRa.ReportingRuntime
         }
 
         /// <summary>Deletes the named report from the active project's reports folder.</summary>
-        public static void DeleteReport(string name, IApplication application)
+        public static void DeleteReport(string name, object application)
         {
             string folder = Path.Combine(Utilities.GetBAExtension().ActiveProject.ReportsFolder.Path, name);
             if (!string.IsNullOrEmpty(name) && Directory.Exists(folder))
