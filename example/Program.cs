@@ -253,7 +253,7 @@ namespace example
             try
             {
                 var component = (BaseComponent)Activator.CreateInstance(type);
-                var sheet = new WizardSheet(component, s_app, new PropertySetClass());
+                var sheet = new BAManagedWizardImpl(component, s_app, new PropertySetClass());
                 dlg = new WizardDialog(sheet, component.Caption);
                 dlg.ShowDialog();
             }

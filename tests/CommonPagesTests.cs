@@ -36,19 +36,11 @@ namespace BATests
         public void RefusesWhenNoStoreLiesInTheAnalysisExtent()
         {
             MapFixture map = new MapFixture("stores");
-            IBAExtension extension = (IBAExtension)Utilities.GetBAExtension(map.Application);
-            PolygonClass farAway = new PolygonClass();
-            farAway.AddRing(new[] { new[] { 100.0, 100 }, new[] { 110.0, 100 }, new[] { 110.0, 110 }, new[] { 100.0, 100 } });
-            extension.AnalysisExtent = farAway;
-            try
+            using (MapFixture.FarAnalysisExtent())
             {
                 map.Show(new StoreLayerPage());
                 Assert.False(map.NextEnabled);
                 Assert.Contains(map.Messages, m => m.Contains("no stores"));
-            }
-            finally
-            {
-                extension.AnalysisExtent = null;
             }
         }
 

@@ -19,7 +19,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            WizardSheet sheet = new WizardSheet(new DesireLinesComponent(), map.Application, new PropertySetClass());
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new DesireLinesComponent(), map.Application, new PropertySetClass());
             sheet.Start();
             MapFixture.Page<StoreLayerPage>(sheet);
             Assert.True(sheet.Next());

@@ -13,10 +13,10 @@ namespace BATests
     {
         /// <summary>Walks the master page (stores, a 2 mile radius, the first store; or customers' sites with a store as
         /// master site) and the way page.</summary>
-        private static WizardSheet Start(MapFixture map, bool principalComponents, bool storeAsMaster = false)
+        private static BAManagedWizardImpl Start(MapFixture map, bool principalComponents, bool storeAsMaster = false)
         {
             map.OpenProject();
-            WizardSheet sheet = new WizardSheet(new FindSimilarComponent(), map.Application, new PropertySetClass());
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new FindSimilarComponent(), map.Application, new PropertySetClass());
             sheet.Start();
             FindSimilarMasterPage master = MapFixture.Page<FindSimilarMasterPage>(sheet);
             if (storeAsMaster)
@@ -40,7 +40,7 @@ namespace BATests
             return sheet;
         }
 
-        private static object[] Finish(WizardSheet sheet, dalraRa.Repository.BAProject project)
+        private static object[] Finish(BAManagedWizardImpl sheet, dalraRa.Repository.BAProject project)
         {
             AnalysisNamePage name = MapFixture.Page<AnalysisNamePage>(sheet);
             MapFixture.Find<TextBox>(name, "txtName").Text = "Similar";
@@ -55,7 +55,7 @@ namespace BATests
         public void ByPrincipalComponentsTheScriptGetsTheSitesMasterRadiusAndFieldsTable()
         {
             MapFixture map = new MapFixture();
-            WizardSheet sheet = Start(map, true);
+            BAManagedWizardImpl sheet = Start(map, true);
             SelectSummarizationsPage fields = MapFixture.Page<SelectSummarizationsPage>(sheet);
             Assert.False(sheet.CanGoNext);
             MapFixture.Find<Button>(fields, "btnAddAll").PerformClick();
@@ -78,7 +78,7 @@ namespace BATests
         public void FieldsTheMasterSitesLackAreMatchedToTheirsAndTheMapHandedOn()
         {
             MapFixture map = new MapFixture();
-            WizardSheet sheet = Start(map, true, storeAsMaster: true);
+            BAManagedWizardImpl sheet = Start(map, true, storeAsMaster: true);
             MapFixture.Find<Button>(MapFixture.Page<SelectSummarizationsPage>(sheet), "btnAddAll").PerformClick();
             Assert.True(sheet.Next());
             MatchFieldsPage match = MapFixture.Page<MatchFieldsPage>(sheet);
@@ -101,7 +101,7 @@ namespace BATests
         public void TheOrdinaryWayHandsTheFieldsWithTheirTolerance()
         {
             MapFixture map = new MapFixture();
-            WizardSheet sheet = Start(map, false);
+            BAManagedWizardImpl sheet = Start(map, false);
             FindSimilarOrdinaryPage ordinary = MapFixture.Page<FindSimilarOrdinaryPage>(sheet);
             CheckedListBox list = MapFixture.Find<CheckedListBox>(ordinary, "fieldsList");
             Assert.False(sheet.CanGoNext);

@@ -79,8 +79,22 @@ namespace BATests
             return true;
         }
 
+        private sealed class ExtentScope : IDisposable
+        {
+            public void Dispose() { Utilities.GetBAExtension().AnalysisExtent = null; }
+        }
+
+        /// <summary>Sets the BA extension's analysis extent far from the example data until disposed.</summary>
+        public static IDisposable FarAnalysisExtent()
+        {
+            ESRI.ArcGIS.Geometry.PolygonClass far = new ESRI.ArcGIS.Geometry.PolygonClass();
+            far.AddRing(new[] { new[] { 100.0, 100 }, new[] { 110.0, 100 }, new[] { 110.0, 110 }, new[] { 100.0, 100 } });
+            Utilities.GetBAExtension().AnalysisExtent = far;
+            return new ExtentScope();
+        }
+
         /// <summary>The page the wizard shows, which must be a T.</summary>
-        public static T Page<T>(WizardSheet sheet) where T : BaseWizardPage
+        public static T Page<T>(BAManagedWizardImpl sheet) where T : BaseWizardPage
         {
             return Xunit.Assert.IsType<T>(sheet.CurrentPage);
         }

@@ -12,9 +12,9 @@ namespace BATests
     public class NewStoresTests
     {
         /// <summary>Walks the customer page (clusters or not) and the weighting page (by SALES) to the name page.</summary>
-        private static WizardSheet ToNamePage(MapFixture map, bool clusters)
+        private static BAManagedWizardImpl ToNamePage(MapFixture map, bool clusters)
         {
-            WizardSheet sheet = new WizardSheet(new NewStoresComponent(), map.Application, new PropertySetClass());
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new NewStoresComponent(), map.Application, new PropertySetClass());
             sheet.Start();
             MeanCenterCLPage customers = MapFixture.Page<MeanCenterCLPage>(sheet);
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(customers, "cmbCustLayer").SelectedName = "customers";
@@ -36,7 +36,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            WizardSheet sheet = ToNamePage(map, true);
+            BAManagedWizardImpl sheet = ToNamePage(map, true);
             Assert.False(sheet.CanGoNext);
             Assert.True(sheet.Finish());
 
@@ -54,7 +54,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            WizardSheet sheet = ToNamePage(map, false);
+            BAManagedWizardImpl sheet = ToNamePage(map, false);
             MapFixture.Find<CheckBox>(sheet.CurrentPage, "cbCreateReports").Checked = true;
             Assert.True(sheet.Next());
             MeanCenterUnitsPage units = MapFixture.Page<MeanCenterUnitsPage>(sheet);

@@ -21,7 +21,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new WindRoseComponent(), map.Application, new PropertySetClass());
             sheet.Start();
 
             MapFixture.Page<StoreLayerPage>(sheet);
@@ -54,7 +54,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new WindRoseComponent(), map.Application, new PropertySetClass());
             sheet.Start();
             Assert.True(sheet.Next());
             CLAssignFieldPage assign = MapFixture.Page<CLAssignFieldPage>(sheet);
@@ -82,7 +82,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             map.OpenProject();
-            WizardSheet sheet = new WizardSheet(new WindRoseComponent(), map.Application, new PropertySetClass());
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new WindRoseComponent(), map.Application, new PropertySetClass());
             sheet.Start();
             Assert.True(sheet.Next());
             CLAssignFieldPage assign = MapFixture.Page<CLAssignFieldPage>(sheet);

@@ -63,6 +63,7 @@ namespace ESRI.ArcGIS.ArcMapUI
     {
         ESRI.ArcGIS.Framework.IApplication Application { get; set; }
         ESRI.ArcGIS.Geodatabase.ITable Table { get; set; }
+        ESRI.ArcGIS.Carto.IFeatureLayer FeatureLayer { get; set; }
         bool ShowAliasNamesInColumnHeadings { get; set; }
         ESRI.ArcGIS.GeoDatabaseUI.esriTableSelectionActions TableSelectionAction { get; set; }
         void Show(bool show);
@@ -72,6 +73,7 @@ namespace ESRI.ArcGIS.ArcMapUI
     {
         public ESRI.ArcGIS.Framework.IApplication Application { get; set; }
         public ESRI.ArcGIS.Geodatabase.ITable Table { get; set; }
+        public ESRI.ArcGIS.Carto.IFeatureLayer FeatureLayer { get; set; }
         public bool ShowAliasNamesInColumnHeadings { get; set; }
         public ESRI.ArcGIS.GeoDatabaseUI.esriTableSelectionActions TableSelectionAction { get; set; }
         public bool Visible { get; private set; }
@@ -81,7 +83,7 @@ namespace ESRI.ArcGIS.ArcMapUI
 
 namespace ESRI.ArcGIS.GeoDatabaseUI
 {
-    public enum esriTableSelectionActions { esriDoNothing = 0, esriSelectFeatures = 1 }
+    public enum esriTableSelectionActions { esriDoNothing = 0, esriSelectFeatures = 1, esriTableDisplaysSelectedRecordsAtTop = 2 }
 }
 
 namespace ESRI.ArcGIS.Display
@@ -116,5 +118,6 @@ namespace ESRI.ArcGIS.Geoprocessing
     {
         object ReturnValue { get; }
         ESRI.ArcGIS.esriSystem.esriJobStatus Status { get; }
+        IGPMessages GetResultMessages();
     }
 }

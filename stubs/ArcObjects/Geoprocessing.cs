@@ -54,6 +54,13 @@ namespace ESRI.ArcGIS.Geoprocessing
         string GetAsText();
         IGPMessage SetAsText(string text);
         bool IsEmpty();
+        void Empty();
+    }
+
+    /// <summary>A table of values (rows of columns).</summary>
+    public interface IGPValueTable
+    {
+        int RecordCount { get; }
     }
 
     public interface IGPMultiValue : IGPValue
@@ -120,10 +127,13 @@ namespace ESRI.ArcGIS.Geoprocessing
         public string GetAsText() { return Value ?? ""; }
         public IGPMessage SetAsText(string text) { Value = text; return null; }
         public bool IsEmpty() { return string.IsNullOrEmpty(Value); }
+        public void Empty() { Value = null; }
     }
 
-    public class GPMultiValueClass : IGPMultiValue
+    public class GPMultiValueClass : IGPMultiValue, IGPValueTable
     {
+        public int RecordCount { get { return Count; } }
+        public void Empty() { m_values.Clear(); }
         private readonly List<IGPValue> m_values = new List<IGPValue>();
         public int Count { get { return m_values.Count; } }
         public IGPValue get_Value(int index) { return m_values[index]; }
@@ -141,6 +151,7 @@ namespace ESRI.ArcGIS.Geoprocessing
 
     public class GPMessageClass : IGPMessage
     {
+        public const int Warning = 1;
         public const int Error = 2;
         public int Type { get; set; }
         public string Description { get; set; }
@@ -154,6 +165,7 @@ namespace ESRI.ArcGIS.Geoprocessing
         public IGPMessage GetMessage(int index) { return m_messages[index]; }
         public void AddError(int code, string text) { m_messages.Add(new GPMessageClass { Type = GPMessageClass.Error, Description = text }); }
         public void AddMessage(string text) { m_messages.Add(new GPMessageClass { Description = text }); }
+        public void AddWarning(string text) { m_messages.Add(new GPMessageClass { Type = GPMessageClass.Warning, Description = text }); }
         public int MaxSeverity { get { return m_messages.Select(m => m.Type).DefaultIfEmpty(0).Max(); } }
     }
 

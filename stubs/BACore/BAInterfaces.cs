@@ -131,6 +131,12 @@ namespace BAInterfaces
         void Execute(object process);
     }
 
+    /// <summary>Tells when the tool dialog of a component process closes, with the tool's result.</summary>
+    public interface IBAComponentProcessorEvents
+    {
+        event System.Action<ESRI.ArcGIS.Geoprocessing.IGeoProcessorResult> GPToolDialogClosed;
+    }
+
     public interface IBAComponentManager
     {
         IBAComponentProcessor ComponentProcessor { get; }

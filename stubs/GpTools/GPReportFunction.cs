@@ -99,13 +99,6 @@ namespace dalraRa.GpFunctions
             StandInLog.Add("GP tool " + Name + " wrote " + string.Join(", ", CreatedFiles));
         }
     }
-
-    /// <summary>The spatial overlay tool's names for how a variable is apportioned.</summary>
-    public class GPSpatialOverlay
-    {
-        public const string BASE_TYPE_NONE = "NONE";
-        public const string BASE_TYPE_GEOM = "GEOM";
-    }
 }
 
 namespace dalraRa.GpFunctions
@@ -150,5 +143,34 @@ namespace dalraRa.GpFunctions
             }
             StandInLog.Add("GP tool " + Name + " wrote " + output + Environment.NewLine + text);
         }
+    }
+}
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>The spatial overlay tool: the BA data summarized over the overlay layer's features.</summary>
+    public class GPSpatialOverlay : BaseGPFunction
+    {
+        public const string BASE_TYPE_NONE = "NONE";
+        public const string BASE_TYPE_GEOM = "GEOM";
+
+        public GPSpatialOverlay() : this("GPSpatialOverlay") { }
+
+        protected GPSpatialOverlay(string name)
+            : base(name, "InputFeatureLayer", "SelectedSummarizations[]*", "OverlayLayer*", "SpatialOverlayAppendData", "UseSelectedFeatures", "OutputFeatureClass*")
+        {
+        }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            GPScriptEngine.WriteOverlay((ESRI.ArcGIS.Carto.IFeatureLayer)ParamsSupport.GetObject("OverlayLayer"),
+                ParamsSupport.GetText("SelectedSummarizations").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries), ParamsSupport.GetText("OutputFeatureClass"));
+        }
+    }
+
+    /// <summary>The spatial overlay tool on the portal's data (never run here: nobody is signed in).</summary>
+    public class GPSpatialOverlayOnline : GPSpatialOverlay
+    {
+        public GPSpatialOverlayOnline() : base("GPSpatialOverlayOnline") { }
     }
 }

@@ -15,6 +15,7 @@ namespace dalraRa.GpFunctions
             public object[] Parameters { get; set; }
             public object ReturnValue { get { return null; } }
             public esriJobStatus Status { get { return esriJobStatus.esriJobSucceeded; } }
+            public IGPMessages GetResultMessages() { return new GPMessagesClass(); }
         }
 
         /// <summary>A script tool of the toolbox: its parameters, set by name and handed to Run in order.</summary>
@@ -41,10 +42,22 @@ namespace dalraRa.GpFunctions
         /// <summary>The scripts run, in order, with their parameter values.</summary>
         public static readonly List<ScriptRun> Runs = new List<ScriptRun>();
 
+        /// <summary>Writes an overlay's output: the overlay layer's features (as its CSV file holds them), with a column
+        /// for each summarized variable (left blank: the summarizing engine is not rebuilt).</summary>
+        public static void WriteOverlay(ESRI.ArcGIS.Carto.IFeatureLayer overlay, string[] variables, string output)
+        {
+            string[] lines = System.IO.File.ReadAllLines(((ESRI.ArcGIS.Geodatabase.FeatureClassCsv)overlay.FeatureClass).Path);
+            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(output));
+            System.IO.File.WriteAllLines(output, lines.Select((l, i) => l + string.Concat(variables.Select(v => "," + (i == 0 ? v : "")))));
+        }
+
         public static IGeoProcessorResult Run(string script, IVariantArray parameters)
         {
             ScriptRun run = new ScriptRun { Script = script, Parameters = Enumerable.Range(0, parameters == null ? 0 : parameters.Count).Select(parameters.get_Element).ToArray() };
             Runs.Add(run);
+            // The overlay script (overlay layer, append, selected only, variables, output, extent) writes its output layer.
+            if (script == "SpatialOverlayScript")
+                WriteOverlay((ESRI.ArcGIS.Carto.IFeatureLayer)run.Parameters[0], ((string)run.Parameters[3]).Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries), (string)run.Parameters[4]);
             StandInLog.Add("GP engine ran " + script + "(" + string.Join(" | ", run.Parameters) + ")");
             return run;
         }

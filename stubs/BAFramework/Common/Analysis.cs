@@ -133,6 +133,15 @@ namespace dalraRa.Common
         }
     }
 
+    public static class FeatureClassExtensions
+    {
+        /// <summary>Whether any feature passes the filter.</summary>
+        public static bool AnyFeatures(this IFeatureClass featureClass, IQueryFilter filter)
+        {
+            return featureClass.FeatureCount(filter) > 0;
+        }
+    }
+
     /// <summary>Whether the user is signed in to the online portal: the portal stand-in never is.</summary>
     public static class AGOUtilities
     {
@@ -168,23 +177,38 @@ namespace dalraRa.Common
 
         public event EventHandler<BAComponentExecutedEventArgs> ComponentExecuted;
 
-        public void Run()
+        public IGeoProcessorResult Run()
         {
             IGeoProcessorResult result = dalraRa.GpFunctions.GPScriptEngine.Run(ScriptName, Parameters);
             if (ComponentExecuted != null)
                 ComponentExecuted(this, new BAComponentExecutedEventArgs(result));
+            return result;
         }
     }
 
-    public class BAComponentProcessor : IBAComponentProcessor
+    public class BAComponentProcessor : IBAComponentProcessor, IBAComponentProcessorEvents
     {
-        public void Execute(object process) { ((BAComponentProcess)process).Run(); }
+        public event Action<IGeoProcessorResult> GPToolDialogClosed;
+
+        public void Execute(object process)
+        {
+            IGeoProcessorResult result = ((BAComponentProcess)process).Run();
+            if (GPToolDialogClosed != null)
+                GPToolDialogClosed(result);
+        }
     }
 
     public static class MultiLayerItemUtilities
     {
         /// <summary>Adds the item's main layer to the focus map; false when its layer file cannot be read.</summary>
         public static bool AddItemToMap(IBAFolderItem item, IApplication application)
+        {
+            ILayer layer = null;
+            return AddItemToMap(item, application, ref layer);
+        }
+
+        /// <summary>Adds the item's main layer to the focus map and hands it back; false when its layer file cannot be read.</summary>
+        public static bool AddItemToMap(IBAFolderItem item, IApplication application, ref ILayer addedLayer)
         {
             IBAMultiLayerItem ml = item as IBAMultiLayerItem;
             if (ml == null || !File.Exists(ml.MainLayerPath))
@@ -196,6 +220,7 @@ namespace dalraRa.Common
             IMxDocument doc = application == null ? null : application.Document as IMxDocument;
             if (doc != null)
                 doc.FocusMap.AddLayer(layer);
+            addedLayer = layer;
             return true;
         }
 
@@ -232,6 +257,9 @@ namespace dalraRa.Common
         public string Hint { get { return HINT; } }
         public string Caption { get { return CAPTION; } }
         public string BitmapResource { get { return BITMAP_ID; } }
+
+        /// <summary>Whether the category can be used now.</summary>
+        public virtual bool Enabled { get { return true; } }
     }
 
     public abstract class BaseAnalysisComponent : BaseComponent

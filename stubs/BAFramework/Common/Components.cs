@@ -1,5 +1,5 @@
 // Stand-in for the product's own .NET framework (dalraRa.Common): the component base class with its page tree,
-// and the wizard that walks it (WizardSheet, no UI; WizardDialog, its window with Back / Next / Finish / Cancel).
+// and the wizard that walks it (BAManagedWizardImpl, no UI; WizardDialog, its window with Back / Next / Finish / Cancel).
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -52,7 +52,11 @@ namespace dalraRa.Common
         /// the BA extension's analysis extent, or no feature when there is none.</summary>
         public static ESRI.ArcGIS.Geodatabase.IFeatureClass CreateAnalysisExtentFeatureClass(IBAMultiLayerItem item)
         {
-            string folder = System.IO.Path.GetDirectoryName(item.MainLayerPath);
+            return CreateAnalysisExtentFeatureClass(System.IO.Path.GetDirectoryName(item.MainLayerPath));
+        }
+
+        public static ESRI.ArcGIS.Geodatabase.IFeatureClass CreateAnalysisExtentFeatureClass(string folder)
+        {
             string path = System.IO.Path.Combine(folder, "AnalysisExtent.csv");
             ESRI.ArcGIS.Geometry.IEnvelope e = Utilities.GetCurrentAnalysisExtent() == null ? null : Utilities.GetCurrentAnalysisExtent().Envelope;
             System.IO.File.WriteAllText(path, "ID,SHAPE\n" + (e == null ? "" : string.Format(System.Globalization.CultureInfo.InvariantCulture,
@@ -124,8 +128,8 @@ namespace dalraRa.Common
             get { return m_rootPages.Count > 0 ? (IEnumerable<IBA9WizardPage>)m_rootPages : new IBA9WizardPage[] { m_firstWizardPage }; }
         }
 
-        /// <summary>The window with the online credits a run spent; none, as the portal is not signed in.</summary>
-        public CreditsWindow CreditsWindow { get { return null; } }
+        /// <summary>The window with the online credits a run spent, where the component makes one.</summary>
+        public CreditsWindow CreditsWindow { get; set; }
 
         /// <summary>Runs a GP tool with its parameters; its errors are thrown.</summary>
         protected void ExecuteGPFunction(ITrackCancel trackCancel, ESRI.ArcGIS.Geoprocessing.IGPFunction function, IArray parameters)
@@ -152,7 +156,7 @@ namespace dalraRa.Common
 
     /// <summary>Walks a component's page tree: shows a page, runs its check before leaving it, follows the branch
     /// whose property holds, and on Finish gathers the visited pages' values and runs Execute.</summary>
-    public class WizardSheet : IWizard
+    public class BAManagedWizardImpl : IWizard
     {
         private readonly BaseComponent m_component;
         private readonly object m_application;
@@ -160,7 +164,7 @@ namespace dalraRa.Common
         private readonly HashSet<BaseWizardPage> m_initialized = new HashSet<BaseWizardPage>();
         private bool m_nextEnabled, m_finishEnabled;
 
-        public WizardSheet(BaseComponent component, object application, IPropertySet wizardParams)
+        public BAManagedWizardImpl(BaseComponent component, object application, IPropertySet wizardParams)
         {
             m_component = component;
             m_application = application;
@@ -172,6 +176,10 @@ namespace dalraRa.Common
 
         public IPropertySet WizardParams { get; private set; }
         public IPropertySet ResultProperties { get; private set; }
+
+        /// <summary>The wizard's window handle (its dialog's, once it shows one).</summary>
+        public IntPtr Handle { get; set; }
+
         public BaseWizardPage CurrentPage { get { return m_history.Count == 0 ? null : m_history[m_history.Count - 1]; } }
         public IEnumerable<BaseWizardPage> VisitedPages { get { return m_history; } }
 
@@ -287,7 +295,7 @@ namespace dalraRa.Common
     /// <summary>The wizard's window: the page on top, Back / Next / Finish / Cancel below.</summary>
     public class WizardDialog : Form
     {
-        private readonly WizardSheet m_sheet;
+        private readonly BAManagedWizardImpl m_sheet;
         private readonly Panel m_pagePanel = new Panel { Location = new Point(0, 0), Size = new Size(496, 340) };
         private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton" };
         private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton" };
@@ -295,7 +303,7 @@ namespace dalraRa.Common
         private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel };
         private Exception m_error;
 
-        public WizardDialog(WizardSheet sheet, string title)
+        public WizardDialog(BAManagedWizardImpl sheet, string title)
         {
             m_sheet = sheet;
             Text = title;
@@ -317,6 +325,7 @@ namespace dalraRa.Common
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            m_sheet.Handle = Handle;
             m_sheet.Start();
         }
 

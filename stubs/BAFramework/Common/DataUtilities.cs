@@ -29,6 +29,7 @@ namespace dalraRa.Common
         Table = 6,
         ShapeFile = 7,
         BusinessDataSource = 8,
+        EN_ALLFEATURE = 9,
         dalraRaDTPoint = Point,
         esrigpPoint = Point,
         esrigpPoints = Point
@@ -40,6 +41,10 @@ namespace dalraRa.Common
     {
         public const FileTypes FileShapefiles = FileTypes.Shapefile;
     }
+
+    /// <summary>The kinds of GP value a layer picker accepts (none of them restricts the geometry).</summary>
+    [Flags]
+    public enum GPValueFilter { EN_FilterCategoryFeatureLayer = 1024, EN_FilterCategoryDefinableFeatureClass = 2048 }
 
     /// <summary>Which layers a layer picker lists (geometry bits of MetadataValues.LayerTypes).</summary>
     public enum Filters

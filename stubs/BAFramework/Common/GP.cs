@@ -39,6 +39,7 @@ namespace dalraRa.Common
             public string GetAsText() { return Text; }
             public IGPMessage SetAsText(string text) { Text = text; return null; }
             public bool IsEmpty() { return Value == null; }
+            public void Empty() { Value = null; Text = ""; }
         }
 
         public class GPParameterClass : IGPParameter
@@ -90,6 +91,8 @@ namespace dalraRa.Common
             }
 
             public void PackGPValue(IGPValue value, string name) { ((GPParameterClass)Name2Parameter(name)).Value = value; }
+
+            public IGPValue UnpackGPValue(string name) { return Name2Parameter(name).Value; }
 
             private void SetText(string name, string text)
             {
@@ -202,6 +205,18 @@ namespace dalraRa.Common
                 return false;
             s_indexes.Add(Key(table, field));
             return true;
+        }
+
+        public const string DefaultPreambleOfSeparateMessageAboutGPWarnings = "The tool finished with warnings:";
+
+        public static bool HasErrorMessages(IGPMessages messages)
+        {
+            return messages != null && Enumerable.Range(0, messages.Count).Any(i => messages.GetMessage(i).IsError());
+        }
+
+        public static List<string> GetWarnings(IGPMessages messages)
+        {
+            return Enumerable.Range(0, messages.Count).Select(messages.GetMessage).Where(m => m.Type == GPMessageClass.Warning).Select(m => m.Description).ToList();
         }
 
         /// <summary>Throws the first error among the tool's messages.</summary>

@@ -119,15 +119,18 @@ namespace dalraRa.Common
             return !Directory.EnumerateFileSystemEntries(path).Any();
         }
     }
+}
 
+namespace dalraRa
+{
     /// <summary>The map program as the reports reach it: its application and main window.</summary>
     public static class ArcGIS
     {
-        public static IApplication Application { get { return UtilitiesDesktop.GetApplication(); } }
+        public static ESRI.ArcGIS.Framework.IApplication Application { get { return dalraRa.Common.UtilitiesDesktop.GetApplication(); } }
 
-        public static IWin32Window Window
+        public static System.Windows.Forms.IWin32Window Window
         {
-            get { return new WindowObject(Application == null ? 0 : Application.hWnd); }
+            get { return new dalraRa.Common.WindowObject(Application == null ? 0 : Application.hWnd); }
         }
     }
 }

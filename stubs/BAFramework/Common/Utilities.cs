@@ -278,6 +278,17 @@ namespace dalraRa.Common
             return Utilities.ShowMessage(new IntPtr(app == null ? 0 : app.hWnd), message, flags);
         }
 
+        public static int ShowMessage(IntPtr hWnd, string message, MessageBoxIcon icon)
+        {
+            return Utilities.ShowMessage(hWnd, message, (int)icon);
+        }
+
+        /// <summary>Shows a long text under a caption.</summary>
+        public static int ShowLargeMessage(IWin32Window owner, string text, string title, string caption, int flags)
+        {
+            return BAShared.BAControls.Win32.MessageBox(owner == null ? IntPtr.Zero : owner.Handle, caption + Environment.NewLine + text, title, flags);
+        }
+
         public static void ShowErrorMessage(IntPtr hWnd, string message)
         {
             Utilities.ShowMessage(hWnd, message, (int)MessageBoxIcon.Error);

@@ -157,10 +157,12 @@ namespace dalraRa.Controls.GPControls
             return new FSFields { Name = v.Name, Alias = v.Alias, Category = v.Category, DisplayName = v.Category, IsDemoField = true, LayerType = enumLayerType.Sum };
         }
 
-        /// <summary>The layer's numeric fields (its object ID left out).</summary>
+        /// <summary>The layer's numeric fields (its object ID left out); none without a layer.</summary>
         public static ArrayList GetLayerFields(IFeatureLayer layer)
         {
             ArrayList list = new ArrayList();
+            if (layer == null)
+                return list;
             IFields fields = layer.FeatureClass.Fields;
             for (int i = 0; i < fields.FieldCount; i++)
             {

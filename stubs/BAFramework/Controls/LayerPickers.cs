@@ -140,6 +140,7 @@ namespace dalraRa.Controls.Controls
             public static implicit operator FilterType(MetadataValues.LayerTypes value) { return (int)value; }
             public static implicit operator FilterType(Filters value) { return (int)value; }
             public static implicit operator FilterType(LayerComboFilters value) { return (int)value; }
+            public static implicit operator FilterType(GPValueFilter value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
             public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
             public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }

@@ -12,7 +12,7 @@ namespace dalraRa.Analysis
 {
     [System.Runtime.InteropServices.Guid("17DF5E8A-A0B8-4906-A89B-1929B2F4AD58")]
     [System.Runtime.InteropServices.ComVisible(true)]
-    public class SpatialOverlaySelectLayersPage : dalraRa.CommonPages.BaseStaticTextImagePage
+    public class SpatialOverlaySelectLayersPage : dalraRa.Common.BaseStaticTextImagePage
     {
         protected string m_InputLayerName = string.Empty;
         protected int m_InputLayerIndex = -1;
