@@ -158,7 +158,7 @@ namespace example
                 string category, caption;
                 try
                 {
-                    var c = (BaseComponent)Activator.CreateInstance(t);
+                    var c = (BaseComponent)Activator.CreateInstance(t, true);
                     category = c.Category;
                     caption = c.Caption;
                 }
@@ -185,7 +185,7 @@ namespace example
                 string text;
                 try
                 {
-                    object o = Activator.CreateInstance(t);
+                    object o = Activator.CreateInstance(t, true);
                     text = Member(o, "Category", "CATEGORY") + "\t" + Member(o, "Caption", "CAPTION");
                 }
                 catch (Exception ex) { text = "?\t(cannot create: " + Inner(ex).Message + ")"; }
@@ -249,12 +249,11 @@ namespace example
         {
             string root = BARepository.Default.Root;
             Dictionary<string, DateTime> before = Snapshot(root);
-            WizardDialog dlg;
+            BAManagedWizardImpl dlg;
             try
             {
-                var component = (BaseComponent)Activator.CreateInstance(type);
-                var sheet = new BAManagedWizardImpl(component, s_app, new PropertySetClass());
-                dlg = new WizardDialog(sheet, component.Caption);
+                var component = (BaseComponent)Activator.CreateInstance(type, true);
+                dlg = new BAManagedWizardImpl(component, s_app, new PropertySetClass());
                 dlg.ShowDialog();
             }
             catch (Exception ex)

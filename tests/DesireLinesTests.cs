@@ -20,7 +20,7 @@ namespace BATests
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new DesireLinesComponent(), map.Application, new PropertySetClass());
-            sheet.Start();
+            sheet.Show();
             MapFixture.Page<StoreLayerPage>(sheet);
             Assert.True(sheet.Next());
             CLAssignFieldPage assign = MapFixture.Page<CLAssignFieldPage>(sheet);

@@ -17,7 +17,7 @@ namespace BATests
         {
             map.OpenProject();
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new FindSimilarComponent(), map.Application, new PropertySetClass());
-            sheet.Start();
+            sheet.Show();
             FindSimilarMasterPage master = MapFixture.Page<FindSimilarMasterPage>(sheet);
             if (storeAsMaster)
             {

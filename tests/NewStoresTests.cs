@@ -15,7 +15,7 @@ namespace BATests
         private static BAManagedWizardImpl ToNamePage(MapFixture map, bool clusters)
         {
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new NewStoresComponent(), map.Application, new PropertySetClass());
-            sheet.Start();
+            sheet.Show();
             MeanCenterCLPage customers = MapFixture.Page<MeanCenterCLPage>(sheet);
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(customers, "cmbCustLayer").SelectedName = "customers";
             MapFixture.Find<RadioButton>(customers, clusters ? "rdBtn_MultipleMeanStoreCenter" : "rdBtn_OneMeanStoreCenter").Checked = true;

@@ -17,7 +17,7 @@ namespace BATests
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new BA9SpatialOverlayComponent(), map.Application, new PropertySetClass());
-            sheet.Start();
+            sheet.Show();
             SpatialOverlaySelectLayersPage layers = MapFixture.Page<SpatialOverlaySelectLayersPage>(sheet);
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(layers, "cmbOverlayLayer").SelectedName = "trade_areas";
             Assert.True(sheet.Next());
@@ -44,7 +44,7 @@ namespace BATests
             using (MapFixture.FarAnalysisExtent())
             {
                 BAManagedWizardImpl sheet = new BAManagedWizardImpl(new BA9SpatialOverlayComponent(), map.Application, new PropertySetClass());
-                sheet.Start();
+                sheet.Show();
                 Assert.False(sheet.CanGoNext);
                 Assert.Contains(map.Messages, m => m.Contains("extent"));
             }

@@ -22,7 +22,7 @@ namespace BATests
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new WindRoseComponent(), map.Application, new PropertySetClass());
-            sheet.Start();
+            sheet.Show();
 
             MapFixture.Page<StoreLayerPage>(sheet);
             Assert.True(sheet.Next());
@@ -55,7 +55,7 @@ namespace BATests
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new WindRoseComponent(), map.Application, new PropertySetClass());
-            sheet.Start();
+            sheet.Show();
             Assert.True(sheet.Next());
             CLAssignFieldPage assign = MapFixture.Page<CLAssignFieldPage>(sheet);
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(assign, "cmbCustLayer").SelectedName = "customers";
@@ -83,7 +83,7 @@ namespace BATests
             MapFixture map = new MapFixture();
             map.OpenProject();
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new WindRoseComponent(), map.Application, new PropertySetClass());
-            sheet.Start();
+            sheet.Show();
             Assert.True(sheet.Next());
             CLAssignFieldPage assign = MapFixture.Page<CLAssignFieldPage>(sheet);
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(assign, "cmbCustLayer").SelectedName = "customers";

@@ -41,7 +41,11 @@ namespace ESRI.ArcGIS.Carto
     public enum esriJoinType { esriLeftOuterJoin = 0, esriLeftInnerJoin = 1 }
 
     /// <summary>A layer's table with the tables joined to it.</summary>
-    public interface IDisplayTable { ITable DisplayTable { get; } }
+    public interface IDisplayTable
+    {
+        ITable DisplayTable { get; }
+        ISelectionSet DisplaySelectionSet { get; }
+    }
 
     public interface IDisplayRelationshipClass
     {
@@ -111,8 +115,11 @@ namespace ESRI.ArcGIS.Carto
         void Clear();
     }
 
-    public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata, IDataLayer2
+    public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata, IDataLayer2, IDisplayTable
     {
+        public ITable DisplayTable { get { return m_featureClass; } }
+        public ISelectionSet DisplaySelectionSet { get { return SelectionSet; } }
+
         /// <summary>Lets go of the data source: the layer no longer reads it.</summary>
         public void Disconnect() { m_featureClass = null; }
 

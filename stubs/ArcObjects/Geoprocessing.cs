@@ -12,12 +12,19 @@ namespace ESRI.ArcGIS.esriSystem
     {
         bool Continue();
         void Cancel();
-        object Progressor { get; set; }
+        IProgressor Progressor { get; set; }
     }
 
-    public interface IStepProgressor
+    public interface IProgressor
     {
         string Message { get; set; }
+        void Show();
+        void Hide();
+    }
+
+    public interface IStepProgressor : IProgressor
+    {
+        new string Message { get; set; }
         int MinRange { get; set; }
         int MaxRange { get; set; }
         int Position { get; set; }
@@ -31,7 +38,7 @@ namespace ESRI.ArcGIS.esriSystem
         private bool m_cancelled;
         public bool Continue() { return !m_cancelled; }
         public void Cancel() { m_cancelled = true; }
-        public object Progressor { get; set; }
+        public IProgressor Progressor { get; set; }
     }
 
     public class StepProgressorClass : IStepProgressor

@@ -72,6 +72,7 @@ namespace BAInterfaces
         IBAReportsFolder ReportsFolder { get; }
         IBAFolder SegmentationAnalysesFolder { get; }
         IBADeferredTasksStorage DeferredTasksStorage { get; }
+        IBATemporaryFolder TemporaryFolder { get; }
     }
 
     public interface IBARepository
@@ -140,6 +141,53 @@ namespace BAInterfaces
     public interface IBAComponentManager
     {
         IBAComponentProcessor ComponentProcessor { get; }
+    }
+
+    /// <summary>The user's saved lists of fields.</summary>
+    public interface IFieldListManager
+    {
+        IArray GetListsFields { get; }
+        void Update();
+    }
+
+    public interface IFieldListManagerFactory
+    {
+        IFieldListManager GetFieldListManager { get; }
+    }
+
+    /// <summary>Hands out the field list manager; created by its CLSID.</summary>
+    [System.Runtime.InteropServices.Guid("0D82591D-579C-4be4-806A-05314F94DE8F")]
+    [System.Runtime.InteropServices.ComVisible(true)]
+    public class FieldListManagerFactoryClass : IFieldListManagerFactory
+    {
+        private static readonly FieldListManagerClass s_manager = new FieldListManagerClass();
+        public IFieldListManager GetFieldListManager { get { return s_manager; } }
+    }
+
+    /// <summary>The field lists, kept for the session.</summary>
+    public class FieldListManagerClass : IFieldListManager
+    {
+        private readonly System.Collections.Generic.List<IFieldList> m_lists = new System.Collections.Generic.List<IFieldList>();
+
+        public IArray GetListsFields
+        {
+            get
+            {
+                IArray a = new ArrayClass();
+                foreach (IFieldList l in m_lists)
+                    a.Add(l);
+                return a;
+            }
+        }
+
+        public void Add(IFieldList list) { m_lists.Add(list); }
+        public void Update() { }
+    }
+
+    /// <summary>A folder for a run's temporary files.</summary>
+    public interface IBATemporaryFolder
+    {
+        string CreateTemporarySubFolder();
     }
 
     /// <summary>A saved list of fields, and the fields it shows.</summary>

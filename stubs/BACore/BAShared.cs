@@ -65,6 +65,22 @@ namespace BAShared.BAControls
 
 namespace BACommonInterfacesLib
 {
+    /// <summary>A task a BA data set offers (its settings are simple named values).</summary>
+    public interface IDSTask
+    {
+        IDSSimpleProperties SimpleProperties { get; }
+    }
+
+    public interface IDSSimpleProperties
+    {
+        string GetValueByName(string name);
+    }
+
+    public interface IDSTasks
+    {
+        IDSTask FindTaskByID(string id);
+    }
+
     /// <summary>How a distance is measured: in a straight line, or along streets by time or by distance.</summary>
     public enum esriDistanceCalcType
     {

@@ -3,3 +3,6 @@ namespace dalraRa.Metadata { internal static class NamespaceHolder { } }
 namespace dalraRa.Shared { internal static class NamespaceHolder { } }
 namespace dalraRa.Events { internal static class NamespaceHolder { } }
 namespace dalraRa.MapUtilities { internal static class NamespaceHolder { } }
+namespace dalraRa.Common.Runtime { internal static class NamespaceHolder { } }
+namespace dalraRa.GpFunctions.Util { internal static class NamespaceHolder { } }
+namespace ESRI.ArcGIS.BDS { internal static class NamespaceHolder { } }

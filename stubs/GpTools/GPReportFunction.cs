@@ -4,6 +4,7 @@
 // one file per requested format, and the ReportMetadata.xml the reports framework reads.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.IO;
 using System.Text;
 using dalraRa.Common;
@@ -172,5 +173,99 @@ namespace dalraRa.GpFunctions
     public class GPSpatialOverlayOnline : GPSpatialOverlay
     {
         public GPSpatialOverlayOnline() : base("GPSpatialOverlayOnline") { }
+    }
+}
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>How PCA groups variables: the number of eigenvectors, the least correlation and the tolerance.</summary>
+    public class ClusterParameters
+    {
+        public int EigenCount { get; set; }
+        public double MinCorrelation { get; set; }
+        public double Tolerance { get; set; }
+    }
+
+    /// <summary>The PCA tool that groups variables into classes (clusters) and keeps one variable of each. Not
+    /// rebuilt: CreateClusters writes the clusters file listing the variables it was given; ProcessClusters writes
+    /// the reports asked for, each listing the tool's parameter values.</summary>
+    public class GPPCAClasses : BaseGPFunction
+    {
+        public GPPCAClasses()
+            : base("GPPCAClasses", "InputGeographyUnitsTable*", "PCABdsLayer", "PCATradeAreaLayer", "FldsCollection*", "PCATolerance",
+                  "PCACorrelation", "PCAEigenvectorNumber", "EditClusters", "PCA_CreateFieldsList", "FieldsListName", "PCA_SaveClustersToXmlFile",
+                  "PCA_FilePathOfClustersXmlFile", "PCA_CreateStatisticalReport", "PCA_StatisticalReportName", "PCA_StatisticalReportTitle",
+                  "PCA_StatisticalReportFormats", "PCAStatisticalReportFolder", "PCA_DemographicReportName", "PCA_DemographicReportTitle",
+                  "PCA_DemographicReportFormats", "PCADemographicReportFolder", "PCA_CreateDemographicReportTemplate",
+                  "PCA_DemographicReportTemplateName", "PCADemographicReportTemplateFolder")
+        {
+        }
+
+        public string ExternalLayerName { get; set; }
+        public bool EditClusters { get; set; }
+
+        /// <summary>The clusters file the last CreateClusters wrote.</summary>
+        public string ClustersXmlFile { get; private set; }
+
+        public void CreateClusters(ITrackCancel trackCancel)
+        {
+            IGPMessages messages = Validate(ParameterInfo, false, null);
+            GPFunctionUtilities.CheckMessages(messages);
+            ClustersXmlFile = ParamsSupport.GetText("PCA_FilePathOfClustersXmlFile");
+            Directory.CreateDirectory(Path.GetDirectoryName(ClustersXmlFile));
+            File.WriteAllLines(ClustersXmlFile, new[] { "<Clusters layer=\"" + ExternalLayerName + "\">" }
+                .Concat(ParamsSupport.GetText("FldsCollection").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries).Select(f => "  <Variable name=\"" + f + "\" />"))
+                .Concat(new[] { "</Clusters>" }));
+            StandInLog.Add("GP tool " + Name + " wrote " + ClustersXmlFile);
+        }
+
+        public void ProcessClusters(ITrackCancel trackCancel)
+        {
+            StringBuilder text = new StringBuilder();
+            for (int i = 0; i < ParameterInfo.Count; i++)
+            {
+                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
+                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
+            }
+            foreach (string kind in new[] { "Statistical", "Demographic" })
+            {
+                if (kind == "Statistical" && ParamsSupport.GetText("PCA_CreateStatisticalReport") != "true")
+                    continue;
+                string folder = ParamsSupport.GetText("PCA" + kind + "ReportFolder");
+                Directory.CreateDirectory(folder);
+                File.WriteAllText(Path.Combine(folder, ParamsSupport.GetText("PCA_" + kind + "ReportName") + ".rpt"),
+                    Name + " " + kind.ToLowerInvariant() + " report: " + ParamsSupport.GetText("PCA_" + kind + "ReportTitle") + Environment.NewLine + text);
+            }
+            StandInLog.Add("GP tool " + Name + " processed the clusters of " + ClustersXmlFile);
+        }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            CreateClusters(trackCancel);
+            ProcessClusters(trackCancel);
+        }
+    }
+
+    /// <summary>Lets the user edit the clusters before they are processed.</summary>
+    public class PCAEditClustersTreeView : System.Windows.Forms.Form
+    {
+        private readonly System.Windows.Forms.TextBox m_text = new System.Windows.Forms.TextBox { Multiline = true, Dock = System.Windows.Forms.DockStyle.Fill, ScrollBars = System.Windows.Forms.ScrollBars.Both };
+
+        public PCAEditClustersTreeView()
+        {
+            Text = "Clusters";
+            ClientSize = new System.Drawing.Size(400, 300);
+            Controls.Add(m_text);
+            FormClosing += (s, e) => { if (ClustersFile != null) File.WriteAllText(ClustersFile, m_text.Text); };
+        }
+
+        /// <summary>The clusters file shown and saved when the window closes.</summary>
+        public string ClustersFile
+        {
+            get { return m_file; }
+            set { m_file = value; m_text.Text = File.ReadAllText(value); }
+        }
+
+        private string m_file;
     }
 }

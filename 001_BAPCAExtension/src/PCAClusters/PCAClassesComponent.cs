@@ -123,7 +123,7 @@ namespace dalraRa.Analysis
         public override void Execute(IPropertySet resultProperties, IPropertySet wizardParams)
         {
             string listName = (string)GetProperty("ListName", resultProperties);
-            ClusterParameters calculationParameters = (ClusterParameters)GetProperty("Parameters", wizardParams);
+            ClusterParameters calculationParameters = (ClusterParameters)GetProperty("Parameters", resultProperties);
 
             #region Output parameters (hidden)
             string reportTitle, fileName, baseListName;
@@ -320,7 +320,7 @@ namespace dalraRa.Analysis
                 if (pProg != null)
                 {
                     ProgressorUtilities.HideProgressor(pProg);
-                    Marshal.ReleaseComObject(pProg);
+                    ComRegistry.ReleaseComObject(pProg);
                 }
             }
             if (EditClusters)

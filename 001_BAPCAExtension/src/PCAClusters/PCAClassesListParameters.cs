@@ -159,7 +159,7 @@ namespace dalraRa.Analysis
             {
                 if (this.__FieldListManager == null)
                 {
-                    Type fieldListManagerType = Type.GetTypeFromCLSID(new Guid("0D82591D-579C-4be4-806A-05314F94DE8F"));
+                    Type fieldListManagerType = ComRegistry.GetTypeFromCLSID(new Guid("0D82591D-579C-4be4-806A-05314F94DE8F"));
                     IFieldListManagerFactory factory = Activator.CreateInstance(fieldListManagerType) as IFieldListManagerFactory;
                     if (factory != null)
                     {

@@ -464,6 +464,21 @@ namespace dalraRa.Common
         }
     }
 
+    /// <summary>Names a smart variables (PCA) result: an item of the active project's Smart Variables folder.</summary>
+    public class SmartVariablesNamePage : BaseNamePage
+    {
+        protected override void SpecializeDialog()
+        {
+            MSG_ITEM_ALLREADY_EXISTS = "Smart variables with this name already exist in the project.";
+            label1.Text = "Name of the smart variables:";
+        }
+
+        protected override IBAFolder ItemsFolder(IBAProject project)
+        {
+            return ((BAProject)project).SmartVariablesFolder;
+        }
+    }
+
     /// <summary>Names an analysis: an item of the active project's Analyses folder.</summary>
     public class AnalysisNamePage : BaseNamePage
     {

@@ -154,14 +154,20 @@ namespace dalraRa.Common
         public virtual void Dispose() { }
     }
 
-    /// <summary>Walks a component's page tree: shows a page, runs its check before leaving it, follows the branch
-    /// whose property holds, and on Finish gathers the visited pages' values and runs Execute.</summary>
-    public class BAManagedWizardImpl : IWizard
+    /// <summary>The wizard: its window shows a page above Back / Next / Finish / Cancel; it walks the component's
+    /// page tree, runs a page's own check before leaving it, follows the branch whose property holds, and on Finish
+    /// gathers the visited pages' values and runs Execute. Start, Next, Back and Finish also run without the window.</summary>
+    public class BAManagedWizardImpl : Form, IWizard
     {
         private readonly BaseComponent m_component;
         private readonly object m_application;
         private readonly List<BaseWizardPage> m_history = new List<BaseWizardPage>();
         private readonly HashSet<BaseWizardPage> m_initialized = new HashSet<BaseWizardPage>();
+        private readonly Panel m_pagePanel = new Panel { Location = new Point(0, 0), Size = new Size(496, 340) };
+        private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton" };
+        private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton" };
+        private readonly Button m_finish = new Button { Text = "Finish", Location = new Point(330, 350), Name = "finishButton" };
+        private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel };
         private bool m_nextEnabled, m_finishEnabled;
 
         public BAManagedWizardImpl(BaseComponent component, object application, IPropertySet wizardParams)
@@ -172,23 +178,31 @@ namespace dalraRa.Common
             ResultProperties = new PropertySetClass();
             component.ResultProperties = ResultProperties;
             component.Init(application, WizardParams);
+
+            Text = component.Caption;
+            ClientSize = new Size(496, 384);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            MaximizeBox = false;
+            StartPosition = FormStartPosition.CenterScreen;
+            Controls.AddRange(new Control[] { m_pagePanel, m_back, m_next, m_finish, m_cancel });
+            CancelButton = m_cancel;
+            m_back.Click += (s, e) => Back();
+            m_next.Click += (s, e) => Next();
+            m_finish.Click += (s, e) => FinishFromButton();
         }
 
         public IPropertySet WizardParams { get; private set; }
         public IPropertySet ResultProperties { get; private set; }
-
-        /// <summary>The wizard's window handle (its dialog's, once it shows one).</summary>
-        public IntPtr Handle { get; set; }
-
         public BaseWizardPage CurrentPage { get { return m_history.Count == 0 ? null : m_history[m_history.Count - 1]; } }
         public IEnumerable<BaseWizardPage> VisitedPages { get { return m_history; } }
 
-        /// <summary>Raised when the page shown or the buttons' state changes.</summary>
-        public event EventHandler Changed;
+        /// <summary>What Execute threw, if it failed.</summary>
+        public Exception Error { get; private set; }
 
         public bool CanGoBack { get { return m_history.Count > 1; } }
         public bool CanGoNext { get { return m_nextEnabled && HasNextPage; } }
         public bool CanFinish { get { return m_finishEnabled || (m_nextEnabled && !HasNextPage); } }
+
         /// <summary>Whether a page follows the current one: a branch that always does, or may (its property is written
         /// when the page is left), or whose property — one of the page's own values — holds now.</summary>
         private bool HasNextPage
@@ -201,8 +215,14 @@ namespace dalraRa.Common
             }
         }
 
-        public void EnableNext(bool enable) { m_nextEnabled = enable; OnChanged(); }
-        public void EnableFinish(bool enable) { m_finishEnabled = enable; OnChanged(); }
+        public void EnableNext(bool enable) { m_nextEnabled = enable; UpdateView(); }
+        public void EnableFinish(bool enable) { m_finishEnabled = enable; UpdateView(); }
+
+        protected override void OnLoad(EventArgs e)
+        {
+            base.OnLoad(e);
+            Start();
+        }
 
         public void Start()
         {
@@ -242,6 +262,21 @@ namespace dalraRa.Common
             return true;
         }
 
+        private void FinishFromButton()
+        {
+            try
+            {
+                if (Finish())
+                    DialogResult = DialogResult.OK;
+            }
+            catch (Exception ex)
+            {
+                Error = ex;
+                MsgUtilities.ShowErrorMessage(Handle, ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : ""));
+                DialogResult = DialogResult.Abort;
+            }
+        }
+
         private bool Leave()
         {
             if (!CurrentPage.OnNext())
@@ -279,74 +314,15 @@ namespace dalraRa.Common
         {
             m_nextEnabled = true;
             m_finishEnabled = false;
-            OnChanged();
+            UpdateView();
             page.OnLoad();
             page.OnActivate();
-            OnChanged();
-        }
-
-        private void OnChanged()
-        {
-            if (Changed != null)
-                Changed(this, EventArgs.Empty);
-        }
-    }
-
-    /// <summary>The wizard's window: the page on top, Back / Next / Finish / Cancel below.</summary>
-    public class WizardDialog : Form
-    {
-        private readonly BAManagedWizardImpl m_sheet;
-        private readonly Panel m_pagePanel = new Panel { Location = new Point(0, 0), Size = new Size(496, 340) };
-        private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton" };
-        private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton" };
-        private readonly Button m_finish = new Button { Text = "Finish", Location = new Point(330, 350), Name = "finishButton" };
-        private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel };
-        private Exception m_error;
-
-        public WizardDialog(BAManagedWizardImpl sheet, string title)
-        {
-            m_sheet = sheet;
-            Text = title;
-            ClientSize = new Size(496, 384);
-            FormBorderStyle = FormBorderStyle.FixedDialog;
-            MaximizeBox = false;
-            StartPosition = FormStartPosition.CenterScreen;
-            Controls.AddRange(new Control[] { m_pagePanel, m_back, m_next, m_finish, m_cancel });
-            CancelButton = m_cancel;
-            m_back.Click += (s, e) => m_sheet.Back();
-            m_next.Click += (s, e) => m_sheet.Next();
-            m_finish.Click += (s, e) => Finish();
-            m_sheet.Changed += (s, e) => UpdateView();
-        }
-
-        /// <summary>What Execute threw, if it failed.</summary>
-        public Exception Error { get { return m_error; } }
-
-        protected override void OnLoad(EventArgs e)
-        {
-            base.OnLoad(e);
-            m_sheet.Handle = Handle;
-            m_sheet.Start();
-        }
-
-        private void Finish()
-        {
-            try
-            {
-                if (m_sheet.Finish())
-                    DialogResult = DialogResult.OK;
-            }
-            catch (Exception ex)
-            {
-                m_error = ex;
-                MsgUtilities.ShowErrorMessage(Handle, ex.Message + (ex.InnerException != null ? "\n" + ex.InnerException.Message : ""));
-                DialogResult = DialogResult.Abort;
-            }
+            UpdateView();
         }
 
         private void UpdateView()
         {
-            BaseWizardPage page = m_sheet.CurrentPage;
+            BaseWizardPage page = CurrentPage;
             if (page != null && (m_pagePanel.Controls.Count == 0 || m_pagePanel.Controls[0] != page))
             {
                 m_pagePanel.Controls.Clear();
@@ -355,9 +331,9 @@ namespace dalraRa.Common
                 if (!string.IsNullOrEmpty(page.Caption))
                     Text = page.Caption;
             }
-            m_back.Enabled = m_sheet.CanGoBack;
-            m_next.Enabled = m_sheet.CanGoNext;
-            m_finish.Enabled = m_sheet.CanFinish;
+            m_back.Enabled = CanGoBack;
+            m_next.Enabled = CanGoNext;
+            m_finish.Enabled = CanFinish;
         }
     }
 }

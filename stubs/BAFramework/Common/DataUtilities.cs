@@ -30,6 +30,8 @@ namespace dalraRa.Common
         ShapeFile = 7,
         BusinessDataSource = 8,
         EN_ALLFEATURE = 9,
+        FeatureLayer = esriFeatureLayer,
+        Raster = 10,
         dalraRaDTPoint = Point,
         esrigpPoint = Point,
         esrigpPoints = Point
@@ -224,10 +226,50 @@ namespace dalraRa.Common
         }
     }
 
-    /// <summary>A BA data set (the demographic data the reports draw on).</summary>
-    public class BADataset
+    /// <summary>A BA data set (the demographic data the reports draw on): installed with no tasks of its own.</summary>
+    public class BADataset : BACommonInterfacesLib.IDSTasks
     {
         public string ID { get; set; }
+        public BACommonInterfacesLib.IDSTasks Tasks { get { return this; } }
+        public BACommonInterfacesLib.IDSTask FindTaskByID(string id) { return null; }
+
+        /// <summary>The data set's preset data folder.</summary>
+        public string PresetDataDir { get { return Path.Combine(Repository.BARepository.Default.Root, "Data", ID, "Preset"); } }
+    }
+
+    /// <summary>Layers in the sense the analyses use them.</summary>
+    public static class LayerExtensions
+    {
+        /// <summary>How many features an analysis uses: the selected ones when asked (and there are any), else all.</summary>
+        public static int GetUsingFeaturesCount(this IFeatureLayer layer, bool selectedOnly)
+        {
+            ISelectionSet selection = selectedOnly ? ((IFeatureSelection)layer).SelectionSet : null;
+            return selection != null && selection.Count > 0 ? selection.Count : layer.FeatureClass.FeatureCount(null);
+        }
+
+        /// <summary>Splits a text into lines of at most maxSize characters, at the separator.</summary>
+        public static IEnumerable<string> SplitStr(this string text, int maxSize, char separator)
+        {
+            string line = "";
+            foreach (string word in text.Split(separator))
+            {
+                if (line.Length > 0 && line.Length + 1 + word.Length > maxSize)
+                {
+                    yield return line;
+                    line = "";
+                }
+                line = line.Length == 0 ? word : line + separator + word;
+            }
+            if (line.Length > 0)
+                yield return line;
+        }
+    }
+
+    /// <summary>Which layers a layer picker lists, as the PCA pages name them.</summary>
+    public enum BAEnumAscDesc
+    {
+        Polygon = MetadataValues.LayerTypes.Polygon | MetadataValues.LayerTypes.Feature,
+        DataAttribute = MetadataValues.LayerTypes.Polygon | MetadataValues.LayerTypes.Database
     }
 
     public static class DatasetUtilities
@@ -385,6 +427,8 @@ namespace dalraRa.Common
             object units = BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("DefaultUnits");
             return units == null ? esriUnits.esriMiles : (esriUnits)Convert.ToInt32(units, CultureInfo.InvariantCulture);
         }
+
+        public const string BAMessageBoxTitle = RMW.ProductName;
 
         /// <summary>The value a GP tool takes for "no field".</summary>
         public const string NoneStringLowercased = "none";

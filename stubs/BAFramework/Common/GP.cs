@@ -68,6 +68,7 @@ namespace dalraRa.Common
             public void SetValueAsText(string name, string text) { SetText(name, text); }
             public void SetDEFeatureClassValue(string name, string path) { SetText(name, path); }
             public void SetDEFileValue(string name, string path) { SetText(name, path); }
+            public void SetDETable(string name, ITable table) { PackGPValue(new GPObjectValue(table, table == null ? "" : DBUtilities.GetDatasetFilePath(table)), name); }
             public void SetTravelTimeValue(string name, BACommonInterfacesLib.esriDistanceCalcType type) { SetText(name, type.ToString()); }
             public void SetDriveTimeMeasureUnitValue(string name, esriUnits units) { SetText(name, units.ToString()); }
 
@@ -149,6 +150,15 @@ namespace dalraRa.Common
         public string Name { get; private set; }
         public GPParametersSupport ParamsSupport { get { return m_support; } }
         public IArray ParameterInfo { get { return m_support.Parameters; } }
+
+        /// <summary>Whether the exception (or one inside it) says the user cancelled.</summary>
+        public static bool ExceptionIsCancel(Exception ex)
+        {
+            for (Exception e = ex; e != null; e = e.InnerException)
+                if (e is CancelException || e is OperationCanceledException)
+                    return true;
+            return false;
+        }
 
         /// <summary>Leaves out the checks of the values themselves; the required ones are still checked.</summary>
         public bool SkipValidateParam { get; set; }

@@ -73,6 +73,17 @@ namespace dalraRa.Common
 
     public static class IOUtilities
     {
+        /// <summary>A name without the number that made it unique ("Custom list3" → "Custom list").</summary>
+        public static string GetNameTemplate(string name)
+        {
+            return name.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '_');
+        }
+
+        public static string GetFreeFilenameWithoutPath(string folder, string name)
+        {
+            return GetDefaultName(folder, name);
+        }
+
         /// <summary>The name to number from: the name given, else the template's.</summary>
         public static string GetNameTemplate(string name, string template)
         {

@@ -122,6 +122,17 @@ namespace dalraRa.Common
             return UtilitiesDesktop.GetApplication();
         }
 
+        public static string GetReportTemplatesFolderPath()
+        {
+            return Repository.BARepository.Default.ReportTemplatesFolder.Path;
+        }
+
+        /// <summary>The value a GP parameter holds (the stand-in's values hold no wrapped value).</summary>
+        public static ESRI.ArcGIS.Geoprocessing.IGPValue UnwrapGPValue(ESRI.ArcGIS.Geoprocessing.IGPValue value)
+        {
+            return value;
+        }
+
         public static IBAProject GetActiveProject()
         {
             return GetActiveProject(null);
@@ -281,6 +292,11 @@ namespace dalraRa.Common
         public static int ShowMessage(IntPtr hWnd, string message, MessageBoxIcon icon)
         {
             return Utilities.ShowMessage(hWnd, message, (int)icon);
+        }
+
+        public static DialogResult ShowMessage(IntPtr hWnd, string message, MessageBoxButtons buttons)
+        {
+            return (DialogResult)Utilities.ShowMessage(hWnd, message, (int)buttons);
         }
 
         /// <summary>Shows a long text under a caption.</summary>

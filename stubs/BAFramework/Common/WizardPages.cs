@@ -37,6 +37,9 @@ namespace dalraRa.Common
     [AttributeUsage(AttributeTargets.Property)]
     public class ResultPropertyAttribute : Attribute
     {
+        public ResultPropertyAttribute() { }
+        public ResultPropertyAttribute(string linkedTo) { LinkedTo = linkedTo; }
+
         public string LinkedTo { get; set; }
     }
 
@@ -265,11 +268,12 @@ namespace dalraRa.Common
             catch { return null; }
         }
 
-        /// <summary>Reads a result of an earlier page of the given type; false (and the default) when there is none.</summary>
-        protected bool TryGetResultProperty<T>(string name, out T value)
+        /// <summary>Reads a result of an earlier page of the given type; false (the value left as it is) when there is none.</summary>
+        protected bool TryGetResultProperty<T>(string name, ref T value)
         {
             object v = GetResultProperty(name);
-            value = v is T ? (T)v : default(T);
+            if (v is T)
+                value = (T)v;
             return v is T;
         }
 
@@ -311,6 +315,14 @@ namespace dalraRa.Common
         {
             get { return hintLabel.Text; }
             set { hintLabel.Text = RMW.ReplaceCustAndStoreToAlias(value); }
+        }
+
+        /// <summary>Reads a result of an earlier page of the given type; false (and the default) when there is none.
+        /// (Pages of this kind read results with out; the base class's read takes ref.)</summary>
+        protected bool TryGetResultProperty<T>(string name, out T value)
+        {
+            value = default(T);
+            return TryGetResultProperty(name, ref value);
         }
 
         /// <summary>The page's picture.</summary>

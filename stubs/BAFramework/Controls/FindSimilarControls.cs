@@ -240,7 +240,10 @@ namespace dalraRa.Controls.Controls
             public override string ToString() { return Name; }
         }
 
-        private static readonly List<FieldList> s_lists = new List<FieldList>();
+        private static FieldListManagerClass Lists
+        {
+            get { return (FieldListManagerClass)new FieldListManagerFactoryClass().GetFieldListManager; }
+        }
         private readonly ComboBox m_combo = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(0, 0), Width = 180 };
         private readonly Button m_save = new Button { Text = "Save list", Location = new Point(186, 0), Width = 80 };
 
@@ -249,7 +252,10 @@ namespace dalraRa.Controls.Controls
             Size = new Size(268, 24);
             Controls.Add(m_combo);
             Controls.Add(m_save);
-            m_combo.Items.AddRange(s_lists.ToArray());
+            IArray lists = Lists.GetListsFields;
+            for (int i = 0; i < lists.Count; i++)
+                m_combo.Items.Add(lists.get_Element(i));
+            m_combo.DisplayMember = "Name";
             m_combo.SelectedIndexChanged += (s, e) => { if (onChangeIndex != null) onChangeIndex(); };
             m_save.Click += (s, e) => { if (onSaveUserList != null) onSaveUserList(); };
         }
@@ -261,8 +267,8 @@ namespace dalraRa.Controls.Controls
         {
             set
             {
-                FieldList list = new FieldList { Name = "User list " + (s_lists.Count + 1), ListVisibleFields = value };
-                s_lists.Add(list);
+                FieldList list = new FieldList { Name = "User list " + (Lists.GetListsFields.Count + 1), ListVisibleFields = value };
+                Lists.Add(list);
                 m_combo.Items.Add(list);
             }
         }

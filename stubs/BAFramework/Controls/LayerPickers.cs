@@ -141,6 +141,7 @@ namespace dalraRa.Controls.Controls
             public static implicit operator FilterType(Filters value) { return (int)value; }
             public static implicit operator FilterType(LayerComboFilters value) { return (int)value; }
             public static implicit operator FilterType(GPValueFilter value) { return (int)value; }
+            public static implicit operator FilterType(BAEnumAscDesc value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
             public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
             public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }
@@ -209,6 +210,14 @@ namespace dalraRa.Controls.Controls
         }
 
         public ILayer GetLayer(int index) { return m_layers[index]; }
+
+        /// <summary>Selects the BA data layer (the map's BA data store layer), where the list holds it.</summary>
+        public void SelectDefaultHierarchy()
+        {
+            int i = m_layers.FindIndex(l => l != null && Utilities.IsLayerBDS(l));
+            if (i >= 0)
+                m_combo.SelectedIndex = i;
+        }
 
         /// <summary>Adds a layer that is not in the map to the list.</summary>
         public void AddLayer(ILayer layer)

@@ -85,6 +85,22 @@ namespace dalraRa.Repository
         public IBAReportsFolder ReportsFolder { get { return GetFolder("Reports"); } }
         public IBAFolder AnalysesFolder { get { return new BAFolder(this, "Analyses", (f, p) => new BAMultiLayerItem(f, p)); } }
         public BAFolder SmartVariablesFolder { get { return new BAFolder(this, "Smart Variables", (f, p) => new BASmartVariablesItem(f, p)); } }
+
+        /// <summary>The project's folder for temporary files.</summary>
+        public IBATemporaryFolder TemporaryFolder { get { return new TempFolder(GetFolder("Temp")); } }
+
+        private class TempFolder : IBATemporaryFolder
+        {
+            private readonly BAFolder m_folder;
+            public TempFolder(BAFolder folder) { m_folder = folder; }
+
+            public string CreateTemporarySubFolder()
+            {
+                string path = System.IO.Path.Combine(m_folder.Path, Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(path);
+                return path;
+            }
+        }
         public IBAFolder SegmentationAnalysesFolder { get { return GetFolder("Segmentation"); } }
 
         /// <summary>The batch tasks: files of the project's "Tasks" folder.</summary>
@@ -122,6 +138,15 @@ namespace dalraRa.Repository
         public string Name { get; private set; }
         public string Path { get; private set; }
 
+        /// <summary>Makes an item of the folder (its folder and item.xml) with the given comments.</summary>
+        public BAFolderItem CreateItem(string name, string comments)
+        {
+            BAFolderItem item = m_createItem(this, System.IO.Path.Combine(Path, name));
+            item.Comments = comments;
+            item.Save();
+            return item;
+        }
+
         public IEnumerable<BAFolderItem> Children
         {
             get
@@ -134,8 +159,16 @@ namespace dalraRa.Repository
 
     /// <summary>An item of a project folder: a file, or a folder holding the item's files and its item.xml
     /// (comments, category and the wizard parameters it was made with).</summary>
-    public class BAFolderItem : IBAFolderItem, IGxObject, IBACategorizedItem, IBAPersistentItem
+    /// <summary>An object of the catalog at a path.</summary>
+    public abstract class BA9GxObject
     {
+        public abstract string FullPath { get; }
+    }
+
+    public class BAFolderItem : BA9GxObject, IBAFolderItem, IGxObject, IBACategorizedItem, IBAPersistentItem
+    {
+        public override string FullPath { get { return FullName; } }
+
         public const string ITEM_FILE = "item.xml";
 
         public BAFolderItem(BAFolder folder, string path)
@@ -161,7 +194,7 @@ namespace dalraRa.Repository
         public string ItemTypeName { get; set; }
 
         /// <summary>Writes the item's folder and its item.xml.</summary>
-        public void Save()
+        public virtual void Save()
         {
             Directory.CreateDirectory(FullName);
             XElement parameters = new XElement("Parameters");
@@ -201,13 +234,35 @@ namespace dalraRa.Repository
         public string MainLayerPath { get { return System.IO.Path.Combine(FullName, Name + ".lyr"); } }
     }
 
-    /// <summary>A PCA (smart variables) result: a folder with its variables file and reports.</summary>
+    /// <summary>A PCA (smart variables) result: a folder with its clusters file (Clusters.vcd), its reports, and the
+    /// wizard parameters it was made with.</summary>
     public class BASmartVariablesItem : BAFolderItem
     {
+        public const string DefaultName = "Smart Variables";
+        private readonly dalraRa.Common.SessionParameters m_metadata = new dalraRa.Common.SessionParameters();
+
         public BASmartVariablesItem(BAFolder folder, string path) : base(folder, path) { }
 
-        public string FullPath { get { return FullName; } }
-        public string VCDPath { get { return System.IO.Path.Combine(FullName, Name + ".vcd"); } }
+        public string VCDPath { get { return System.IO.Path.Combine(FullName, "Clusters.vcd"); } }
+        public string StatisticalReportPath { get { return System.IO.Path.Combine(FullName, "Statistical report"); } }
+        public string DemographicReportPath { get { return System.IO.Path.Combine(FullName, "Demographic report"); } }
+
+        /// <summary>The wizard parameters (and comments) the result was made with, saved with the item.</summary>
+        public object Metadata
+        {
+            get
+            {
+                if (m_metadata.Parameters == null)
+                    m_metadata.Parameters = Parameters;
+                return m_metadata;
+            }
+        }
+
+        public override void Save()
+        {
+            Parameters = m_metadata.Parameters ?? Parameters;
+            base.Save();
+        }
     }
 
     public class BAModelParametersItem : BAFolderItem

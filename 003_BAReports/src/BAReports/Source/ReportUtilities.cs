@@ -297,7 +297,7 @@ namespace dalraRa.Reports
                 IBA9PrinterInfoProvider prnInfoProvider = new BA9PrinterInfoProviderClass();
                 prnInfoProvider.GetPrinterInfo(printerName, out driveName, out printerDeficeName, out portName);
 
-                Marshal.ReleaseComObject(prnInfoProvider);
+                ComRegistry.ReleaseComObject(prnInfoProvider);
 
                 Logger.Trace("driveName: " + driveName + " pritnerDeficeName: " + printerDeficeName + " portName: " + portName, "dalraRa.Reports", TraceLevel.Verbose);
                 crctrl.MorePrintEngineErrorMessages = true;                
@@ -322,8 +322,8 @@ namespace dalraRa.Reports
                 Logger.Trace("!!!After printing out Using default rpt printer !!!!", "dalraRa.Reports", TraceLevel.Verbose );
             }
 
-            Marshal.ReleaseComObject(crctrl);
-            Marshal.ReleaseComObject(cr);
+            ComRegistry.ReleaseComObject(crctrl);
+            ComRegistry.ReleaseComObject(cr);
         }
 
         public static string GetDefaultPrinterName()
