@@ -118,6 +118,6 @@ namespace ESRI.ArcGIS.Geoprocessing
     {
         object ReturnValue { get; }
         ESRI.ArcGIS.esriSystem.esriJobStatus Status { get; }
-        IGPMessages GetResultMessages();
+        ESRI.ArcGIS.Geodatabase.IGPMessages GetResultMessages();
     }
 }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geodatabase;
 
 namespace ESRI.ArcGIS.esriSystem
 {
@@ -92,22 +93,6 @@ namespace ESRI.ArcGIS.Geoprocessing
         bool Required { get; }
     }
 
-    public interface IGPMessage
-    {
-        int Type { get; }
-        string Description { get; }
-        bool IsError();
-    }
-
-    public interface IGPMessages
-    {
-        int Count { get; }
-        IGPMessage GetMessage(int index);
-        void AddError(int code, string text);
-        void AddMessage(string text);
-        int MaxSeverity { get; }
-    }
-
     public interface IGPEnvironmentManager
     {
     }
@@ -123,12 +108,17 @@ namespace ESRI.ArcGIS.Geoprocessing
     public interface IGPFunction
     {
         string Name { get; }
+        string DisplayName { get; }
         IArray ParameterInfo { get; }
         IGPMessages Validate(IArray parameters, bool updateValues, IGPEnvironmentManager envMgr);
         void Execute(IArray parameters, ITrackCancel trackCancel, IGPEnvironmentManager envMgr, IGPMessages message);
     }
 
-    public class GPStringClass : IGPValue
+    public interface IGPString : IGPValue
+    {
+    }
+
+    public class GPStringClass : IGPString
     {
         public string Value { get; set; }
         public string GetAsText() { return Value ?? ""; }
@@ -156,6 +146,29 @@ namespace ESRI.ArcGIS.Geoprocessing
         public bool IsEmpty() { return m_values.Count == 0; }
     }
 
+    public class GPEnvironmentManagerClass : IGPEnvironmentManager
+    {
+    }
+}
+
+namespace ESRI.ArcGIS.Geodatabase
+{
+    public interface IGPMessage
+    {
+        int Type { get; }
+        string Description { get; }
+        bool IsError();
+    }
+
+    public interface IGPMessages
+    {
+        int Count { get; }
+        IGPMessage GetMessage(int index);
+        void AddError(int code, string text);
+        void AddMessage(string text);
+        int MaxSeverity { get; }
+    }
+
     public class GPMessageClass : IGPMessage
     {
         public const int Warning = 1;
@@ -176,7 +189,4 @@ namespace ESRI.ArcGIS.Geoprocessing
         public int MaxSeverity { get { return m_messages.Select(m => m.Type).DefaultIfEmpty(0).Max(); } }
     }
 
-    public class GPEnvironmentManagerClass : IGPEnvironmentManager
-    {
-    }
 }

@@ -123,6 +123,7 @@ namespace BAInterfaces
     /// <summary>A task put off to run later, and the outputs it shows when it has run.</summary>
     public interface IBADeferredTaskItem
     {
+        string Name { get; }
         void AddOutputToDisplay(string toolName, string parameterName);
     }
 
@@ -218,6 +219,8 @@ namespace BAInterfaces
         tvfIDFiledOnly = 6,
         EVERY_FIELD = tvfltNone,
         tvcfNumbersAndStrings = tvComboFilterStringAndNumeric,
+        esriBATFF_STRING_OR_NUMERIC = tvComboFilterStringAndNumeric,
+        tvcfStoreID = tvfIDFiledOnly,
         tvcfNumbers = tvAllNumericFields
     }
 

@@ -10,6 +10,7 @@ using System.Text;
 using dalraRa.Common;
 using dalraRa.ReportingRuntime;
 using ESRI.ArcGIS.esriSystem;
+using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geoprocessing;
 
 namespace dalraRa.GpFunctions
@@ -23,9 +24,11 @@ namespace dalraRa.GpFunctions
 
         protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
         {
-            string name = ParamsSupport.GetText("ReportName");
+            // The report folder is OutputFolder/ReportName, or OutputFolder itself for a tool without a report name.
+            bool named = ParamsSupport.HasParameter("ReportName");
+            string name = named ? ParamsSupport.GetText("ReportName") : Path.GetFileName(ParamsSupport.GetText("OutputFolder"));
             string title = ParamsSupport.GetText("ReportTitle");
-            ReportFolder = Path.Combine(ParamsSupport.GetText("OutputFolder"), name);
+            ReportFolder = named ? Path.Combine(ParamsSupport.GetText("OutputFolder"), name) : ParamsSupport.GetText("OutputFolder");
             Directory.CreateDirectory(ReportFolder);
 
             StringBuilder text = new StringBuilder();
@@ -39,7 +42,7 @@ namespace dalraRa.GpFunctions
             ReportMetadata metadata = new ReportMetadata { SubTitle = Name };
             metadata.Report.Title = title.Length > 0 ? title : name;
             metadata.Report.TemplateName = Name;
-            metadata.Report.FileName = name + ".rpt";
+            metadata.Report.FileName = named ? name + ".rpt" : "report.rpt";
             File.WriteAllText(Path.Combine(ReportFolder, metadata.Report.FileName), text.ToString());
             foreach (string format in ParamsSupport.GetText("ReportFormats").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
@@ -50,6 +53,44 @@ namespace dalraRa.GpFunctions
             metadata.Serialize(ReportFolder);
             messages.AddMessage(Name + " wrote " + ReportFolder);
             StandInLog.Add("GP tool " + Name + " wrote " + ReportFolder);
+        }
+    }
+
+    /// <summary>The Average Drive Time report: how far the customers of each trade area drive to its store.</summary>
+    public class GPAverageDTReport : GPReportFunction
+    {
+        public const string IN_REPORT_TITLE = "ReportTitle";
+
+        public GPAverageDTReport()
+            : base("GPAverageDTReport", "InputFeatureLayer*", "StoreIDField*", "AreaDescriptionField", "StoreLayer", "AssocStoreID",
+                  "MeasureUnits", "UseSelectedFeatures", IN_REPORT_TITLE, "OutputFolder*", "ReportFormats[]")
+        {
+        }
+    }
+
+    /// <summary>The Geographic Customer Summary report: the customers summarized by geography, written to the report file asked for.</summary>
+    public class GPCustomerGeographicSummary : BaseGPFunction
+    {
+        /// <summary>Where the report's template comes from: the BA data set's templates.</summary>
+        public const string GetTemplateSourceFromDataset = "Dataset";
+
+        public GPCustomerGeographicSummary()
+            : base("GPCustomerGeographicSummary", "CustomerLayer*", "UseSelectedFeatures", "ReportTitle", "ReportFile*", "ReportFormats[]")
+        {
+        }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            StringBuilder text = new StringBuilder(Name + " report: " + ParamsSupport.GetText("ReportTitle") + Environment.NewLine);
+            for (int i = 0; i < ParameterInfo.Count; i++)
+            {
+                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
+                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
+            }
+            string file = ParamsSupport.GetText("ReportFile");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, text.ToString());
+            StandInLog.Add("GP tool " + Name + " wrote " + file);
         }
     }
 

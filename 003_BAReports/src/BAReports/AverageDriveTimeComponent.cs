@@ -227,7 +227,7 @@ namespace dalraRa.Reports
 				if (trackCancel != null)
 				{
 					ProgressorUtilities.HideProgressor(trackCancel);
-					Marshal.ReleaseComObject(trackCancel);
+					ComRegistry.ReleaseComObject(trackCancel);
 				}
 			}
 		}

@@ -32,7 +32,7 @@ namespace dalraRa.Common
     /// <summary>Where a Find Similar field comes from: the sites layer, or the BA data (summed over the site).</summary>
     public enum enumLayerType { Foreground = 0, Sum = 1 }
 
-    public enum TaskTypes { FindSimilar = 0, SpatialOverlay = 1, DesireLines = 2, NewStores = 3, PCAClasses = 4, GPTool = 5 }
+    public enum TaskTypes { FindSimilar = 0, SpatialOverlay = 1, DesireLines = 2, NewStores = 3, PCAClasses = 4, GPTool = 5, Report = 6 }
 
     /// <summary>A field Find Similar compares sites on, and the tolerance (percent) the ordinary way allows.</summary>
     public class FSFields : dalraRa.SharedControls.IFilterInfo
@@ -264,6 +264,18 @@ namespace dalraRa.Common
 
     public abstract class BaseAnalysisComponent : BaseComponent
     {
+        /// <summary>Keeps the report options of a put-off run with its task, for when it runs.</summary>
+        protected void SetReportValuesForDeferExecution(string taskName, IPropertySet resultProperties, bool isAnalysis)
+        {
+            object actions;
+            try { actions = resultProperties.GetProperty("ReportCreationActions"); }
+            catch (ArgumentException) { actions = 0; }
+            BAFolder tasks = ((BAProject)Utilities.GetActiveProject(m_application)).GetFolder("Tasks");
+            BAFolderItem task = new BAFolderItem(tasks, Path.Combine(tasks.Path, taskName));
+            task.Parameters.SetProperty("ReportCreationActions", Convert.ToInt32(actions));
+            task.Save();
+        }
+
         public virtual int LargeBitmap { get { return 0; } }
 
         /// <summary>The name page's values: the item's name and comments, whether (and as which task) it is put off,
@@ -333,6 +345,40 @@ namespace dalraRa.Common
         {
             Stream s = GetType().Assembly.GetManifestResourceStream(resourceName);
             return s == null ? new Bitmap(16, 16) : new Bitmap(s);
+        }
+    }
+
+    /// <summary>A component whose result is a study item (a report or a segmentation study). Studies need the
+    /// segmentation licence, which Init checks unless the component skips it.</summary>
+    public abstract class StudyItemBase : BaseAnalysisComponent
+    {
+        protected uint INDEX;
+        protected string HINT = "";
+        protected string CAPTION = "";
+        protected string BITMAP_ID = "";
+
+        /// <summary>Whether Init leaves out the segmentation licence check.</summary>
+        protected bool SkipSegmentationLicenseCheck { get; set; }
+
+        public override string Caption { get { return CAPTION; } }
+        public override string Hint { get { return HINT; } }
+
+        public override int Init(object application, IPropertySet propertySet)
+        {
+            if (!SkipSegmentationLicenseCheck && !LicenseManager.IsLicensed(LicenseManager.SEGMENTATION))
+                throw new BAUserInfoException("The segmentation module is not licensed.");
+            return base.Init(application, propertySet);
+        }
+    }
+
+    /// <summary>Stand-in for the product's licence server: it grants nothing.</summary>
+    public static class LicenseManager
+    {
+        public const string SEGMENTATION = "Segmentation";
+
+        public static bool IsLicensed(string module)
+        {
+            return false;
         }
     }
 

@@ -134,7 +134,7 @@ namespace dalraRa.Common
         /// <summary>Runs a GP tool with its parameters; its errors are thrown.</summary>
         protected void ExecuteGPFunction(ITrackCancel trackCancel, ESRI.ArcGIS.Geoprocessing.IGPFunction function, IArray parameters)
         {
-            ESRI.ArcGIS.Geoprocessing.IGPMessages messages = new ESRI.ArcGIS.Geoprocessing.GPMessagesClass();
+            ESRI.ArcGIS.Geodatabase.IGPMessages messages = new ESRI.ArcGIS.Geodatabase.GPMessagesClass();
             function.Execute(parameters, trackCancel, new ESRI.ArcGIS.Geoprocessing.GPEnvironmentManagerClass(), messages);
             GPFunctionUtilities.CheckMessages(messages);
         }

@@ -31,6 +31,11 @@ namespace dalraRa.Common
         BusinessDataSource = 8,
         EN_ALLFEATURE = 9,
         FeatureLayer = esriFeatureLayer,
+        Polygon = 11,
+        dtTradeArea = Polygon,
+        dtCustomer = Point,
+        esriDT_Table = Table,
+        esriDT_FeatureClass = esriFeatureClass,
         Raster = 10,
         dalraRaDTPoint = Point,
         esrigpPoint = Point,
@@ -38,6 +43,17 @@ namespace dalraRa.Common
     }
 
     public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2, Shapefile = 3 }
+
+    public static class OpenFileTypes
+    {
+        public const FileTypes Geodatabase = FileTypes.Esri;
+    }
+
+    /// <summary>Layer filters that keep to kinds of layer, not to geometries.</summary>
+    public enum BasicLayerFilters { Features = 4096 }
+
+    [Flags]
+    public enum LayersComboFilter { Layername = 8192, StandardType = 16384 }
 
     public static class CBLFileType
     {
@@ -77,7 +93,9 @@ namespace dalraRa.Common
             Feature = 16,
             Target = 32,
             esriAnalysisLayer = 64,
-            SITE_POINT_LAYER = Target
+            SITE_POINT_LAYER = Target,
+            ltStoreLayerName = Target,
+            Customer = esriAnalysisLayer
         }
 
         public enum HullType { Simple = 0, Amoeba = 1, Detailed = 2, Splines = 3 }

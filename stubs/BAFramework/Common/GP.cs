@@ -115,6 +115,14 @@ namespace dalraRa.Common
                 SetText("SitesFilter", way == "Single_Site" ? way + ":" + idValue : way);
             }
 
+            public bool HasParameter(string name)
+            {
+                for (int i = 0; i < Parameters.Count; i++)
+                    if (string.Equals(((IGPParameter)Parameters.get_Element(i)).Name, name, StringComparison.OrdinalIgnoreCase))
+                        return true;
+                return false;
+            }
+
             /// <summary>The parameter's value as text ("" when not set).</summary>
             public string GetText(string name)
             {
@@ -148,6 +156,7 @@ namespace dalraRa.Common
         }
 
         public string Name { get; private set; }
+        public string DisplayName { get { return Name; } }
         public GPParametersSupport ParamsSupport { get { return m_support; } }
         public IArray ParameterInfo { get { return m_support.Parameters; } }
 

@@ -283,6 +283,11 @@ namespace dalraRa.Common
             return Utilities.ShowMessage(hWnd, message, flags);
         }
 
+        public static int ShowMessage(object application, string message)
+        {
+            return ShowMessage(application, message, (int)MessageBoxIcon.Information);
+        }
+
         public static int ShowMessage(object application, string message, int flags)
         {
             ESRI.ArcGIS.Framework.IApplication app = application as ESRI.ArcGIS.Framework.IApplication;

@@ -254,6 +254,18 @@ namespace dalraRa.Common
             return false;
         }
 
+        /// <summary>The layers the page works on that need a spatial index built first.</summary>
+        public virtual IEnumerable<ESRI.ArcGIS.Carto.IFeatureLayer> GetLayersWithoutSpatialIndex()
+        {
+            return new ESRI.ArcGIS.Carto.IFeatureLayer[0];
+        }
+
+        /// <summary>Whether the layer lacks the spatial index its feature class needs (the stand-in's need none).</summary>
+        protected bool IsSpatialIndexRequired(ESRI.ArcGIS.Carto.IFeatureLayer layer)
+        {
+            return false;
+        }
+
         protected virtual void WriteWizardParams() { }
         protected virtual void WriteResults() { }
 

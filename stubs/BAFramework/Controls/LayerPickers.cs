@@ -17,6 +17,15 @@ using ESRI.ArcGIS.Geometry;
 
 namespace dalraRa.Controls
 {
+    /// <summary>Layer filters by state: none, or the layers with selected features first.</summary>
+    [Flags]
+    public enum FilterFlags { feaNone = 0, feaSelected = 32768 }
+
+    public static class ControlsFileTypes
+    {
+        public const FileTypes ftNone = FileTypes.NotSet;
+    }
+
     /// <summary>A picker of one dataset among a list, with an optional "none" entry.</summary>
     public class SourceGroup : UserControl
     {
@@ -142,6 +151,8 @@ namespace dalraRa.Controls.Controls
             public static implicit operator FilterType(LayerComboFilters value) { return (int)value; }
             public static implicit operator FilterType(GPValueFilter value) { return (int)value; }
             public static implicit operator FilterType(BAEnumAscDesc value) { return (int)value; }
+            public static implicit operator FilterType(LayersComboFilter value) { return (int)value; }
+            public static implicit operator FilterType(dalraRa.Controls.FilterFlags value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
             public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
             public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }
@@ -211,6 +222,9 @@ namespace dalraRa.Controls.Controls
 
         public ILayer GetLayer(int index) { return m_layers[index]; }
 
+        /// <summary>The layers listed (the "none" entry left out).</summary>
+        public IList<ILayer> DatasetsList { get { return m_layers.Where(l => l != null).ToList(); } }
+
         /// <summary>Selects the BA data layer (the map's BA data store layer), where the list holds it.</summary>
         public void SelectDefaultHierarchy()
         {
@@ -236,6 +250,8 @@ namespace dalraRa.Controls.Controls
             {
                 if (m_datasetType == DatasetTypes.Point || m_datasetType == DatasetTypes.POINT)
                     geometry = (int)MetadataValues.LayerTypes.Point;
+                else if (m_datasetType == DatasetTypes.Polygon)
+                    geometry = (int)MetadataValues.LayerTypes.Polygon;
                 else if (m_datasetType == DatasetTypes.PointOrPolygon)
                     geometry = (int)(MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Polygon);
                 else
@@ -327,6 +343,9 @@ namespace dalraRa.Controls.GPControls
 
         public bool ShowBDSSummarizations { get; set; }
         public bool ShowSummarizations { get; set; }
+
+        /// <summary>The BA variables listed besides the fields (none here).</summary>
+        public object Variables { get; set; }
 
         public ITableFields Fields
         {

@@ -17,6 +17,13 @@ namespace dalraRa.ReportingRuntime
 {
     public enum ReportShellAction { OpenAction = 0 }
 
+    /// <summary>What is done with a report once made: the bits of the report name page's ReportCreationActions.</summary>
+    [Flags]
+    public enum ReportActions { OpenAfterCreation = 1, PrintAfterCreation = 2, ExportAfterCreation = 4 }
+
+    [Flags]
+    public enum BAReportActions { OPEN = 1, PRINT = 2, EXPORT = 4 }
+
     /// <summary>An export format: its index, name shown and file extension.</summary>
     public class ExportFormatDescription
     {
