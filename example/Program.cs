@@ -109,6 +109,7 @@ namespace example
                         md.SetProperty("Esri/BusinessAnalyst/LinkField", "STORE_ID");
                         break;
                     case "trade_areas":
+                        md.SetProperty("Esri/BusinessAnalyst/LayerType", "Trade_Area");
                         md.SetProperty("Esri/BusinessAnalyst/StoreIDField", new object[] { "STORE_ID" });
                         break;
                     case "block_groups":

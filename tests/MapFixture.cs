@@ -48,8 +48,10 @@ namespace BATests
         {
             FeatureLayerClass layer = new FeatureLayerClass();
             layer.FeatureClass = new FeatureClassCsv(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name + ".csv"));
-            if (name == "block_groups")
-                layer.Metadata.SetProperty(MetadataValues.PREFIX + "LayerType", "BDS");
+            if (name == "block_groups" || name == "trade_areas")
+                layer.Metadata.SetProperty(MetadataValues.PREFIX + "LayerType", name == "block_groups" ? "BDS" : "Trade_Area");
+            if (name == "trade_areas")
+                layer.Metadata.SetProperty(MetadataValues.PREFIX + "StoreIDField", new object[] { "STORE_ID" });
             Map.AddLayer(layer);
             return layer;
         }

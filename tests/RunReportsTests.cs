@@ -72,5 +72,51 @@ namespace BATests
             map.Show(new SelectTAPage());
             Assert.False(map.NextEnabled);
         }
+
+        [Fact]
+        public void TheReportTypePageWritesTheWayTheRunReportsBranchesRead()
+        {
+            MapFixture map = new MapFixture();
+            PropertySetClass wizardParams = new PropertySetClass(), results = new PropertySetClass();
+            ReportTypePage page = map.Show(new ReportTypePage(), wizardParams, results);
+            MapFixture.Find<RadioButton>(page, "optSpecialReports").Checked = true;
+            Assert.True(map.Next(page));
+            Assert.Equal((int)ReportType.SpecialReports, wizardParams.GetProperty(page.PageName + ".ReportType"));
+            Assert.Equal((int)ReportType.SpecialReports, results.GetProperty("ReportType"));
+        }
+
+        [Fact]
+        public void TheBoundaryPageTakesTheOnlyTradeAreaLayerAndRefusesAnEmptyChoice()
+        {
+            MapFixture map = new MapFixture();
+            PropertySetClass wizardParams = new PropertySetClass(), results = new PropertySetClass();
+            SelectTradeAreasPage page = map.Show(new SelectTradeAreasPage(), wizardParams, results);
+            Assert.True(map.NextEnabled);
+            Assert.True(map.Next(page));
+            Assert.Equal(1, wizardParams.GetProperty(page.PageName + ".OneBoundarySelected"));
+            Assert.Same(map.Layer("trade_areas"), results.GetProperty("BoundaryLayer"));
+            Assert.Equal("STORE_ID", results.GetProperty("BoundaryLayerStoreIDField"));
+
+            MapFixture noAreas = new MapFixture("stores", "customers");
+            noAreas.Show(new SelectTradeAreasPage());
+            Assert.False(noAreas.NextEnabled);
+        }
+
+        [Fact]
+        public void TheCustomerDemographicComparisonComesFromTheRegistryAndWritesItsReport()
+        {
+            MapFixture map = new MapFixture();
+            dalraRa.Repository.BAProject project = map.OpenProject();
+            BaseComponent component = (BaseComponent)System.Activator.CreateInstance(dalraRa.ComRegistry.GetTypeFromProgID("dalraRa.Analysis.HighestQUalityReportComponent"));
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(component, map.Application, new PropertySetClass());
+            sheet.Show();
+            MapFixture.Find<LayersCombo>(MapFixture.Page<CustGeoSummary1Page>(sheet), "cbCustomers").SelectedName = "customers";
+            Assert.True(sheet.Next());
+            MapFixture.Find<TextBox>(MapFixture.Page<AdvancedReportNamePage>(sheet), "txtReportName").Text = "Best customers";
+            Assert.True(sheet.Finish());
+
+            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Best customers", "Best customers.rpt"));
+            Assert.Contains("CustomerLayer = customers", report);
+        }
     }
 }

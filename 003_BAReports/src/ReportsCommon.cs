@@ -29,6 +29,16 @@ namespace dalraRa.Reports
 		NotNecessary
 	}
 
+	public enum ReportType
+	{
+		Demographics = 0,
+		Special = 1,
+		Fusion = 2,
+		LoadReport = Demographics,
+		SpecialReports = Special,
+		FusionReports = Fusion
+	}
+
 	public enum SpecialReportType
 	{
 		WindRoseReport,

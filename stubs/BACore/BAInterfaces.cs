@@ -4,6 +4,21 @@ using ESRI.ArcGIS.Geometry;
 
 namespace BAInterfaces
 {
+    /// <summary>What a report summarizes of a boundary layer: each feature, the whole layer, or both.</summary>
+    public enum esriBAReportSummarizationOptions
+    {
+        esriBARSMIndividualFeatures = 0,
+        esriBARSMWholeBoundaryLayer = 1,
+        esriBARSMBoth = 2,
+        esriBASummarizationOptionIndivFeatures = esriBARSMIndividualFeatures,
+        esriBASummarizationOptionWholeLayer = esriBARSMWholeBoundaryLayer,
+        esriBASummarizationOptionFeaturesAndLayer = esriBARSMBoth,
+        esriBAWholeLayer = esriBARSMWholeBoundaryLayer,
+        IndividualFeatures = esriBARSMIndividualFeatures,
+        WholeLayer = esriBARSMWholeBoundaryLayer,
+        Both = esriBARSMBoth
+    }
+
     public interface IBA9ComponentInfo
     {
         string Name { get; }

@@ -69,6 +69,7 @@ namespace BACommonInterfacesLib
     public interface IDSTask
     {
         IDSSimpleProperties SimpleProperties { get; }
+        IDSTasks SubTasks { get; }
     }
 
     public interface IDSSimpleProperties
@@ -79,6 +80,7 @@ namespace BACommonInterfacesLib
     public interface IDSTasks
     {
         IDSTask FindTaskByID(string id);
+        IDSTask FindTaskByType(string type);
     }
 
     /// <summary>How a distance is measured: in a straight line, or along streets by time or by distance.</summary>

@@ -10,9 +10,24 @@ namespace dalraRa
 {
     public static class ComRegistry
     {
+        /// <summary>The type among the loaded assemblies, else among the program's own (the registered parts).</summary>
         private static Type Find(Func<Type, bool> match)
         {
-            return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a =>
+            Type type = Find(AppDomain.CurrentDomain.GetAssemblies(), match);
+            if (type != null)
+                return type;
+            string[] loaded = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic).Select(a => a.GetName().Name).ToArray();
+            return Find(System.IO.Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll")
+                .Where(f => !loaded.Contains(System.IO.Path.GetFileNameWithoutExtension(f))).Select(f =>
+                {
+                    try { return Assembly.LoadFrom(f); }
+                    catch (BadImageFormatException) { return null; }
+                }).Where(a => a != null).ToArray(), match);
+        }
+
+        private static Type Find(Assembly[] assemblies, Func<Type, bool> match)
+        {
+            return assemblies.SelectMany(a =>
             {
                 try { return a.GetTypes(); }
                 catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }

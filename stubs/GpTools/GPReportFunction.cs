@@ -94,6 +94,15 @@ namespace dalraRa.GpFunctions
         }
     }
 
+    /// <summary>The Customer Demographic Comparison report: the demographics of the chosen customers against the rest.</summary>
+    public class GPCustomerDemographicComparison : GPReportFunction
+    {
+        public GPCustomerDemographicComparison()
+            : base("GPCustomerDemographicComparison", "CustomerLayer*", "UseSelectedFeatures", "ReportName*", "ReportTitle", "OutputFolder*", "ReportFormats[]")
+        {
+        }
+    }
+
     /// <summary>The Wind Rose report: customers around each store by direction sector.</summary>
     public class GPWindRose : GPReportFunction
     {

@@ -39,7 +39,8 @@ namespace dalraRa.Common
         Raster = 10,
         dalraRaDTPoint = Point,
         esrigpPoint = Point,
-        esrigpPoints = Point
+        esrigpPoints = Point,
+        esriBAGPDTFeatureClass = esriFeatureClass
     }
 
     public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2, Shapefile = 3 }
@@ -93,6 +94,7 @@ namespace dalraRa.Common
             Feature = 16,
             Target = 32,
             esriAnalysisLayer = 64,
+            Trade_Area = 128,
             SITE_POINT_LAYER = Target,
             ltStoreLayerName = Target,
             Customer = esriAnalysisLayer
@@ -107,6 +109,13 @@ namespace dalraRa.Common
         {
             m_layer = layer;
             IMetadata md = layer as IMetadata;
+            m_metadata = md == null ? null : md.Metadata;
+        }
+
+        /// <summary>The BA metadata of a feature class (a layer's metadata is its feature class's).</summary>
+        public MetadataValues(IFeatureClass featureClass)
+        {
+            IMetadata md = featureClass as IMetadata;
             m_metadata = md == null ? null : md.Metadata;
         }
 
@@ -250,6 +259,7 @@ namespace dalraRa.Common
         public string ID { get; set; }
         public BACommonInterfacesLib.IDSTasks Tasks { get { return this; } }
         public BACommonInterfacesLib.IDSTask FindTaskByID(string id) { return null; }
+        public BACommonInterfacesLib.IDSTask FindTaskByType(string type) { return null; }
 
         /// <summary>The data set's preset data folder.</summary>
         public string PresetDataDir { get { return Path.Combine(Repository.BARepository.Default.Root, "Data", ID, "Preset"); } }
@@ -311,6 +321,9 @@ namespace dalraRa.Common
             SpatialFilterClass filter = new SpatialFilterClass { Geometry = extent };
             return fc.Features.Count(filter.Matches) >= minCount;
         }
+
+        /// <summary>A text of the data set's segmentation UI: the stand-in data set has none.</summary>
+        public static string ReadSegmentationUIValue(string name) { return string.Empty; }
 
         public static BADataset CurrentDataset
         {
@@ -490,6 +503,10 @@ namespace dalraRa.Common
                 return writer.ToString();
             }
         }
+
+        public static string SerializeToXml<T>(T value) { return SerializeToXml(value, typeof(T)); }
+
+        public static T DeserializeFromXml<T>(string xml) { return (T)DeserializeFromXml(xml, typeof(T)); }
 
         public static object DeserializeFromXml(this string xml, Type type)
         {

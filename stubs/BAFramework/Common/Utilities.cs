@@ -20,6 +20,9 @@ namespace dalraRa.Common
 {
     public enum ItemActions { Create = 1, View = 2, Manage = 3, Assign = 4 }
 
+    /// <summary>The report wizard's "MainWay": creating a report is the Create action.</summary>
+    public enum ReportOperationChoices { CreateReport = ItemActions.Create }
+
     /// <summary>How customers get their store: the pages name the ways one way, the reports the other.</summary>
     public enum AssignTypes
     {
@@ -66,6 +69,12 @@ namespace dalraRa.Common
     public static class Utilities
     {
         private static readonly IBAExtension s_extension = new BAExtensionClass();
+
+        /// <summary>The map's first layer of that name, or null.</summary>
+        public static ESRI.ArcGIS.Carto.ILayer FindLayerInMapByName(string name, ESRI.ArcGIS.Carto.IMap map)
+        {
+            return Enumerable.Range(0, map.LayerCount).Select(map.get_Layer).FirstOrDefault(l => l.Name == name);
+        }
 
         /// <summary>Distance and time units, for drive times and distances.</summary>
         public static ListItem[] DRIVE_TIME_UNITS

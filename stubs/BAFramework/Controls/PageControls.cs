@@ -236,6 +236,11 @@ namespace dalraRa.Controls.Controls
         {
             m_targets.Add(control);
         }
+
+        public void Clear()
+        {
+            m_targets.Clear();
+        }
     }
 }
 

@@ -4,6 +4,7 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using BAInterfaces;
+using dalraRa.Common;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.Geodatabase;
 
@@ -80,5 +81,158 @@ namespace dalraRa.Controls.Controls
                     b.Checked = value.Contains(b.Text);
             }
         }
+    }
+}
+
+namespace dalraRa.Controls.GPControls
+{
+    /// <summary>A boundary (trade area) layer to report on and the fields that describe its features.</summary>
+    public class GPBoundaryLayerCtrl : UserControl
+    {
+        /// <summary>A boundary layer as a report takes it: the layer, its describing fields and how it is summarized.</summary>
+        public class TradeAreaInfo
+        {
+            public TradeAreaInfo() { }
+
+            /// <summary>The layer with the fields its BA metadata names (store ID, ring ID).</summary>
+            public TradeAreaInfo(IFeatureLayer layer)
+            {
+                Layer = layer;
+                BoundaryName = layer == null ? "" : layer.Name;
+                BoundaryPath = layer == null ? "" : DBUtilities.GetDatasetFilePath(layer.FeatureClass as IDataset);
+                MetadataValues metadata = new MetadataValues(layer);
+                StoreIDFieldName = layer == null ? "" : metadata.IDField;
+                RingIDFieldName = layer != null && layer.FeatureClass.FindField("RING") >= 0 ? "RING" : "";
+            }
+
+            public IFeatureLayer Layer { get; set; }
+            public string BoundaryName { get; set; }
+            public string BoundaryPath { get; set; }
+            public string IDFieldName { get; set; }
+            public string RingIDFieldName { get; set; }
+            public string StoreIDFieldName { get; set; }
+            public string Header1FieldName { get; set; }
+            public string Header2FieldName { get; set; }
+            public string StoreNameFieldName { get; set; }
+            public esriBAReportSummarizationOptions SummarizationOptions { get; set; }
+            public string TerritoryLevelName { get; set; }
+            public bool UseSelectedOnly { get; set; }
+            public bool IsTDLayer { get; set; }
+        }
+
+        private readonly dalraRa.Controls.Controls.LayersComboboxCtrl m_layer = new dalraRa.Controls.Controls.LayersComboboxCtrl { Location = new Point(120, 0), Width = 220 };
+        private readonly TVCombobox[] m_fields = new TVCombobox[6];
+        private static readonly string[] FieldLabels = { "ID field:", "Store ID field:", "Ring ID field:", "Header 1 field:", "Header 2 field:", "Store name field:" };
+        private readonly CheckBox m_useSelected = new CheckBox { Text = "Use selected features only", Location = new Point(0, 184), Width = 340 };
+        private readonly ComboBox m_summarization = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 210), Width = 220 };
+        private TradeAreaInfo m_boundary;
+
+        public GPBoundaryLayerCtrl()
+        {
+            Size = new Size(350, 240);
+            Controls.Add(new Label { Text = "Boundary layer:", Location = new Point(0, 3), Width = 118 });
+            Controls.Add(m_layer);
+            for (int i = 0; i < m_fields.Length; i++)
+            {
+                Controls.Add(new Label { Text = FieldLabels[i], Location = new Point(0, 31 + i * 25), Width = 118 });
+                Controls.Add(m_fields[i] = new TVCombobox { Location = new Point(120, 28 + i * 25), Width = 220, NoneFieldPresent = i != 0 });
+            }
+            Controls.Add(m_useSelected);
+            Controls.Add(new Label { Text = "Summarize:", Location = new Point(0, 213), Width = 118 });
+            m_summarization.Items.AddRange(new object[] { "Individual features", "Whole layer", "Both" });
+            Controls.Add(m_summarization);
+            m_layer.OnSelectedDatasetChanged += (s, e) => { if (!CancelEvents) Show(new TradeAreaInfo(m_layer.SelectedDataset as IFeatureLayer)); };
+        }
+
+        public bool CancelEvents { get; set; }
+        public ESRI.ArcGIS.Framework.IApplication BLApplication { get; set; }
+        public DatasetTypes BLDatasetType { get; set; }
+        public int BLFilter { get; set; }
+        public bool CanOpenFromFile { get; set; }
+
+        /// <summary>The boundary shown, as the user has set it.</summary>
+        public TradeAreaInfo Boundary
+        {
+            get
+            {
+                IFeatureLayer layer = m_layer.SelectedDataset as IFeatureLayer;
+                if (layer == null)
+                    return m_boundary;
+                TradeAreaInfo info = new TradeAreaInfo(layer)
+                {
+                    IDFieldName = m_fields[0].SelectedFieldName,
+                    StoreIDFieldName = m_fields[1].SelectedFieldName,
+                    RingIDFieldName = m_fields[2].SelectedFieldName,
+                    Header1FieldName = m_fields[3].SelectedFieldName,
+                    Header2FieldName = m_fields[4].SelectedFieldName,
+                    StoreNameFieldName = m_fields[5].SelectedFieldName,
+                    UseSelectedOnly = m_useSelected.Checked,
+                    SummarizationOptions = (esriBAReportSummarizationOptions)Math.Max(0, m_summarization.SelectedIndex),
+                    TerritoryLevelName = m_boundary == null ? null : m_boundary.TerritoryLevelName
+                };
+                return info;
+            }
+            set { m_boundary = value; }
+        }
+
+        /// <summary>Lists the application's layers and shows the boundary set.</summary>
+        public void Init(IntPtr owner)
+        {
+            bool cancel = CancelEvents;
+            CancelEvents = true;
+            m_layer.CanOpenFromFile = CanOpenFromFile;
+            m_layer.DatasetType = BLDatasetType;
+            m_layer.Filter = BLFilter;
+            m_layer.Application = BLApplication;
+            if (m_boundary != null && m_boundary.Layer != null)
+                m_layer.SelectedName = m_boundary.BoundaryName;
+            else if (m_layer.ListCount > 0)
+                m_layer.SelectedIndex = 0;
+            Show(m_boundary != null && m_boundary.Layer != null ? m_boundary : new TradeAreaInfo(m_layer.SelectedDataset as IFeatureLayer));
+            CancelEvents = cancel;
+        }
+
+        private void Show(TradeAreaInfo info)
+        {
+            string[] names = { info.IDFieldName, info.StoreIDFieldName, info.RingIDFieldName, info.Header1FieldName, info.Header2FieldName, info.StoreNameFieldName };
+            for (int i = 0; i < m_fields.Length; i++)
+            {
+                m_fields[i].Fields = info.Layer as ITableFields;
+                if (!string.IsNullOrEmpty(names[i]))
+                    m_fields[i].SelectedFieldName = names[i];
+            }
+            m_useSelected.Checked = info.UseSelectedOnly;
+            m_summarization.SelectedIndex = (int)info.SummarizationOptions;
+        }
+    }
+
+    /// <summary>The dialog that edits one boundary layer; OK asks the page to validate the layer first.</summary>
+    public class GPBoundaryLayerDlg : Form
+    {
+        public delegate bool ValidateLayer(IFeatureLayer layer, bool useSelectedFeatures, IntPtr handle);
+        public event ValidateLayer ValidateLayerEvent;
+
+        public GPBoundaryLayerDlg()
+        {
+            Text = "Boundary Layer";
+            ClientSize = new Size(370, 290);
+            FormBorderStyle = FormBorderStyle.FixedDialog;
+            BLCtrl.Location = new Point(10, 10);
+            Controls.Add(BLCtrl);
+            Button ok = new Button { Text = "OK", Location = new Point(200, 256) };
+            Button cancel = new Button { Text = "Cancel", Location = new Point(285, 256), DialogResult = DialogResult.Cancel };
+            ok.Click += (s, e) =>
+            {
+                GPBoundaryLayerCtrl.TradeAreaInfo info = BLCtrl.Boundary;
+                if (info != null && info.Layer != null && (ValidateLayerEvent == null || ValidateLayerEvent(info.Layer, info.UseSelectedOnly, Handle)))
+                    DialogResult = DialogResult.OK;
+            };
+            Controls.Add(ok);
+            Controls.Add(cancel);
+            AcceptButton = ok;
+            CancelButton = cancel;
+        }
+
+        public GPBoundaryLayerCtrl BLCtrl { get; } = new GPBoundaryLayerCtrl();
     }
 }

@@ -134,6 +134,11 @@ namespace dalraRa.ReportingRuntime
 
         public static readonly int SUPPORTED_FORMATS_COUNT = Formats.Length;
 
+        public static bool CheckBoundariesInExtent(ESRI.ArcGIS.Geodatabase.IDataset dataset, bool selectedOnly, ESRI.ArcGIS.Geometry.IGeometry extent, bool useAnalysisExtent)
+        {
+            return DatasetUtilities.CheckBoundariesInExtent(dataset, selectedOnly, extent, useAnalysisExtent);
+        }
+
         protected ReportFrameworkUtilities() { }
 
         public static ExportFormatDescription IndexToFormat(int index)

@@ -131,7 +131,7 @@ namespace dalraRa.Reports
             #endregion
 
             // type gets messed on x64 systems when it's added as a reference so type is retrieved dynamically as a workaround
-            Type componentType = Type.GetTypeFromProgID("dalraRa.Analysis.HighestQUalityReportComponent");
+            Type componentType = ComRegistry.GetTypeFromProgID("dalraRa.Analysis.HighestQUalityReportComponent");
             IBA9Component comp5 = Activator.CreateInstance(componentType) as IBA9Component;
             ((BaseComponent)comp5).ParentComponent = this;
             m_components.Add(comp5);

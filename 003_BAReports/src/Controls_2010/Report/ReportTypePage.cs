@@ -1,6 +1,6 @@
 using System;
 
-using BAInterfaces = dalraRa.BAInterfaces;
+using BAInterfaces = BAInterfaces;
 using dalraRa.CommonPages;
 using dalraRa.Common;
 using System.Runtime.InteropServices;

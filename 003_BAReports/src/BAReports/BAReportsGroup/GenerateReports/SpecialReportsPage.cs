@@ -151,7 +151,7 @@ namespace dalraRa.Reports
         {
 		Utilities.InitUICulture();
         InitializeComponent();
-		Type tmp = Type.GetTypeFromProgID("dalraRa.Analysis.HighestQUalityReportComponent");
+		Type tmp = ComRegistry.GetTypeFromProgID("dalraRa.Analysis.HighestQUalityReportComponent");
 		m_highestQualityReportInfo = Activator.CreateInstance(tmp) as IBA9ComponentInfo;
 		FillImageAndTextLists();
         FillHelpLink();
