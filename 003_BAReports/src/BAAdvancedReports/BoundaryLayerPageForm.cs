@@ -5,13 +5,14 @@ using System.Runtime.InteropServices;
 using dalraRa.Common;
 using dalraRa.Controls;
 using dalraRa.Controls.GPControls;
+using dalraRa.Controls.Controls;
 using System.Reflection;
 
 namespace dalraRa.Reports
 {
     [Guid("D98503DF-A140-4edc-8AD8-5B35C67011EE")]
     [ComVisible(true)]
-    public partial class BoundaryLayerPage : CommonPages.BaseStaticTextImagePage
+    public partial class BoundaryLayerPage : Common.BaseStaticTextImagePage
     {
         GPBoundaryLayerCtrl blCtrl;
         bool m_useTradeAreaLayersOnly;

@@ -40,10 +40,20 @@ namespace dalraRa.Common
         dalraRaDTPoint = Point,
         esrigpPoint = Point,
         esrigpPoints = Point,
-        esriBAGPDTFeatureClass = esriFeatureClass
+        esriBAGPDTFeatureClass = esriFeatureClass,
+        AgLayerAll = esriFeatureLayer,
+        AgLayerProject = esriFeatureLayer
     }
 
     public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2, Shapefile = 3 }
+
+    public static class FileType
+    {
+        public const FileTypes Undefined = FileTypes.NotSet;
+    }
+
+    /// <summary>Layer filters by kind of layer (no geometry bits: the dataset type decides).</summary>
+    public enum LayerFilter { None = 0, FeatureLayer = 16 }
 
     public static class OpenFileTypes
     {
@@ -333,10 +343,16 @@ namespace dalraRa.Common
         /// <summary>Whether the dataset has features (the selected ones only, if asked) inside the analysis extent.</summary>
         public static bool CheckBoundariesInExtent(IDataset dataset, bool selectedOnly, IGeometry extent, bool useAnalysisExtent)
         {
+            return CountBoundariesInExtent(dataset, selectedOnly, extent, useAnalysisExtent) > 0;
+        }
+
+        /// <summary>How many features of the dataset (the selected ones only, if asked) lie inside the analysis extent.</summary>
+        public static int CountBoundariesInExtent(IDataset dataset, bool selectedOnly, IGeometry extent, bool useAnalysisExtent)
+        {
             IFeatureLayer layer = dataset as IFeatureLayer;
             IFeatureClass fc = layer != null ? layer.FeatureClass : dataset as IFeatureClass;
             if (fc == null)
-                return false;
+                return 0;
             if (extent == null && useAnalysisExtent)
                 extent = ((IBAExtension)Utilities.GetBAExtension(null)).AnalysisExtent;
             IEnumerable<IFeature> features = fc.Features;
@@ -351,9 +367,9 @@ namespace dalraRa.Common
                 features = selected;
             }
             if (extent == null)
-                return features.Any();
+                return features.Count();
             SpatialFilterClass filter = new SpatialFilterClass { Geometry = extent };
-            return features.Any(filter.Matches);
+            return features.Count(filter.Matches);
         }
     }
 

@@ -125,6 +125,11 @@ namespace dalraRa.Common
 
     public static class Win32
     {
+        public static int MessageBox(IntPtr hWnd, string text, string caption, int flags)
+        {
+            return BAShared.BAControls.Win32.MessageBox(hWnd, text, caption, flags);
+        }
+
         public static bool PathIsDirectoryEmpty(string path)
         {
             return !Directory.EnumerateFileSystemEntries(path).Any();
@@ -143,5 +148,16 @@ namespace dalraRa
         {
             get { return new dalraRa.Common.WindowObject(Application == null ? 0 : Application.hWnd); }
         }
+    }
+}
+
+namespace dalraRa.BAMetadata
+{
+    /// <summary>The Win32 message box's button sets and answers.</summary>
+    public static class MessageBoxAPIutils
+    {
+        public enum MESSAGEBOX_TYPE { MB_YESNO = 4 }
+
+        public enum RESPONCE_CODE { RESPONCE_YES = 6, RESPONCE_NO = 7 }
     }
 }

@@ -18,6 +18,9 @@ using ESRI.ArcGIS.Geodatabase;
 
 namespace dalraRa.Common
 {
+    /// <summary>The icon of a message: its message box flag.</summary>
+    public enum MessageType { Information = 0x40, Warning = 0x30, Error = 0x10 }
+
     public enum ItemActions { Create = 1, View = 2, Manage = 3, Assign = 4 }
 
     /// <summary>The report wizard's "MainWay": creating a report is the Create action.</summary>
@@ -256,6 +259,17 @@ namespace dalraRa.Common
         public static int ShowMessage(IntPtr hWnd, string message, MessageBoxIcon icon)
         {
             return ShowMessage(hWnd, message, (int)icon);
+        }
+
+        public static int ShowMessage(IntPtr hWnd, string message, MessageType type)
+        {
+            return ShowMessage(hWnd, message, (int)type);
+        }
+
+        /// <summary>Tells, in debug builds, that the method failed; the exception is left to the log.</summary>
+        public static void ShowException(int code, System.Reflection.MethodBase method)
+        {
+            StandInLog.Add("Exception " + code + " in " + method.DeclaringType.Name + "." + method.Name);
         }
 
         /// <summary>The active BA project's name.</summary>

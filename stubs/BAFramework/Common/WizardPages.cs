@@ -86,7 +86,24 @@ namespace dalraRa.Common
     }
 
     [ToolboxItem(false)]
-    public class BaseWizardPage : UserControl, IBA9WizardPage
+    /// <summary>Where a wizard page reads earlier pages' results with ref; BaseWizardPage adds the read with out
+    /// (C# cannot hold both overloads in one class, and the pages call both).</summary>
+    public abstract class WizardPageResults : UserControl
+    {
+        /// <summary>A result written by an earlier page, or null.</summary>
+        protected abstract object GetResultProperty(string name);
+
+        /// <summary>Reads a result of an earlier page of the given type; false (the value left as it is) when there is none.</summary>
+        protected bool TryGetResultProperty<T>(string name, ref T value)
+        {
+            object v = GetResultProperty(name);
+            if (v is T)
+                value = (T)v;
+            return v is T;
+        }
+    }
+
+    public class BaseWizardPage : WizardPageResults, IBA9WizardPage
     {
         /// <summary>Stands for a page in the tree until the wizard reaches it, then creates it.</summary>
         public class LightWeightPageDelegate : IBA9WizardPage
@@ -164,6 +181,18 @@ namespace dalraRa.Common
         }
 
         public IWizard Wizard { get; set; }
+
+        /// <summary>Moves the wizard on (or back) from this page once the page has been shown, as if the user had.</summary>
+        protected void GoNextInternally() { MoveInternally(true); }
+
+        protected void GoBackInternally() { MoveInternally(false); }
+
+        private void MoveInternally(bool next)
+        {
+            BAManagedWizardImpl wizard = Wizard as BAManagedWizardImpl;
+            if (wizard != null && wizard.IsHandleCreated)
+                wizard.BeginInvoke(new Func<bool>(next ? (Func<bool>)wizard.Next : wizard.Back));
+        }
 
         /// <summary>Whether the page is walked in the wizard's Manage branch (its values then go under "Manage.").</summary>
         public bool ManageBranch { get; set; }
@@ -273,20 +302,17 @@ namespace dalraRa.Common
         protected virtual void WriteToPropertySet(IPropertySet propertySet) { }
         protected virtual void WriteResults(IPropertySet propertySet) { }
 
-        /// <summary>A result written by an earlier page, or null.</summary>
-        protected object GetResultProperty(string name)
+        protected override object GetResultProperty(string name)
         {
             try { return m_resultProperties.GetProperty(name); }
             catch { return null; }
         }
 
-        /// <summary>Reads a result of an earlier page of the given type; false (the value left as it is) when there is none.</summary>
-        protected bool TryGetResultProperty<T>(string name, ref T value)
+        /// <summary>Reads a result of an earlier page of the given type; false (and the default) when there is none.</summary>
+        protected bool TryGetResultProperty<T>(string name, out T value)
         {
-            object v = GetResultProperty(name);
-            if (v is T)
-                value = (T)v;
-            return v is T;
+            value = default(T);
+            return TryGetResultProperty(name, ref value);
         }
 
         private static object ConvertTo(object value, Type type)
@@ -327,14 +353,6 @@ namespace dalraRa.Common
         {
             get { return hintLabel.Text; }
             set { hintLabel.Text = RMW.ReplaceCustAndStoreToAlias(value); }
-        }
-
-        /// <summary>Reads a result of an earlier page of the given type; false (and the default) when there is none.
-        /// (Pages of this kind read results with out; the base class's read takes ref.)</summary>
-        protected bool TryGetResultProperty<T>(string name, out T value)
-        {
-            value = default(T);
-            return TryGetResultProperty(name, ref value);
         }
 
         /// <summary>The page's picture.</summary>

@@ -153,6 +153,8 @@ namespace dalraRa.Controls.Controls
             public static implicit operator FilterType(BAEnumAscDesc value) { return (int)value; }
             public static implicit operator FilterType(LayersComboFilter value) { return (int)value; }
             public static implicit operator FilterType(dalraRa.Controls.FilterFlags value) { return (int)value; }
+            public static implicit operator FilterType(LayerFilter value) { return (int)value; }
+            public static implicit operator FilterType(FilterOptions value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
             public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
             public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }
@@ -163,6 +165,9 @@ namespace dalraRa.Controls.Controls
         /// <summary>Layers the picker keeps to besides their geometry: those that can be edited, in the map's coordinate system.</summary>
         [Flags]
         public enum LayerComboFilters { flEditable = 256, flCompatible = 512 }
+
+        /// <summary>Kinds of layer listed (no geometry bits: the dataset type decides).</summary>
+        public enum FilterOptions { IncludeFeatureLayers = 16 }
 
         public static class FileTypes
         {
@@ -231,6 +236,20 @@ namespace dalraRa.Controls.Controls
             int i = m_layers.FindIndex(l => l != null && Utilities.IsLayerBDS(l));
             if (i >= 0)
                 m_combo.SelectedIndex = i;
+        }
+
+        /// <summary>Selects the first layer whose name holds one of the names, tried in their order.</summary>
+        public void SelectSimilar(string[] names)
+        {
+            foreach (string name in names)
+            {
+                int i = m_layers.FindIndex(l => l != null && l.Name.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0);
+                if (i >= 0)
+                {
+                    m_combo.SelectedIndex = i;
+                    return;
+                }
+            }
         }
 
         /// <summary>Adds a layer that is not in the map to the list.</summary>

@@ -106,6 +106,7 @@ namespace dalraRa.Controls.GPControls
             }
 
             public IFeatureLayer Layer { get; set; }
+            public int BoundaryIndex { get; set; }
             public string BoundaryName { get; set; }
             public string BoundaryPath { get; set; }
             public string IDFieldName { get; set; }
@@ -120,12 +121,23 @@ namespace dalraRa.Controls.GPControls
             public bool IsTDLayer { get; set; }
         }
 
-        private readonly dalraRa.Controls.Controls.LayersComboboxCtrl m_layer = new dalraRa.Controls.Controls.LayersComboboxCtrl { Location = new Point(120, 0), Width = 220 };
+        private readonly dalraRa.Controls.Controls.LayersComboboxCtrl m_layer = new dalraRa.Controls.Controls.LayersComboboxCtrl { Name = "cmbBoundaryLayer", Location = new Point(120, 0), Width = 220 };
         private readonly TVCombobox[] m_fields = new TVCombobox[6];
         private static readonly string[] FieldLabels = { "ID field:", "Store ID field:", "Ring ID field:", "Header 1 field:", "Header 2 field:", "Store name field:" };
         private readonly CheckBox m_useSelected = new CheckBox { Text = "Use selected features only", Location = new Point(0, 184), Width = 340 };
+        private readonly Label m_summarizationLabel = new Label { Text = "Summarize:", Location = new Point(0, 213), Width = 118 };
         private readonly ComboBox m_summarization = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 210), Width = 220 };
         private TradeAreaInfo m_boundary;
+
+        public delegate bool ValidateLayer(IFeatureLayer layer, bool useSelectedFeatures, IntPtr handle);
+
+        /// <summary>Asks the page whether the layer the user picks can be a boundary layer.</summary>
+        public event ValidateLayer ValidateLayerEvent;
+
+        public delegate void BlockControl();
+
+        /// <summary>Raised when there is no layer to pick, so the page holds the wizard.</summary>
+        public static event BlockControl Block;
 
         public GPBoundaryLayerCtrl()
         {
@@ -138,16 +150,51 @@ namespace dalraRa.Controls.GPControls
                 Controls.Add(m_fields[i] = new TVCombobox { Location = new Point(120, 28 + i * 25), Width = 220, NoneFieldPresent = i != 0 });
             }
             Controls.Add(m_useSelected);
-            Controls.Add(new Label { Text = "Summarize:", Location = new Point(0, 213), Width = 118 });
+            Controls.Add(m_summarizationLabel);
             m_summarization.Items.AddRange(new object[] { "Individual features", "Whole layer", "Both" });
             Controls.Add(m_summarization);
-            m_layer.OnSelectedDatasetChanged += (s, e) => { if (!CancelEvents) Show(new TradeAreaInfo(m_layer.SelectedDataset as IFeatureLayer)); };
+            m_layer.OnSelectedDatasetChanged += (s, e) => { if (!CancelEvents) cmbBoundaryLayer_OnSelectedDatasetChanged(s, e); };
+            m_useSelected.CheckedChanged += (s, e) => { if (!CancelEvents) Validate(); };
+        }
+
+        /// <summary>Fills the field lists from the layer picked and has the page validate it.</summary>
+        public void cmbBoundaryLayer_OnSelectedDatasetChanged(object sender, EventArgs e)
+        {
+            Show(new TradeAreaInfo(SelectedFeatureLayer) { UseSelectedOnly = m_useSelected.Checked });
+            Validate();
+        }
+
+        private void Validate()
+        {
+            if (SelectedFeatureLayer != null && ValidateLayerEvent != null)
+                ValidateLayerEvent(SelectedFeatureLayer, m_useSelected.Checked, Handle);
+        }
+
+        public IFeatureLayer SelectedFeatureLayer { get { return m_layer.SelectedDataset as IFeatureLayer; } }
+        public bool FirstRun { get; set; }
+        public bool IsTDLayer { get; set; }
+        public string TerritoryLevel { get; set; }
+        public bool UseTradeAreaLayersOnly { get; set; }
+        public string NoneItemText { get { return m_layer.NoneItemText; } set { m_layer.NoneItemText = value; } }
+        public bool ShowNoneValue { get { return m_layer.ShowNoneValue; } set { m_layer.ShowNoneValue = value; } }
+        public bool UseSelected { get { return m_useSelected.Checked; } set { m_useSelected.Checked = value; } }
+
+        public bool ShowSummarizationOptions
+        {
+            get { return m_summarization.Visible; }
+            set { m_summarization.Visible = m_summarizationLabel.Visible = value; }
+        }
+
+        /// <summary>Ends editing in the control before its values are read.</summary>
+        public void CloseControl()
+        {
+            m_layer.Focus();
         }
 
         public bool CancelEvents { get; set; }
         public ESRI.ArcGIS.Framework.IApplication BLApplication { get; set; }
         public DatasetTypes BLDatasetType { get; set; }
-        public int BLFilter { get; set; }
+        public dalraRa.Controls.Controls.LayersComboboxCtrl.FilterType BLFilter { get; set; }
         public bool CanOpenFromFile { get; set; }
 
         /// <summary>The boundary shown, as the user has set it.</summary>
@@ -160,6 +207,7 @@ namespace dalraRa.Controls.GPControls
                     return m_boundary;
                 TradeAreaInfo info = new TradeAreaInfo(layer)
                 {
+                    BoundaryIndex = m_layer.SelectedIndex,
                     IDFieldName = m_fields[0].SelectedFieldName,
                     StoreIDFieldName = m_fields[1].SelectedFieldName,
                     RingIDFieldName = m_fields[2].SelectedFieldName,
@@ -184,12 +232,14 @@ namespace dalraRa.Controls.GPControls
             m_layer.DatasetType = BLDatasetType;
             m_layer.Filter = BLFilter;
             m_layer.Application = BLApplication;
-            if (m_boundary != null && m_boundary.Layer != null)
+            if (m_boundary != null && !string.IsNullOrEmpty(m_boundary.BoundaryName))
                 m_layer.SelectedName = m_boundary.BoundaryName;
             else if (m_layer.ListCount > 0)
                 m_layer.SelectedIndex = 0;
-            Show(m_boundary != null && m_boundary.Layer != null ? m_boundary : new TradeAreaInfo(m_layer.SelectedDataset as IFeatureLayer));
+            Show(m_boundary != null && m_boundary.BoundaryName == m_layer.SelectedName ? m_boundary : new TradeAreaInfo(SelectedFeatureLayer));
             CancelEvents = cancel;
+            if (m_layer.ListCount == 0 && Block != null)
+                Block();
         }
 
         private void Show(TradeAreaInfo info)

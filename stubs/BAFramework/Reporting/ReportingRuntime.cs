@@ -139,6 +139,13 @@ namespace dalraRa.ReportingRuntime
             return DatasetUtilities.CheckBoundariesInExtent(dataset, selectedOnly, extent, useAnalysisExtent);
         }
 
+        /// <summary>Whether the dataset has features in the extent; count is how many (the selected ones, if asked).</summary>
+        public static bool CheckBoundariesInExtent(ESRI.ArcGIS.Geodatabase.IDataset dataset, bool selectedOnly, ESRI.ArcGIS.Geometry.IGeometry extent, bool useAnalysisExtent, out int count)
+        {
+            count = DatasetUtilities.CountBoundariesInExtent(dataset, selectedOnly, extent, useAnalysisExtent);
+            return count > 0;
+        }
+
         protected ReportFrameworkUtilities() { }
 
         public static ExportFormatDescription IndexToFormat(int index)

@@ -11,7 +11,6 @@ using ESRI.ArcGIS.Geoprocessing;
 using ESRI.ArcGIS.Geodatabase;
 using dalraRa.Common;
 using dalraRa.ReportingRuntime;
-using BAInterfaces = BAInterfaces;
 using dalraRa.Controls.Controls;
 
 namespace dalraRa.Reports

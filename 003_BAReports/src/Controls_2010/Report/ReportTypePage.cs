@@ -1,6 +1,5 @@
 using System;
 
-using BAInterfaces = BAInterfaces;
 using dalraRa.CommonPages;
 using dalraRa.Common;
 using System.Runtime.InteropServices;
