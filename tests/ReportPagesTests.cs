@@ -1,3 +1,4 @@
+using System.IO;
 using System.Windows.Forms;
 using dalraRa.Reports;
 using ESRI.ArcGIS.esriSystem;
@@ -47,6 +48,26 @@ namespace BATests
             ReportSummarizationOptionsPage noLayer = new MapFixture().Show(new ReportSummarizationOptionsPage());
             Assert.False(MapFixture.Find<RadioButton>(noLayer, "m_radioButtonWholeLayer").Enabled);
             Assert.True(MapFixture.Find<RadioButton>(noLayer, "m_radioButtonIndividual").Checked);
+        }
+
+        [Fact]
+        public void TheReportActionsPageRefusesABadTaskNameAndWritesTheActionsChosen()
+        {
+            MapFixture map = new MapFixture();
+            map.OpenProject();
+            string template = Path.Combine(dalraRa.Common.Utilities.GetReportTemplatesFolderPath(), "Demographics");
+            Directory.CreateDirectory(template);
+            File.WriteAllText(Path.Combine(template, "template.xml"), "<ReportTemplateMetadata><Title>Demographics</Title></ReportTemplateMetadata>");
+            PropertySetClass wizardParams = new PropertySetClass(), results = new PropertySetClass();
+            results.SetProperty("SelectedReportTemplates", new[] { "Demographics" });
+            QuickReportActionsPage page = map.Show(new QuickReportActionsPage(), wizardParams, results);
+            MapFixture.Find<CheckBox>(page, "chkDeferTask").Checked = true;
+            MapFixture.Find<TextBox>(page, "txtDeferredName").Text = "my task";
+            Assert.False(map.NextEnabled);
+            MapFixture.Find<TextBox>(page, "txtDeferredName").Text = "mytask";
+            Assert.True(map.Next(page));
+            Assert.Equal(true, results.GetProperty("DeferTask"));
+            Assert.Equal("mytask", results.GetProperty("Deferred Task Name"));
         }
     }
 }

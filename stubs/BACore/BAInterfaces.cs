@@ -26,6 +26,7 @@ namespace BAInterfaces
         string Hint { get; }
         string Category { get; }
         string Subcategory { get; }
+        int WizardBitmap { get; }
     }
 
     /// <summary>A component of the BA extension: Init builds its wizard, Execute runs it with the values the pages gave.</summary>
@@ -117,6 +118,20 @@ namespace BAInterfaces
     {
         string Name { get; }
         string Path { get; }
+
+        /// <summary>The item of that name (of any type when type is empty), or null.</summary>
+        IBAFolderItem GetItem(string name, string type);
+    }
+
+    public interface IBAReportTemplatesFolder : IBAFolder
+    {
+    }
+
+    /// <summary>A report template as the template pickers list it.</summary>
+    public interface IBAReportTemplateItem
+    {
+        string DisplayName { get; }
+        string DisplayCategory { get; }
     }
 
     public interface IBAFolderItem

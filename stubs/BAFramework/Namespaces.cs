@@ -1,8 +1,51 @@
 // Stand-in for the product's own .NET framework: namespaces the parts import whose members no built job calls yet.
 namespace dalraRa.Metadata { internal static class NamespaceHolder { } }
-namespace dalraRa.Shared { internal static class NamespaceHolder { } }
+namespace dalraRa.BaseReports { internal static class NamespaceHolder { } }
 namespace dalraRa.Events { internal static class NamespaceHolder { } }
 namespace dalraRa.MapUtilities { internal static class NamespaceHolder { } }
 namespace dalraRa.Common.Runtime { internal static class NamespaceHolder { } }
 namespace dalraRa.GpFunctions.Util { internal static class NamespaceHolder { } }
 namespace ESRI.ArcGIS.BDS { internal static class NamespaceHolder { } }
+
+namespace dalraRa.Shared
+{
+    public static class CollectionExtensions
+    {
+        public static void AddRange<T>(this System.Collections.ObjectModel.ObservableCollection<T> collection, System.Collections.Generic.IEnumerable<T> items)
+        {
+            foreach (T item in items)
+                collection.Add(item);
+        }
+    }
+}
+
+namespace dalraRa.BAOClient
+{
+    /// <summary>The BA data set's data layer (BDS) as the report editor knows it: its file.</summary>
+    public class DesktopBdsReference
+    {
+        public string BdsFile { get; set; }
+        public string Name { get; set; }
+
+        public static string GetBdsReferenceName(DesktopBdsReference bds) { return bds.Name; }
+    }
+
+    public class DesktopBds
+    {
+        private readonly DesktopBdsReference m_reference;
+        internal DesktopBds(DesktopBdsReference reference) { m_reference = reference; }
+        public DesktopBdsReference GetDesktopReference() { return m_reference; }
+    }
+
+    /// <summary>The data layers of the BA data set; the default one is the map's BA data layer.</summary>
+    public class DesktopBdsService
+    {
+        public System.Threading.Tasks.Task<DesktopBds> GetDefaultBds()
+        {
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = dalraRa.Common.Utilities.GetBDSLayer();
+            DesktopBdsReference reference = layer == null ? new DesktopBdsReference { BdsFile = "", Name = "" }
+                : new DesktopBdsReference { BdsFile = dalraRa.Common.DBUtilities.GetFeatureClassPath(layer.FeatureClass), Name = layer.Name };
+            return System.Threading.Tasks.Task.FromResult(new DesktopBds(reference));
+        }
+    }
+}

@@ -6,7 +6,7 @@ using WinForms = System.Windows.Forms;
 
 namespace dalraRa.SharedControls
 {
-    public enum CategorizedViewMode { Linear, Categorized, Collapsed }
+    public enum CategorizedViewMode { Linear, Categorized, Collapsed, Flat = Linear, Tree = Categorized }
 
     /// <summary>What a filter text is matched against: a category and the item's text.</summary>
     public interface IFilterInfo
@@ -88,5 +88,43 @@ namespace dalraRa.SharedControls
         }
         public bool MatchCase { get; set; }
         public string Filter { get { return FilterString; } }
+    }
+}
+
+namespace dalraRa.SharedControls
+{
+    /// <summary>How a MultiSelector groups, shows and enables its items.</summary>
+    public abstract class ViewCategorizer
+    {
+        public abstract object[] GetCategory(object item);
+        public abstract object GetItemView(object item);
+        public abstract bool IsItemEnabled(object item);
+    }
+
+    /// <summary>Two lists, the items available and those selected; items are moved between them.</summary>
+    public class MultiSelector : UserControl
+    {
+        private readonly System.Collections.ObjectModel.ObservableCollection<object> m_selected = new System.Collections.ObjectModel.ObservableCollection<object>();
+
+        public MultiSelector()
+        {
+            m_selected.CollectionChanged += (s, e) => { if (SelectionChanged != null) SelectionChanged(this, System.EventArgs.Empty); };
+        }
+
+        public ViewCategorizer Categorizer { get; set; }
+        public System.Collections.IEnumerable AvailableItems { get; set; }
+        public System.Func<object, object> AvailableItemKeySelector { get; set; }
+        public System.Func<object, object> SelectedItemKeySelector { get; set; }
+        public System.Windows.Media.ImageSource Icon { get; set; }
+        public CategorizedViewMode LeftMode { get; set; }
+        public CategorizedViewMode RightMode { get; set; }
+
+        /// <summary>The items selected, in their order; a change raises SelectionChanged.</summary>
+        public System.Collections.IList SelectedItems { get { return m_selected; } }
+
+        public event System.EventHandler SelectionChanged;
+
+        /// <summary>Shows the available items again after they changed.</summary>
+        public void ResetItemsView() { }
     }
 }

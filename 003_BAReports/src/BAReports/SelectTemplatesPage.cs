@@ -25,6 +25,7 @@ using System.IO;
 using dalraRa.BAOClient;
 using ReportResources = dalraRa.Reports.res.localization;
 using reslocalization=dalraRa.Reports.res.localization;
+using GEClient = dalraRa.Common.GEClient;
 
 namespace dalraRa.Reports
 {
@@ -190,7 +191,7 @@ namespace dalraRa.Reports
             this.btnAdvancedOptions = new System.Windows.Forms.Button();
             this.label3 = new System.Windows.Forms.Label();
             this.multiSelectorHost = new System.Windows.Forms.Integration.ElementHost();
-            this.multiSelector = new dalraRa.Controls.MultiSelector();
+            this.multiSelector = new dalraRa.SharedControls.MultiSelector();
             this.cbData = new dalraRa.Controls.Controls.LayersComboboxCtrl();
             this.reportStyleComboBox = new dalraRa.Controls.ReportStylesComboBox();
             this.SuspendLayout();

@@ -146,6 +146,9 @@ namespace dalraRa.Common
     public static class AGOUtilities
     {
         public static bool SignedInWithOrganizationalAccount { get { return false; } }
+
+        /// <summary>The signed-in user's name: nobody is signed in.</summary>
+        public static string AGOUserName { get { return null; } }
     }
 
     /// <summary>Shows the wait cursor while it lives.</summary>
@@ -253,6 +256,7 @@ namespace dalraRa.Common
         public string Category { get { return CATEGORY; } }
         public string Name { get { return NAME; } }
         public string Subcategory { get { return SUBCATEGORY; } }
+        public int WizardBitmap { get { return 0; } }
         public string ParentGUID { get { return PGUID; } }
         public string Hint { get { return HINT; } }
         public string Caption { get { return CAPTION; } }

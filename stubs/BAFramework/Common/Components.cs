@@ -148,6 +148,7 @@ namespace dalraRa.Common
         public virtual uint Index { get { return 0; } }
         public virtual int Bitmap { get { return 0; } }
         public virtual int LoadBitmap { get { return 0; } }
+        public virtual int WizardBitmap { get { return 0; } }
         public virtual string DefaultItemName { get { return null; } }
         public virtual bool Enabled { get { return true; } }
 
@@ -222,6 +223,13 @@ namespace dalraRa.Common
         {
             base.OnLoad(e);
             Start();
+        }
+
+        protected override void OnFormClosed(FormClosedEventArgs e)
+        {
+            foreach (BaseWizardPage page in m_initialized)
+                page.OnUnload();
+            base.OnFormClosed(e);
         }
 
         public void Start()

@@ -42,7 +42,11 @@ namespace dalraRa.Common
         esrigpPoints = Point,
         esriBAGPDTFeatureClass = esriFeatureClass,
         AgLayerAll = esriFeatureLayer,
-        AgLayerProject = esriFeatureLayer
+        AgLayerProject = esriFeatureLayer,
+        DataComponent = 16,
+        StandardLayer = 32,
+        StandardTables = 64,
+        AllDataComponents = DataComponent | StandardLayer | StandardTables
     }
 
     public enum FileTypes { NotSet = 0, Esri = 1, Layer = 2, Shapefile = 3 }
@@ -50,6 +54,27 @@ namespace dalraRa.Common
     public static class FileType
     {
         public const FileTypes Undefined = FileTypes.NotSet;
+    }
+
+    /// <summary>The kinds of file a data picker lists (no geometry bits: the dataset type decides).</summary>
+    [Flags]
+    public enum Filter { FILTER_FILETYPE_FGDB = 0x10000, FILTER_FILETYPE_SHAPEFILE = 0x20000, FILTER_FILETYPE_MDB = 0x40000 }
+
+    /// <summary>Reads a property that may be missing.</summary>
+    public static class PropertySetExtensions
+    {
+        /// <summary>The property as a T; false (and the default) when it is missing or of another type.</summary>
+        public static bool TryGetProperty<T>(this IPropertySet propertySet, string name, out T value)
+        {
+            value = default(T);
+            object v;
+            try { v = propertySet.GetProperty(name); }
+            catch { return false; }
+            if (!(v is T))
+                return false;
+            value = (T)v;
+            return true;
+        }
     }
 
     /// <summary>Layer filters by kind of layer (no geometry bits: the dataset type decides).</summary>

@@ -17,6 +17,12 @@ namespace dalraRa.Common.GEClient
         /// <summary>The country of the signed-in account: none.</summary>
         public static CountryInfo DefaultCountryInfo { get { return null; } }
 
+        /// <summary>The hierarchy (level of geography) of the default country: none.</summary>
+        public static string GetCountryHierarchy { get { return null; } }
+
+        /// <summary>Whether the portal shares report templates: not without signing in.</summary>
+        public static bool SupportSharedTemplates { get { return false; } }
+
         public static IEnumerable<Variable> GetAllCountrySummarizations(CountryInfo country)
         {
             return Enumerable.Empty<Variable>();
@@ -28,9 +34,25 @@ namespace dalraRa.Common.GEClient
         }
     }
 
+    /// <summary>A level of geography of a country.</summary>
+    public class GEHierarchy
+    {
+        public string id { get; set; }
+    }
+
+    public static class GeoenrichmentReports
+    {
+        /// <summary>The online service's report templates: asking needs a signed-in account.</summary>
+        public static dalraRa.ReportingRuntime.ReportTemplateInfo[] GetReportTemplates()
+        {
+            throw new System.InvalidOperationException("Not signed in to ArcGIS Online.");
+        }
+    }
+
     /// <summary>What a run would cost in credits.</summary>
     public class CreditConsumptionParameters
     {
+        public int ReportCount { get; set; }
         public int VariableCount { get; set; }
         public int FeatureCount { get; set; }
     }
@@ -38,5 +60,17 @@ namespace dalraRa.Common.GEClient
     public static class CreditsSlidingPopupHelper
     {
         public static void HideProgressor() { }
+    }
+}
+
+namespace dalraRa.Reports.ReportTemplates.PortalReports.PortalConnection
+{
+    /// <summary>An item of the portal (a shared report template): its ID, title, owner and type keywords.</summary>
+    public class UserItem
+    {
+        public string id { get; set; }
+        public string title { get; set; }
+        public string owner { get; set; }
+        public string[] typeKeywords { get; set; }
     }
 }

@@ -223,6 +223,9 @@ namespace dalraRa.Common
         }
 
         public virtual bool OnLoad() { return true; }
+
+        /// <summary>Called when the wizard closes, for every page it showed.</summary>
+        public virtual void OnUnload() { }
         public virtual bool OnActivate() { return true; }
         public virtual bool OnNext() { return true; }
         public virtual bool OnBack() { return true; }

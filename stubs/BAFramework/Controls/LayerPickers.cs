@@ -58,6 +58,12 @@ namespace dalraRa.Controls
 
     public static class ControlUtilities
     {
+        /// <summary>The icon of a kind of repository item (a blank 16x16 placeholder: the product's icons are not here).</summary>
+        public static System.Windows.Media.ImageSource GetRepositoryItemIcon(string resourceName)
+        {
+            return System.Windows.Media.Imaging.BitmapSource.Create(16, 16, 96, 96, System.Windows.Media.PixelFormats.Bgra32, null, new byte[16 * 16 * 4], 16 * 4);
+        }
+
         /// <summary>Selects the first layer whose BA metadata gives it the asked role, else the first layer.</summary>
         public static void SelectFirstLayer(LayersComboboxCtrl combo, object application, MetadataValues.LayerTypes layerType)
         {

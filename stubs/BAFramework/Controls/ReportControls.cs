@@ -55,6 +55,8 @@ namespace dalraRa.Controls.GPControls
 namespace dalraRa.Controls.Controls
 {
     /// <summary>The formats a report is made in, one check box each.</summary>
+    public delegate void FormatsChanged();
+
     public class ReportFormatsControl : UserControl
     {
         private static readonly string[] Known = { "pdf", "xlsx", "s.xlsx", "html" };
@@ -65,9 +67,29 @@ namespace dalraRa.Controls.Controls
             Size = new Size(268, 86);
             m_boxes = Known.Select((f, i) => new CheckBox { Text = f, Location = new Point(0, i * 20), Width = 120 }).ToArray();
             Controls.AddRange(m_boxes);
+            foreach (CheckBox b in m_boxes)
+                b.CheckedChanged += (s, e) => { if (OnFormatsChanged != null) OnFormatsChanged(); };
         }
 
         public bool StitchReport { get; set; }
+
+        public event FormatsChanged OnFormatsChanged;
+
+        /// <summary>The formats that can be chosen (null: all); the others are unticked and disabled.</summary>
+        public string[] AvailableFormats
+        {
+            get { return m_available; }
+            set
+            {
+                m_available = value;
+                foreach (CheckBox b in m_boxes)
+                {
+                    b.Enabled = value == null || value.Contains(b.Text);
+                    b.Checked &= b.Enabled;
+                }
+            }
+        }
+        private string[] m_available;
 
         /// <summary>The formats ticked; setting a list ticks those (no list leaves them as they are).</summary>
         public string[] Formats
@@ -80,6 +102,26 @@ namespace dalraRa.Controls.Controls
                 foreach (CheckBox b in m_boxes)
                     b.Checked = value.Contains(b.Text);
             }
+        }
+    }
+}
+
+namespace dalraRa.Controls
+{
+    /// <summary>The report styles a report can be made in; Selected is the style's name.</summary>
+    public class ReportStylesComboBox : ComboBox
+    {
+        public ReportStylesComboBox()
+        {
+            DropDownStyle = ComboBoxStyle.DropDownList;
+            Items.Add("Default");
+            SelectedIndex = 0;
+        }
+
+        public string Selected
+        {
+            get { return SelectedItem as string; }
+            set { if (value != null && Items.Contains(value)) SelectedItem = value; }
         }
     }
 }

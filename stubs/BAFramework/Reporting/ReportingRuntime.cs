@@ -94,10 +94,87 @@ namespace dalraRa.ReportingRuntime
         }
     }
 
-    /// <summary>The template a report is made from.</summary>
+    /// <summary>The template a report is made from, as its folder's template.xml describes it.</summary>
     public class ReportTemplateMetadata
     {
+        public const string FILE_NAME = "template.xml";
+
+        /// <summary>Where the template's map goes in the report.</summary>
+        public class MapInfoSettings
+        {
+            /// <summary>Whether the report holds a map of the boundary.</summary>
+            public bool Insert { get; set; }
+        }
+
         public string Name { get; set; }
+        public string Title { get; set; }
+        public string Category { get; set; }
+        /// <summary>"Fusion" for a template of the Fusion report engine, else "Custom".</summary>
+        public string Type { get; set; }
+        public MapInfoSettings MapInfo { get; set; } = new MapInfoSettings();
+        public List<dalraRa.ReportTemplates.ReportParameter> Parameters { get; set; } = new List<dalraRa.ReportTemplates.ReportParameter>();
+
+        /// <summary>The description in the template's folder, or null where it has none.</summary>
+        public static ReportTemplateMetadata Load(string folder)
+        {
+            string file = Path.Combine(folder, FILE_NAME);
+            if (!File.Exists(file))
+                return null;
+            using (Stream s = File.OpenRead(file))
+                return (ReportTemplateMetadata)new XmlSerializer(typeof(ReportTemplateMetadata)).Deserialize(s);
+        }
+    }
+
+    public static class TemplateProperties
+    {
+        /// <summary>Whether the portal template reports on the given level of geography: it must name it among its keywords.</summary>
+        public static bool IsHierarchySupported(dalraRa.Common.GEClient.CountryInfo country, dalraRa.Common.GEClient.GEHierarchy hierarchy,
+            dalraRa.Reports.ReportTemplates.PortalReports.PortalConnection.UserItem item)
+        {
+            return item.typeKeywords != null && hierarchy != null && item.typeKeywords.Contains(hierarchy.id);
+        }
+    }
+
+    /// <summary>A report template of the online service.</summary>
+    public class ReportTemplateInfo
+    {
+        public string Dataset { get; set; }
+        public string Name { get; set; }
+        public string Title { get; set; }
+    }
+
+    /// <summary>The report templates of the online service (GeoEnrichment) and of the portal, named "*name".</summary>
+    public static class OnlineReportsBuilder
+    {
+        public static bool IsOnlineTemplateName(string name)
+        {
+            return name != null && name.StartsWith("*");
+        }
+
+        /// <summary>The formats of a standard online template: none are known without signing in.</summary>
+        public static bool TryGetAvailableFormatsForStdTemplate(string name, out string[] formats)
+        {
+            formats = null;
+            return false;
+        }
+
+        /// <summary>The formats of a portal template among those listed: the formats its item names.</summary>
+        public static string[] GetAvailableFormatsForPortalTemplate(string name, IList<dalraRa.Reports.ReportTemplates.PortalReports.PortalConnection.UserItem> portalTemplates)
+        {
+            dalraRa.Reports.ReportTemplates.PortalReports.PortalConnection.UserItem item = portalTemplates == null ? null
+                : portalTemplates.FirstOrDefault(t => GetFullOnlineTemplateName(t) == name);
+            return item == null || item.typeKeywords == null ? new string[0] : item.typeKeywords;
+        }
+
+        public static string GetFullOnlineTemplateName(dalraRa.Reports.ReportTemplates.PortalReports.PortalConnection.UserItem item)
+        {
+            return "*" + item.id;
+        }
+
+        public static string GetFullOnlineTemplateName(ReportTemplateInfo info)
+        {
+            return "*" + info.Dataset + "/" + info.Name;
+        }
     }
 
     /// <summary>A boundary (trade area, ring…) a report describes.</summary>
@@ -133,6 +210,16 @@ namespace dalraRa.ReportingRuntime
         };
 
         public static readonly int SUPPORTED_FORMATS_COUNT = Formats.Length;
+
+        /// <summary>Whether the template pickers list the online service's templates: not without signing in.</summary>
+        public static bool LoadOnlineReports { get { return AGOUtilities.SignedInWithOrganizationalAccount; } }
+
+        /// <summary>The names of the repository's report templates for a data layer (the "Custom" ones: the Fusion
+        /// and business templates are listed apart).</summary>
+        public static string[] GetReportTemplates(string dataLayerPath)
+        {
+            return dalraRa.Repository.BA9RepositoryUtilities.GetReportTemplates("Custom");
+        }
 
         public static bool CheckBoundariesInExtent(ESRI.ArcGIS.Geodatabase.IDataset dataset, bool selectedOnly, ESRI.ArcGIS.Geometry.IGeometry extent, bool useAnalysisExtent)
         {
@@ -234,6 +321,9 @@ namespace dalraRa.ReportingRuntime
 
         public IApplication Application { get; set; }
         public string DataLayerName { get; set; }
+        public bool EnableDataLayerControls { get; set; }
+        /// <summary>The format the report data are exported in (-1: none).</summary>
+        public int ExportDataFormat { get; set; }
         public string ExportPath { get { return m_exportPath.Text; } set { m_exportPath.Text = value; } }
         public int ExportFormat { get { return Math.Max(0, m_format.SelectedIndex); } set { m_format.SelectedIndex = value; } }
         public string PrinterName { get { return m_printer.Text; } set { m_printer.Text = value; } }
@@ -266,6 +356,57 @@ namespace dalraRa.ReportingCoreBase
 
 namespace dalraRa.ReportTemplates
 {
+    /// <summary>A parameter a report template asks for.</summary>
+    [XmlInclude(typeof(LayerParameter))]
+    public class ReportParameter
+    {
+        public string Name { get; set; }
+    }
+
+    /// <summary>A layer the template reports on.</summary>
+    public class LayerParameter : ReportParameter
+    {
+    }
+
+    public class SearchParameters
+    {
+    }
+
+    /// <summary>The portal's client: listing its shared templates needs a signed-in account.</summary>
+    public class PortalConnection
+    {
+        public System.Threading.Tasks.Task<IList<dalraRa.Reports.ReportTemplates.PortalReports.PortalConnection.UserItem>> GetSharedReportTemplatesAsync(SearchParameters parameters)
+        {
+            throw new InvalidOperationException("Not signed in to the portal.");
+        }
+    }
+
+    /// <summary>What a report template's folder says of it: its name, type and category, and its description file.</summary>
+    public class FusionReportMetaHeader
+    {
+        public string Name { get; private set; }
+        public string Type { get; private set; }
+        public string Category { get; private set; }
+        public string Directory { get; private set; }
+        public string FileName { get; private set; }
+
+        /// <summary>The header of the template in the folder, or null where the folder holds no template.</summary>
+        public static FusionReportMetaHeader FromDirectory(string folder)
+        {
+            dalraRa.ReportingRuntime.ReportTemplateMetadata metadata = dalraRa.ReportingRuntime.ReportTemplateMetadata.Load(folder);
+            if (metadata == null)
+                return null;
+            return new FusionReportMetaHeader
+            {
+                Name = Path.GetFileName(folder),
+                Type = metadata.Type ?? "Custom",
+                Category = metadata.Category ?? "",
+                Directory = folder,
+                FileName = dalraRa.ReportingRuntime.ReportTemplateMetadata.FILE_NAME
+            };
+        }
+    }
+
     /// <summary>A report template's description: its static images among others.</summary>
     public class FusionReportMeta
     {
@@ -275,6 +416,18 @@ namespace dalraRa.ReportTemplates
         }
 
         public List<StaticImage> StaticImages { get; private set; }
+
+        /// <summary>The parameters the template asks for (the layers it reports on among them).</summary>
+        public List<ReportParameter> Parameters { get; private set; }
+
+        /// <summary>Reads the template's description file in its folder.</summary>
+        public static FusionReportMeta Deserialize(string folder, string fileName)
+        {
+            FusionReportMeta meta = Deserialize(new dalraRa.ReportingCoreBase.FileBasedFileContainer(folder), null);
+            dalraRa.ReportingRuntime.ReportTemplateMetadata metadata = dalraRa.ReportingRuntime.ReportTemplateMetadata.Load(folder);
+            meta.Parameters = metadata == null ? new List<ReportParameter>() : metadata.Parameters;
+            return meta;
+        }
 
         /// <summary>Reads the template's images: the image files of its folder.</summary>
         public static FusionReportMeta Deserialize(dalraRa.ReportingCoreBase.FileBasedFileContainer container, object options)
@@ -286,5 +439,26 @@ namespace dalraRa.ReportTemplates
                     .Select(f => new StaticImage { Name = Path.GetFileName(f) }).ToList()
             };
         }
+    }
+}
+
+namespace dalraRa.ReportTemplates.PortalReports
+{
+    /// <summary>A report format: its name and the extension the online reports give it.</summary>
+    public class FormatDescription
+    {
+        public string Name { get; set; }
+        public string HtmlExtType { get; set; }
+    }
+
+    public static class ReportFormatDescriptions
+    {
+        public static readonly FormatDescription[] SupportedFormats =
+        {
+            new FormatDescription { Name = "Adobe PDF", HtmlExtType = "pdf" },
+            new FormatDescription { Name = "Microsoft Excel", HtmlExtType = "xlsx" },
+            new FormatDescription { Name = "Microsoft Excel (single sheet)", HtmlExtType = "s.xlsx" },
+            new FormatDescription { Name = "Web page", HtmlExtType = "html" }
+        };
     }
 }

@@ -43,7 +43,10 @@ namespace dalraRa.Repository
         public string Root { get; private set; }
 
         /// <summary>The report templates shared by all projects.</summary>
-        public BAFolder ReportTemplatesFolder { get { return new BAFolder(Root, "Report Templates", null); } }
+        public BAFolder ReportTemplatesFolder
+        {
+            get { return new BAFolder(Root, "Report Templates", null, (f, p) => new BAReportTemplateItem(f, p)); }
+        }
 
         IBAProject IBARepository.GetProject(string name) { return GetProject(name); }
 
@@ -114,7 +117,7 @@ namespace dalraRa.Repository
         }
     }
 
-    public class BAFolder : IBAReportsFolder
+    public class BAFolder : IBAReportsFolder, IBAReportTemplatesFolder
     {
         private readonly Func<BAFolder, string, BAFolderItem> m_createItem = (f, p) => new BAFolderItem(f, p);
 
@@ -122,6 +125,12 @@ namespace dalraRa.Repository
 
         /// <summary>A project folder whose items are made by <paramref name="createItem"/> from their paths.</summary>
         public BAFolder(BAProject project, string name, Func<BAFolder, string, BAFolderItem> createItem) : this(project.Path, name, project)
+        {
+            m_createItem = createItem;
+        }
+
+        internal BAFolder(string parent, string name, BAProject project, Func<BAFolder, string, BAFolderItem> createItem)
+            : this(parent, name, project)
         {
             m_createItem = createItem;
         }
@@ -145,6 +154,12 @@ namespace dalraRa.Repository
             item.Comments = comments;
             item.Save();
             return item;
+        }
+
+        public IBAFolderItem GetItem(string name, string type)
+        {
+            string path = System.IO.Path.Combine(Path, name);
+            return File.Exists(path) || Directory.Exists(path) ? m_createItem(this, path) : null;
         }
 
         public IEnumerable<BAFolderItem> Children
@@ -278,6 +293,35 @@ namespace dalraRa.Repository
     }
 
     /// <summary>A report of a project's reports folder: a folder with the report file and its ReportMetadata.xml.</summary>
+    public static class BA9RepositoryUtilities
+    {
+        /// <summary>The names of the repository's report templates of that type.</summary>
+        public static string[] GetReportTemplates(string type)
+        {
+            return BARepository.Default.ReportTemplatesFolder.Children.OfType<BAReportTemplateItem>()
+                .Where(t => (t.Metadata.Type ?? "Custom") == type).Select(t => t.Name).ToArray();
+        }
+
+        /// <summary>The business report templates (those that list the businesses of a layer).</summary>
+        public static string[] GetBusinessReportTemplates(ESRI.ArcGIS.Geodatabase.IDataset businessLayer)
+        {
+            return GetReportTemplates("Business");
+        }
+    }
+
+    /// <summary>A report template of the repository: a folder holding its files and its description (template.xml).</summary>
+    public class BAReportTemplateItem : BAFolderItem, IBAReportTemplateItem
+    {
+        public BAReportTemplateItem(BAFolder folder, string path) : base(folder, path)
+        {
+            Metadata = ReportingRuntime.ReportTemplateMetadata.Load(path) ?? new ReportingRuntime.ReportTemplateMetadata { Name = Name };
+        }
+
+        public ReportingRuntime.ReportTemplateMetadata Metadata { get; private set; }
+        public string DisplayName { get { return string.IsNullOrEmpty(Metadata.Title) ? Name : Metadata.Title; } }
+        public string DisplayCategory { get { return Metadata.Category ?? ""; } }
+    }
+
     public class BAReportItem : BAFolderItem, IBAReportItem
     {
         public BAReportItem(BAFolder folder, string path) : base(folder, path) { }
