@@ -23,6 +23,7 @@ using dalraRa.GpFunctions;
 using dalraRa.BusinessObjects;
 using ESRI.ArcGIS.Geoprocessing;
 using dalraRa.ReportingRuntime;
+using GPControls = dalraRa.Controls.GPControls;
 
 namespace dalraRa.Reports
 {
@@ -294,7 +295,7 @@ namespace dalraRa.Reports
                 if (stepProgressor != null)
                 {
                     ProgressorUtilities.HideProgressor(stepProgressor);
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(stepProgressor);
+                    ComRegistry.ReleaseComObject(stepProgressor);
                 }
             }
         }

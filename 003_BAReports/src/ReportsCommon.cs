@@ -14,7 +14,11 @@ namespace dalraRa.Reports
 		AddRptDataToBoundary = 0x20,
 		Single = 0x40,
 		StitchByBoundary = 0x80,
-		OpenFileInBrowser = 0x100
+		OpenFileInBrowser = 0x100,
+		OpenReports = View,
+		PrintReports = Print,
+		ExportReports = Export,
+		AddDataToBoundaryLayer = AddRptDataToBoundary
 	}
 
 	public enum OutputTypeEnum

@@ -188,6 +188,7 @@ namespace ESRI.ArcGIS.Carto
         string IDataset.Name { get { return ((IDataset)m_featureClass).Name; } }
         public string BrowseName { get { return Name; } set { Name = value; } }
         public IWorkspace Workspace { get { return ((IDataset)m_featureClass).Workspace; } }
+        public void Delete() { ((IDataset)m_featureClass).Delete(); }
         public ISpatialReference SpatialReference { get { return m_featureClass.SpatialReference; } }
         public IEnvelope Extent { get { return m_featureClass.Extent; } }
         public IPropertySet Metadata

@@ -109,6 +109,16 @@ namespace ESRI.ArcGIS.Catalog
     {
         int SmallImage { get; }
     }
+
+    public interface IGxLayer
+    {
+        ESRI.ArcGIS.Carto.ILayer Layer { get; set; }
+    }
+
+    public class GxLayerClass : IGxLayer
+    {
+        public ESRI.ArcGIS.Carto.ILayer Layer { get; set; }
+    }
 }
 
 namespace ESRI.ArcGIS.Geoprocessing
@@ -119,5 +129,6 @@ namespace ESRI.ArcGIS.Geoprocessing
         object ReturnValue { get; }
         ESRI.ArcGIS.esriSystem.esriJobStatus Status { get; }
         ESRI.ArcGIS.Geodatabase.IGPMessages GetResultMessages();
+        IGPValue GetOutput(int index);
     }
 }

@@ -171,6 +171,7 @@ namespace ESRI.ArcGIS.Geodatabase
         string Name { get; }
         string BrowseName { get; set; }
         IWorkspace Workspace { get; }
+        void Delete();
     }
 
     public interface IGeoDataset
@@ -534,6 +535,9 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         private readonly FieldsClass m_fields = new FieldsClass();
         private readonly List<RowClass> m_rows = new List<RowClass>();
+
+        /// <summary>Deletes the feature class's file.</summary>
+        public void Delete() { File.Delete(Path); }
 
         public FeatureClassCsv(string path)
         {

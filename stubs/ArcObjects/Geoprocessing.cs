@@ -66,9 +66,11 @@ namespace ESRI.ArcGIS.Geoprocessing
     }
 
     /// <summary>A table of values (rows of columns).</summary>
-    public interface IGPValueTable
+    public interface IGPValueTable : IGPValue
     {
         int RecordCount { get; }
+        /// <summary>Adds a row of values (an IArray of IGPValue).</summary>
+        void AddRecord(ESRI.ArcGIS.esriSystem.IArray record);
     }
 
     public interface IGPMultiValue : IGPValue
@@ -76,6 +78,34 @@ namespace ESRI.ArcGIS.Geoprocessing
         int Count { get; }
         IGPValue get_Value(int index);
         void AddValue(IGPValue value);
+        IEnumGPValue Values { get; }
+    }
+
+    public interface IEnumGPValue
+    {
+        void Reset();
+        IGPValue Next();
+    }
+
+    public interface IGPBoolean : IGPValue
+    {
+        bool Value { get; set; }
+    }
+
+    public class GPBooleanClass : IGPBoolean
+    {
+        public bool Value { get; set; }
+        public string GetAsText() { return Value ? "true" : "false"; }
+        public IGPMessage SetAsText(string text) { Value = string.Equals(text, "true", StringComparison.OrdinalIgnoreCase); return null; }
+        public bool IsEmpty() { return false; }
+        public void Empty() { Value = false; }
+    }
+
+    /// <summary>The feature layer data type: its values are layers named by their text.</summary>
+    public class GPFeatureLayerTypeClass : IGPDataType
+    {
+        public string Name { get { return "GPFeatureLayer"; } }
+        public IGPValue CreateValue(string text) { return new GPStringClass { Value = text }; }
     }
 
     public interface IGPDataType
@@ -135,6 +165,25 @@ namespace ESRI.ArcGIS.Geoprocessing
         public int Count { get { return m_values.Count; } }
         public IGPValue get_Value(int index) { return m_values[index]; }
         public void AddValue(IGPValue value) { m_values.Add(value); }
+
+        /// <summary>A row of the table: its values' texts separated by spaces (quoted where they hold one).</summary>
+        public void AddRecord(ESRI.ArcGIS.esriSystem.IArray record)
+        {
+            string[] fields = Enumerable.Range(0, record.Count).Select(i => ((IGPValue)record.get_Element(i)).GetAsText())
+                .Select(t => t.Contains(" ") ? "'" + t + "'" : t).ToArray();
+            m_values.Add(new GPStringClass { Value = string.Join(" ", fields) });
+        }
+
+        public IEnumGPValue Values { get { return new EnumGPValue(m_values); } }
+
+        private class EnumGPValue : IEnumGPValue
+        {
+            private readonly List<IGPValue> m_list;
+            private int m_next;
+            public EnumGPValue(List<IGPValue> list) { m_list = list; }
+            public void Reset() { m_next = 0; }
+            public IGPValue Next() { return m_next < m_list.Count ? m_list[m_next++] : null; }
+        }
         public string GetAsText() { return string.Join(";", m_values.Select(v => v.GetAsText())); }
         public IGPMessage SetAsText(string text)
         {

@@ -14,6 +14,7 @@ namespace BAInterfaces
         esriBASummarizationOptionWholeLayer = esriBARSMWholeBoundaryLayer,
         esriBASummarizationOptionFeaturesAndLayer = esriBARSMBoth,
         esriBAWholeLayer = esriBARSMWholeBoundaryLayer,
+        esriBABothIndividualFeaturesAndWholeLayer = esriBARSMBoth,
         IndividualFeatures = esriBARSMIndividualFeatures,
         WholeLayer = esriBARSMWholeBoundaryLayer,
         Both = esriBARSMBoth
@@ -94,6 +95,7 @@ namespace BAInterfaces
     public interface IBARepository
     {
         IBAProject GetProject(string name);
+        IBAReportTemplatesFolder ReportTemplatesFolder { get; }
     }
 
     public interface IBAReportsFolder : IBAFolder
@@ -121,6 +123,13 @@ namespace BAInterfaces
 
         /// <summary>The item of that name (of any type when type is empty), or null.</summary>
         IBAFolderItem GetItem(string name, string type);
+    }
+
+    /// <summary>A component that makes reports (the host lists such components among the reports).</summary>
+    public interface IBAReportsComponent
+    {
+        /// <summary>Makes the default report of the boundary layer item, without a wizard.</summary>
+        void CreateReport(object application, object boundaryItem, bool generateMapImages);
     }
 
     public interface IBAReportTemplatesFolder : IBAFolder
@@ -231,6 +240,7 @@ namespace BAInterfaces
     public interface IBAMultiLayerItem : IBAFolderItem
     {
         string MainLayerPath { get; }
+        object MainLayer { get; }
     }
 
     public interface IBAReportItem : IBAFolderItem

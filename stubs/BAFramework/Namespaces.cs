@@ -1,6 +1,28 @@
 // Stand-in for the product's own .NET framework: namespaces the parts import whose members no built job calls yet.
 namespace dalraRa.Metadata { internal static class NamespaceHolder { } }
 namespace dalraRa.BaseReports { internal static class NamespaceHolder { } }
+namespace dalraRa.BAOClient { internal static class NamespaceHolder { } }
+namespace dalraRa.BusinessObjects { internal static class NamespaceHolder { } }
+namespace dalraRa.Reports.Controls { internal static class NamespaceHolder { } }
+namespace ESRI.ArcGIS.CatalogUI { internal static class NamespaceHolder { } }
+namespace ESRI.ArcGIS.CartoUI { internal static class NamespaceHolder { } }
+namespace ESRI.ArcGIS.DataSourcesFile { internal static class NamespaceHolder { } }
+namespace ESRI.ArcGIS.DataSourcesGDB { internal static class NamespaceHolder { } }
+namespace Interop.TerritoryDesign
+{
+    /// <summary>The layer of the Territory Design extension, which is not here: no layer is one.</summary>
+    public interface ITDLayer
+    {
+        ITDLevelProperties TDLevelProperties { get; }
+    }
+
+    public interface ITDLevelProperties
+    {
+        long LevelsCount { get; }
+        string get_LevelName(int index);
+        ESRI.ArcGIS.Carto.IFeatureLayer get_LevelLayer(int index);
+    }
+}
 namespace dalraRa.Events { internal static class NamespaceHolder { } }
 namespace dalraRa.MapUtilities { internal static class NamespaceHolder { } }
 namespace dalraRa.Common.Runtime { internal static class NamespaceHolder { } }
@@ -19,7 +41,7 @@ namespace dalraRa.Shared
     }
 }
 
-namespace dalraRa.BAOClient
+namespace dalraRa.Common
 {
     /// <summary>The BA data set's data layer (BDS) as the report editor knows it: its file.</summary>
     public class DesktopBdsReference

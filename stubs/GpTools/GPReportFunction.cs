@@ -31,28 +31,41 @@ namespace dalraRa.GpFunctions
             ReportFolder = named ? Path.Combine(ParamsSupport.GetText("OutputFolder"), name) : ParamsSupport.GetText("OutputFolder");
             Directory.CreateDirectory(ReportFolder);
 
+            ReportWriter.Write(this, ReportFolder, name, title.Length > 0 ? title : name, named ? name + ".rpt" : "report.rpt", Name, new string[0]);
+            messages.AddMessage(Name + " wrote " + ReportFolder);
+        }
+    }
+
+    /// <summary>Writes a report folder: the report file (the tool, its title, any lines of its own, then its parameter
+    /// values), a copy per requested format, and the ReportMetadata.xml the reports framework reads.</summary>
+    internal static class ReportWriter
+    {
+        public static void Write(BaseGPFunction tool, string folder, string name, string title, string fileName, string templateName, IEnumerable<string> lines)
+        {
+            Directory.CreateDirectory(folder);
             StringBuilder text = new StringBuilder();
-            text.AppendLine(Name + " report: " + (title.Length > 0 ? title : name));
-            for (int i = 0; i < ParameterInfo.Count; i++)
+            text.AppendLine(tool.Name + " report: " + title);
+            foreach (string line in lines)
+                text.AppendLine(line);
+            for (int i = 0; i < tool.ParameterInfo.Count; i++)
             {
-                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
+                IGPParameter p = (IGPParameter)tool.ParameterInfo.get_Element(i);
                 text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
             }
 
-            ReportMetadata metadata = new ReportMetadata { SubTitle = Name };
-            metadata.Report.Title = title.Length > 0 ? title : name;
-            metadata.Report.TemplateName = Name;
-            metadata.Report.FileName = named ? name + ".rpt" : "report.rpt";
-            File.WriteAllText(Path.Combine(ReportFolder, metadata.Report.FileName), text.ToString());
-            foreach (string format in ParamsSupport.GetText("ReportFormats").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            ReportMetadata metadata = new ReportMetadata { SubTitle = tool.Name };
+            metadata.Report.Title = title;
+            metadata.Report.TemplateName = templateName;
+            metadata.Report.FileName = fileName;
+            File.WriteAllText(Path.Combine(folder, fileName), text.ToString());
+            foreach (string format in tool.ParamsSupport.GetText("ReportFormats").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                string file = Path.Combine(ReportFolder, name + "." + format);
+                string file = Path.Combine(folder, name + "." + format);
                 File.WriteAllText(file, text.ToString());
                 metadata.ExportedReports.Add(file);
             }
-            metadata.Serialize(ReportFolder);
-            messages.AddMessage(Name + " wrote " + ReportFolder);
-            StandInLog.Add("GP tool " + Name + " wrote " + ReportFolder);
+            metadata.Serialize(folder);
+            StandInLog.Add("GP tool " + tool.Name + " wrote " + folder);
         }
     }
 
@@ -317,5 +330,117 @@ namespace dalraRa.GpFunctions
         }
 
         private string m_file;
+    }
+}
+
+namespace dalraRa.Common
+{
+    /// <summary>The base of the summary report tools: a report per template and boundary layer, in OutputFolder/&lt;template&gt;_&lt;layer&gt;,
+    /// listing the boundaries summarized (each feature, the whole layer, or both, as SummarizationOptions asks);
+    /// ResultReports lists the report folders.</summary>
+    public abstract class BaseSummReportsGPFunction : BaseGPFunction
+    {
+        /// <summary>The parameters every summary report tool takes; a tool adds its own.</summary>
+        protected static readonly string[] CommonParameters =
+        {
+            "InputFeatureLayer", "IDField", "StoreIDField", "Header1Field", "Header2Field", "StoreNameField", "RingIDField",
+            "UseSelectedFeatures", "ReportTemplates[]", "OutputFolder*", "InsertMap", "ReportsOutputReportType", "TERRITORY_LEVEL",
+            "SummarizationOptions", "ReportFormats[]"
+        };
+
+        protected BaseSummReportsGPFunction(string name, params string[] parameters) : base(name, CommonParameters.Concat(parameters).ToArray()) { }
+
+        public bool InvokedFromWizard { get; set; }
+        public bool UseAnalysisExtent { get; set; } = true;
+        public bool AddRptDataToBoundary { get; set; }
+        public string[] ResultReports { get; private set; } = new string[0];
+        public List<ReportDataForAppending> DataForAppending { get; } = new List<ReportDataForAppending>();
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            List<string> reports = new List<string>();
+            foreach (KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer> boundary in BoundaryLayers())
+            {
+                string[] lines = Summarized(boundary.Value).ToArray();
+                foreach (string template in ParamsSupport.GetText("ReportTemplates").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+                {
+                    string name = template + "_" + boundary.Key;
+                    string folder = Path.Combine(ParamsSupport.GetText("OutputFolder"), name);
+                    dalraRa.GpFunctions.ReportWriter.Write(this, folder, name, template + " - " + boundary.Key, name + ".rpt", template, lines);
+                    reports.Add(folder);
+                }
+            }
+            ResultReports = reports.ToArray();
+            messages.AddMessage(Name + " wrote " + reports.Count + " reports");
+        }
+
+        /// <summary>The boundary layers reported on, by name (the layer where the tool was handed one).</summary>
+        protected virtual IEnumerable<KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>> BoundaryLayers()
+        {
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer("InputFeatureLayer");
+            yield return new KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>(ParamsSupport.GetText("InputFeatureLayer"), layer);
+        }
+
+        /// <summary>The boundaries summarized: each feature by its ID (the selected ones only, if asked), the whole layer, or both.</summary>
+        private IEnumerable<string> Summarized(ESRI.ArcGIS.Carto.IFeatureLayer layer)
+        {
+            string option = ParamsSupport.GetText("SummarizationOptions");
+            if (layer != null && option != "WHOLE_LAYER")
+            {
+                string idField = ParamsSupport.GetText("IDField");
+                int id = string.IsNullOrEmpty(idField) ? -1 : layer.FeatureClass.FindField(idField);
+                bool selectedOnly = ParamsSupport.GetText("UseSelectedFeatures") == "true";
+                ISelectionSet selection = selectedOnly ? ((ESRI.ArcGIS.Carto.IFeatureSelection)layer).SelectionSet : null;
+                IEnumerable<IFeature> features = layer.FeatureClass.Features;
+                if (selection != null && selection.Count > 0)
+                {
+                    ICursor cursor;
+                    selection.Search(null, false, out cursor);
+                    List<IFeature> selected = new List<IFeature>();
+                    for (IRow r = cursor.NextRow(); r != null; r = cursor.NextRow())
+                        selected.Add((IFeature)r);
+                    features = selected;
+                }
+                int n = 0;
+                foreach (IFeature f in features)
+                    yield return "Boundary " + (++n) + ": " + (id >= 0 ? Convert.ToString(f.get_Value(id)) : f.OID.ToString());
+            }
+            if (option != "INDIVIDUAL_FEATURES")
+                yield return "Boundary: whole layer";
+        }
+    }
+}
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>The Quick reports: the demographic templates summarized for a boundary layer from the BA data layer.</summary>
+    public class GPQuickReports : BaseSummReportsGPFunction
+    {
+        public GPQuickReports() : base("GPQuickReports", "BDSFeatureClass", "OutputReportsList", "ReportStyle") { }
+    }
+
+    /// <summary>The Business reports: the businesses of a business layer inside a boundary layer.</summary>
+    public class GPBusinessReports : BaseSummReportsGPFunction
+    {
+        public GPBusinessReports() : base("GPBusinessReports", "BusinessLayer*") { }
+    }
+
+    /// <summary>The Batch reports: the templates for several boundary layers at once (the Boundaries table, a row per layer).</summary>
+    public class GPBatchReports : BaseSummReportsGPFunction
+    {
+        public GPBatchReports() : base("GPBatchReports", "Boundaries[]", "BDSFeatureClass", "StitchReports", "ReportStyle") { }
+
+        /// <summary>The layers the Boundaries rows name (the first value of each row), found in the map.</summary>
+        protected override IEnumerable<KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>> BoundaryLayers()
+        {
+            ESRI.ArcGIS.Framework.IApplication application = UtilitiesDesktop.GetApplication();
+            ESRI.ArcGIS.ArcMapUI.IMxDocument document = application == null ? null : application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
+            foreach (string row in ParamsSupport.GetText("Boundaries").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string name = row.StartsWith("'") ? row.Substring(1, row.IndexOf('\'', 1) - 1) : row.Split(' ')[0];
+                ESRI.ArcGIS.Carto.IFeatureLayer layer = document == null ? null : Utilities.FindLayerInMapByName(name, document.FocusMap) as ESRI.ArcGIS.Carto.IFeatureLayer;
+                yield return new KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>(name, layer);
+            }
+        }
     }
 }

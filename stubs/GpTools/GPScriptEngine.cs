@@ -17,6 +17,9 @@ namespace dalraRa.GpFunctions
             public object ReturnValue { get { return null; } }
             public esriJobStatus Status { get { return esriJobStatus.esriJobSucceeded; } }
             public IGPMessages GetResultMessages() { return new GPMessagesClass(); }
+            /// <summary>The values the script wrote to its output parameters.</summary>
+            public List<IGPValue> Outputs { get; } = new List<IGPValue>();
+            public IGPValue GetOutput(int index) { return Outputs[index]; }
         }
 
         /// <summary>A script tool of the toolbox: its parameters, set by name and handed to Run in order.</summary>

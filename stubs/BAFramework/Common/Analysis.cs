@@ -32,7 +32,7 @@ namespace dalraRa.Common
     /// <summary>Where a Find Similar field comes from: the sites layer, or the BA data (summed over the site).</summary>
     public enum enumLayerType { Foreground = 0, Sum = 1 }
 
-    public enum TaskTypes { FindSimilar = 0, SpatialOverlay = 1, DesireLines = 2, NewStores = 3, PCAClasses = 4, GPTool = 5, Report = 6 }
+    public enum TaskTypes { FindSimilar = 0, SpatialOverlay = 1, DesireLines = 2, NewStores = 3, PCAClasses = 4, GPTool = 5, Report = 6, Reports = Report, GPFunction = GPTool }
 
     /// <summary>A field Find Similar compares sites on, and the tolerance (percent) the ordinary way allows.</summary>
     public class FSFields : dalraRa.SharedControls.IFilterInfo
@@ -266,8 +266,12 @@ namespace dalraRa.Common
         public virtual bool Enabled { get { return true; } }
     }
 
-    public abstract class BaseAnalysisComponent : BaseComponent
+    /// <summary>Putting a run off as a task of the project, for components of every kind.</summary>
+    public abstract partial class BaseComponent
     {
+        /// <summary>The component whose wizard holds this one's pages (the Run Reports wizard), if any.</summary>
+        public BaseComponent ParentComponent { get; set; }
+
         /// <summary>Keeps the report options of a put-off run with its task, for when it runs.</summary>
         protected void SetReportValuesForDeferExecution(string taskName, IPropertySet resultProperties, bool isAnalysis)
         {
@@ -280,6 +284,33 @@ namespace dalraRa.Common
             task.Save();
         }
 
+        /// <summary>Puts the run off as a task of the project's Tasks folder.</summary>
+        protected IBADeferredTaskItem DeferTask(IBAProject project, string taskName, string itemName, TaskTypes type, string componentGuid,
+            IGPFunction function, IArray parameters, bool executeOnline)
+        {
+            BAFolder tasks = ((BAProject)project).GetFolder("Tasks");
+            DeferredTaskItem task = new DeferredTaskItem(tasks, Path.Combine(tasks.Path, taskName));
+            task.Parameters.SetProperty("ItemName", itemName);
+            task.Parameters.SetProperty("TaskType", type.ToString());
+            task.Parameters.SetProperty("Component", componentGuid);
+            task.Save();
+            return task;
+        }
+
+        private class DeferredTaskItem : BAFolderItem, IBADeferredTaskItem
+        {
+            public DeferredTaskItem(BAFolder folder, string path) : base(folder, path) { }
+
+            public void AddOutputToDisplay(string toolName, string parameterName)
+            {
+                Parameters.SetProperty("Output", toolName + "." + parameterName);
+                Save();
+            }
+        }
+    }
+
+    public abstract class BaseAnalysisComponent : BaseComponent
+    {
         public virtual int LargeBitmap { get { return 0; } }
 
         /// <summary>The name page's values: the item's name and comments, whether (and as which task) it is put off,
@@ -311,30 +342,6 @@ namespace dalraRa.Common
             Directory.CreateDirectory(item.FullName);
             File.WriteAllLines(item.MainLayerPath, new[] { Path.Combine(item.FullName, itemName + ".csv"), itemName });
             return item;
-        }
-
-        /// <summary>Puts the run off as a task of the project's Tasks folder.</summary>
-        protected IBADeferredTaskItem DeferTask(IBAProject project, string taskName, string itemName, TaskTypes type, string componentGuid,
-            IGPFunction function, IArray parameters, bool executeOnline)
-        {
-            BAFolder tasks = ((BAProject)project).GetFolder("Tasks");
-            DeferredTaskItem task = new DeferredTaskItem(tasks, Path.Combine(tasks.Path, taskName));
-            task.Parameters.SetProperty("ItemName", itemName);
-            task.Parameters.SetProperty("TaskType", type.ToString());
-            task.Parameters.SetProperty("Component", componentGuid);
-            task.Save();
-            return task;
-        }
-
-        private class DeferredTaskItem : BAFolderItem, IBADeferredTaskItem
-        {
-            public DeferredTaskItem(BAFolder folder, string path) : base(folder, path) { }
-
-            public void AddOutputToDisplay(string toolName, string parameterName)
-            {
-                Parameters.SetProperty("Output", toolName + "." + parameterName);
-                Save();
-            }
         }
 
         /// <summary>Adds the page that names the analysis after <paramref name="parent"/>.</summary>
@@ -493,7 +500,8 @@ namespace dalraRa.Common
 
         private string DefaultName()
         {
-            string name = GetResultProperty("DefaultName") as string;
+            string name;
+            TryGetResultProperty("DefaultName", out name);
             if (string.IsNullOrEmpty(name) && Owner is BaseComponent)
                 name = ((BaseComponent)Owner).DefaultItemName;
             if (string.IsNullOrEmpty(name))

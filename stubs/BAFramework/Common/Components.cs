@@ -11,7 +11,7 @@ using IApplication = ESRI.ArcGIS.Framework.IApplication;
 
 namespace dalraRa.Common
 {
-    public abstract class BaseComponent : IBA9Component, IBA9ComponentInfo, IDisposable
+    public abstract partial class BaseComponent : IBA9Component, IBA9ComponentInfo, IDisposable
     {
         protected IApplication m_application;
         protected IPropertySet m_wizardParams;

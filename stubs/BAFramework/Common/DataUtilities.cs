@@ -223,6 +223,12 @@ namespace dalraRa.Common
 
     public static class DBUtilities
     {
+        /// <summary>Opens the BA data layer's feature class at the path.</summary>
+        public static IFeatureClass OpenBDSFeatureClass(string path)
+        {
+            return DBUtilitiesDesktop.OpenFeatureClass(path);
+        }
+
         public enum WorkspaceType { PersonalGeodatabase = 0, FileGeodatabase = 1, PersonalGDB = PersonalGeodatabase, FileGDB = FileGeodatabase }
 
         /// <summary>The kind of workspace new analyses are written to: file geodatabases.</summary>

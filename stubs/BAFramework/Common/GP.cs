@@ -101,6 +101,9 @@ namespace dalraRa.Common
             }
 
             public void SetFeatureLayer(string name, IFeatureLayer layer) { PackGPValue(new GPObjectValue(layer, layer == null ? "" : layer.Name), name); }
+            public void SetLayer(string name, ESRI.ArcGIS.Carto.ILayer layer) { PackGPValue(new GPObjectValue(layer, layer == null ? "" : layer.Name), name); }
+            /// <summary>The feature layer the parameter holds (null when it holds a name only).</summary>
+            public IFeatureLayer DecodeFeatureLayer(string name) { return GetObject(name) as IFeatureLayer; }
             public void SetFieldValue(string name, string field) { SetText(name, field); }
             public void SetStringValue(string name, string value) { SetText(name, value); }
             public void SetBoolValue(string name, bool value) { SetText(name, value ? "true" : "false"); }
@@ -281,6 +284,14 @@ namespace dalraRa.Common
             IStepProgressor p = tracker == null ? null : tracker.Progressor as IStepProgressor;
             if (p != null)
                 p.Step();
+        }
+
+        /// <summary>Fills the step progress bar: the run is done.</summary>
+        public static void CompleteProgressor(ITrackCancel tracker)
+        {
+            IStepProgressor p = tracker == null ? null : tracker.Progressor as IStepProgressor;
+            if (p != null)
+                p.Position = p.MaxRange;
         }
 
         public static void HideProgressor(ITrackCancel tracker)

@@ -51,6 +51,12 @@ namespace dalraRa.Common
     {
         public static bool OnlineTasksUseAltURL { get { return false; } }
 
+        /// <summary>The report style reports are made in unless one is chosen ("DefaultReportStyle" setting).</summary>
+        public static string DefaultReportStyle
+        {
+            get { return BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("DefaultReportStyle") as string ?? "Default"; }
+        }
+
         /// <summary>Whether the portal's data is preferred to the local BA data ("PreferOnlineData" setting).</summary>
         public static bool PreferOnlineData
         {

@@ -21,6 +21,31 @@ namespace dalraRa.Common
     /// <summary>The icon of a message: its message box flag.</summary>
     public enum MessageType { Information = 0x40, Warning = 0x30, Error = 0x10 }
 
+    /// <summary>The mouse pointers IMouseCursor.SetCursor takes.</summary>
+    public enum MouseCursors { Default = 0, HourGlass = 2 }
+
+    /// <summary>Times named steps of a run into the log, grouped by the category asked for.</summary>
+    public static class PerformanceUtilities
+    {
+        private static readonly Stack<KeyValuePair<string, System.Diagnostics.Stopwatch>> s_running = new Stack<KeyValuePair<string, System.Diagnostics.Stopwatch>>();
+        private static string s_category;
+
+        public static void NeedCategory(string category) { s_category = category; }
+
+        public static void BeginProfiling(string name)
+        {
+            s_running.Push(new KeyValuePair<string, System.Diagnostics.Stopwatch>(name, System.Diagnostics.Stopwatch.StartNew()));
+        }
+
+        public static void EndProfiling()
+        {
+            if (s_running.Count == 0)
+                return;
+            KeyValuePair<string, System.Diagnostics.Stopwatch> step = s_running.Pop();
+            Logger.Trace((s_category ?? "") + " " + step.Key + ": " + step.Value.ElapsedMilliseconds + " ms");
+        }
+    }
+
     public enum ItemActions { Create = 1, View = 2, Manage = 3, Assign = 4 }
 
     /// <summary>The report wizard's "MainWay": creating a report is the Create action.</summary>
@@ -129,7 +154,7 @@ namespace dalraRa.Common
             return s_extension;
         }
 
-        public static object GetApplicationObject()
+        public static ESRI.ArcGIS.Framework.IApplication GetApplicationObject()
         {
             return UtilitiesDesktop.GetApplication();
         }
@@ -353,6 +378,12 @@ namespace dalraRa.Common
         private static readonly Dictionary<string, IBA9PropertySet> s_datasets = new Dictionary<string, IBA9PropertySet>();
 
         public static IBA9PropertySet GetBAGlobalProperties() { return s_global; }
+
+        /// <summary>The settings of the current BA data set.</summary>
+        public static IBA9PropertySet GetCurrentDatasetProperties()
+        {
+            return GetDatasetProperties(DatasetUtilities.CurrentDataset.ID);
+        }
 
         public static IBA9PropertySet GetDatasetProperties(string datasetID)
         {

@@ -90,13 +90,15 @@ namespace dalraRa.Common
     /// (C# cannot hold both overloads in one class, and the pages call both).</summary>
     public abstract class WizardPageResults : UserControl
     {
-        /// <summary>A result written by an earlier page, or null.</summary>
+        /// <summary>A result written by an earlier page; throws when no page wrote it.</summary>
         protected abstract object GetResultProperty(string name);
 
         /// <summary>Reads a result of an earlier page of the given type; false (the value left as it is) when there is none.</summary>
         protected bool TryGetResultProperty<T>(string name, ref T value)
         {
-            object v = GetResultProperty(name);
+            object v;
+            try { v = GetResultProperty(name); }
+            catch (ArgumentException) { return false; }
             if (v is T)
                 value = (T)v;
             return v is T;
@@ -307,8 +309,7 @@ namespace dalraRa.Common
 
         protected override object GetResultProperty(string name)
         {
-            try { return m_resultProperties.GetProperty(name); }
-            catch { return null; }
+            return m_resultProperties.GetProperty(name);
         }
 
         /// <summary>Reads a result of an earlier page of the given type; false (and the default) when there is none.</summary>

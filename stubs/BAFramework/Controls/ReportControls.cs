@@ -202,7 +202,7 @@ namespace dalraRa.Controls.GPControls
         /// <summary>Fills the field lists from the layer picked and has the page validate it.</summary>
         public void cmbBoundaryLayer_OnSelectedDatasetChanged(object sender, EventArgs e)
         {
-            Show(new TradeAreaInfo(SelectedFeatureLayer) { UseSelectedOnly = m_useSelected.Checked });
+            Show(new TradeAreaInfo(SelectedFeatureLayer));
             Validate();
         }
 
@@ -262,7 +262,12 @@ namespace dalraRa.Controls.GPControls
                 };
                 return info;
             }
-            set { m_boundary = value; }
+            set
+            {
+                m_boundary = value;
+                if (value != null)
+                    m_useSelected.Checked = value.UseSelectedOnly;
+            }
         }
 
         /// <summary>Lists the application's layers and shows the boundary set.</summary>
@@ -293,7 +298,6 @@ namespace dalraRa.Controls.GPControls
                 if (!string.IsNullOrEmpty(names[i]))
                     m_fields[i].SelectedFieldName = names[i];
             }
-            m_useSelected.Checked = info.UseSelectedOnly;
             m_summarization.SelectedIndex = (int)info.SummarizationOptions;
         }
     }

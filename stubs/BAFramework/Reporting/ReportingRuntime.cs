@@ -19,10 +19,18 @@ namespace dalraRa.ReportingRuntime
 
     /// <summary>What is done with a report once made: the bits of the report name page's ReportCreationActions.</summary>
     [Flags]
-    public enum ReportActions { OpenAfterCreation = 1, PrintAfterCreation = 2, ExportAfterCreation = 4 }
+    public enum ReportActions
+    {
+        OpenAfterCreation = 1, PrintAfterCreation = 2, ExportAfterCreation = 4,
+        OpenReports = OpenAfterCreation, PrintReports = PrintAfterCreation, SaveReports = ExportAfterCreation,
+        StitchReports = 8, OneReport = 0x40, OneReportPerBoundary = 0x80
+    }
 
     [Flags]
-    public enum BAReportActions { OPEN = 1, PRINT = 2, EXPORT = 4 }
+    public enum BAReportActions { OPEN = 1, PRINT = 2, EXPORT = 4, SEND_FEEDBACK = 8 }
+
+    /// <summary>The formats a report's data tables are exported in, besides the report itself.</summary>
+    public enum ReportDataExportFormats { None = -1, Csv = 0 }
 
     /// <summary>An export format: its index, name shown and file extension.</summary>
     public class ExportFormatDescription
@@ -38,6 +46,8 @@ namespace dalraRa.ReportingRuntime
         public string Title { get; set; }
         public string TemplateName { get; set; }
         public string FileName { get; set; }
+        /// <summary>Whether the online service made the report (it is then only viewed).</summary>
+        public bool FromOnline { get; set; }
     }
 
     public class SubItemInfo
@@ -112,6 +122,23 @@ namespace dalraRa.ReportingRuntime
         /// <summary>"Fusion" for a template of the Fusion report engine, else "Custom".</summary>
         public string Type { get; set; }
         public MapInfoSettings MapInfo { get; set; } = new MapInfoSettings();
+        public string ExcelMacros { get; set; }
+        public string ExcelMacrosFunctionName { get; set; }
+
+        /// <summary>A data table of the report and its fields.</summary>
+        public class ReportTableInfo
+        {
+            public class FieldInfo
+            {
+                public string ProgName { get; set; }
+                public string Alias { get; set; }
+            }
+
+            public string Name { get; set; }
+            public List<FieldInfo> Fields { get; set; } = new List<FieldInfo>();
+        }
+
+        public List<ReportTableInfo> DataTableInfos { get; set; } = new List<ReportTableInfo>();
         public List<dalraRa.ReportTemplates.ReportParameter> Parameters { get; set; } = new List<dalraRa.ReportTemplates.ReportParameter>();
 
         /// <summary>The description in the template's folder, or null where it has none.</summary>
@@ -133,6 +160,34 @@ namespace dalraRa.ReportingRuntime
         {
             return item.typeKeywords != null && hierarchy != null && item.typeKeywords.Contains(hierarchy.id);
         }
+    }
+
+    /// <summary>The data of a made report, read back from its folder.</summary>
+    public class DesktopReportDataSource
+    {
+        private string m_folder;
+
+        public void Load(dalraRa.ReportingCoreBase.FileBasedFileContainer container) { m_folder = container.Folder; }
+
+        /// <summary>The report's data tables the template describes, as tables (CSV files of the report's folder).</summary>
+        public IEnumerable<ESRI.ArcGIS.Geodatabase.ITable> SaveITables(ReportTemplateMetadata metadata, string reportPath, bool overwrite)
+        {
+            return metadata.DataTableInfos.Select(t => Path.Combine(m_folder, t.Name + ".csv")).Where(File.Exists)
+                .Select(f => (ESRI.ArcGIS.Geodatabase.ITable)DBUtilitiesDesktop.OpenFeatureClass(f)).ToList();
+        }
+    }
+
+    /// <summary>A report's data tables, to be joined to its boundary layer, and their fields' aliases.</summary>
+    public class ReportDataForAppending
+    {
+        public ReportDataForAppending(IEnumerable<ESRI.ArcGIS.Geodatabase.ITable> tables, IDictionary<string, string> name2Alias)
+        {
+            Tables = tables;
+            Name2Alias = name2Alias;
+        }
+
+        public IEnumerable<ESRI.ArcGIS.Geodatabase.ITable> Tables { get; private set; }
+        public IDictionary<string, string> Name2Alias { get; private set; }
     }
 
     /// <summary>A report template of the online service.</summary>
@@ -252,6 +307,38 @@ namespace dalraRa.ReportingRuntime
 
         /// <summary>Exports the report in the format (an index of IndexToFormat) to the path: a file, or a folder
         /// that gets the report's name; no path exports beside the report.</summary>
+        public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd)
+        {
+            ExportReport(reportFileName, path, format, hWnd, false);
+        }
+
+        /// <summary>Exports the report; the template's Excel macros apply to Excel exports only, which the renderer stand-in does not run.</summary>
+        public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd, string excelMacros, string excelMacrosFunctionName)
+        {
+            ExportReport(reportFileName, path, format, hWnd, false);
+        }
+
+        public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd, string excelMacros, string excelMacrosFunctionName, object options, bool silent)
+        {
+            ExportReport(reportFileName, path, format, hWnd, silent);
+        }
+
+        /// <summary>The description of the repository's template of that name, or null.</summary>
+        public static ReportTemplateMetadata FindReportTemplateMetadata(string templateName)
+        {
+            return ReportTemplateMetadata.Load(Path.Combine(Utilities.GetReportTemplatesFolderPath(), templateName ?? ""));
+        }
+
+        /// <summary>Writes the report's data beside its export, in the format asked for (none: nothing).</summary>
+        public static void ExportReportData(ReportMetadata metadata, string report, ReportDataExportFormats format, string exportPath)
+        {
+            if (format == ReportDataExportFormats.None)
+                return;
+            string folder = string.IsNullOrEmpty(exportPath) ? report : Directory.Exists(exportPath) ? exportPath : Path.GetDirectoryName(exportPath);
+            File.WriteAllLines(Path.Combine(folder, Path.GetFileName(report) + ".csv"),
+                new[] { "Title,Template", "\"" + metadata.Report.Title + "\",\"" + metadata.Report.TemplateName + "\"" });
+        }
+
         public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd, bool silent)
         {
             ExportFormatDescription f = IndexToFormat(format);

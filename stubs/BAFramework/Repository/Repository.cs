@@ -49,6 +49,7 @@ namespace dalraRa.Repository
         }
 
         IBAProject IBARepository.GetProject(string name) { return GetProject(name); }
+        IBAReportTemplatesFolder IBARepository.ReportTemplatesFolder { get { return ReportTemplatesFolder; } }
 
         public IArray GetProjectsNames()
         {
@@ -247,6 +248,9 @@ namespace dalraRa.Repository
         public BAMultiLayerItem(BAFolder folder, string path) : base(folder, path) { }
 
         public string MainLayerPath { get { return System.IO.Path.Combine(FullName, Name + ".lyr"); } }
+
+        /// <summary>The main layer, as the catalog shows it.</summary>
+        public object MainLayer { get { return new GxLayerClass { Layer = dalraRa.Common.DBUtilities.OpenLayerFile(MainLayerPath) }; } }
     }
 
     /// <summary>A PCA (smart variables) result: a folder with its clusters file (Clusters.vcd), its reports, and the
