@@ -12,18 +12,21 @@ namespace BATests
 {
     /// <summary>Quick, Batch and Business reports: their template page holds a WPF control, which Mono cannot create;
     /// the components' own pages run in the wizard's order on shared property sets, the test supplies the templates
-    /// that page would, and the component's Execute runs.</summary>
+    /// that page would, and the component's Execute runs. Mono loads a class naming that page once per process (a
+    /// second method naming it fails to load), so each test runs in a process of its own (trait "Process").</summary>
     public class ReportComponentsTests
     {
         private readonly MapFixture m_map = new MapFixture();
         private readonly dalraRa.Repository.BAProject m_project;
         private readonly PropertySetClass m_wizardParams = new PropertySetClass(), m_results = new PropertySetClass();
+        private readonly string m_exports = Path.Combine(Path.GetTempPath(), "ba-exports-" + System.Guid.NewGuid().ToString("N"));
 
         public ReportComponentsTests()
         {
             m_project = m_map.OpenProject();
             string template = Path.Combine(Utilities.GetReportTemplatesFolderPath(), "Demographics");
             Directory.CreateDirectory(template);
+            Directory.CreateDirectory(m_exports);
             File.WriteAllText(Path.Combine(template, "template.xml"), "<ReportTemplateMetadata><Title>Demographics</Title></ReportTemplateMetadata>");
         }
 
@@ -37,16 +40,21 @@ namespace BATests
         /// <summary>Shows the page and leaves it forward, as the wizard does.</summary>
         private T Walk<T>(IBA9WizardPage page) where T : BaseWizardPage
         {
-            T shown = m_map.Show((T)page, m_wizardParams, m_results);
+            BaseWizardPage.LightWeightPageDelegate d = page as BaseWizardPage.LightWeightPageDelegate;
+            T shown = m_map.Show((T)(d != null ? d.Page : page), m_wizardParams, m_results);
             Assert.True(m_map.Next(shown));
             return shown;
         }
 
-        /// <summary>The template page's part: the templates chosen.</summary>
+        /// <summary>The template page's part (a page the wizard makes when it is reached): the templates and output options chosen.</summary>
         private IBA9WizardPage ChooseTemplates(IBA9WizardPage templatesPage)
         {
-            Assert.Equal("SelectTemplatesPage", ((BaseWizardPage.LightWeightPageDelegate)templatesPage).PageType.Name);
             m_results.SetProperty("SelectedReportTemplates", new[] { "Demographics" });
+            m_results.SetProperty("ReportStyle", "Default");
+            m_results.SetProperty("DataLayerPath", DBUtilities.GetFeatureClassPath(m_map.Layer("block_groups").FeatureClass));
+            m_results.SetProperty("ReportExportPath", m_exports);
+            m_results.SetProperty("ReportExportFormat", 0);
+            m_results.SetProperty("ReportExportDataFormat", 0);
             return After(templatesPage);
         }
 
@@ -55,7 +63,7 @@ namespace BATests
             return File.ReadAllText(Path.Combine(m_project.ReportsFolder.Path, name, name + ".rpt"));
         }
 
-        [Fact]
+        [Fact, Trait("Process", "BusinessReports")]
         public void BusinessReportsListTheBusinessLayerInsideTheBoundariesChosen()
         {
             BusinessReportsComponent business = new BusinessReportsComponent();
@@ -74,6 +82,54 @@ namespace BATests
             Assert.Contains("BusinessLayer = stores", report);
             Assert.Contains("InputFeatureLayer = trade_areas", report);
             Assert.Contains("ReportTemplates = Demographics", report);
+        }
+
+        [Fact, Trait("Process", "QuickReports")]
+        public void QuickReportsSummarizeTheTradeAreaAsAskedAndExportTheReports()
+        {
+            Walk<SelectTradeAreasPage>(new SelectTradeAreasPage());
+            Assert.Equal(1, m_results.GetProperty("OneBoundarySelected"));
+            QuickReportsComponent quick = new QuickReportsComponent();
+            quick.Init(m_map.Application, new PropertySetClass());
+            IBA9WizardPage first = quick.StartPages.Single();
+            ReportSummarizationOptionsPage options = m_map.Show((ReportSummarizationOptionsPage)((BaseWizardPage.LightWeightPageDelegate)first).Page, m_wizardParams, m_results);
+            MapFixture.Find<RadioButton>(options, "m_radioButtonBoth").Checked = true;
+            Assert.True(m_map.Next(options));
+            QuickReportActionsPageCR actions = m_map.Show((QuickReportActionsPageCR)ChooseTemplates(After(first)), m_wizardParams, m_results);
+            MapFixture.Find<CheckBox>(actions, "chkExport").Checked = true;
+            Assert.True(m_map.Next(actions));
+
+            quick.Execute(m_results, m_wizardParams);
+
+            string report = Report("Demographics_trade_areas");
+            Assert.Contains("SummarizationOptions = BOTH_FEATURES_AND_LAYER", report);
+            Assert.Contains("Boundary 3: 3", report);
+            Assert.Contains("Boundary: whole layer", report);
+            Assert.Contains("BDSFeatureClass = " + m_results.GetProperty("DataLayerPath"), report);
+            Assert.True(File.Exists(Path.Combine(m_exports, "Demographics_trade_areas.pdf")));
+            Assert.True(File.Exists(Path.Combine(m_exports, "Demographics_trade_areas.csv")));
+        }
+
+        [Fact, Trait("Process", "BatchReports")]
+        public void BatchReportsMakeAReportForEachBoundaryLayerChosen()
+        {
+            m_map.Layer("block_groups").Metadata.SetProperty(MetadataValues.PREFIX + "LayerType", "Trade_Area");
+            SelectTradeAreasPage areas = m_map.Show(new SelectTradeAreasPage(), m_wizardParams, m_results);
+            Assert.False(m_map.NextEnabled);
+            MapFixture.Find<Button>(areas, "btnPutAll").PerformClick();
+            Assert.True(m_map.Next(areas));
+            Assert.Equal(0, m_results.GetProperty("OneBoundarySelected"));
+            BatchReportsComponent batch = new BatchReportsComponent();
+            batch.Init(m_map.Application, new PropertySetClass());
+            Walk<QuickReportActionsPageCR>(ChooseTemplates(batch.StartPages.Single()));
+
+            batch.Execute(m_results, m_wizardParams);
+
+            string report = Report("Demographics_trade_areas");
+            Assert.Contains("Boundary 3: 3", report);
+            Assert.DoesNotContain("whole layer", report);
+            Assert.Contains("Boundaries = trade_areas  STORE_ID RING false INDIVIDUAL_FEATURES", report);
+            Assert.Contains("Boundary 6: 6", Report("Demographics_block_groups"));
         }
     }
 }

@@ -359,9 +359,9 @@ namespace dalraRa.Common
         protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
         {
             List<string> reports = new List<string>();
-            foreach (KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer> boundary in BoundaryLayers())
+            foreach (Boundary boundary in BoundaryLayers())
             {
-                string[] lines = Summarized(boundary.Value).ToArray();
+                string[] lines = Summarized(boundary).ToArray();
                 foreach (string template in ParamsSupport.GetText("ReportTemplates").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
                 {
                     string name = template + "_" + boundary.Key;
@@ -374,22 +374,38 @@ namespace dalraRa.Common
             messages.AddMessage(Name + " wrote " + reports.Count + " reports");
         }
 
-        /// <summary>The boundary layers reported on, by name (the layer where the tool was handed one).</summary>
-        protected virtual IEnumerable<KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>> BoundaryLayers()
+        /// <summary>A boundary layer reported on: its name, the layer (where the tool can reach it), its ID field,
+        /// whether only its selected features count, and how it is summarized.</summary>
+        protected class Boundary
         {
-            ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer("InputFeatureLayer");
-            yield return new KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>(ParamsSupport.GetText("InputFeatureLayer"), layer);
+            public string Key;
+            public ESRI.ArcGIS.Carto.IFeatureLayer Value;
+            public string IDField;
+            public bool SelectedOnly;
+            public string Option;
+        }
+
+        /// <summary>The boundary layers reported on: the one the tool was handed, with the tool's options.</summary>
+        protected virtual IEnumerable<Boundary> BoundaryLayers()
+        {
+            yield return new Boundary
+            {
+                Key = ParamsSupport.GetText("InputFeatureLayer"), Value = ParamsSupport.DecodeFeatureLayer("InputFeatureLayer"),
+                IDField = ParamsSupport.GetText("IDField"), SelectedOnly = ParamsSupport.GetText("UseSelectedFeatures") == "true",
+                Option = ParamsSupport.GetText("SummarizationOptions")
+            };
         }
 
         /// <summary>The boundaries summarized: each feature by its ID (the selected ones only, if asked), the whole layer, or both.</summary>
-        private IEnumerable<string> Summarized(ESRI.ArcGIS.Carto.IFeatureLayer layer)
+        private IEnumerable<string> Summarized(Boundary boundary)
         {
-            string option = ParamsSupport.GetText("SummarizationOptions");
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = boundary.Value;
+            string option = boundary.Option;
             if (layer != null && option != "WHOLE_LAYER")
             {
-                string idField = ParamsSupport.GetText("IDField");
+                string idField = boundary.IDField;
                 int id = string.IsNullOrEmpty(idField) ? -1 : layer.FeatureClass.FindField(idField);
-                bool selectedOnly = ParamsSupport.GetText("UseSelectedFeatures") == "true";
+                bool selectedOnly = boundary.SelectedOnly;
                 ISelectionSet selection = selectedOnly ? ((ESRI.ArcGIS.Carto.IFeatureSelection)layer).SelectionSet : null;
                 IEnumerable<IFeature> features = layer.FeatureClass.Features;
                 if (selection != null && selection.Count > 0)
@@ -430,16 +446,25 @@ namespace dalraRa.GpFunctions
     {
         public GPBatchReports() : base("GPBatchReports", "Boundaries[]", "BDSFeatureClass", "StitchReports", "ReportStyle") { }
 
-        /// <summary>The layers the Boundaries rows name (the first value of each row), found in the map.</summary>
-        protected override IEnumerable<KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>> BoundaryLayers()
+        /// <summary>The layers the Boundaries rows name, found in the map, with each row's options (a row: layer, ID field,
+        /// store ID field, ring ID field, selected only, summarization option, store name field).</summary>
+        protected override IEnumerable<Boundary> BoundaryLayers()
         {
             ESRI.ArcGIS.Framework.IApplication application = UtilitiesDesktop.GetApplication();
             ESRI.ArcGIS.ArcMapUI.IMxDocument document = application == null ? null : application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
             foreach (string row in ParamsSupport.GetText("Boundaries").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
-                string name = row.StartsWith("'") ? row.Substring(1, row.IndexOf('\'', 1) - 1) : row.Split(' ')[0];
-                ESRI.ArcGIS.Carto.IFeatureLayer layer = document == null ? null : Utilities.FindLayerInMapByName(name, document.FocusMap) as ESRI.ArcGIS.Carto.IFeatureLayer;
-                yield return new KeyValuePair<string, ESRI.ArcGIS.Carto.IFeatureLayer>(name, layer);
+                bool quoted = row.StartsWith("'");
+                string name = quoted ? row.Substring(1, row.IndexOf('\'', 1) - 1) : row.Split(' ')[0];
+                string[] fields = row.Substring(quoted ? name.Length + 2 : name.Length).Split(' ');
+                yield return new Boundary
+                {
+                    Key = name,
+                    Value = document == null ? null : Utilities.FindLayerInMapByName(name, document.FocusMap) as ESRI.ArcGIS.Carto.IFeatureLayer,
+                    IDField = fields.Length > 1 ? fields[1] : "",
+                    SelectedOnly = fields.Length > 4 && fields[4] == "true",
+                    Option = fields.Length > 5 ? fields[5] : ""
+                };
             }
         }
     }

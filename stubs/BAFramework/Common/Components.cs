@@ -111,9 +111,11 @@ namespace dalraRa.Common
             return page;
         }
 
+        /// <summary>The property of the set; a BAException tells that no page wrote it.</summary>
         public object GetProperty(string name, IPropertySet propertySet)
         {
-            return propertySet.GetProperty(name);
+            try { return propertySet.GetProperty(name); }
+            catch (ArgumentException e) { throw new BAException(e.Message); }
         }
 
         /// <summary>A result of the wizard.</summary>
