@@ -63,14 +63,14 @@ namespace example
             BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("ActiveProject", projectName ?? "Default Project");
 
             List<Assembly> parts = LoadParts();
-            List<Type> components = parts.SelectMany(TypesOf)
-                .Where(t => IsConcrete(t, typeof(BaseComponent)))
-                .OrderBy(t => t.FullName).ToList();
-
             if (componentName != null)
             {
-                Type type = components.FirstOrDefault(t => t.FullName == componentName || t.Name == componentName)
-                    ?? components.FirstOrDefault(t => string.Equals(t.Name, componentName, StringComparison.OrdinalIgnoreCase));
+                // Only the types of that name are looked into: Mono refuses a class for good once one of its fields'
+                // types (a WPF control) failed to load, and the component may name such a page.
+                List<Type> named = parts.SelectMany(TypesOf)
+                    .Where(t => t.FullName == componentName || string.Equals(t.Name, componentName, StringComparison.OrdinalIgnoreCase))
+                    .Where(t => IsConcrete(t, typeof(BaseComponent))).ToList();
+                Type type = named.FirstOrDefault(t => t.FullName == componentName || t.Name == componentName) ?? named.FirstOrDefault();
                 if (type == null)
                 {
                     Console.Error.WriteLine("No component named " + componentName + "; run without arguments to list them.");
@@ -79,6 +79,9 @@ namespace example
                 return RunComponent(type);
             }
 
+            List<Type> components = parts.SelectMany(TypesOf)
+                .Where(t => IsConcrete(t, typeof(BaseComponent)))
+                .OrderBy(t => t.FullName).ToList();
             Dictionary<Type, string> captions = ListComponentsAndCategories(parts, components);
             return ShowPicker(components, captions);
         }

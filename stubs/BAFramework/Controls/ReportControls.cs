@@ -163,12 +163,12 @@ namespace dalraRa.Controls.GPControls
             public bool IsTDLayer { get; set; }
         }
 
-        private readonly dalraRa.Controls.Controls.LayersComboboxCtrl m_layer = new dalraRa.Controls.Controls.LayersComboboxCtrl { Name = "cmbBoundaryLayer", Location = new Point(120, 0), Width = 220 };
+        private readonly dalraRa.Controls.Controls.LayersComboboxCtrl m_layer = new dalraRa.Controls.Controls.LayersComboboxCtrl { Name = "cmbBoundaryLayer", Location = new Point(100, 0), Width = 180 };
         private readonly TVCombobox[] m_fields = new TVCombobox[6];
         private static readonly string[] FieldLabels = { "ID field:", "Store ID field:", "Ring ID field:", "Header 1 field:", "Header 2 field:", "Store name field:" };
-        private readonly CheckBox m_useSelected = new CheckBox { Text = "Use selected features only", Location = new Point(0, 184), Width = 340 };
-        private readonly Label m_summarizationLabel = new Label { Text = "Summarize:", Location = new Point(0, 213), Width = 118 };
-        private readonly ComboBox m_summarization = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(120, 210), Width = 220 };
+        private readonly CheckBox m_useSelected = new CheckBox { Text = "Use selected features only", Location = new Point(0, 184), Width = 280 };
+        private readonly Label m_summarizationLabel = new Label { Text = "Summarize:", Location = new Point(0, 213), Width = 98 };
+        private readonly ComboBox m_summarization = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(100, 210), Width = 180 };
         private TradeAreaInfo m_boundary;
 
         public delegate bool ValidateLayer(IFeatureLayer layer, bool useSelectedFeatures, IntPtr handle);
@@ -183,13 +183,13 @@ namespace dalraRa.Controls.GPControls
 
         public GPBoundaryLayerCtrl()
         {
-            Size = new Size(350, 240);
-            Controls.Add(new Label { Text = "Boundary layer:", Location = new Point(0, 3), Width = 118 });
+            Size = new Size(282, 240);
+            Controls.Add(new Label { Text = "Boundary layer:", Location = new Point(0, 3), Width = 98 });
             Controls.Add(m_layer);
             for (int i = 0; i < m_fields.Length; i++)
             {
-                Controls.Add(new Label { Text = FieldLabels[i], Location = new Point(0, 31 + i * 25), Width = 118 });
-                Controls.Add(m_fields[i] = new TVCombobox { Location = new Point(120, 28 + i * 25), Width = 220, NoneFieldPresent = i != 0 });
+                Controls.Add(new Label { Text = FieldLabels[i], Location = new Point(0, 31 + i * 25), Width = 98 });
+                Controls.Add(m_fields[i] = new TVCombobox { Location = new Point(100, 28 + i * 25), Width = 180, NoneFieldPresent = i != 0 });
             }
             Controls.Add(m_useSelected);
             Controls.Add(m_summarizationLabel);
@@ -311,12 +311,12 @@ namespace dalraRa.Controls.GPControls
         public GPBoundaryLayerDlg()
         {
             Text = "Boundary Layer";
-            ClientSize = new Size(370, 290);
+            ClientSize = new Size(302, 290);
             FormBorderStyle = FormBorderStyle.FixedDialog;
             BLCtrl.Location = new Point(10, 10);
             Controls.Add(BLCtrl);
-            Button ok = new Button { Text = "OK", Location = new Point(200, 256) };
-            Button cancel = new Button { Text = "Cancel", Location = new Point(285, 256), DialogResult = DialogResult.Cancel };
+            Button ok = new Button { Text = "OK", Location = new Point(132, 256) };
+            Button cancel = new Button { Text = "Cancel", Location = new Point(217, 256), DialogResult = DialogResult.Cancel };
             ok.Click += (s, e) =>
             {
                 GPBoundaryLayerCtrl.TradeAreaInfo info = BLCtrl.Boundary;
