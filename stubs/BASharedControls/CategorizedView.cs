@@ -91,8 +91,10 @@ namespace dalraRa.SharedControls
     }
 }
 
-namespace dalraRa.SharedControls
+namespace dalraRa.Controls
 {
+    using dalraRa.SharedControls;
+
     /// <summary>How a MultiSelector groups, shows and enables its items.</summary>
     public abstract class ViewCategorizer
     {

@@ -191,7 +191,7 @@ namespace dalraRa.Reports
             this.btnAdvancedOptions = new System.Windows.Forms.Button();
             this.label3 = new System.Windows.Forms.Label();
             this.multiSelectorHost = new System.Windows.Forms.Integration.ElementHost();
-            this.multiSelector = new dalraRa.SharedControls.MultiSelector();
+            this.multiSelector = new dalraRa.Controls.MultiSelector();
             this.cbData = new dalraRa.Controls.Controls.LayersComboboxCtrl();
             this.reportStyleComboBox = new dalraRa.Controls.ReportStylesComboBox();
             this.SuspendLayout();
