@@ -50,6 +50,8 @@ namespace ESRI.ArcGIS.Carto
     public interface IDisplayRelationshipClass
     {
         void DisplayRelationshipClass(IRelationshipClass relationshipClass, esriJoinType joinType);
+        /// <summary>The table joined to the layer, if any.</summary>
+        IRelationshipClass RelationshipClass { get; }
     }
 
     /// <summary>How a layer shows a field: its alias and whether it is visible.</summary>
@@ -115,7 +117,7 @@ namespace ESRI.ArcGIS.Carto
         void Clear();
     }
 
-    public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata, IDataLayer2, IDisplayTable
+    public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata, IDataLayer2, IDisplayTable, IDisplayRelationshipClass
     {
         public ITable DisplayTable { get { return m_featureClass; } }
         public ISelectionSet DisplaySelectionSet { get { return SelectionSet; } }
@@ -189,6 +191,10 @@ namespace ESRI.ArcGIS.Carto
         public string BrowseName { get { return Name; } set { Name = value; } }
         public IWorkspace Workspace { get { return ((IDataset)m_featureClass).Workspace; } }
         public void Delete() { ((IDataset)m_featureClass).Delete(); }
+
+        /// <summary>The table joined to the layer (none until one is).</summary>
+        public IRelationshipClass RelationshipClass { get; private set; }
+        public void DisplayRelationshipClass(IRelationshipClass relationshipClass, esriJoinType joinType) { RelationshipClass = relationshipClass; }
         public ISpatialReference SpatialReference { get { return m_featureClass.SpatialReference; } }
         public IEnvelope Extent { get { return m_featureClass.Extent; } }
         public IPropertySet Metadata

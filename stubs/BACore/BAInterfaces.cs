@@ -87,6 +87,7 @@ namespace BAInterfaces
         string Path { get; }
         IBAFolder AnalysesFolder { get; }
         IBAReportsFolder ReportsFolder { get; }
+        IBAFolder TradeAreasFolder { get; }
         IBAFolder SegmentationAnalysesFolder { get; }
         IBADeferredTasksStorage DeferredTasksStorage { get; }
         IBATemporaryFolder TemporaryFolder { get; }
@@ -123,6 +124,9 @@ namespace BAInterfaces
 
         /// <summary>The item of that name (of any type when type is empty), or null.</summary>
         IBAFolderItem GetItem(string name, string type);
+
+        /// <summary>The names of the folder's items (of any type when the filter is null).</summary>
+        ESRI.ArcGIS.esriSystem.IArray GetItemsNames(object filter);
     }
 
     /// <summary>A component that makes reports (the host lists such components among the reports).</summary>

@@ -1,6 +1,8 @@
 // Stand-in for the product's own .NET framework: namespaces the parts import whose members no built job calls yet.
 namespace dalraRa.Metadata { internal static class NamespaceHolder { } }
 namespace dalraRa.BaseReports { internal static class NamespaceHolder { } }
+namespace dalraRa.CommonPages.Competition { internal static class NamespaceHolder { } }
+namespace dalraRa.CommonPages.Util { internal static class NamespaceHolder { } }
 namespace dalraRa.BAOClient { internal static class NamespaceHolder { } }
 namespace dalraRa.BusinessObjects { internal static class NamespaceHolder { } }
 namespace dalraRa.Reports.Controls { internal static class NamespaceHolder { } }
@@ -68,6 +70,27 @@ namespace dalraRa.Common
             DesktopBdsReference reference = layer == null ? new DesktopBdsReference { BdsFile = "", Name = "" }
                 : new DesktopBdsReference { BdsFile = dalraRa.Common.DBUtilities.GetFeatureClassPath(layer.FeatureClass), Name = layer.Name };
             return System.Threading.Tasks.Task.FromResult(new DesktopBds(reference));
+        }
+    }
+}
+
+namespace dalraRa.CommonPages.Competition { class S2 {} }
+namespace dalraRa.CommonPages.Util { class S3 {} }
+namespace dalraRa.Common
+{
+    /// <summary>A layer of the focus map kept by its URI (its name in the map).</summary>
+    public class LayerReference
+    {
+        public string Uri { get; set; }
+
+        public ESRI.ArcGIS.Carto.IFeatureLayer FeatureLayer
+        {
+            get
+            {
+                ESRI.ArcGIS.Framework.IApplication application = UtilitiesDesktop.GetApplication();
+                ESRI.ArcGIS.ArcMapUI.IMxDocument document = application == null ? null : application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
+                return document == null ? null : Utilities.FindLayerInMapByName(Uri, document.FocusMap) as ESRI.ArcGIS.Carto.IFeatureLayer;
+            }
         }
     }
 }

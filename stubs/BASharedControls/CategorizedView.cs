@@ -73,6 +73,11 @@ namespace dalraRa.SharedControls
 
         /// <summary>Whether the item passes the filter: its text (or, for a long enough filter, its category)
         /// holds the filter text.</summary>
+        public bool CheckString(string text)
+        {
+            return CheckFilter(text);
+        }
+
         public bool CheckFilter(object item)
         {
             string filter = FilterString;
@@ -117,6 +122,8 @@ namespace dalraRa.Controls
         public System.Collections.IEnumerable AvailableItems { get; set; }
         public System.Func<object, object> AvailableItemKeySelector { get; set; }
         public System.Func<object, object> SelectedItemKeySelector { get; set; }
+        /// <summary>Makes the selected item from an available one, when they differ.</summary>
+        public System.Func<object, object> SelectedItemFactory { get; set; }
         public System.Windows.Media.ImageSource Icon { get; set; }
         public CategorizedViewMode LeftMode { get; set; }
         public CategorizedViewMode RightMode { get; set; }

@@ -116,7 +116,7 @@ namespace dalraRa.Reports
         private dalraRa.Controls.Controls.LayersComboboxCtrl cmbInputLayer;
         private System.Windows.Forms.Label label3;
         private System.Windows.Forms.Integration.ElementHost elementHost;
-        private Controls.MultiSelector multiSelector;
+        private dalraRa.Controls.MultiSelector multiSelector;
         private System.Windows.Forms.CheckBox chkUseOnlineData;
     }
 }

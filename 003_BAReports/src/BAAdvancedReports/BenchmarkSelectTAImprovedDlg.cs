@@ -8,6 +8,7 @@ using System.Runtime.InteropServices;
 
 using dalraRa.Common;
 using dalraRa.Controls;
+using dalraRa.Controls.Controls;
 using System.Xml.Serialization;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Carto;

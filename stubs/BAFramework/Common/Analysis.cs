@@ -116,6 +116,8 @@ namespace dalraRa.Common
         public string Name { get; set; }
         public string Alias { get; set; }
         public string Category { get; set; }
+        /// <summary>Whether reports may show the variable.</summary>
+        public bool CanBeUsedInReports { get; set; }
     }
 
     /// <summary>The BA data's variables: the numeric fields of the map's BA data store layer (the layer whose BA
@@ -203,6 +205,12 @@ namespace dalraRa.Common
 
     public static class MultiLayerItemUtilities
     {
+        /// <summary>The item's main layer, read from its layer file.</summary>
+        public static ESRI.ArcGIS.Carto.ILayer GetItemMainLayer(IBAMultiLayerItem item)
+        {
+            return DBUtilities.OpenLayerFile(item.MainLayerPath);
+        }
+
         /// <summary>Adds the item's main layer to the focus map; false when its layer file cannot be read.</summary>
         public static bool AddItemToMap(IBAFolderItem item, IApplication application)
         {

@@ -176,6 +176,9 @@ namespace dalraRa.Common
         }
 
         public string IDField { get { return Get("IDField") ?? Get("StoreIDField") ?? ""; } }
+        public string NameField { get { return Get("NameField") ?? ""; } }
+        /// <summary>The field describing a trade area's ring.</summary>
+        public string RingDescField { get { return Get("RingDescField") ?? ""; } }
         public string LinkField { get { return Get("LinkField") ?? ""; } }
         public string StoreLayerPath { get { return Get("StoreLayerPath"); } }
         public string StoreLayerName { get { return Get("StoreLayerName"); } }
@@ -229,7 +232,11 @@ namespace dalraRa.Common
             return DBUtilitiesDesktop.OpenFeatureClass(path);
         }
 
-        public enum WorkspaceType { PersonalGeodatabase = 0, FileGeodatabase = 1, PersonalGDB = PersonalGeodatabase, FileGDB = FileGeodatabase }
+        public enum WorkspaceType
+        {
+            PersonalGeodatabase = 0, FileGeodatabase = 1, SHPFileWSPath = 2, DBaseFileWSPath = 3,
+            PersonalGDB = PersonalGeodatabase, FileGDB = FileGeodatabase
+        }
 
         /// <summary>The kind of workspace new analyses are written to: file geodatabases.</summary>
         public static WorkspaceType GetCurrentWorkspaceType()
@@ -406,6 +413,9 @@ namespace dalraRa.Common
 
     public static class UtilitiesDesktop
     {
+        /// <summary>Adds the BA data set's data layers to the map: the stand-in data set's layer is the map's own, so none is missing.</summary>
+        public static void AddAllBDSLayersOnMap() { }
+
         private static IApplication s_application;
 
         public static bool IsGeoprocessingBackgroundEnabled { get { return false; } }

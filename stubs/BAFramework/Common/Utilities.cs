@@ -298,6 +298,30 @@ namespace dalraRa.Common
         }
 
         /// <summary>The active BA project's name.</summary>
+        public static string GetProjectProperty()
+        {
+            return GetProjectProperty(UtilitiesDesktop.GetApplication());
+        }
+
+        /// <summary>The values of a list kept as text (separated by the separator), or none.</summary>
+        public static string[] StringToArray(string text, char separator)
+        {
+            return string.IsNullOrEmpty(text) ? new string[0] : text.Split(separator);
+        }
+
+        public static string ArrayToString(string[] values)
+        {
+            return string.Join(";", values);
+        }
+
+        /// <summary>Keeps the filter to the BA analysis extent, where one is set.</summary>
+        public static void ApplySAGeometryFilter(ESRI.ArcGIS.Geodatabase.ISpatialFilter filter, ESRI.ArcGIS.Geodatabase.IFeatureClass featureClass)
+        {
+            ESRI.ArcGIS.Geometry.IGeometry extent = GetBAExtension().AnalysisExtent;
+            if (extent != null)
+                filter.Geometry = extent;
+        }
+
         public static string GetProjectProperty(object application)
         {
             return BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("ActiveProject") as string;
@@ -395,6 +419,28 @@ namespace dalraRa.Common
     }
 
     /// <summary>Reads a part's strings from its embedded res/localization resources.</summary>
+    /// <summary>Reads the strings of the part that makes it, and shows them in message boxes.</summary>
+    public class ResxReader
+    {
+        private readonly Assembly m_assembly;
+
+        [System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.NoInlining)]
+        public ResxReader()
+        {
+            m_assembly = Assembly.GetCallingAssembly();
+        }
+
+        public string GetResourceTxt(string id)
+        {
+            return RMW.GetStr(id, m_assembly);
+        }
+
+        public void ShowMessage(string text, string caption, MessageBoxIcon icon)
+        {
+            BAShared.BAControls.Win32.MessageBox(IntPtr.Zero, text, caption, (int)icon);
+        }
+    }
+
     public static class RMW
     {
         public const string ProductName = "Business Analyst";
@@ -422,6 +468,13 @@ namespace dalraRa.Common
                     return text;
             }
             return id;
+        }
+
+        /// <summary>The string of the assembly's res/localization resources, or the id where it has none.</summary>
+        public static string GetStr(string id, Assembly assembly)
+        {
+            ResourceManager rm = GetManager(assembly);
+            return (rm == null ? null : rm.GetString(id)) ?? id;
         }
 
         private static ResourceManager GetManager(Assembly assembly)

@@ -207,7 +207,6 @@ namespace dalraRa.Common
             m_application = application as IApplication;
             m_wizardParams = wizardParams;
             m_resultProperties = resultProperties;
-            ReadFromPropertySet(wizardParams);
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 WizardParamPropertyAttribute a = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
@@ -224,7 +223,13 @@ namespace dalraRa.Common
             }
         }
 
-        public virtual bool OnLoad() { return true; }
+        /// <summary>Called each time the page is shown, before it is activated: the page reads back what it kept in the
+        /// wizard parameters (ReadFromPropertySet).</summary>
+        public virtual bool OnLoad()
+        {
+            ReadFromPropertySet(m_wizardParams);
+            return true;
+        }
 
         /// <summary>Called when the wizard closes, for every page it showed.</summary>
         public virtual void OnUnload() { }

@@ -88,6 +88,7 @@ namespace dalraRa.Repository
 
         public IBAReportsFolder ReportsFolder { get { return GetFolder("Reports"); } }
         public IBAFolder AnalysesFolder { get { return new BAFolder(this, "Analyses", (f, p) => new BAMultiLayerItem(f, p)); } }
+        public IBAFolder TradeAreasFolder { get { return new BAFolder(this, "Trade Areas", (f, p) => new BAMultiLayerItem(f, p)); } }
         public BAFolder SmartVariablesFolder { get { return new BAFolder(this, "Smart Variables", (f, p) => new BASmartVariablesItem(f, p)); } }
 
         /// <summary>The project's folder for temporary files.</summary>
@@ -155,6 +156,14 @@ namespace dalraRa.Repository
             item.Comments = comments;
             item.Save();
             return item;
+        }
+
+        public IArray GetItemsNames(object filter)
+        {
+            IArray names = new ArrayClass();
+            foreach (BAFolderItem item in Children)
+                names.Add(item.Name);
+            return names;
         }
 
         public IBAFolderItem GetItem(string name, string type)

@@ -17,6 +17,7 @@ using dalraRa.Controls.GPControls;
 using dalraRa.Controls.Controls;
 using dalraRa.SharedControls;
 using dalraRa.Controls;
+using GEClient = dalraRa.Common.GEClient;
 
 namespace dalraRa.Reports
 {
