@@ -1,4 +1,7 @@
+using System.IO;
 using System.Linq;
+using BAInterfaces;
+using dalraRa.Common;
 using System.Windows.Forms;
 using dalraRa.Reports;
 using ESRI.ArcGIS.esriSystem;
@@ -12,10 +15,11 @@ namespace BATests
     {
         private readonly MapFixture m_map = new MapFixture();
         private readonly PropertySetClass m_wizardParams = new PropertySetClass(), m_results = new PropertySetClass();
+        private readonly dalraRa.Repository.BAProject m_project;
 
         public BenchmarkTests()
         {
-            m_map.OpenProject();
+            m_project = m_map.OpenProject();
             using (BenchmarkAddTALayerDlg dialog = new BenchmarkAddTALayerDlg { BLApplication = m_map.Application, BLDatasetType = dalraRa.Common.DatasetTypes.FeatureLayer })
             {
                 dialog.Show();
@@ -47,6 +51,59 @@ namespace BATests
             Assert.False(m_map.NextEnabled);
             MapFixture.Find<Button>(fields, "btnAddAll").PerformClick();
             Assert.True(m_map.NextEnabled);
+        }
+
+        /// <summary>The page the component's tree leads to from the page given: the branch whose value holds.</summary>
+        private IBA9WizardPage After(IBA9WizardPage page)
+        {
+            BaseWizardPage.LightWeightPageDelegate d = page as BaseWizardPage.LightWeightPageDelegate;
+            var branches = d != null ? d.Branches : ((BaseWizardPage)page).Branches;
+            return (branches.FirstOrDefault(b => b.IsConditional && b.Holds(m_wizardParams, m_results)) ?? branches.Single(b => !b.IsConditional)).Page;
+        }
+
+        private T Show<T>(IBA9WizardPage page) where T : BaseWizardPage
+        {
+            BaseWizardPage.LightWeightPageDelegate d = page as BaseWizardPage.LightWeightPageDelegate;
+            return m_map.Show((T)(d != null ? d.Page : page), m_wizardParams, m_results);
+        }
+
+        [Fact]
+        public void TheReportSetsTheTradeAreasAgainstTheirAverageAsThePreviewShowed()
+        {
+            BenchmarkComponent benchmark = new BenchmarkComponent();
+            benchmark.Init(m_map.Application, new PropertySetClass());
+            // The trade area page's part: the areas, the data layer, and no trade area fields to pick.
+            m_wizardParams.SetProperty("SkippingTAFieldsSelection", true);
+            m_results.SetProperty("SkippingTAFieldsSelection", true);
+
+            BenchmarkSelectDemoFieldsPage fields = Show<BenchmarkSelectDemoFieldsPage>(After(benchmark.StartPages.Single()));
+            MapFixture.Find<Button>(fields, "btnAddAll").PerformClick();
+            Assert.True(m_map.Next(fields));
+
+            BenchmarkSelectOptionsPage options = Show<BenchmarkSelectOptionsPage>(After(fields));
+            MapFixture.Find<CheckBox>(options, "chbEnableBenchmarking").Checked = true;
+            MapFixture.Find<RadioButton>(options, "rbUseAverage").Checked = true;
+            MapFixture.Find<CheckBox>(options, "m_checkBoxGeneratePreview").Checked = true;
+            Assert.True(m_map.Next(options));
+
+            BenchmarkPreviewPage preview = Show<BenchmarkPreviewPage>(After(options));
+            ListView table = MapFixture.Find<ListView>(preview, "lvPreview");
+            string[] columns = table.Columns.Cast<ColumnHeader>().Select(c => c.Text).ToArray();
+            int population = System.Array.IndexOf(columns, "SUM:TOTPOP"), index = System.Array.IndexOf(columns, "SUM:TOTPOP Index");
+            string[][] rows = table.Items.Cast<ListViewItem>().Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text).ToArray()).ToArray();
+            Assert.Equal(new[] { "trade_areas - 1", "3395", "147" }, new[] { rows[0][0], rows[0][population], rows[0][index] });
+            Assert.Equal(new[] { "Benchmark (Average)", "2315", "100" }, new[] { rows[3][0], rows[3][population], rows[3][index] });
+            Assert.True(m_map.Next(preview));
+
+            BenchmarkOutputSettingsCRPage output = Show<BenchmarkOutputSettingsCRPage>(After(preview));
+            MapFixture.Find<TextBox>(output, "tbReportName").Text = "Benchmark";
+            Assert.True(m_map.Next(output));
+
+            benchmark.Execute(m_results, m_wizardParams);
+
+            string report = File.ReadAllText(Path.Combine(m_project.ReportsFolder.Path, "Benchmark", "ReportTemplate.rpt"));
+            Assert.Contains("trade_areas - 2\t2\t\t\t2210\t", report);
+            Assert.Contains("IN_BENCHMARK_OPTIONS = USE_AVERAGE", report);
         }
     }
 }

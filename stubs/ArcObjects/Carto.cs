@@ -105,7 +105,12 @@ namespace ESRI.ArcGIS.Carto
     public interface IActiveView
     {
         IMap FocusMap { get; }
+        /// <summary>The part of the map shown.</summary>
+        ESRI.ArcGIS.Geometry.IEnvelope Extent { get; set; }
+        void Refresh();
     }
+
+    public enum esriSelectionResultEnum { esriSelectionResultNew = 0, esriSelectionResultAdd = 1 }
 
     public interface IPageLayout
     {
@@ -115,6 +120,10 @@ namespace ESRI.ArcGIS.Carto
     {
         ISelectionSet SelectionSet { get; set; }
         void Clear();
+        esriSelectionResultEnum CombinationMethod { get; set; }
+        /// <summary>Selects the feature (added to the selection, or in place of it, as CombinationMethod says).</summary>
+        void Add(IFeature feature);
+        void SelectionChanged();
     }
 
     public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata, IDataLayer2, IDisplayTable, IDisplayRelationshipClass
@@ -172,6 +181,18 @@ namespace ESRI.ArcGIS.Carto
 
         public void Clear() { m_selection = null; }
 
+        public esriSelectionResultEnum CombinationMethod { get; set; }
+
+        public void Add(IFeature feature)
+        {
+            if (m_selection == null || CombinationMethod == esriSelectionResultEnum.esriSelectionResultNew)
+                m_selection = new SelectionSetClass(m_featureClass);
+            m_selection.Add(feature.OID);
+        }
+
+        /// <summary>Tells the map the selection changed (the stand-in map draws nothing).</summary>
+        public void SelectionChanged() { }
+
         /// <summary>Selects the features with the given object IDs.</summary>
         public void SelectFeatures(params int[] oids)
         {
@@ -212,10 +233,32 @@ namespace ESRI.ArcGIS.Carto
         ILayer get_Layer(int index);
         void AddLayer(ILayer layer);
         void DeleteLayer(ILayer layer);
+        ESRI.ArcGIS.Geometry.ISpatialReference SpatialReference { get; set; }
     }
 
-    public class MapClass : IMap
+    public class MapClass : IMap, IActiveView
     {
+        public ESRI.ArcGIS.Geometry.ISpatialReference SpatialReference { get; set; }
+        public IMap FocusMap { get { return this; } }
+        private ESRI.ArcGIS.Geometry.IEnvelope m_extent;
+
+        /// <summary>The extent shown: the one set, else the layers' full extent.</summary>
+        public ESRI.ArcGIS.Geometry.IEnvelope Extent
+        {
+            get
+            {
+                if (m_extent != null)
+                    return m_extent;
+                ESRI.ArcGIS.Geometry.GeometryBagClass all = new ESRI.ArcGIS.Geometry.GeometryBagClass();
+                object none = null;
+                foreach (IFeatureLayer l in m_layers.OfType<IFeatureLayer>().Where(l => l.FeatureClass != null))
+                    all.AddGeometry(l.FeatureClass.Extent, ref none, ref none);
+                return all.Envelope;
+            }
+            set { m_extent = value; }
+        }
+
+        public void Refresh() { }
         private readonly List<ILayer> m_layers = new List<ILayer>();
         public MapClass() { Name = "Layers"; }
         public string Name { get; set; }

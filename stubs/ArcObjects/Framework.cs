@@ -46,11 +46,14 @@ namespace ESRI.ArcGIS.ArcMapUI
     public interface IMxDocument : ESRI.ArcGIS.Framework.IDocument
     {
         IMap FocusMap { get; set; }
+        IActiveView ActiveView { get; }
     }
 
     public class MxDocumentClass : IMxDocument
     {
         public MxDocumentClass() { FocusMap = new MapClass(); }
+        /// <summary>The view shown: the focus map (no page layout view here).</summary>
+        public IActiveView ActiveView { get { return (IActiveView)FocusMap; } }
         public string Title { get { return "Untitled"; } }
         public IMap FocusMap { get; set; }
     }
@@ -130,5 +133,38 @@ namespace ESRI.ArcGIS.Geoprocessing
         ESRI.ArcGIS.esriSystem.esriJobStatus Status { get; }
         ESRI.ArcGIS.Geodatabase.IGPMessages GetResultMessages();
         IGPValue GetOutput(int index);
+    }
+}
+
+namespace ESRI.ArcGIS.Framework
+{
+    public enum esriProgressAnimationTypes { esriProgressSpiral = 0, esriProgressGlobe = 1, esriDownloadFile = 2 }
+
+    public interface IProgressDialog2
+    {
+        string Title { get; set; }
+        esriProgressAnimationTypes Animation { get; set; }
+        bool CancelEnabled { get; set; }
+        void HideDialog();
+    }
+
+    /// <summary>The map program's progress dialog: a step progressor with a title (no window here).</summary>
+    public class ProgressDialogClass : ESRI.ArcGIS.esriSystem.StepProgressorClass, IProgressDialog2
+    {
+        public string Title { get; set; }
+        public esriProgressAnimationTypes Animation { get; set; }
+        public bool CancelEnabled { get; set; }
+        public void HideDialog() { Hide(); }
+    }
+
+    public class ProgressDialogFactoryClass
+    {
+        /// <summary>A progress dialog that reports to the cancel tracker.</summary>
+        public ESRI.ArcGIS.esriSystem.IStepProgressor Create(ESRI.ArcGIS.esriSystem.ITrackCancel trackCancel, int hWnd)
+        {
+            ProgressDialogClass dialog = new ProgressDialogClass();
+            trackCancel.Progressor = dialog;
+            return dialog;
+        }
     }
 }

@@ -200,6 +200,7 @@ namespace ESRI.ArcGIS.Geodatabase
         IGeometry Shape { get; set; }
         IGeometry ShapeCopy { get; }
         IObjectClass Class { get; }
+        ESRI.ArcGIS.Geometry.IEnvelope Extent { get; }
     }
 
     public interface IObjectClass
@@ -473,6 +474,7 @@ namespace ESRI.ArcGIS.Geodatabase
         public ITable Table { get { return m_owner; } }
         public IObjectClass Class { get { return m_owner; } }
         public IGeometry Shape { get; set; }
+        public ESRI.ArcGIS.Geometry.IEnvelope Extent { get { return Shape == null ? new ESRI.ArcGIS.Geometry.EnvelopeClass() : Shape.Envelope; } }
         public IGeometry ShapeCopy { get { return Shape; } }
 
         public object get_Value(int index)

@@ -14,7 +14,8 @@ namespace ESRI.ArcGIS.Geometry
         esriGeometryMultipoint = 2,
         esriGeometryPolyline = 3,
         esriGeometryPolygon = 4,
-        esriGeometryEnvelope = 5
+        esriGeometryEnvelope = 5,
+        esriGeometryBag = 17
     }
 
     public interface ISpatialReference
@@ -40,11 +41,16 @@ namespace ESRI.ArcGIS.Geometry
     {
         double X { get; set; }
         double Y { get; set; }
+        void PutCoords(double x, double y);
     }
 
     public interface IEnvelope : IGeometry
     {
         void Intersect(IEnvelope other);
+        /// <summary>Grows the envelope about its centre (by factors when asRatio, else by the distances).</summary>
+        void Expand(double dx, double dy, bool asRatio);
+        /// <summary>Moves the envelope so that the point is its centre.</summary>
+        void CenterAt(IPoint center);
         double XMin { get; set; }
         double YMin { get; set; }
         double XMax { get; set; }
@@ -71,14 +77,35 @@ namespace ESRI.ArcGIS.Geometry
     {
         public PointClass() { }
         public PointClass(double x, double y) { X = x; Y = y; }
+        public void PutCoords(double x, double y) { X = x; Y = y; }
         public double X { get; set; }
         public double Y { get; set; }
         public override esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryPoint; } }
         public override IEnvelope Envelope { get { return new EnvelopeClass { XMin = X, XMax = X, YMin = Y, YMax = Y }; } }
     }
 
-    public class EnvelopeClass : GeometryBase, IEnvelope
+    public class EnvelopeClass : GeometryBase, IEnvelope, ESRI.ArcGIS.esriSystem.IClone
     {
+        public void CenterAt(IPoint center)
+        {
+            double w = XMax - XMin, h = YMax - YMin;
+            XMin = center.X - w / 2; XMax = center.X + w / 2; YMin = center.Y - h / 2; YMax = center.Y + h / 2;
+        }
+
+        public void Expand(double dx, double dy, bool asRatio)
+        {
+            double w = XMax - XMin, h = YMax - YMin;
+            double gx = asRatio ? w * (dx - 1) / 2 : dx, gy = asRatio ? h * (dy - 1) / 2 : dy;
+            XMin -= gx; XMax += gx; YMin -= gy; YMax += gy;
+        }
+
+        public ESRI.ArcGIS.esriSystem.IClone Clone() { return new EnvelopeClass { XMin = XMin, YMin = YMin, XMax = XMax, YMax = YMax, SpatialReference = SpatialReference }; }
+        public bool IsEqual(ESRI.ArcGIS.esriSystem.IClone other)
+        {
+            EnvelopeClass e = other as EnvelopeClass;
+            return e != null && e.XMin == XMin && e.YMin == YMin && e.XMax == XMax && e.YMax == YMax;
+        }
+
         public double XMin { get; set; }
         public double YMin { get; set; }
         public double XMax { get; set; }
@@ -94,6 +121,39 @@ namespace ESRI.ArcGIS.Geometry
         public bool Intersects(IEnvelope other)
         {
             return other.XMin <= XMax && other.XMax >= XMin && other.YMin <= YMax && other.YMax >= YMin;
+        }
+    }
+
+    public interface IGeometryCollection
+    {
+        int GeometryCount { get; }
+        IGeometry get_Geometry(int index);
+        void AddGeometry(IGeometry geometry, ref object before, ref object after);
+    }
+
+    public interface IGeometryBag : IGeometry
+    {
+    }
+
+    /// <summary>A collection of geometries; its envelope holds them all.</summary>
+    public class GeometryBagClass : GeometryBase, IGeometryBag, IGeometryCollection
+    {
+        private readonly List<IGeometry> m_geometries = new List<IGeometry>();
+        public int GeometryCount { get { return m_geometries.Count; } }
+        public IGeometry get_Geometry(int index) { return m_geometries[index]; }
+        public void AddGeometry(IGeometry geometry, ref object before, ref object after) { m_geometries.Add(geometry); }
+        public override esriGeometryType GeometryType { get { return esriGeometryType.esriGeometryBag; } }
+        public override bool IsEmpty { get { return m_geometries.Count == 0; } }
+        public override IEnvelope Envelope
+        {
+            get
+            {
+                IEnvelope[] e = m_geometries.Select(g => g.Envelope).ToArray();
+                return e.Length == 0 ? new EnvelopeClass() : new EnvelopeClass
+                {
+                    XMin = e.Min(x => x.XMin), YMin = e.Min(x => x.YMin), XMax = e.Max(x => x.XMax), YMax = e.Max(x => x.YMax), SpatialReference = SpatialReference
+                };
+            }
         }
     }
 

@@ -13,7 +13,8 @@ namespace ESRI.ArcGIS.esriSystem
     {
         bool Continue();
         void Cancel();
-        IProgressor Progressor { get; set; }
+        /// <summary>The progress bar of the task (a step progressor).</summary>
+        IStepProgressor Progressor { get; set; }
     }
 
     public interface IProgressor
@@ -32,6 +33,7 @@ namespace ESRI.ArcGIS.esriSystem
         void Step();
         void Show();
         void Hide();
+        void OffsetPosition(int offset);
     }
 
     public class CancelTrackerClass : ITrackCancel
@@ -39,11 +41,38 @@ namespace ESRI.ArcGIS.esriSystem
         private bool m_cancelled;
         public bool Continue() { return !m_cancelled; }
         public void Cancel() { m_cancelled = true; }
-        public IProgressor Progressor { get; set; }
+        public IStepProgressor Progressor { get; set; }
+    }
+
+    /// <summary>A progressor that maps its own 0..max onto a range of a master progressor, one phase after another.</summary>
+    public interface IPartialProgressor
+    {
+        void Init(ITrackCancel master);
+        int MasterMinRange { get; set; }
+        int MasterMaxRange { get; set; }
+        void StartPhase();
+    }
+
+    public class PartialProgressorClass : StepProgressorClass, IPartialProgressor, ITrackCancel
+    {
+        private ITrackCancel m_master;
+        public void Init(ITrackCancel master) { m_master = master; }
+        public int MasterMinRange { get; set; }
+        public int MasterMaxRange { get; set; }
+        public void StartPhase()
+        {
+            IStepProgressor p = m_master == null ? null : m_master.Progressor as IStepProgressor;
+            if (p != null)
+                p.Position = MasterMinRange;
+        }
+        public bool Continue() { return m_master == null || m_master.Continue(); }
+        public void Cancel() { if (m_master != null) m_master.Cancel(); }
+        public IStepProgressor Progressor { get { return this; } set { } }
     }
 
     public class StepProgressorClass : IStepProgressor
     {
+        public void OffsetPosition(int offset) { Position += offset; }
         public string Message { get; set; }
         public int MinRange { get; set; }
         public int MaxRange { get; set; }
@@ -146,6 +175,20 @@ namespace ESRI.ArcGIS.Geoprocessing
 
     public interface IGPString : IGPValue
     {
+        string Value { get; set; }
+    }
+
+    public enum esriGPParameterDirection { esriGPParameterDirectionInput = 0, esriGPParameterDirectionOutput = 1 }
+
+    public interface IGPUtilities
+    {
+        /// <summary>A value of the data type made from its text.</summary>
+        object CreateParameterValue(string text, IGPDataType dataType, esriGPParameterDirection direction);
+    }
+
+    public class GPUtilitiesClass : IGPUtilities
+    {
+        public object CreateParameterValue(string text, IGPDataType dataType, esriGPParameterDirection direction) { return dataType.CreateValue(text); }
     }
 
     public class GPStringClass : IGPString

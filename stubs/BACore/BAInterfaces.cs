@@ -125,6 +125,8 @@ namespace BAInterfaces
         /// <summary>The item of that name (of any type when type is empty), or null.</summary>
         IBAFolderItem GetItem(string name, string type);
 
+        bool ItemExists(string name, string type);
+
         /// <summary>The names of the folder's items (of any type when the filter is null).</summary>
         ESRI.ArcGIS.esriSystem.IArray GetItemsNames(object filter);
     }

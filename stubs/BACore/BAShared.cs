@@ -77,6 +77,17 @@ namespace BACommonInterfacesLib
         string GetValueByName(string name);
     }
 
+    /// <summary>A BA data set.</summary>
+    public interface IDSDataset
+    {
+        string ID { get; }
+    }
+
+    /// <summary>The BA data engine's query of a data set's layers.</summary>
+    public interface IDataQuery
+    {
+    }
+
     public interface IDSTasks
     {
         IDSTask FindTaskByID(string id);

@@ -1,6 +1,8 @@
 // Stand-in for the product's own .NET framework: namespaces the parts import whose members no built job calls yet.
 namespace dalraRa.Metadata { internal static class NamespaceHolder { } }
 namespace dalraRa.BaseReports { internal static class NamespaceHolder { } }
+namespace dalraRa.ReportTemplates.PortalReports { internal static class NamespaceHolder { } }
+namespace dalraRa.CommonInterfaces { internal static class NamespaceHolder { } }
 namespace dalraRa.CommonPages.Competition { internal static class NamespaceHolder { } }
 namespace dalraRa.CommonPages.Util { internal static class NamespaceHolder { } }
 namespace dalraRa.BAOClient { internal static class NamespaceHolder { } }

@@ -429,16 +429,6 @@ namespace dalraRa.Common
 
 namespace dalraRa.GpFunctions
 {
-    /// <summary>The Benchmark report tool: its trade areas are named uniquely across their layers.</summary>
-    public class GPBenchmarkReport
-    {
-        /// <summary>A trade area's name unique across layers: its layer's name and its ID.</summary>
-        public static string GetUniqueTAName(ESRI.ArcGIS.Carto.IFeatureLayer layer, string areaID)
-        {
-            return layer.Name + " - " + areaID;
-        }
-    }
-
     /// <summary>The Quick reports: the demographic templates summarized for a boundary layer from the BA data layer.</summary>
     public class GPQuickReports : BaseSummReportsGPFunction
     {

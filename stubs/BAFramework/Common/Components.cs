@@ -257,6 +257,7 @@ namespace dalraRa.Common
             if (!CanGoBack || !CurrentPage.OnBack())
                 return false;
             m_history.RemoveAt(m_history.Count - 1);
+            CurrentPage.GoPreviousPage = true;
             Enter(CurrentPage);
             return true;
         }
@@ -312,6 +313,7 @@ namespace dalraRa.Common
                 return;
             m_history.Add(page);
             page.Wizard = this;
+            page.GoPreviousPage = false;
             if (m_initialized.Add(page))
             {
                 page.CreateControl();

@@ -302,7 +302,7 @@ namespace dalraRa.Common
     }
 
     /// <summary>A BA data set (the demographic data the reports draw on): installed with no tasks of its own.</summary>
-    public class BADataset : BACommonInterfacesLib.IDSTasks
+    public class BADataset : BACommonInterfacesLib.IDSTasks, BACommonInterfacesLib.IDSDataset
     {
         public string ID { get; set; }
         public BACommonInterfacesLib.IDSTasks Tasks { get { return this; } }
@@ -370,6 +370,19 @@ namespace dalraRa.Common
             return fc.Features.Count(filter.Matches) >= minCount;
         }
 
+        public static string CurrentDatasetID { get { return CurrentDataset.ID; } }
+
+        /// <summary>The BA data engine's query of the current data set.</summary>
+        public static BACommonInterfacesLib.IDataQuery GetBADataQuery() { return new DataQuery(); }
+
+        private class DataQuery : BACommonInterfacesLib.IDataQuery { }
+
+        public static void GetDSDQObjects(out BACommonInterfacesLib.IDSDataset dataset, out BACommonInterfacesLib.IDataQuery dataQuery)
+        {
+            dataset = CurrentDataset;
+            dataQuery = GetBADataQuery();
+        }
+
         /// <summary>A text of the data set's segmentation UI: the stand-in data set has none.</summary>
         public static string ReadSegmentationUIValue(string name) { return string.Empty; }
 
@@ -413,6 +426,11 @@ namespace dalraRa.Common
 
     public static class UtilitiesDesktop
     {
+        public static ESRI.ArcGIS.ArcMapUI.IMxDocument GetDocument()
+        {
+            return s_application == null ? null : s_application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
+        }
+
         /// <summary>Adds the BA data set's data layers to the map: the stand-in data set's layer is the map's own, so none is missing.</summary>
         public static void AddAllBDSLayersOnMap() { }
 
@@ -565,8 +583,11 @@ namespace dalraRa.Common
 
         public static T DeserializeFromXml<T>(string xml) { return (T)DeserializeFromXml(xml, typeof(T)); }
 
+        /// <summary>The value the XML holds; null for no XML.</summary>
         public static object DeserializeFromXml(this string xml, Type type)
         {
+            if (string.IsNullOrEmpty(xml))
+                return null;
             using (StringReader reader = new StringReader(xml))
                 return new XmlSerializer(type).Deserialize(reader);
         }

@@ -286,6 +286,13 @@ namespace dalraRa.Common
                 p.Step();
         }
 
+        /// <summary>Throws a CancelException when the user has cancelled the run.</summary>
+        public static void CheckCancel(ITrackCancel tracker)
+        {
+            if (tracker != null && !tracker.Continue())
+                throw new CancelException();
+        }
+
         /// <summary>Fills the step progress bar: the run is done.</summary>
         public static void CompleteProgressor(ITrackCancel tracker)
         {

@@ -28,6 +28,8 @@ namespace dalraRa.Common
     /// <summary>A GP tool's failure, by message code, told to the user.</summary>
     public class BAGPUserInfoException : BAUserInfoException
     {
+        public BAGPUserInfoException(int code) : this(code, null, null) { }
+
         public BAGPUserInfoException(int code, object source, string detail)
             : base("Error " + code + (string.IsNullOrEmpty(detail) ? "" : ": " + detail)) { Code = code; }
 
@@ -47,6 +49,18 @@ namespace dalraRa.Common
     }
 
     /// <summary>The BA settings that change what the wizards offer.</summary>
+    /// <summary>The format BA writes its output in ("OutputFormat" setting: a file geodatabase unless set otherwise).</summary>
+    public sealed class BAOutputFormatTypes
+    {
+        public static readonly BAOutputFormatTypes FILE_GEODATABASE = new BAOutputFormatTypes();
+        public static readonly BAOutputFormatTypes PERSONAL_GEODATABASE = new BAOutputFormatTypes();
+
+        public static BAOutputFormatTypes GetCurrentFormat()
+        {
+            return "PersonalGeodatabase".Equals(BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("OutputFormat") as string) ? PERSONAL_GEODATABASE : FILE_GEODATABASE;
+        }
+    }
+
     public static class GlobalProperties
     {
         public static bool OnlineTasksUseAltURL { get { return false; } }
@@ -135,6 +149,16 @@ namespace dalraRa.Common
         {
             return BAShared.BAControls.Win32.MessageBox(hWnd, text, caption, flags);
         }
+
+        public static int MessageBox(IntPtr hWnd, string text, string caption, uint flags)
+        {
+            return MessageBox(hWnd, text, caption, (int)flags);
+        }
+
+        /// <summary>The buttons and icons of a message box (its flags).</summary>
+        public enum MbStyle : uint { OK = 0, OKCancel = 1, YesNo = 4 }
+
+        public enum MbIcon : uint { Error = 0x10, Question = 0x20, Exclamation = 0x30, Information = 0x40 }
 
         public static bool PathIsDirectoryEmpty(string path)
         {

@@ -303,6 +303,19 @@ namespace dalraRa.Common
             return GetProjectProperty(UtilitiesDesktop.GetApplication());
         }
 
+        /// <summary>The settings of the demographic calculation for a data layer (none are set: values are summed).</summary>
+        public static IPropertySet GetDemoCalcSettings(ESRI.ArcGIS.Geodatabase.IFeatureClass dataLayer)
+        {
+            return new PropertySetClass();
+        }
+
+        /// <summary>The BA data layer holding the fields of a standard geography level: the map's data layer.</summary>
+        public static ESRI.ArcGIS.Geodatabase.IFeatureClass GetStandardBdsOrCompatible(BACommonInterfacesLib.IDataQuery dataQuery, string layerID, string datasetID, System.Collections.ArrayList fields)
+        {
+            ESRI.ArcGIS.Carto.IFeatureLayer bds = GetBDSLayer();
+            return bds == null ? null : bds.FeatureClass;
+        }
+
         /// <summary>The values of a list kept as text (separated by the separator), or none.</summary>
         public static string[] StringToArray(string text, char separator)
         {

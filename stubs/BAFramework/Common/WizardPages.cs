@@ -184,6 +184,9 @@ namespace dalraRa.Common
 
         public IWizard Wizard { get; set; }
 
+        /// <summary>Whether the page is shown again because the user came back to it.</summary>
+        protected internal bool GoPreviousPage { get; internal set; }
+
         /// <summary>Moves the wizard on (or back) from this page once the page has been shown, as if the user had.</summary>
         protected void GoNextInternally() { MoveInternally(true); }
 
@@ -207,12 +210,19 @@ namespace dalraRa.Common
             m_application = application as IApplication;
             m_wizardParams = wizardParams;
             m_resultProperties = resultProperties;
+            ReadWizardParams();
+        }
+
+        /// <summary>Sets each [WizardParamProperty] from the wizard parameters: the stored value, else the default; a
+        /// property that can be null is told when it has neither.</summary>
+        protected virtual void ReadWizardParams()
+        {
+            IPropertySet wizardParams = m_wizardParams;
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 WizardParamPropertyAttribute a = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
                 if (a == null || !p.CanWrite)
                     continue;
-                // The stored value, else the default; a property that can be null is told when it has neither.
                 object value = a.DefaultValue;
                 try { value = wizardParams.GetProperty(a.CustomName ?? PageName + "." + p.Name); }
                 catch { }
@@ -237,10 +247,14 @@ namespace dalraRa.Common
         public virtual bool OnNext() { return true; }
         public virtual bool OnBack() { return true; }
 
-        /// <summary>Writes the page's state and results: what the wizard does after OnNext and on Finish.</summary>
+        /// <summary>Writes the page's state and results: what the wizard does after OnNext and on Finish. What the page
+        /// keeps reaches the results too (components read the options the pages keep from their results); a result of
+        /// the same name wins.</summary>
         public void SavePage()
         {
             WriteToPropertySet(m_wizardParams);
+            if (m_resultProperties != m_wizardParams)
+                WriteToPropertySet(m_resultProperties);
             WriteResults(m_resultProperties);
             WriteWizardParams();
             WriteResults();

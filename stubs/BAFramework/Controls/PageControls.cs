@@ -291,3 +291,16 @@ namespace dalraRa.Controls.Controls
         }
     }
 }
+
+namespace dalraRa.Common
+{
+    /// <summary>A list view whose scroll position can be read and set.</summary>
+    public class ListViewEx : System.Windows.Forms.ListView
+    {
+        public System.Drawing.Point ScrollPosXY
+        {
+            get { return TopItem == null ? System.Drawing.Point.Empty : new System.Drawing.Point(0, TopItem.Index); }
+            set { if (value.Y >= 0 && value.Y < Items.Count) TopItem = Items[value.Y]; }
+        }
+    }
+}

@@ -1,5 +1,6 @@
 // Stand-in for the product's own .NET framework (dalraRa.Controls): the weight field and report format pickers.
 using System;
+using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
@@ -60,15 +61,35 @@ namespace dalraRa.Controls.Controls
     public class ReportFormatsControl : UserControl
     {
         private static readonly string[] Known = { "pdf", "xlsx", "s.xlsx", "html" };
-        private readonly CheckBox[] m_boxes;
+        private readonly List<CheckBox> m_boxes = new List<CheckBox>();
 
         public ReportFormatsControl()
         {
             Size = new Size(268, 86);
-            m_boxes = Known.Select((f, i) => new CheckBox { Text = f, Location = new Point(0, i * 20), Width = 120 }).ToArray();
-            Controls.AddRange(m_boxes);
-            foreach (CheckBox b in m_boxes)
-                b.CheckedChanged += (s, e) => { if (OnFormatsChanged != null) OnFormatsChanged(); };
+            foreach (string f in Known)
+                AddFormat(f);
+        }
+
+        private void AddFormat(string extension)
+        {
+            CheckBox b = new CheckBox { Text = extension, Location = new Point(m_boxes.Count / 4 * 130, m_boxes.Count % 4 * 20), Width = 120 };
+            b.CheckedChanged += (s, e) => { if (OnFormatsChanged != null) OnFormatsChanged(); };
+            m_boxes.Add(b);
+            Controls.Add(b);
+        }
+
+        private dalraRa.ReportingRuntime.FormatDescription[] m_additional = new dalraRa.ReportingRuntime.FormatDescription[0];
+
+        /// <summary>Formats offered besides the standard ones (by their extension).</summary>
+        public dalraRa.ReportingRuntime.FormatDescription[] AdditionalFormats
+        {
+            get { return m_additional; }
+            set
+            {
+                m_additional = value ?? new dalraRa.ReportingRuntime.FormatDescription[0];
+                foreach (dalraRa.ReportingRuntime.FormatDescription f in m_additional.Where(f => m_boxes.All(b => b.Text != f.HtmlExtType)))
+                    AddFormat(f.HtmlExtType);
+            }
         }
 
         public bool StitchReport { get; set; }

@@ -15,7 +15,7 @@ using IApplication = ESRI.ArcGIS.Framework.IApplication;
 
 namespace dalraRa.ReportingRuntime
 {
-    public enum ReportShellAction { OpenAction = 0 }
+    public enum ReportShellAction { OpenAction = 0, Open = OpenAction }
 
     /// <summary>What is done with a report once made: the bits of the report name page's ReportCreationActions.</summary>
     [Flags]
@@ -38,6 +38,7 @@ namespace dalraRa.ReportingRuntime
         public int num;
         public string DisplayName { get; set; }
         public string Extension { get; set; }
+        public string FileExtenstion { get { return Extension; } }
         public override string ToString() { return DisplayName; }
     }
 
@@ -190,6 +191,14 @@ namespace dalraRa.ReportingRuntime
         public IDictionary<string, string> Name2Alias { get; private set; }
     }
 
+    /// <summary>The standard geography levels a layer was made from.</summary>
+    public class StdGeoLevelsMd
+    {
+        public bool IsLocal { get; set; }
+        public string DSLayerID { get; set; }
+        public string MetadataVersion { get; set; }
+    }
+
     /// <summary>A report template of the online service.</summary>
     public class ReportTemplateInfo
     {
@@ -274,6 +283,31 @@ namespace dalraRa.ReportingRuntime
         public static string[] GetReportTemplates(string dataLayerPath)
         {
             return dalraRa.Repository.BA9RepositoryUtilities.GetReportTemplates("Custom");
+        }
+
+        /// <summary>The major version of the program registered under the ProgID; 0 when it is not installed (no Office here).</summary>
+        public static int GetVersionByProgID(string progID)
+        {
+            return 0;
+        }
+
+        /// <summary>The standard geography levels a layer's metadata describes, or null for a layer that is not one.</summary>
+        public static StdGeoLevelsMd GetStdGeoMetadata(ESRI.ArcGIS.Geodatabase.IFeatureClass featureClass)
+        {
+            return null;
+        }
+
+        /// <summary>Whether the feature class is the BA data layer (its metadata says so).</summary>
+        public static bool FeatureClassIsStandardBDS(ESRI.ArcGIS.Geodatabase.IFeatureClass featureClass)
+        {
+            ESRI.ArcGIS.Geodatabase.IMetadata md = featureClass as ESRI.ArcGIS.Geodatabase.IMetadata;
+            return md != null && Utilities.IsLayerBDS(new FeatureLayerClass { FeatureClass = featureClass });
+        }
+
+        /// <summary>The fields named, as the demographic calculation takes them (their names).</summary>
+        public static object FieldNames2Fields(System.Collections.ArrayList names)
+        {
+            return names.Cast<object>().Select(n => n.ToString()).ToArray();
         }
 
         public static bool CheckBoundariesInExtent(ESRI.ArcGIS.Geodatabase.IDataset dataset, bool selectedOnly, ESRI.ArcGIS.Geometry.IGeometry extent, bool useAnalysisExtent)
@@ -433,6 +467,32 @@ namespace dalraRa.ReportingRuntime
 
 namespace dalraRa.ReportingCoreBase
 {
+    public enum SectionType { SecText = 0, SecTable = 1, SecMap = 2, Normal = SecText }
+
+    public class ReportTable
+    {
+        public int ColumnCount { get; set; }
+    }
+
+    public class Section
+    {
+        public SectionType Type { get; set; }
+        public ReportTable Table { get; set; }
+    }
+
+    /// <summary>A report template's layout: its sections (a table section gives its column count) read from the
+    /// template's folder; the stand-in templates describe none.</summary>
+    public class ReportTemplate
+    {
+        public List<Section> Sections { get; } = new List<Section>();
+
+        public void Load(string path)
+        {
+            if (!File.Exists(path) && !Directory.Exists(path))
+                throw new FileNotFoundException("No report template", path);
+        }
+    }
+
     /// <summary>The files of a report template kept in a folder.</summary>
     public class FileBasedFileContainer
     {
@@ -529,13 +589,17 @@ namespace dalraRa.ReportTemplates
     }
 }
 
-namespace dalraRa.ReportTemplates.PortalReports
+namespace dalraRa.ReportingRuntime
 {
-    /// <summary>A report format: its name and the extension the online reports give it.</summary>
+    /// <summary>A report format: its names, the extension the reports give it, its export index and whether it stitches.</summary>
     public class FormatDescription
     {
         public string Name { get; set; }
+        public string DisplayName { get; set; }
+        public string Description { get; set; }
         public string HtmlExtType { get; set; }
+        public int Index { get; set; }
+        public bool SupportStitching { get; set; }
     }
 
     public static class ReportFormatDescriptions

@@ -158,6 +158,8 @@ namespace dalraRa.Repository
             return item;
         }
 
+        public bool ItemExists(string name, string type) { return GetItem(name, type) != null; }
+
         public IArray GetItemsNames(object filter)
         {
             IArray names = new ArrayClass();

@@ -510,7 +510,7 @@ namespace dalraRa.Reports
                 {
                     if (generateExcel && excelName != "" && excelName != null)
                     {
-                        ReportUtilities.ShellExecute(this.m_application, ReportShellAction.Open, (object)excelName);
+                        ReportUtilities.ShellExecute(this.m_application, ReportShellAction.Open, excelName);
                     }
                 }
                 catch { }
@@ -534,7 +534,7 @@ namespace dalraRa.Reports
                 if (trackCancel != null)
                 {
                     ProgressorUtilities.HideProgressor(trackCancel);               
-                    System.Runtime.InteropServices.Marshal.ReleaseComObject(trackCancel);
+                    ComRegistry.ReleaseComObject(trackCancel);
                 }
             }
 		} // Execute function

@@ -20,7 +20,7 @@ using BACommonInterfacesLib;
 using BABusinessObjectsLib;
 
 using dalraRa.Common;
-using dalraRa.Common.MetadataValues;
+using static dalraRa.Common.MetadataValues;
 using dalraRa.GpFunctions;
 using dalraRa.Repository;
 using dalraRa.ReportingRuntime;
@@ -234,7 +234,7 @@ namespace dalraRa.Reports
             varInfo.DemoFields = VarInfo.ArrayList2Strings(m_selDemoFields); // calculation
             varInfo.TAFields = VarInfo.ArrayList2Strings(m_selTAFields);       // calculation
             varInfo.BDSFL = bds;
-            string tradeAreasFolder = dalraRa.Repository.BARepository.Default.GetProject(Utilities.GetProjectProperty(m_application)).TradeAreasFolder;
+            var tradeAreasFolder = dalraRa.Repository.BARepository.Default.GetProject(Utilities.GetProjectProperty(m_application)).TradeAreasFolder;
 
             for (int i = 0; i < m_selectedTAObjects.Length; i++)
             {
