@@ -19,5 +19,6 @@ namespace dalraRa.Reports.res
         internal static string IDS_ESRI_REPORTS { get { return ResourceManager.GetString("IDS_ESRI_REPORTS"); } }
         internal static string IDS_MY_REPORTS { get { return ResourceManager.GetString("IDS_MY_REPORTS"); } }
         internal static string IDS_SHARED_PORTAL_REPORTS { get { return ResourceManager.GetString("IDS_SHARED_PORTAL_REPORTS"); } }
+        internal static string IDS_UNKNOWN_SELECTION_WAY { get { return ResourceManager.GetString("IDS_UNKNOWN_SELECTION_WAY"); } }
     }
 }

@@ -533,13 +533,16 @@ namespace ESRI.ArcGIS.Geodatabase
 
     /// <summary>A feature class (or table) read from a CSV file: the first line names the fields; a SHAPE
     /// column holds WKT, or X and Y columns make points; column types are read off the values.</summary>
-    public class FeatureClassCsv : IFeatureClass, IMetadata, IClone
+    public class FeatureClassCsv : IFeatureClass, IMetadata, IClone, IDatasetEditInfo
     {
         private readonly FieldsClass m_fields = new FieldsClass();
         private readonly List<RowClass> m_rows = new List<RowClass>();
 
         /// <summary>Deletes the feature class's file.</summary>
         public void Delete() { File.Delete(Path); }
+
+        /// <summary>A CSV feature class takes new fields.</summary>
+        public bool CanEdit { get { return true; } }
 
         public FeatureClassCsv(string path)
         {

@@ -178,17 +178,25 @@ namespace ESRI.ArcGIS.Geoprocessing
         string Value { get; set; }
     }
 
+    /// <summary>A parameter whose value may be set.</summary>
+    public interface IGPParameterEdit : IGPParameter
+    {
+    }
+
     public enum esriGPParameterDirection { esriGPParameterDirectionInput = 0, esriGPParameterDirectionOutput = 1 }
 
     public interface IGPUtilities
     {
         /// <summary>A value of the data type made from its text.</summary>
         object CreateParameterValue(string text, IGPDataType dataType, esriGPParameterDirection direction);
+        /// <summary>Opens the feature class at the path.</summary>
+        IFeatureClass OpenFeatureClassFromString(string path);
     }
 
     public class GPUtilitiesClass : IGPUtilities
     {
         public object CreateParameterValue(string text, IGPDataType dataType, esriGPParameterDirection direction) { return dataType.CreateValue(text); }
+        public IFeatureClass OpenFeatureClassFromString(string path) { return new FeatureClassCsv(path); }
     }
 
     public class GPStringClass : IGPString
@@ -245,6 +253,20 @@ namespace ESRI.ArcGIS.Geoprocessing
 
 namespace ESRI.ArcGIS.Geodatabase
 {
+    /// <summary>How grave a GP message is (IGPMessages.MaxSeverity).</summary>
+    public static class esriGPMessageSeverity
+    {
+        public const int esriGPMessageSeverityInformative = 0;
+        public const int esriGPMessageSeverityWarning = 1;
+        public const int esriGPMessageSeverityError = 2;
+    }
+
+    /// <summary>Whether a dataset can be edited (a field added) here.</summary>
+    public interface IDatasetEditInfo
+    {
+        bool CanEdit { get; }
+    }
+
     public interface IGPMessage
     {
         int Type { get; }

@@ -127,6 +127,9 @@ namespace BAInterfaces
 
         bool ItemExists(string name, string type);
 
+        /// <summary>Makes an item of the folder (the type names the kind of item).</summary>
+        IBAFolderItem CreateItem(string name, string type);
+
         /// <summary>The names of the folder's items (of any type when the filter is null).</summary>
         ESRI.ArcGIS.esriSystem.IArray GetItemsNames(object filter);
     }
@@ -267,7 +270,10 @@ namespace BAInterfaces
         tvcfNumbersAndStrings = tvComboFilterStringAndNumeric,
         esriBATFF_STRING_OR_NUMERIC = tvComboFilterStringAndNumeric,
         tvcfStoreID = tvfIDFiledOnly,
-        tvcfNumbers = tvAllNumericFields
+        tvcfNumbers = tvAllNumericFields,
+        FIELD_ALL = tvfltNone,
+        tvcfKeepNumericOnly = tvAllNumericFields,
+        tvcfKeepDoublesOnly = DOUBLE_FIELDS
     }
 
     /// <summary>An item kept on disk, that writes itself back.</summary>

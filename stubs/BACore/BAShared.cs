@@ -102,6 +102,11 @@ namespace BACommonInterfacesLib
         esriAvgSpeedLimits = 2,
         esriDistanceCalcTravelTime = esriDriveTime,
         esriDistanceCalcTravelDistance = esriAvgSpeedLimits,
+        esriDistCalcTypeStraightLine = esriStraightLine,
+        esriStraightLineDistance = esriStraightLine,
+        esriDriveDistance = esriAvgSpeedLimits,
+        esriDistCalcTypeTimeDrive = esriDriveTime,
+        esriDistCalcTypeTimeWalk = 3,
         DRIVE_TIME = esriDriveTime,
         STREET_DISTANCE = esriAvgSpeedLimits
     }

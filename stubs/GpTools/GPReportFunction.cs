@@ -429,6 +429,18 @@ namespace dalraRa.Common
 
 namespace dalraRa.GpFunctions
 {
+    /// <summary>The Locator report's template and the business fields it shows unless others are chosen.</summary>
+    public static class GPLocatorReport
+    {
+        public const string DEFAULT_REPORT_FIELDS = "NAME";
+
+        /// <summary>The report template of the orientation asked for (a folder of the repository's templates).</summary>
+        public static string GetLocatorReportTemplate(bool portrait)
+        {
+            return Path.Combine(Utilities.GetReportTemplatesFolderPath(), portrait ? "Locator Report Portrait" : "Locator Report Landscape");
+        }
+    }
+
     /// <summary>The Quick reports: the demographic templates summarized for a boundary layer from the BA data layer.</summary>
     public class GPQuickReports : BaseSummReportsGPFunction
     {

@@ -35,7 +35,12 @@ namespace dalraRa.GpFunctions
                 "UseSelectedFeatures", "ExcludeOutlyingCustomers", "CutoffDistance", "MeasureUnits", "AddDistanceToBusiness",
                 "DistanceCalculateMethod", "MeasureUnitsForDistanceField", "WayToDefineDistanceField", "DesireLinesDistanceField",
                 "BarrierFeatureClasses[]", "OutputFeatureClass*", "in_analysis_extent", "in_assign_type", "TradeAreaLayer",
-                "TradeAreaLayerIDField", "WayToDefineLinkField" } }
+                "TradeAreaLayerIDField", "WayToDefineLinkField" } },
+            { "LocatorReportScript", new[] { "in_stores*", "stores_id_field*", "stores_name_field", "in_businesses*", "landscape",
+                "report_fields", "barriers", "report_formats", "number_of_businesses_unused", "sites_filter", "sites_id_field",
+                "single_site", "business_selection", "distance", "distance_units", "number_of_businesses", "distance_type",
+                "add_distance_back", "create_new_field", "distance_field_name", "create_report", "report_title", "output_folder",
+                "create_analysis", "output_feature_class", "in_analysis_extent" } }
         };
 
         public static IGPTool FindTool(string name)
@@ -55,6 +60,62 @@ namespace dalraRa.GpFunctions
             System.IO.File.WriteAllLines(output, lines.Select((l, i) => l + string.Concat(variables.Select(v => "," + (i == 0 ? v : "")))));
         }
 
+        /// <summary>The locator script: for each store (all, the selected or one), the business locations it selects (within a
+        /// distance, or the nearest ones) by straight-line distance, written as the report (output_folder/Report.rpt) and,
+        /// when asked, as the analysis layer (a CSV of the store, business and distance).</summary>
+        private static void WriteLocatorReport(object[] p)
+        {
+            var stores = (ESRI.ArcGIS.Carto.IFeatureLayer)p[0];
+            var businesses = p[3] as ESRI.ArcGIS.Carto.IFeatureLayer ?? (ESRI.ArcGIS.Carto.IFeatureLayer)dalraRa.Common.DBUtilities.OpenLayerFile((string)p[3]);
+            int storeID = stores.FeatureClass.FindField((string)p[1]);
+            string[] fields = ((string)p[5]).Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries);
+            var storeFeatures = stores.FeatureClass.Features.Where(f => (string)p[9] != "SINGLE" || System.Convert.ToString(f.get_Value(storeID)) == (string)p[11]).ToList();
+            if ((string)p[9] == "SELECTED")
+            {
+                ISelectionSet selection = ((ESRI.ArcGIS.Carto.IFeatureSelection)stores).SelectionSet;
+                storeFeatures = storeFeatures.Where(f => selection != null && ContainsID(selection, f.OID)).ToList();
+            }
+            var lines = new List<string> { (string)p[21] };
+            var rows = new List<string> { "STORE_ID,BUSINESS_OID,DISTANCE" + string.Concat(fields.Select(f => "," + f)) };
+            foreach (IFeature store in storeFeatures)
+            {
+                var at = (ESRI.ArcGIS.Geometry.IPoint)store.Shape;
+                var near = businesses.FeatureClass.Features.Select(b => new { b, d = Distance(at, (ESRI.ArcGIS.Geometry.IPoint)b.Shape) }).OrderBy(x => x.d).ToList();
+                if ((string)p[12] == "LIMIT_WITHIN_DISTANCE")
+                    near = near.Where(x => x.d <= double.Parse((string)p[13], System.Globalization.CultureInfo.InvariantCulture)).ToList();
+                else if ((string)p[12] == "LIMIT_TO_NEAREST_LOCATIONS")
+                    near = near.Take(int.Parse((string)p[15])).ToList();
+                lines.Add("Store " + store.get_Value(storeID) + ":");
+                foreach (var x in near)
+                {
+                    string values = string.Concat(fields.Select(f => "," + x.b.get_Value(businesses.FeatureClass.FindField(f))));
+                    lines.Add("  " + x.b.OID + "\t" + x.d.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + values.Replace(",", "\t"));
+                    rows.Add(store.get_Value(storeID) + "," + x.b.OID + "," + x.d.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture) + values);
+                }
+            }
+            if ((string)p[20] == "True")
+            {
+                System.IO.Directory.CreateDirectory((string)p[22]);
+                System.IO.File.WriteAllLines(System.IO.Path.Combine((string)p[22], "Report.rpt"), lines);
+            }
+            if ((string)p[23] == "True")
+                System.IO.File.WriteAllLines((string)p[24], rows);
+        }
+
+        private static bool ContainsID(ISelectionSet selection, int oid)
+        {
+            IEnumIDs ids = selection.IDs;
+            for (int id = ids.Next(); id != -1; id = ids.Next())
+                if (id == oid)
+                    return true;
+            return false;
+        }
+
+        private static double Distance(ESRI.ArcGIS.Geometry.IPoint a, ESRI.ArcGIS.Geometry.IPoint b)
+        {
+            return System.Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y));
+        }
+
         public static IGeoProcessorResult Run(string script, IVariantArray parameters)
         {
             ScriptRun run = new ScriptRun { Script = script, Parameters = Enumerable.Range(0, parameters == null ? 0 : parameters.Count).Select(parameters.get_Element).ToArray() };
@@ -62,8 +123,27 @@ namespace dalraRa.GpFunctions
             // The overlay script (overlay layer, append, selected only, variables, output, extent) writes its output layer.
             if (script == "SpatialOverlayScript")
                 WriteOverlay((ESRI.ArcGIS.Carto.IFeatureLayer)run.Parameters[0], ((string)run.Parameters[3]).Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries), (string)run.Parameters[4]);
+            if (script == "LocatorReportScript")
+                WriteLocatorReport(run.Parameters);
             StandInLog.Add("GP engine ran " + script + "(" + string.Join(" | ", run.Parameters) + ")");
             return run;
+        }
+    }
+}
+
+namespace esriGeoprocessing
+{
+    /// <summary>The map program's Add Field tool (ProgID esriGeoprocessing.GPAddField): adds a field to a table; its
+    /// checks are the named parameters' (a table, a field name, a field type).</summary>
+    public class GPAddField : dalraRa.Common.BaseGPFunction
+    {
+        public GPAddField() : base("AddField", "in_table*", "field_name*", "field_type*") { }
+
+        protected override void Run(ESRI.ArcGIS.esriSystem.ITrackCancel trackCancel, ESRI.ArcGIS.Geodatabase.IGPMessages messages)
+        {
+            var layer = ParamsSupport.GetObject("in_table") as ESRI.ArcGIS.Carto.IFeatureLayer;
+            if (layer != null)
+                layer.FeatureClass.AddField(new ESRI.ArcGIS.Geodatabase.FieldClass { Name = ParamsSupport.GetText("field_name"), Type = ESRI.ArcGIS.Geodatabase.esriFieldType.esriFieldTypeDouble });
         }
     }
 }

@@ -177,6 +177,9 @@ namespace dalraRa.Common
             Parameters = parameters;
         }
 
+        /// <summary>A run whose output needs personal geodatabase tables (mdb): it runs the same way here.</summary>
+        public BAComponentProcess(string scriptName, IVariantArray parameters, bool needsMdb) : this(scriptName, parameters) { }
+
         public string ScriptName { get; private set; }
         public IVariantArray Parameters { get; private set; }
 
@@ -277,6 +280,12 @@ namespace dalraRa.Common
     /// <summary>Putting a run off as a task of the project, for components of every kind.</summary>
     public abstract partial class BaseComponent
     {
+        protected Bitmap LoadImage(string resourceName)
+        {
+            Stream s = GetType().Assembly.GetManifestResourceStream(resourceName);
+            return s == null ? new Bitmap(16, 16) : new Bitmap(s);
+        }
+
         /// <summary>The component whose wizard holds this one's pages (the Run Reports wizard), if any.</summary>
         public BaseComponent ParentComponent { get; set; }
 
@@ -319,7 +328,6 @@ namespace dalraRa.Common
 
     public abstract class BaseAnalysisComponent : BaseComponent
     {
-        public virtual int LargeBitmap { get { return 0; } }
 
         /// <summary>The name page's values: the item's name and comments, whether (and as which task) it is put off,
         /// and whether its report is viewed.</summary>
@@ -360,11 +368,6 @@ namespace dalraRa.Common
             return AddPage(page, parent, caption);
         }
 
-        protected Bitmap LoadImage(string resourceName)
-        {
-            Stream s = GetType().Assembly.GetManifestResourceStream(resourceName);
-            return s == null ? new Bitmap(16, 16) : new Bitmap(s);
-        }
     }
 
     /// <summary>A component whose result is a study item (a report or a segmentation study). Studies need the
@@ -452,7 +455,7 @@ namespace dalraRa.Common
         }
 
         [WizardParamProperty]
-        [ResultProperty(LinkedTo = "CreateReport")]
+        [ResultProperty(LinkedTo = "CreateReports")]
         public bool CreateReport
         {
             get { return m_allowCreatingReport && cbCreateReports.Checked; }

@@ -151,6 +151,7 @@ namespace dalraRa.Common
         public virtual int Bitmap { get { return 0; } }
         public virtual int LoadBitmap { get { return 0; } }
         public virtual int WizardBitmap { get { return 0; } }
+        public virtual int LargeBitmap { get { return 0; } }
         public virtual string DefaultItemName { get { return null; } }
         public virtual bool Enabled { get { return true; } }
 
@@ -204,7 +205,9 @@ namespace dalraRa.Common
 
         public bool CanGoBack { get { return m_history.Count > 1; } }
         public bool CanGoNext { get { return m_nextEnabled && HasNextPage; } }
-        public bool CanFinish { get { return m_finishEnabled || (m_nextEnabled && !HasNextPage); } }
+        /// <summary>Whether Finish can be pressed: the page lets the user on (its check holds), and it is the last page or
+        /// has made Finish available.</summary>
+        public bool CanFinish { get { return m_nextEnabled && (m_finishEnabled || !HasNextPage); } }
 
         /// <summary>Whether a page follows the current one: a branch that always does, or may (its property is written
         /// when the page is left), or whose property — one of the page's own values — holds now.</summary>
@@ -245,7 +248,7 @@ namespace dalraRa.Common
         {
             if (!CanGoNext || !Leave())
                 return false;
-            BaseWizardPage next = Choose(CurrentPage.Branches);
+            BaseWizardPage next = Choose(CurrentPage.Branches, CurrentPage);
             if (next == null)
                 return false;
             Show(next);
@@ -296,10 +299,10 @@ namespace dalraRa.Common
             return true;
         }
 
-        private BaseWizardPage Choose(IEnumerable<WizardBranch> branches)
+        private BaseWizardPage Choose(IEnumerable<WizardBranch> branches, BaseWizardPage from = null)
         {
             List<WizardBranch> all = branches.ToList();
-            WizardBranch chosen = all.FirstOrDefault(b => b.IsConditional && b.Holds(WizardParams, ResultProperties))
+            WizardBranch chosen = all.FirstOrDefault(b => b.IsConditional && b.Holds(WizardParams, ResultProperties, from))
                 ?? all.FirstOrDefault(b => !b.IsConditional);
             if (chosen == null)
                 return null;

@@ -41,6 +41,10 @@ namespace dalraRa.Common
         esrigpPoint = Point,
         esrigpPoints = Point,
         esriBAGPDTFeatureClass = esriFeatureClass,
+        ftFeatureClass = esriFeatureClass,
+        ftUnknown = esriFeatureLayer,
+        Layers = esriFeatureLayer,
+        All = esriFeatureLayer,
         AgLayerAll = esriFeatureLayer,
         AgLayerProject = esriFeatureLayer,
         DataComponent = 16,
@@ -292,11 +296,15 @@ namespace dalraRa.Common
             File.WriteAllLines(path, new[] { GetFeatureClassPath(layer.FeatureClass), layer.Name });
         }
 
-        /// <summary>Opens a layer from a file: a feature class file becomes a feature layer.</summary>
+        /// <summary>Opens a layer from a file: a layer file (.lyr) as the feature class and name it holds, a feature
+        /// class file as a feature layer.</summary>
         public static ILayer OpenLayerFile(string path)
         {
             FeatureLayerClass layer = new FeatureLayerClass();
-            layer.FeatureClass = DBUtilitiesDesktop.OpenFeatureClass(path);
+            string[] layerFile = Path.GetExtension(path).Equals(".lyr", StringComparison.OrdinalIgnoreCase) ? File.ReadAllLines(path) : new[] { path };
+            layer.FeatureClass = DBUtilitiesDesktop.OpenFeatureClass(layerFile[0]);
+            if (layerFile.Length > 1)
+                layer.Name = layerFile[1];
             return layer;
         }
     }

@@ -42,7 +42,7 @@ namespace dalraRa.Common
             public void Empty() { Value = null; Text = ""; }
         }
 
-        public class GPParameterClass : IGPParameter
+        public class GPParameterClass : IGPParameterEdit
         {
             public string Name { get; set; }
             public string DisplayName { get { return Name; } }
@@ -69,7 +69,11 @@ namespace dalraRa.Common
             public void SetDEFeatureClassValue(string name, string path) { SetText(name, path); }
             public void SetDEFileValue(string name, string path) { SetText(name, path); }
             public void SetDETable(string name, ITable table) { PackGPValue(new GPObjectValue(table, table == null ? "" : DBUtilities.GetDatasetFilePath(table)), name); }
-            public void SetTravelTimeValue(string name, BACommonInterfacesLib.esriDistanceCalcType type) { SetText(name, type.ToString()); }
+            /// <summary>Sets the parameter to the method's first name (the later names of a value are aliases).</summary>
+            public void SetTravelTimeValue(string name, BACommonInterfacesLib.esriDistanceCalcType type)
+            {
+                SetText(name, typeof(BACommonInterfacesLib.esriDistanceCalcType).GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Static).First(f => type.Equals(f.GetValue(null))).Name);
+            }
             public void SetDriveTimeMeasureUnitValue(string name, esriUnits units) { SetText(name, units.ToString()); }
 
             /// <summary>Sets a multi-value parameter to the feature classes' paths.</summary>
@@ -206,6 +210,7 @@ namespace dalraRa.Common
         public const string MSG_SUCCESSEFULL_DEFERED = "The task was deferred; run it from the project's deferred tasks.";
         public const string MSG_SUCCESSEFULL_MODIFIED_DEFERED = "The deferred task was modified.";
         public const string MSG_ERROR_REPLACE_REPORT = "The existing report could not be replaced.";
+        public const string MSG_ERROR_REPLACE_ANALYSIS = "The existing analysis could not be replaced.";
 
         private static readonly HashSet<string> s_indexes = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
 

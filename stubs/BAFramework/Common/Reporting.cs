@@ -93,6 +93,21 @@ namespace dalraRa.Common
 
     public static class IOUtilities
     {
+        private static readonly char[] NotInFileNames = System.IO.Path.GetInvalidFileNameChars().Concat(new[] { '\\', '/', ':', '*', '?', '"', '<', '>', '|' }).ToArray();
+
+        /// <summary>The name, trimmed, where it can name a file; "" where it is empty or holds a character a file name cannot.</summary>
+        public static string CheckValidFileName(string name)
+        {
+            name = (name ?? "").Trim();
+            return name.IndexOfAny(NotInFileNames) < 0 ? name : "";
+        }
+
+        /// <summary>What an error provider says of the name: nothing when it can name a file.</summary>
+        public static string GetFileNameErrorProviderString(string name)
+        {
+            return CheckValidFileName(name) != "" ? "" : "A name cannot be empty or hold any of \\ / : * ? \" < > |";
+        }
+
         /// <summary>A name without the number that made it unique ("Custom list3" → "Custom list").</summary>
         public static string GetNameTemplate(string name)
         {

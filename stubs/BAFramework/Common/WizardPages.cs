@@ -31,6 +31,9 @@ namespace dalraRa.Common
 
         /// <summary>The name the value is kept under instead of "PageName.Property" (shared by pages).</summary>
         public string CustomName { get; set; }
+
+        /// <summary>The page's other parameters this one is set after (the filter of a layer after the layer).</summary>
+        public string[] Dependencies { get; set; }
     }
 
     /// <summary>A page property handed to Execute in the result properties, under LinkedTo (or its own name).</summary>
@@ -182,7 +185,22 @@ namespace dalraRa.Common
             set { m_hint = value; }
         }
 
-        public IWizard Wizard { get; set; }
+        /// <summary>The wizard showing the page; a page not in a wizard yet (set up by another page) has its calls to
+        /// the wizard ignored.</summary>
+        public IWizard Wizard
+        {
+            get { return m_wizard ?? NoWizard.Instance; }
+            set { m_wizard = value; }
+        }
+        private IWizard m_wizard;
+
+        private sealed class NoWizard : IWizard
+        {
+            public static readonly NoWizard Instance = new NoWizard();
+            public BaseWizardPage CurrentPage { get { return null; } }
+            public void EnableNext(bool enable) { }
+            public void EnableFinish(bool enable) { }
+        }
 
         /// <summary>Whether the page is shown again because the user came back to it.</summary>
         protected internal bool GoPreviousPage { get; internal set; }
@@ -291,13 +309,13 @@ namespace dalraRa.Common
             return d != null ? d.Page : (BaseWizardPage)branch.Page;
         }
 
-        /// <summary>The current value of the page's [WizardParamProperty] kept under the name, if it has one.</summary>
+        /// <summary>The current value of the page's [WizardParamProperty] kept under the name (or named so on the page itself), if it has one.</summary>
         public bool TryGetWizardParam(string name, out object value)
         {
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 WizardParamPropertyAttribute w = (WizardParamPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(WizardParamPropertyAttribute));
-                if (w != null && p.CanRead && string.Equals(w.CustomName ?? PageName + "." + p.Name, name, StringComparison.OrdinalIgnoreCase))
+                if (w != null && p.CanRead && (string.Equals(w.CustomName ?? PageName + "." + p.Name, name, StringComparison.OrdinalIgnoreCase) || p.Name == name))
                 {
                     value = p.GetValue(this, null);
                     return true;

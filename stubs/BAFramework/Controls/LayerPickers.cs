@@ -80,6 +80,19 @@ namespace dalraRa.Controls
                 combo.SelectedIndex = 0;
         }
 
+        /// <summary>Selects the first layer of the list.</summary>
+        public static void SelectFirstLayer(LayersComboboxCtrl combo, object application)
+        {
+            if (combo.ListCount > 0)
+                combo.SelectedIndex = 0;
+        }
+
+        /// <summary>Selects the field that names the features (NAME, or one ending in NAME).</summary>
+        public static void SelectNameField(TVCombobox combo)
+        {
+            SelectField(combo, n => n == "NAME", n => n.EndsWith("NAME"));
+        }
+
         public static void SelectIDField(TVCombobox combo)
         {
             SelectField(combo, n => n == "ID" || n.EndsWith("_ID") || n.EndsWith("ID"));
@@ -141,8 +154,14 @@ namespace dalraRa.Controls
 
 namespace dalraRa.Controls.Controls
 {
-    public class LayersComboboxCtrl : SourceGroup
+    public class LayersComboboxCtrl : SourceGroup, BAControls.ILayersCombobox
     {
+        BAControls.LayersFilterType BAControls.ILayersCombobox.Filter
+        {
+            get { return (BAControls.LayersFilterType)(int)Filter; }
+            set { Filter = value; }
+        }
+
         public delegate void SelectedDatasetChanged(object sender, EventArgs e);
         public event SelectedDatasetChanged OnSelectedDatasetChanged;
 
@@ -161,6 +180,8 @@ namespace dalraRa.Controls.Controls
             public static implicit operator FilterType(dalraRa.Controls.FilterFlags value) { return (int)value; }
             public static implicit operator FilterType(LayerFilter value) { return (int)value; }
             public static implicit operator FilterType(FilterOptions value) { return (int)value; }
+            public static implicit operator FilterType(enumFilter value) { return (int)value; }
+            public static implicit operator FilterType(BAControls.LayersFilterType value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
             public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
             public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }
@@ -174,6 +195,9 @@ namespace dalraRa.Controls.Controls
 
         /// <summary>Kinds of layer listed (no geometry bits: the dataset type decides).</summary>
         public enum FilterOptions { IncludeFeatureLayers = 16 }
+
+        /// <summary>Layers listed by geometry, as the older pages name them.</summary>
+        public enum enumFilter { fPointLayers = MetadataValues.LayerTypes.Point }
 
         public static class FileTypes
         {
@@ -466,5 +490,28 @@ namespace dalraRa.Controls.GPControls
             if (m_combo.SelectedIndex < 0 && m_combo.Items.Count > 0)
                 m_combo.SelectedIndex = 0;
         }
+    }
+}
+
+namespace dalraRa.Controls.Controls
+{
+    /// <summary>The file picker's options, as the layer pickers name them.</summary>
+    public static class OpenFileCtrl
+    {
+        public static class FileOptions
+        {
+            public const dalraRa.Common.FileTypes None = dalraRa.Common.FileTypes.NotSet;
+        }
+    }
+}
+
+namespace BAControls
+{
+    /// <summary>Which layers a layer picker lists, as the product's COM controls name it (no geometry restriction).</summary>
+    public enum LayersFilterType { LayersAll = 0, FeatureClassFilter = 16 }
+
+    public interface ILayersCombobox
+    {
+        LayersFilterType Filter { get; set; }
     }
 }

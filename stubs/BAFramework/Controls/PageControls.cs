@@ -304,3 +304,16 @@ namespace dalraRa.Common
         }
     }
 }
+
+namespace dalraRa.Controls.Controls
+{
+    /// <summary>A multi-line box for an item's comments.</summary>
+    public class BACommentsEdit : System.Windows.Forms.TextBox
+    {
+        public BACommentsEdit()
+        {
+            Multiline = true;
+            ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+        }
+    }
+}

@@ -353,3 +353,228 @@ namespace dalraRa.Controls.GPControls
         public GPBoundaryLayerCtrl BLCtrl { get; } = new GPBoundaryLayerCtrl();
     }
 }
+
+namespace dalraRa.Common
+{
+    /// <summary>Which business locations a locator report lists around each store: those within a distance, the nearest
+    /// ones (a number, or a percentage of all), or the selected ones.</summary>
+    public class BusinessLocationSelector
+    {
+        public enum SelectionWay
+        {
+            LimitWithinDistance = 0, LimitByNumber = 1, UseSelected = 2, LimitByPercentage = 3,
+            LimitResultsToClosest = LimitWithinDistance, LimitResultsToNearest = LimitByNumber,
+            UseSelectedRecords = UseSelected, LimitResultsToPercent = LimitByPercentage
+        }
+
+        public SelectionWay Way { get; set; }
+        public double Distance { get; set; } = 1;
+        public ESRI.ArcGIS.esriSystem.esriUnits DistanceUnit { get; set; } = ESRI.ArcGIS.esriSystem.esriUnits.esriMiles;
+        public int NumberOfBusinessesToSelect { get; set; } = 10;
+        public int PercentsToSelect { get; set; } = 10;
+
+        /// <summary>"way;distance;unit;number;percents".</summary>
+        public string GetAsText()
+        {
+            return string.Join(";", Way, Distance.ToString(System.Globalization.CultureInfo.InvariantCulture), DistanceUnit, NumberOfBusinessesToSelect, PercentsToSelect);
+        }
+
+        public void SetAsText(string text)
+        {
+            string[] p = (text ?? "").Split(';');
+            if (p.Length < 5)
+                return;
+            Way = (SelectionWay)Enum.Parse(typeof(SelectionWay), p[0]);
+            Distance = double.Parse(p[1], System.Globalization.CultureInfo.InvariantCulture);
+            DistanceUnit = (ESRI.ArcGIS.esriSystem.esriUnits)Enum.Parse(typeof(ESRI.ArcGIS.esriSystem.esriUnits), p[2]);
+            NumberOfBusinessesToSelect = int.Parse(p[3]);
+            PercentsToSelect = int.Parse(p[4]);
+        }
+    }
+
+    public class SelectionWayEventArgs : EventArgs
+    {
+        public SelectionWayEventArgs(BusinessLocationSelector.SelectionWay way) { SelectionWay = way; }
+        public BusinessLocationSelector.SelectionWay SelectionWay { get; private set; }
+    }
+
+    /// <summary>The fields of the business layer a locator report shows, in order.</summary>
+    public class LocatorReportFields
+    {
+        public List<string> Fields { get; } = new List<string>();
+
+        public string GetAsText() { return string.Join(";", Fields); }
+
+        public void SetAsText(string text)
+        {
+            Fields.Clear();
+            Fields.AddRange((text ?? "").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries));
+        }
+    }
+}
+
+namespace dalraRa.Controls.GPControls
+{
+    /// <summary>Which stores a report works on: all, the selected ones, or one (Result "All_Sites", "Selected_Sites", "Single_Site").</summary>
+    public class GPPointsFilterCtrl : UserControl
+    {
+        private readonly RadioButton m_all = new RadioButton { Name = "rbAll", Text = "All stores", Location = new Point(0, 0), Width = 260, Checked = true };
+        private readonly RadioButton m_selected = new RadioButton { Name = "rbSelected", Text = "Selected stores", Location = new Point(0, 22), Width = 260 };
+        private readonly RadioButton m_single = new RadioButton { Name = "rbSingle", Text = "One store:", Location = new Point(0, 44), Width = 90 };
+        private readonly ComboBox m_ids = new ComboBox { Name = "cmbSingle", DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(92, 44), Width = 168 };
+        private IFeatureLayer m_layer;
+
+        public GPPointsFilterCtrl()
+        {
+            Size = new Size(262, 70);
+            Controls.AddRange(new Control[] { m_all, m_selected, m_single, m_ids });
+        }
+
+        public string IDFieldName { get; set; }
+
+        /// <summary>The store layer: its selection decides whether "selected stores" can be chosen.</summary>
+        public IFeatureLayer Layer
+        {
+            get { return m_layer; }
+            set
+            {
+                m_layer = value;
+                ISelectionSet selection = value == null ? null : ((IFeatureSelection)value).SelectionSet;
+                m_selected.Enabled = selection != null && selection.Count > 0;
+                if (!m_selected.Enabled && m_selected.Checked)
+                    m_all.Checked = true;
+                m_ids.Items.Clear();
+                int id = value == null || string.IsNullOrEmpty(IDFieldName) ? -1 : value.FeatureClass.FindField(IDFieldName);
+                if (id >= 0)
+                    m_ids.Items.AddRange(value.FeatureClass.Features.Select(f => (object)Convert.ToString(f.get_Value(id))).ToArray());
+            }
+        }
+
+        public string Result
+        {
+            get { return m_single.Checked ? "Single_Site" : m_selected.Checked ? "Selected_Sites" : "All_Sites"; }
+            set
+            {
+                m_single.Checked = value == "Single_Site";
+                m_selected.Checked = value == "Selected_Sites";
+                m_all.Checked = !m_single.Checked && !m_selected.Checked;
+            }
+        }
+    }
+
+    /// <summary>How many business locations are listed around each store (BusinessLocationSelector).</summary>
+    public class GPBusinessLocationSelectorCtrl : UserControl
+    {
+        public delegate void SelectionWayHandler(object sender, SelectionWayEventArgs e);
+        public event SelectionWayHandler SelectionWayChanged;
+
+        private readonly RadioButton[] m_ways =
+        {
+            new RadioButton { Name = "rbClosest", Text = "Within a distance:", Location = new Point(0, 0), Width = 140 },
+            new RadioButton { Name = "rbNearest", Text = "The nearest:", Location = new Point(0, 26), Width = 140 },
+            new RadioButton { Name = "rbSelected", Text = "The selected ones", Location = new Point(0, 52), Width = 260 },
+            new RadioButton { Name = "rbPercent", Text = "The nearest percent:", Location = new Point(0, 78), Width = 140 }
+        };
+        private readonly NumericUpDown m_distance = new NumericUpDown { Name = "numDistance", Location = new Point(142, 0), Width = 60, DecimalPlaces = 1, Maximum = 10000 };
+        private readonly ComboBox m_unit = new ComboBox { Name = "cmbUnit", DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(204, 0), Width = 70 };
+        private readonly NumericUpDown m_number = new NumericUpDown { Name = "numNumber", Location = new Point(142, 26), Width = 60, Minimum = 1, Maximum = 100000 };
+        private readonly NumericUpDown m_percent = new NumericUpDown { Name = "numPercent", Location = new Point(142, 78), Width = 60, Minimum = 1, Maximum = 100 };
+
+        public GPBusinessLocationSelectorCtrl()
+        {
+            Size = new Size(280, 104);
+            Controls.AddRange(m_ways);
+            Controls.AddRange(new Control[] { m_distance, m_unit, m_number, m_percent });
+            m_unit.Items.AddRange(new object[] { ESRI.ArcGIS.esriSystem.esriUnits.esriMiles, ESRI.ArcGIS.esriSystem.esriUnits.esriKilometers });
+            m_unit.SelectedIndex = 0;
+            for (int i = 0; i < m_ways.Length; i++)
+            {
+                BusinessLocationSelector.SelectionWay way = (BusinessLocationSelector.SelectionWay)i;
+                RadioButton b = m_ways[i];
+                b.CheckedChanged += (s, e) => { if (b.Checked && SelectionWayChanged != null) SelectionWayChanged(this, new SelectionWayEventArgs(way)); };
+            }
+        }
+
+        public IFeatureLayer Layer { get; set; }
+
+        public BusinessLocationSelector Result
+        {
+            get
+            {
+                return new BusinessLocationSelector
+                {
+                    Way = (BusinessLocationSelector.SelectionWay)Math.Max(0, Array.FindIndex(m_ways, b => b.Checked)),
+                    Distance = (double)m_distance.Value,
+                    DistanceUnit = (ESRI.ArcGIS.esriSystem.esriUnits)m_unit.SelectedItem,
+                    NumberOfBusinessesToSelect = (int)m_number.Value,
+                    PercentsToSelect = (int)m_percent.Value
+                };
+            }
+            set
+            {
+                if (value == null)
+                    return;
+                m_distance.Value = (decimal)value.Distance;
+                if (!m_unit.Items.Contains(value.DistanceUnit))
+                    m_unit.Items.Add(value.DistanceUnit);
+                m_unit.SelectedItem = value.DistanceUnit;
+                m_number.Value = Math.Max(1, value.NumberOfBusinessesToSelect);
+                m_percent.Value = Math.Min(100, Math.Max(1, value.PercentsToSelect));
+                m_ways[(int)value.Way].Checked = true;
+            }
+        }
+    }
+
+    /// <summary>The fields of a table shown in a report, picked in order; Portrait says how the report is laid out.</summary>
+    public class GPReportFieldsCtrl : UserControl
+    {
+        private readonly CheckedListBox m_fields = new CheckedListBox { Name = "lbFields", Dock = DockStyle.Fill, CheckOnClick = true };
+        private ITableFields m_table;
+        private LocatorReportFields m_result = new LocatorReportFields();
+
+        public GPReportFieldsCtrl()
+        {
+            Size = new Size(270, 120);
+            Controls.Add(m_fields);
+        }
+
+        public bool Portrait { get; set; }
+
+        /// <summary>The table whose fields are offered; the fields already chosen stay ticked.</summary>
+        public ITableFields TableFields
+        {
+            get { return m_table; }
+            set
+            {
+                m_table = value;
+                m_fields.Items.Clear();
+                if (value == null)
+                    return;
+                for (int i = 0; i < value.FieldCount; i++)
+                {
+                    string name = value.get_Field(i).Name;
+                    m_fields.Items.Add(name, m_result.Fields.Contains(name));
+                }
+            }
+        }
+
+        public LocatorReportFields Result
+        {
+            get
+            {
+                if (m_table != null)
+                {
+                    m_result = new LocatorReportFields();
+                    m_result.Fields.AddRange(m_fields.CheckedItems.Cast<string>());
+                }
+                return m_result;
+            }
+            set
+            {
+                m_result = value ?? new LocatorReportFields();
+                for (int i = 0; i < m_fields.Items.Count; i++)
+                    m_fields.SetItemChecked(i, m_result.Fields.Contains((string)m_fields.Items[i]));
+            }
+        }
+    }
+}

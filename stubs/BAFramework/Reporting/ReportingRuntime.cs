@@ -285,6 +285,12 @@ namespace dalraRa.ReportingRuntime
             return dalraRa.Repository.BA9RepositoryUtilities.GetReportTemplates("Custom");
         }
 
+        /// <summary>Whether the template keeps its data in personal geodatabase tables: a template folder holding an .mdb.</summary>
+        public static bool HasMdbTables(string template)
+        {
+            return Directory.Exists(template) && Directory.GetFiles(template, "*.mdb").Length > 0;
+        }
+
         /// <summary>The major version of the program registered under the ProgID; 0 when it is not installed (no Office here).</summary>
         public static int GetVersionByProgID(string progID)
         {

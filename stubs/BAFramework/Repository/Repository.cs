@@ -160,6 +160,8 @@ namespace dalraRa.Repository
 
         public bool ItemExists(string name, string type) { return GetItem(name, type) != null; }
 
+        IBAFolderItem IBAFolder.CreateItem(string name, string type) { return CreateItem(name, ""); }
+
         public IArray GetItemsNames(object filter)
         {
             IArray names = new ArrayClass();
@@ -259,6 +261,14 @@ namespace dalraRa.Repository
         public BAMultiLayerItem(BAFolder folder, string path) : base(folder, path) { }
 
         public string MainLayerPath { get { return System.IO.Path.Combine(FullName, Name + ".lyr"); } }
+
+        /// <summary>Writes the item, and its main layer file (naming the feature class beside it) when it has none.</summary>
+        public override void Save()
+        {
+            base.Save();
+            if (!File.Exists(MainLayerPath))
+                File.WriteAllLines(MainLayerPath, new[] { System.IO.Path.Combine(FullName, Name + ".csv"), Name });
+        }
 
         /// <summary>The main layer, as the catalog shows it.</summary>
         public object MainLayer { get { return new GxLayerClass { Layer = dalraRa.Common.DBUtilities.OpenLayerFile(MainLayerPath) }; } }

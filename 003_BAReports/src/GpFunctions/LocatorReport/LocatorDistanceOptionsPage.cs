@@ -165,7 +165,7 @@ namespace dalraRa.Reports
         {
             base.Init(application, wizardParams, resultProperties);
             //
-            Type t = Type.GetTypeFromProgID("esriGeoprocessing.GPAddField");
+            Type t = ComRegistry.GetTypeFromProgID("esriGeoprocessing.GPAddField");
             m_addFieldGPF = Activator.CreateInstance(t) as IGPFunction;
             //
             AssignHintsAndImagesToRadioButtons();

@@ -306,7 +306,7 @@ namespace dalraRa.Reports
 		{
 			get
 			{
-				IBA9Properties ext = (IBA9Properties)Utilities.GetBAExtension(Application);
+				IBA9Properties ext = (IBA9Properties)Utilities.GetBAExtension(m_application);
 				return ext.get_DatasetProperties(DatasetUtilities.CurrentDataset.ID);
 			}
 		}
@@ -534,26 +534,26 @@ namespace dalraRa.Reports
 
 			switch(DatasetPossibility)
 			{
-				case dalraRa.GroupPosibilityEnum.Impossible:
+				case GroupPosibilityEnum.Impossible:
 					gbAnalysis.Enabled = false;
 					break;
-				case dalraRa.GroupPosibilityEnum.Necessary:
+				case GroupPosibilityEnum.Necessary:
 					cbAnalysis.Checked = true;
 					cbAnalysis.Enabled = false;
 					break;
-				case dalraRa.GroupPosibilityEnum.NotNecessary:
+				case GroupPosibilityEnum.NotNecessary:
 					break;
 			}
 			switch(ReportPossibility)
 			{
-				case dalraRa.GroupPosibilityEnum.Impossible:
+				case GroupPosibilityEnum.Impossible:
 					gbReport.Enabled = false;
 					break;
-				case dalraRa.GroupPosibilityEnum.Necessary:
+				case GroupPosibilityEnum.Necessary:
 					cbReport.Checked = true;
 					cbReport.Enabled = false;
 					break;
-				case dalraRa.GroupPosibilityEnum.NotNecessary:
+				case GroupPosibilityEnum.NotNecessary:
 					break;
 			}
 

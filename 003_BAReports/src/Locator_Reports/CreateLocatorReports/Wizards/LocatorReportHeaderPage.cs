@@ -17,7 +17,7 @@ namespace dalraRa.Reports
     /// </summary>
     [ComVisible(true)]
     [Guid("DCA66C1C-2829-44f8-8E65-D776FEDDB251")]
-    public class LocatorReportHeaderPage : dalraRa.CommonPages.BaseStaticTextImagePage
+    public class LocatorReportHeaderPage : dalraRa.Common.BaseStaticTextImagePage
     {
         private Label label2;
         private GPReportFieldsCtrl gpReportFieldsCtrl1;

@@ -1,0 +1,76 @@
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using dalraRa.Common;
+using dalraRa.Reports;
+using ESRI.ArcGIS.esriSystem;
+using Xunit;
+using LayersCombo = dalraRa.Controls.Controls.LayersComboboxCtrl;
+
+namespace BATests
+{
+    public class LocatorTests
+    {
+        [Fact]
+        public void TheScriptGetsTheStoresBusinessesAndDistancesAndTheReportLandsInTheProject()
+        {
+            MapFixture map = new MapFixture();
+            dalraRa.Repository.BAProject project = map.OpenProject();
+            // The Crystal Reports output page hands Execute no report formats; the report formats' pages do.
+            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", "false");
+            try
+            {
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new LocatorComponent(), map.Application, new PropertySetClass());
+            sheet.Show();
+            LocatorStoreLayerPage stores = MapFixture.Page<LocatorStoreLayerPage>(sheet);
+            MapFixture.Find<LayersCombo>(stores, "ctlStoreLayer").SelectedName = "stores";
+            MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(stores, "ctlStoreIDField").SelectedFieldName = "STORE_ID";
+            Assert.True(sheet.Next());
+            LocatorBusinessLayerPage businesses = MapFixture.Page<LocatorBusinessLayerPage>(sheet);
+            MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "customers";
+            MapFixture.Find<RadioButton>(businesses, "rbNearest").Checked = true;
+            MapFixture.Find<NumericUpDown>(businesses, "numNumber").Value = 2;
+            Assert.True(sheet.Next());
+            MapFixture.Page<LocatorDistanceOptionsPage>(sheet);
+            Assert.True(sheet.Next());
+            MapFixture.Page<LocatorReportHeaderPage>(sheet);
+            Assert.True(sheet.Next());
+            ReportAnalysisNamePage name = MapFixture.Page<ReportAnalysisNamePage>(sheet);
+            MapFixture.Find<CheckBox>(name, "cbCreateReports").Checked = true;
+            Assert.True(sheet.Next());
+            AdvancedReportNamePage reportName = MapFixture.Page<AdvancedReportNamePage>(sheet);
+            MapFixture.Find<TextBox>(reportName, "txtReportName").Text = "";
+            Assert.False(sheet.CanFinish);
+            MapFixture.Find<TextBox>(reportName, "txtReportName").Text = "Nearby";
+            Assert.True(sheet.Finish());
+            }
+            finally { BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", null); }
+
+            object[] run = dalraRa.GpFunctions.GPScriptEngine.Runs.Last(r => r.Script == "LocatorReportScript").Parameters;
+            Assert.Equal("stores", ((ESRI.ArcGIS.Carto.IFeatureLayer)run[0]).Name);
+            Assert.Equal("STORE_ID", run[1]);
+            Assert.Equal(new object[] { "ALL", "LIMIT_TO_NEAREST_LOCATIONS", "2", "STRAIGHT_LINE_DISTANCE" }, new[] { run[9], run[12], run[15], run[16] });
+            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Nearby", "Report.rpt"));
+            Assert.Contains("Store 1:", report);
+        }
+
+        [Fact]
+        public void WithCrystalReportsTheOutputPageMakesTheAnalysisLayer()
+        {
+            MapFixture map = new MapFixture();
+            dalraRa.Repository.BAProject project = map.OpenProject();
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new LocatorComponent(), map.Application, new PropertySetClass());
+            sheet.Show();
+            MapFixture.Find<LayersCombo>(MapFixture.Page<LocatorStoreLayerPage>(sheet), "ctlStoreLayer").SelectedName = "stores";
+            Assert.True(sheet.Next());
+            MapFixture.Find<LayersCombo>(MapFixture.Page<LocatorBusinessLayerPage>(sheet), "ctlBusinessLayer").SelectedName = "customers";
+            Assert.True(sheet.Next() && sheet.Next() && sheet.Next());
+            MapFixture.Find<CheckBox>(MapFixture.Page<OutputPage>(sheet), "cbAnalysis").Checked = true;
+            Assert.True(sheet.Finish());
+
+            object[] run = dalraRa.GpFunctions.GPScriptEngine.Runs.Last(r => r.Script == "LocatorReportScript").Parameters;
+            Assert.Equal(new object[] { "False", "True" }, new[] { run[20], run[23] });
+            Assert.True(File.Exists((string)run[24]));
+        }
+    }
+}
