@@ -20,5 +20,7 @@ namespace dalraRa.Reports.res
         internal static string IDS_MY_REPORTS { get { return ResourceManager.GetString("IDS_MY_REPORTS"); } }
         internal static string IDS_SHARED_PORTAL_REPORTS { get { return ResourceManager.GetString("IDS_SHARED_PORTAL_REPORTS"); } }
         internal static string IDS_UNKNOWN_SELECTION_WAY { get { return ResourceManager.GetString("IDS_UNKNOWN_SELECTION_WAY"); } }
+        internal static string IDS_AVAILABLE_FIELDS_TITLE { get { return ResourceManager.GetString("IDS_AVAILABLE_FIELDS_TITLE"); } }
+        internal static string IDS_SELECTED_FIELDS_TITLE { get { return ResourceManager.GetString("IDS_SELECTED_FIELDS_TITLE"); } }
     }
 }

@@ -481,3 +481,68 @@ namespace dalraRa.GpFunctions
         }
     }
 }
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>The Summarize Points report: for each boundary (the selected ones where asked), the points inside it (the
+    /// selected ones where asked), counted, per group where a group field is given, with the sums of the fields chosen;
+    /// written as the report (ReportFile/SummarizePoints.rpt) and as the boundaries' layer with those columns.</summary>
+    public class GPSummarizePoints : BaseGPFunction
+    {
+        public GPSummarizePoints()
+            : base("GPSummarizePoints", "InputPointLayer*", "UseSelectedFeatures", "GroupBy", "InputBoundaryLayer*", "UseSelectedBoundaries",
+                  "IDField*", "NameField", "SummarizePointsFields", "CreateReport", "ReportTitle", "ReportFile", "CreateFeatureClass",
+                  "OutputFeatureClass", "ReportFormats[]")
+        {
+        }
+
+        private IEnumerable<ESRI.ArcGIS.Geodatabase.IFeature> Features(string layerName, string selectedOnly)
+        {
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer(layerName);
+            ISelectionSet selection = ParamsSupport.GetText(selectedOnly) == "true" ? ((ESRI.ArcGIS.Carto.IFeatureSelection)layer).SelectionSet : null;
+            List<int> ids = new List<int>();
+            for (IEnumIDs e = selection == null ? null : selection.IDs; e != null; )
+            {
+                int id = e.Next();
+                if (id == -1) break;
+                ids.Add(id);
+            }
+            return layer.FeatureClass.Features.Where(f => selection == null || ids.Contains(f.OID));
+        }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            string[] fields = ParamsSupport.GetText("SummarizePointsFields").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            string group = ParamsSupport.GetText("GroupBy");
+            ESRI.ArcGIS.Carto.IFeatureLayer boundaryLayer = ParamsSupport.DecodeFeatureLayer("InputBoundaryLayer");
+            List<ESRI.ArcGIS.Geodatabase.IFeature> points = Features("InputPointLayer", "UseSelectedFeatures").ToList();
+            int id = boundaryLayer.FeatureClass.FindField(ParamsSupport.GetText("IDField"));
+            List<string> lines = new List<string>();
+            Dictionary<int, string> columns = new Dictionary<int, string>();
+            foreach (ESRI.ArcGIS.Geodatabase.IFeature boundary in Features("InputBoundaryLayer", "UseSelectedBoundaries"))
+            {
+                var inside = points.Where(p => ((ESRI.ArcGIS.Geometry.IPolygon)boundary.Shape).Contains((ESRI.ArcGIS.Geometry.IPoint)p.Shape)).ToList();
+                var sums = fields.Select(f => inside.Sum(p => Convert.ToDouble(p.get_Value(p.Fields.FindField(f)), System.Globalization.CultureInfo.InvariantCulture))).ToList();
+                lines.Add(boundary.get_Value(id) + ": " + inside.Count + " points" + string.Concat(fields.Select((f, i) => ", " + f + " " + sums[i].ToString(System.Globalization.CultureInfo.InvariantCulture))));
+                if (group.Length > 0)
+                    lines.AddRange(inside.GroupBy(p => Convert.ToString(p.get_Value(p.Fields.FindField(group)))).Select(g => "  " + g.Key + ": " + g.Count()));
+                columns[boundary.OID] = "," + inside.Count + string.Concat(sums.Select(s => "," + s.ToString(System.Globalization.CultureInfo.InvariantCulture)));
+            }
+            if (ParamsSupport.GetText("CreateReport") == "true")
+            {
+                string folder = ParamsSupport.GetText("ReportFile");
+                string title = ParamsSupport.GetText("ReportTitle");
+                ReportWriter.Write(this, folder, Path.GetFileName(folder), title.Length > 0 ? title : Path.GetFileName(folder), "SummarizePoints.rpt", Name, lines);
+            }
+            if (ParamsSupport.GetText("CreateFeatureClass") == "true")
+            {
+                // The boundaries' rows (the OIDs count from 1 in the file's order) with the count and sums of the points inside.
+                string[] rows = File.ReadAllLines(((FeatureClassCsv)boundaryLayer.FeatureClass).Path);
+                string output = ParamsSupport.GetText("OutputFeatureClass");
+                Directory.CreateDirectory(Path.GetDirectoryName(output));
+                File.WriteAllLines(output, rows.Select((r, i) => i == 0 ? r + ",POINT_COUNT" + string.Concat(fields.Select(f => ",SUM_" + f))
+                    : columns.ContainsKey(i) ? r + columns[i] : null).Where(r => r != null));
+            }
+        }
+    }
+}

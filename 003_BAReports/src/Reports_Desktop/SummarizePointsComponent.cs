@@ -249,7 +249,7 @@ namespace dalraRa.Reports
 				}
 
 				int outputAction = (int) GetProperty("ReportCreationActions", resultProperties);
-				if ((outputAction & (int)ReportCreationMethod.rcmExport) == (int)ReportCreationMethod.rcmExport)
+				if ((outputAction & (int)ReportCreationActions.Export) == (int)ReportCreationActions.Export)
 				{
 					ProgressorUtilities.SetMessage(trackCancel, RMW.GetStr("IDS_EXPORTING", this));
 					int format = (int) GetProperty("ReportExportFormat", resultProperties);
@@ -267,7 +267,7 @@ namespace dalraRa.Reports
                         Utilities.ShowErrorMessage(ex.Message);
                     }
 				}
-				if ((outputAction & (int)ReportCreationMethod.rcmPrint) == (int)ReportCreationMethod.rcmPrint)
+				if ((outputAction & (int)ReportCreationActions.Print) == (int)ReportCreationActions.Print)
 				{
 					ProgressorUtilities.SetMessage(trackCancel, RMW.GetStr("IDS_PRINTING", this));
 					string printer = (string) GetProperty("PrinterName", resultProperties);
@@ -275,7 +275,7 @@ namespace dalraRa.Reports
 					bool collate = (bool) GetProperty("CollateCopies", resultProperties);
 					ReportUtilities.PrintReport(reportFileName, printer, copies, collate);
 				}
-				if ((outputAction & (int)ReportCreationMethod.rcmOpen) == (int)ReportCreationMethod.rcmOpen)
+				if ((outputAction & (int)ReportCreationActions.View) == (int)ReportCreationActions.View)
 				{
 					ProgressorUtilities.SetMessage(trackCancel, RMW.GetStr("IDS_OPEN", this));
 					ReportUtilities.OpenReportFile(reportFileName, m_application);
