@@ -114,6 +114,21 @@ namespace ESRI.ArcGIS.Carto
 
     public interface IPageLayout
     {
+        IPage Page { get; }
+    }
+
+    /// <summary>The layout's paper: its orientation (1 portrait, 2 landscape).</summary>
+    public interface IPage
+    {
+        short Orientation { get; set; }
+    }
+
+    /// <summary>The document's page layout: a portrait page.</summary>
+    public class PageLayoutClass : IPageLayout, IPage
+    {
+        public PageLayoutClass() { Orientation = 1; }
+        public IPage Page { get { return this; } }
+        public short Orientation { get; set; }
     }
 
     public interface IFeatureSelection

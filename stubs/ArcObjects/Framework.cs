@@ -47,6 +47,7 @@ namespace ESRI.ArcGIS.ArcMapUI
     {
         IMap FocusMap { get; set; }
         IActiveView ActiveView { get; }
+        IPageLayout PageLayout { get; }
     }
 
     public class MxDocumentClass : IMxDocument
@@ -56,6 +57,7 @@ namespace ESRI.ArcGIS.ArcMapUI
         public IActiveView ActiveView { get { return (IActiveView)FocusMap; } }
         public string Title { get { return "Untitled"; } }
         public IMap FocusMap { get; set; }
+        public IPageLayout PageLayout { get; } = new PageLayoutClass();
     }
 }
 

@@ -53,8 +53,14 @@ namespace ESRI.ArcGIS.Geodatabase
         int Length_2 { set; }
     }
 
-    public class FieldClass : IFieldEdit
+    /// <summary>A field; as a geoprocessing value, its name.</summary>
+    public class FieldClass : IFieldEdit, ESRI.ArcGIS.Geoprocessing.IGPValue
     {
+        public string GetAsText() { return Name; }
+        public IGPMessage SetAsText(string text) { Name = text; return null; }
+        public bool IsEmpty() { return string.IsNullOrEmpty(Name); }
+        public void Empty() { Name = null; }
+
         private string m_alias;
         public string Name { get; set; }
         public string AliasName { get { return m_alias ?? Name; } }

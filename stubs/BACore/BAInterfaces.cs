@@ -255,12 +255,14 @@ namespace BAInterfaces
     public interface IBAReportItem : IBAFolderItem
     {
         string ReportPath { get; }
+        string ReportFilename { get; }
     }
 
     public enum tvComboBoxFieldsFilters
     {
         tvfltNone = 0,
         tvAllIntegerFields = 1,
+        LongField = tvAllIntegerFields,
         tvStringFields = 2,
         tvComboFilterStringAndNumeric = 3,
         tvAllNumericFields = 4,

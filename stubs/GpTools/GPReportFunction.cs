@@ -546,3 +546,61 @@ namespace dalraRa.GpFunctions
         }
     }
 }
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>The Map Layout report: the document's page layout as a report (the layout is not rendered).</summary>
+    public class GPMapLayoutReport : GPReportFunction
+    {
+        public GPMapLayoutReport() : base("GPMapLayoutReport", "ReportTitle", "OutputFolder*", "ReportFormats[]") { }
+    }
+
+    /// <summary>The Map Series report: a page per boundary (all, the selected ones, one, or one per value of a field), each
+    /// headed by the header fields' values; written as the report (a line per page) and, where asked, a page image file
+    /// per page (blank: the layout is not rendered).</summary>
+    public class GPMapSeriesReport : BaseGPFunction
+    {
+        public GPMapSeriesReport()
+            : base("GPMapSeriesReport", "InputBoundaryLayer*", "All_Or_Single_Or_Selected", "ByID_Or_ByName", "Single_Site", "IDField",
+                  "HideInactiveTAs", "CreateReport", "ReportMapSeriesHeadersAndFields[]", "ExportToImages", "ReportMapSeriesLandscapeOrientation",
+                  "ReportTitle", "OutputFolder", "ImagesFormat", "ImagesFormatResolution", "OutputFolderImages", "ReportFormats[]")
+        {
+        }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer("InputBoundaryLayer");
+            IFeatureClass fc = layer.FeatureClass;
+            string way = ParamsSupport.GetText("All_Or_Single_Or_Selected");
+            List<IFeature> features = fc.Features.Where(f => way != "SINGLE" || f.OID.ToString() == ParamsSupport.GetText("Single_Site")).ToList();
+            if (way == "SELECTED")
+            {
+                List<int> ids = new List<int>();
+                IEnumIDs e = ((ESRI.ArcGIS.Carto.IFeatureSelection)layer).SelectionSet.IDs;
+                for (int id = e.Next(); id != -1; id = e.Next())
+                    ids.Add(id);
+                features = features.Where(f => ids.Contains(f.OID)).ToList();
+            }
+            // A header row is "FIELD alias" (the alias quoted where it holds a space).
+            string[][] headers = ParamsSupport.GetText("ReportMapSeriesHeadersAndFields").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(h => h.Split(new[] { ' ' }, 2)).ToArray();
+            List<string> pages = way == "GROUP_BY_FIELD"
+                ? features.Select(f => Convert.ToString(f.get_Value(fc.FindField(ParamsSupport.GetText("ByID_Or_ByName"))))).Distinct().ToList()
+                : features.Select(f => string.Join(", ", headers.Select(h => (h.Length > 1 ? h[1].Trim('\'') : h[0]) + " " + f.get_Value(fc.FindField(h[0]))))).ToList();
+            if (ParamsSupport.GetText("CreateReport") == "true")
+            {
+                string folder = ParamsSupport.GetText("OutputFolder");
+                string title = ParamsSupport.GetText("ReportTitle");
+                ReportWriter.Write(this, folder, Path.GetFileName(folder), title.Length > 0 ? title : Path.GetFileName(folder), "report.rpt", Name,
+                    pages.Select((p, i) => "Page " + (i + 1) + ": " + p));
+            }
+            if (ParamsSupport.GetText("ExportToImages") == "true")
+            {
+                string images = ParamsSupport.GetText("OutputFolderImages");
+                Directory.CreateDirectory(images);
+                for (int i = 0; i < pages.Count; i++)
+                    File.WriteAllBytes(Path.Combine(images, "Page " + (i + 1) + "." + ParamsSupport.GetText("ImagesFormat").ToLowerInvariant()), new byte[0]);
+            }
+        }
+    }
+}

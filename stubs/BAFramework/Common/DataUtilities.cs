@@ -134,6 +134,7 @@ namespace dalraRa.Common
             Target = 32,
             esriAnalysisLayer = 64,
             Trade_Area = 128,
+            ltTrades = Trade_Area,
             SITE_POINT_LAYER = Target,
             ltStoreLayerName = Target,
             Customer = esriAnalysisLayer
@@ -180,6 +181,7 @@ namespace dalraRa.Common
         }
 
         public string IDField { get { return Get("IDField") ?? Get("StoreIDField") ?? ""; } }
+        public string StoreIDField { get { return Get("StoreIDField") ?? ""; } }
         public string NameField { get { return Get("NameField") ?? ""; } }
         /// <summary>The field describing a trade area's ring.</summary>
         public string RingDescField { get { return Get("RingDescField") ?? ""; } }
@@ -230,6 +232,17 @@ namespace dalraRa.Common
 
     public static class DBUtilities
     {
+        /// <summary>Whether no two rows of the table hold the same value in the field.</summary>
+        public static bool IsFieldUnique2(ITable table, int field)
+        {
+            HashSet<string> seen = new HashSet<string>();
+            ICursor cursor = table.Search(null, false);
+            for (IRow row = cursor.NextRow(); row != null; row = cursor.NextRow())
+                if (!seen.Add(Convert.ToString(row.get_Value(field), System.Globalization.CultureInfo.InvariantCulture)))
+                    return false;
+            return true;
+        }
+
         /// <summary>Opens the BA data layer's feature class at the path.</summary>
         public static IFeatureClass OpenBDSFeatureClass(string path)
         {
@@ -437,6 +450,13 @@ namespace dalraRa.Common
         public static ESRI.ArcGIS.ArcMapUI.IMxDocument GetDocument()
         {
             return s_application == null ? null : s_application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
+        }
+
+        /// <summary>The document of the application given, else of the running one.</summary>
+        public static ESRI.ArcGIS.ArcMapUI.IMxDocument GetDocument(object application)
+        {
+            ESRI.ArcGIS.Framework.IApplication app = application as ESRI.ArcGIS.Framework.IApplication;
+            return app == null ? GetDocument() : app.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
         }
 
         /// <summary>Adds the BA data set's data layers to the map: the stand-in data set's layer is the map's own, so none is missing.</summary>

@@ -137,6 +137,8 @@ namespace dalraRa.Common
                 return v == null ? "" : v.GetAsText();
             }
 
+            public string GetStringValue(string name) { return GetText(name); }
+
             public object GetObject(string name)
             {
                 GPObjectValue v = Name2Parameter(name).Value as GPObjectValue;

@@ -96,6 +96,9 @@ namespace dalraRa.Common
 
     public static class Utilities
     {
+        /// <summary>A page layout's paper orientation (IPage.Orientation).</summary>
+        public enum PageOrientation { paoPortrait = 1, paoLandscape = 2 }
+
         private static readonly IBAExtension s_extension = new BAExtensionClass();
 
         /// <summary>The map's first layer of that name, or null.</summary>
@@ -269,6 +272,8 @@ namespace dalraRa.Common
         {
             return value == null ? null : XMLUtilities.SerializeToXml(value, value.GetType());
         }
+
+        public static string SerializeToXml<T>(T value) { return XMLUtilities.SerializeToXml(value, typeof(T)); }
 
         /// <summary>The object the XML holds; the default for no XML.</summary>
         public static T DeserializeFromXml<T>(string xml)

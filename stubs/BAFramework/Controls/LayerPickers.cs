@@ -197,7 +197,7 @@ namespace dalraRa.Controls.Controls
         public enum FilterOptions { IncludeFeatureLayers = 16 }
 
         /// <summary>Layers listed by geometry, as the older pages name them.</summary>
-        public enum enumFilter { fPointLayers = MetadataValues.LayerTypes.Point }
+        public enum enumFilter { fPointLayers = MetadataValues.LayerTypes.Point, fPolygonLayers = MetadataValues.LayerTypes.Polygon }
 
         public static class FileTypes
         {

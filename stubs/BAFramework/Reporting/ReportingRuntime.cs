@@ -265,6 +265,9 @@ namespace dalraRa.ReportingRuntime
 
     public class ReportFrameworkUtilities
     {
+        /// <summary>The resolution (dpi) an image format is exported at: the screen's.</summary>
+        public static double GetFormatResolution(string format) { return 96d; }
+
         private static readonly ExportFormatDescription[] Formats =
         {
             new ExportFormatDescription { num = 0, DisplayName = "Adobe Acrobat (PDF)", Extension = ".pdf" },

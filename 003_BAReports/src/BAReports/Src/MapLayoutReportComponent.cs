@@ -341,7 +341,7 @@ namespace dalraRa.Reports
                     strReportFile = pReportItem.ReportFilename;
 
                     //5. Export Report
-                    if ((iReportCreationActions & (int)BaseReportWizardPage.ReportCreationActions.rcaExport) == (int)BaseReportWizardPage.ReportCreationActions.rcaExport)
+                    if ((iReportCreationActions & (int)ReportCreationActions.Export) == (int)ReportCreationActions.Export)
                     {
                         dalraRa.Common.ProgressorUtilities.SetMessage(pTrackCancel, RMW.GetStr("IDS_EXPORTING",this)); //Exporting
                         dalraRa.Common.ProgressorUtilities.DoStep(pTrackCancel);
@@ -362,7 +362,7 @@ namespace dalraRa.Reports
                         }
                     }
                     //6. Print Report
-                    if ((iReportCreationActions & (int)BaseReportWizardPage.ReportCreationActions.rcaPrint) == (int)BaseReportWizardPage.ReportCreationActions.rcaPrint)
+                    if ((iReportCreationActions & (int)ReportCreationActions.Print) == (int)ReportCreationActions.Print)
                     {
                         dalraRa.Common.ProgressorUtilities.SetMessage(pTrackCancel, RMW.GetStr("IDS_PRINTING",this)); //Printing
                         dalraRa.Common.ProgressorUtilities.DoStep(pTrackCancel);
@@ -375,7 +375,7 @@ namespace dalraRa.Reports
                     }
 
                     //7. Open Report
-                    if ((iReportCreationActions & (int)BaseReportWizardPage.ReportCreationActions.rcaOpen) == (int)BaseReportWizardPage.ReportCreationActions.rcaOpen)
+                    if ((iReportCreationActions & (int)ReportCreationActions.View) == (int)ReportCreationActions.View)
                     {
                         dalraRa.Common.ProgressorUtilities.SetMessage(pTrackCancel, RMW.GetStr("IDS_OPEN", this)); //"Opening..."
                         dalraRa.Common.ProgressorUtilities.DoStep(pTrackCancel);
