@@ -16,6 +16,7 @@ namespace dalraRa.Reports
 		StitchByBoundary = 0x80,
 		OpenFileInBrowser = 0x100,
 		OpenReports = View,
+		Open = View,
 		PrintReports = Print,
 		ExportReports = Export,
 		AddDataToBoundaryLayer = AddRptDataToBoundary

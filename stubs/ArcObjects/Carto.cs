@@ -14,7 +14,46 @@ namespace ESRI.ArcGIS.Carto
         string Name { get; set; }
         bool Valid { get; }
         bool Visible { get; set; }
+        double MaximumScale { get; set; }
+        double MinimumScale { get; set; }
     }
+
+    public enum esriLabelWhichFeatures { esriAllFeatures = 0, esriVisibleFeatures = 1, esriSelectedFeatures = 2 }
+
+    /// <summary>How a layer's features are labelled (kept, not drawn: the map is not rendered).</summary>
+    public interface IAnnotateLayerProperties
+    {
+        double AnnotationMaximumScale { get; set; }
+        double AnnotationMinimumScale { get; set; }
+        esriLabelWhichFeatures LabelWhichFeatures { get; set; }
+    }
+
+    public interface ILabelEngineLayerProperties
+    {
+        bool IsExpressionSimple { get; set; }
+        string Expression { get; set; }
+        ESRI.ArcGIS.Display.ITextSymbol Symbol { get; set; }
+    }
+
+    public class LabelEngineLayerPropertiesClass : ILabelEngineLayerProperties, IAnnotateLayerProperties
+    {
+        public bool IsExpressionSimple { get; set; }
+        public string Expression { get; set; }
+        public ESRI.ArcGIS.Display.ITextSymbol Symbol { get; set; }
+        public double AnnotationMaximumScale { get; set; }
+        public double AnnotationMinimumScale { get; set; }
+        public esriLabelWhichFeatures LabelWhichFeatures { get; set; }
+    }
+
+    /// <summary>A layer's label classes.</summary>
+    public interface IAnnotateLayerPropertiesCollection
+    {
+        int Count { get; }
+        void Add(IAnnotateLayerProperties properties);
+        void Clear();
+    }
+
+    public class AnnotateLayerPropertiesCollectionClass : System.Collections.Generic.List<IAnnotateLayerProperties>, IAnnotateLayerPropertiesCollection { }
 
     public interface IFeatureLayer : ILayer
     {
@@ -26,6 +65,8 @@ namespace ESRI.ArcGIS.Carto
         IFeatureClass DisplayFeatureClass { get; }
         IFeatureRenderer Renderer { get; set; }
         IFeatureCursor SearchDisplayFeatures(IQueryFilter filter, bool recycling);
+        IAnnotateLayerPropertiesCollection AnnotationProperties { get; }
+        bool DisplayAnnotation { get; set; }
     }
 
     public interface IFeatureRenderer { }
@@ -143,6 +184,10 @@ namespace ESRI.ArcGIS.Carto
 
     public class FeatureLayerClass : IGeoFeatureLayer, IFeatureSelection, ITableFields, IDataset, IGeoDataset, IMetadata, IDataLayer2, IDisplayTable, IDisplayRelationshipClass
     {
+        public double MaximumScale { get; set; }
+        public double MinimumScale { get; set; }
+        public IAnnotateLayerPropertiesCollection AnnotationProperties { get; } = new AnnotateLayerPropertiesCollectionClass();
+        public bool DisplayAnnotation { get; set; }
         public ITable DisplayTable { get { return m_featureClass; } }
         public ISelectionSet DisplaySelectionSet { get { return SelectionSet; } }
 

@@ -93,7 +93,15 @@ namespace ESRI.ArcGIS.GeoDatabaseUI
 
 namespace ESRI.ArcGIS.Display
 {
-    internal static class NamespaceHolder { }
+    public interface ITextSymbol
+    {
+        double Size { get; set; }
+    }
+
+    public class TextSymbolClass : ITextSymbol
+    {
+        public double Size { get; set; }
+    }
 }
 
 namespace ESRI.ArcGIS.Version

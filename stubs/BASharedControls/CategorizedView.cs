@@ -6,7 +6,7 @@ using WinForms = System.Windows.Forms;
 
 namespace dalraRa.SharedControls
 {
-    public enum CategorizedViewMode { Linear, Categorized, Collapsed, Flat = Linear, Tree = Categorized }
+    public enum CategorizedViewMode { Linear, Categorized, Collapsed, Flat = Linear, Tree = Categorized, ListAllReverseOrder = Linear, TreeBoth = Categorized }
 
     /// <summary>What a filter text is matched against: a category and the item's text.</summary>
     public interface IFilterInfo

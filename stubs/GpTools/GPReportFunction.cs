@@ -604,3 +604,60 @@ namespace dalraRa.GpFunctions
         }
     }
 }
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>The Market Ranking report: the markets (the IDs listed in the file IDsOfFeaturesForRanking, or all) ranked by
+    /// each field of UseAdditionalFields (highest first; as a percentage of the percentage field where asked), in order of
+    /// the sum of their ranks or of the first field's rank, the first NumberOfOutputFeatures kept; written as the report
+    /// (ReportDir/ReportTemplate.rpt) and as the markets' layer with a Rank column.</summary>
+    public class GPMarketRanking : BaseGPFunction
+    {
+        public GPMarketRanking()
+            : base("GPMarketRanking", "InputFeatureLayer*", "UseSelectedFeaturesOnly", "IDField*", "NameField", "UsePercentages",
+                  "PercentageFieldName", "UseAdditionalFields[]", "UseSummOfRank", "UseAllInputFeatures", "NumberOfOutputFeatures",
+                  "IDsOfFeaturesForRanking", "CreateReport", "ReportTitle", "ReportDir", "CreateFeatureClass", "OutputFeatureClass", "ReportFormats[]")
+        {
+        }
+
+        /// <summary>The markets chosen, as the selecting page serialized them.</summary>
+        public string SelectedValuesXMLSerialized { get; set; }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer("InputFeatureLayer");
+            IFeatureClass fc = layer.FeatureClass;
+            int id = fc.FindField(ParamsSupport.GetText("IDField")), name = fc.FindField(ParamsSupport.GetText("NameField"));
+            int percent = ParamsSupport.GetText("UsePercentages") == "true" ? fc.FindField(ParamsSupport.GetText("PercentageFieldName")) : -1;
+            string[] chosen = File.ReadAllText(ParamsSupport.GetText("IDsOfFeaturesForRanking")).Trim().Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            List<IFeature> markets = fc.Features.Where(f => ParamsSupport.GetText("UseAllInputFeatures") == "true" || chosen.Contains(Convert.ToString(f.get_Value(id)))).ToList();
+            // A row of UseAdditionalFields is "FIELD alias included".
+            string[] fields = ParamsSupport.GetText("UseAdditionalFields").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(r => r.Split(' ')).Where(r => r.Last() == "true").Select(r => r[0]).ToArray();
+            Func<IFeature, string, double> value = (f, field) => Convert.ToDouble(f.get_Value(fc.FindField(field)), System.Globalization.CultureInfo.InvariantCulture)
+                * (percent >= 0 ? 100 / Convert.ToDouble(f.get_Value(percent), System.Globalization.CultureInfo.InvariantCulture) : 1);
+            Dictionary<string, Dictionary<IFeature, int>> ranks = fields.ToDictionary(field => field, field => markets.OrderByDescending(f => value(f, field))
+                .Select((f, i) => new { f, rank = i + 1 }).ToDictionary(x => x.f, x => x.rank));
+            List<IFeature> ranked = markets.OrderBy(f => ParamsSupport.GetText("UseSummOfRank") == "true" ? fields.Sum(field => ranks[field][f]) : fields.Length > 0 ? ranks[fields[0]][f] : 0).ToList();
+            int number = int.Parse(ParamsSupport.GetText("NumberOfOutputFeatures"));
+            if (number > 0)
+                ranked = ranked.Take(number).ToList();
+            if (ParamsSupport.GetText("CreateReport") == "true")
+            {
+                string folder = ParamsSupport.GetText("ReportDir");
+                string title = ParamsSupport.GetText("ReportTitle");
+                ReportWriter.Write(this, folder, Path.GetFileName(folder), title.Length > 0 ? title : Path.GetFileName(folder), "ReportTemplate.rpt", Name,
+                    ranked.Select((f, i) => "Rank " + (i + 1) + ": " + f.get_Value(id) + (name >= 0 ? " " + f.get_Value(name) : "")
+                        + string.Concat(fields.Select(field => ", " + field + " " + value(f, field).ToString(System.Globalization.CultureInfo.InvariantCulture) + " (" + ranks[field][f] + ")"))));
+            }
+            if (ParamsSupport.GetText("CreateFeatureClass") == "true")
+            {
+                // The markets' rows (the OIDs count from 1 in the file's order) with their rank.
+                string[] rows = File.ReadAllLines(((FeatureClassCsv)fc).Path);
+                string output = ParamsSupport.GetText("OutputFeatureClass");
+                Directory.CreateDirectory(Path.GetDirectoryName(output));
+                File.WriteAllLines(output, new[] { rows[0] + ",Rank" }.Concat(ranked.Select((f, i) => rows[f.OID] + "," + (i + 1))));
+            }
+        }
+    }
+}

@@ -13,7 +13,7 @@ namespace dalraRa.Reports
 	/// </summary>
 	[System.Runtime.InteropServices.Guid("1976113B-FD70-4a7c-8440-1A7BEF1B33F5")]
 	[System.Runtime.InteropServices.ComVisible(true)]
-	public class MarketRankingLayerPage : CommonPages.BaseStaticTextImagePage
+	public class MarketRankingLayerPage : Common.BaseStaticTextImagePage
 	{
         private System.Windows.Forms.Label label1;
         private System.Windows.Forms.CheckBox cbUseSelected;

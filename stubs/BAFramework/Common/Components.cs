@@ -111,6 +111,13 @@ namespace dalraRa.Common
             return page;
         }
 
+        /// <summary>Sets a result of the wizard.</summary>
+        public void SetProperty(string name, object value)
+        {
+            if (m_resultProperties != null)
+                m_resultProperties.SetProperty(name, value);
+        }
+
         /// <summary>The property of the set; a BAException tells that no page wrote it.</summary>
         public object GetProperty(string name, IPropertySet propertySet)
         {

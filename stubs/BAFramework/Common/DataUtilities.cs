@@ -27,10 +27,12 @@ namespace dalraRa.Common
         POINT = 4,
         PointOrPolygon = 5,
         Table = 6,
+        tbTables = Table,
         ShapeFile = 7,
         BusinessDataSource = 8,
         EN_ALLFEATURE = 9,
         FeatureLayer = esriFeatureLayer,
+        tbFeatureLayers = esriFeatureLayer,
         Polygon = 11,
         dtTradeArea = Polygon,
         dtCustomer = Point,
@@ -677,4 +679,60 @@ namespace dalraRa.Common
 namespace dalraRa.Common.GP
 {
     internal static class NamespaceHolder { }
+}
+
+namespace dalraRa.Common
+{
+    /// <summary>A folder of its own under the system's temporary folder, deleted on Dispose (unless it is to be kept).</summary>
+    public class TempDirectory : IDisposable
+    {
+        private readonly bool m_keep;
+
+        public TempDirectory(bool keep)
+        {
+            m_keep = keep;
+            Path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "ba_" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path);
+        }
+
+        public string Path { get; private set; }
+
+        public void Dispose()
+        {
+            if (!m_keep && Directory.Exists(Path))
+                Directory.Delete(Path, true);
+        }
+    }
+
+    /// <summary>A field of a layer named in a list, with its alias and whether the reports show it.</summary>
+    public class FieldInfoWithCheckedFlag
+    {
+        public string Name { get; set; }
+        public string Alias { get; set; }
+        public bool Checked { get; set; }
+    }
+
+    /// <summary>The fields a list names ("FIELD,FIELD"), those of the layer only, with their aliases.</summary>
+    public class FieldInfoCollection
+    {
+        public FieldInfoCollection(string fields, FeatureLayerWrap layer)
+        {
+            IFields all = layer.Layer.FeatureClass.Fields;
+            List = new System.Collections.ArrayList();
+            foreach (string name in (fields ?? "").Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                int i = all.FindField(name.Trim());
+                if (i >= 0)
+                    List.Add(new FieldInfoWithCheckedFlag { Name = all.get_Field(i).Name, Alias = all.get_Field(i).AliasName });
+            }
+        }
+
+        public System.Collections.IList List { get; private set; }
+
+        public void SetIncludedInReportsFlagForAllFields(bool included)
+        {
+            foreach (FieldInfoWithCheckedFlag f in List)
+                f.Checked = included;
+        }
+    }
 }

@@ -373,6 +373,9 @@ namespace dalraRa.Common
 
     public static class MsgUtilities
     {
+        public const int MB_OK = 0;
+        public const int MB_ICONWARNING = 0x30;
+
         public static int ShowMessage(IntPtr hWnd, string message, int flags)
         {
             return Utilities.ShowMessage(hWnd, message, flags);

@@ -185,6 +185,15 @@ namespace dalraRa.Common
             set { m_hint = value; }
         }
 
+        /// <summary>The wizard window's size and place, as a resizable page keeps them (none kept yet on the first launch).</summary>
+        protected int MinWizardWidth { get; set; }
+        protected int MinWizardHeight { get; set; }
+        protected int InitialWidth { get; set; }
+        protected int InitialHeight { get; set; }
+        protected int InitialTop { get; set; }
+        protected int InitialLeft { get; set; }
+        protected bool FirstWizardLaunch { get { return MinWizardWidth == 0; } }
+
         /// <summary>The wizard showing the page; a page not in a wizard yet (set up by another page) has its calls to
         /// the wizard ignored.</summary>
         public IWizard Wizard

@@ -40,6 +40,7 @@ namespace dalraRa.Controls
         public object ExclusionItems { get; set; }
         public string NoneItemText { get; set; }
         public bool ShowNoneValue { get; set; }
+        public bool NoneValue { get; set; }
         public string SelectedPath { get; set; }
 
         public virtual int SelectedIndex
@@ -182,6 +183,7 @@ namespace dalraRa.Controls.Controls
             public static implicit operator FilterType(FilterOptions value) { return (int)value; }
             public static implicit operator FilterType(enumFilter value) { return (int)value; }
             public static implicit operator FilterType(BAControls.LayersFilterType value) { return (int)value; }
+            public static implicit operator FilterType(BaseCheckboxFilterLayerCombobox.LayerFilter value) { return (int)value; }
             public static implicit operator int(FilterType value) { return value.m_value; }
             public static bool operator ==(FilterType a, FilterType b) { return a.m_value == b.m_value; }
             public static bool operator !=(FilterType a, FilterType b) { return a.m_value != b.m_value; }
@@ -360,6 +362,20 @@ namespace dalraRa.Controls.Controls
                 OnSelectedDatasetChanged(this, EventArgs.Empty);
         }
     }
+
+    /// <summary>A layer picker whose filter a check box can widen (the parts kept checked and unchecked).</summary>
+    public class BaseCheckboxFilterLayerCombobox : LayersComboboxCtrl
+    {
+        public enum LayerFilter { LF_POLYGON = MetadataValues.LayerTypes.Polygon }
+
+        public int CheckedFilterPart { get; set; }
+        public int UncheckedFilterPart { get; set; }
+        public bool UseCheckboxFilter { get; set; }
+        public bool UseBDSLayersOnly { get; set; }
+    }
+
+    /// <summary>The layer picker of the ranking report's layer page.</summary>
+    public class AdvancedLayersControl : BaseCheckboxFilterLayerCombobox { }
 }
 
 namespace dalraRa.Controls.GPControls
@@ -426,6 +442,15 @@ namespace dalraRa.Controls.GPControls
         }
 
         /// <summary>The chosen field's name, "" when none; setting a name the list lacks leaves the choice as it is.</summary>
+        /// <summary>Selects the first field whose name holds the text (or equals it, where asked).</summary>
+        public void SelectSimilarFieldName(string name, bool ignoreCase, bool wholeName)
+        {
+            StringComparison c = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
+            string field = FieldNames.FirstOrDefault(n => wholeName ? string.Equals(n, name, c) : n.IndexOf(name, c) >= 0);
+            if (field != null)
+                SelectedFieldName = field;
+        }
+
         public string SelectedFieldName
         {
             get

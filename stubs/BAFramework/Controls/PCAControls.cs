@@ -84,6 +84,7 @@ namespace dalraRa.Controls
         private string[] m_selected = new string[0];
 
         public event EventHandler SelectedNamesChanged;
+        public dalraRa.SharedControls.CategorizedViewMode LeftMode { get; set; }
 
         public bool AllowReorder { get; set; }
         public dalraRa.SharedControls.CategorizedViewMode RightMode { get; set; }

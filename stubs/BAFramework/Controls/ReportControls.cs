@@ -578,3 +578,92 @@ namespace dalraRa.Controls.GPControls
         }
     }
 }
+
+namespace dalraRa.Controls.GPControls
+{
+    /// <summary>The markets to rank: the rank layer's features (the selected ones, or all), listed by their ID field and
+    /// name, each checked to be ranked; the IDs checked are kept as text (SelectedValues, "id;id") and as XML.</summary>
+    public class GPRankFieldsCtrl : UserControl
+    {
+        private readonly CheckedListBox m_list = new CheckedListBox { Name = "lstFeatures", Dock = DockStyle.Fill, CheckOnClick = true };
+        private readonly List<string> m_ids = new List<string>();
+        private string m_selected = "";
+
+        public GPRankFieldsCtrl()
+        {
+            Controls.Add(m_list);
+        }
+
+        public FeatureLayerWrap RankLayer { get; set; }
+        public ESRI.ArcGIS.Geometry.IGeometry CurrentExtent { get; set; }
+        public ESRI.ArcGIS.ArcMapUI.IMxDocument MxDocument { get; set; }
+        public string PrimaryField { get; set; }
+        public string NameField { get; set; }
+        public string PercentageFieldName { get; set; }
+        public string NamesOfAdditionalFields { get; set; }
+        public int NumFeatures { get; set; }
+        public bool LimitFeatures { get; set; }
+        public bool UseAllFeatures { get; set; }
+        public bool UseSelectedFeatures { get; set; }
+        public bool UseRankPercentage { get; set; }
+        public bool UseSumOfRank { get; set; }
+        public bool FluentChanges { get; set; }
+
+        /// <summary>The IDs checked; set before the list is filled, the IDs to check (none: all).</summary>
+        public string SelectedValues
+        {
+            get { return m_list.Items.Count == 0 ? m_selected : string.Join(";", m_list.CheckedIndices.Cast<int>().Select(i => m_ids[i])); }
+            set { m_selected = value ?? ""; }
+        }
+
+        public int SelectedCount { get { return m_list.CheckedItems.Count; } }
+
+        public string SelectedValuesXMLSerialized
+        {
+            get { return XMLUtilities.SerializeToXml(SelectedValues.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries), typeof(string[])); }
+        }
+
+        /// <summary>Lists the rank layer's features (the selected ones where asked), checking those kept before.</summary>
+        public void InitCtrl()
+        {
+            CleanUp();
+            IFeatureClass fc = RankLayer.Layer.FeatureClass;
+            int id = fc.FindField(PrimaryField), name = fc.FindField(NameField ?? "");
+            List<int> selected = new List<int>();
+            if (UseSelectedFeatures)
+            {
+                IEnumIDs ids = ((IFeatureSelection)RankLayer.Layer).SelectionSet.IDs;
+                for (int oid = ids.Next(); oid != -1; oid = ids.Next())
+                    selected.Add(oid);
+            }
+            string[] kept = m_selected.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
+            foreach (IFeature f in fc.Features.Where(f => !UseSelectedFeatures || selected.Contains(f.OID)))
+            {
+                string value = Convert.ToString(f.get_Value(id), System.Globalization.CultureInfo.InvariantCulture);
+                m_ids.Add(value);
+                m_list.Items.Add(name >= 0 ? value + " " + f.get_Value(name) : value, kept.Length == 0 || kept.Contains(value));
+            }
+        }
+
+        /// <summary>Empties the list, keeping the IDs checked.</summary>
+        public void CleanUp()
+        {
+            m_selected = SelectedValues;
+            m_ids.Clear();
+            m_list.Items.Clear();
+        }
+    }
+}
+
+namespace dalraRa.Common
+{
+    /// <summary>A feature layer as the ranking pages read it.</summary>
+    public class FeatureLayerWrap
+    {
+        public FeatureLayerWrap(IFeatureLayer layer) { Layer = layer; }
+
+        public IFeatureLayer Layer { get; private set; }
+        public bool IsValid { get { return Layer != null && Layer.FeatureClass != null; } }
+        public int FeatureCount() { return Layer.FeatureClass.FeatureCount(null); }
+    }
+}

@@ -16,7 +16,6 @@ using ESRI.ArcGIS.ArcMapUI;
 
 using dalraRa.Repository;
 using dalraRa.Common;
-using BAInterfaces = esriBA.BAInterfaces;
 using dalraRa.ReportingRuntime;
 using dalraRa.GpFunctions;
 using BACommonInterfacesLib;
