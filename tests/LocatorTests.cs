@@ -17,34 +17,32 @@ namespace BATests
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
             // The Crystal Reports output page hands Execute no report formats; the report formats' pages do.
-            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", "false");
-            try
+            using (MapFixture.WithoutCrystalReports())
             {
-            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new LocatorComponent(), map.Application, new PropertySetClass());
-            sheet.Show();
-            LocatorStoreLayerPage stores = MapFixture.Page<LocatorStoreLayerPage>(sheet);
-            MapFixture.Find<LayersCombo>(stores, "ctlStoreLayer").SelectedName = "stores";
-            MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(stores, "ctlStoreIDField").SelectedFieldName = "STORE_ID";
-            Assert.True(sheet.Next());
-            LocatorBusinessLayerPage businesses = MapFixture.Page<LocatorBusinessLayerPage>(sheet);
-            MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "customers";
-            MapFixture.Find<RadioButton>(businesses, "rbNearest").Checked = true;
-            MapFixture.Find<NumericUpDown>(businesses, "numNumber").Value = 2;
-            Assert.True(sheet.Next());
-            MapFixture.Page<LocatorDistanceOptionsPage>(sheet);
-            Assert.True(sheet.Next());
-            MapFixture.Page<LocatorReportHeaderPage>(sheet);
-            Assert.True(sheet.Next());
-            ReportAnalysisNamePage name = MapFixture.Page<ReportAnalysisNamePage>(sheet);
-            MapFixture.Find<CheckBox>(name, "cbCreateReports").Checked = true;
-            Assert.True(sheet.Next());
-            AdvancedReportNamePage reportName = MapFixture.Page<AdvancedReportNamePage>(sheet);
-            MapFixture.Find<TextBox>(reportName, "txtReportName").Text = "";
-            Assert.False(sheet.CanFinish);
-            MapFixture.Find<TextBox>(reportName, "txtReportName").Text = "Nearby";
-            Assert.True(sheet.Finish());
+                BAManagedWizardImpl sheet = new BAManagedWizardImpl(new LocatorComponent(), map.Application, new PropertySetClass());
+                sheet.Show();
+                LocatorStoreLayerPage stores = MapFixture.Page<LocatorStoreLayerPage>(sheet);
+                MapFixture.Find<LayersCombo>(stores, "ctlStoreLayer").SelectedName = "stores";
+                MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(stores, "ctlStoreIDField").SelectedFieldName = "STORE_ID";
+                Assert.True(sheet.Next());
+                LocatorBusinessLayerPage businesses = MapFixture.Page<LocatorBusinessLayerPage>(sheet);
+                MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "customers";
+                MapFixture.Find<RadioButton>(businesses, "rbNearest").Checked = true;
+                MapFixture.Find<NumericUpDown>(businesses, "numNumber").Value = 2;
+                Assert.True(sheet.Next());
+                MapFixture.Page<LocatorDistanceOptionsPage>(sheet);
+                Assert.True(sheet.Next());
+                MapFixture.Page<LocatorReportHeaderPage>(sheet);
+                Assert.True(sheet.Next());
+                ReportAnalysisNamePage name = MapFixture.Page<ReportAnalysisNamePage>(sheet);
+                MapFixture.Find<CheckBox>(name, "cbCreateReports").Checked = true;
+                Assert.True(sheet.Next());
+                AdvancedReportNamePage reportName = MapFixture.Page<AdvancedReportNamePage>(sheet);
+                MapFixture.Find<TextBox>(reportName, "txtReportName").Text = "";
+                Assert.False(sheet.CanFinish);
+                MapFixture.Find<TextBox>(reportName, "txtReportName").Text = "Nearby";
+                Assert.True(sheet.Finish());
             }
-            finally { BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", null); }
 
             object[] run = dalraRa.GpFunctions.GPScriptEngine.Runs.Last(r => r.Script == "LocatorReportScript").Parameters;
             Assert.Equal("stores", ((ESRI.ArcGIS.Carto.IFeatureLayer)run[0]).Name);

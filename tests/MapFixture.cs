@@ -86,6 +86,18 @@ namespace BATests
             public void Dispose() { Utilities.GetBAExtension().AnalysisExtent = null; }
         }
 
+        private sealed class CrystalReportsScope : IDisposable
+        {
+            public void Dispose() { BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", null); }
+        }
+
+        /// <summary>Switches Crystal Reports off until disposed: the components then add the report formats' pages.</summary>
+        public static IDisposable WithoutCrystalReports()
+        {
+            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", "false");
+            return new CrystalReportsScope();
+        }
+
         /// <summary>Sets the BA extension's analysis extent far from the example data until disposed.</summary>
         public static IDisposable FarAnalysisExtent()
         {

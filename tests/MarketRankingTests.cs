@@ -30,8 +30,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", "false");
-            try
+            using (MapFixture.WithoutCrystalReports())
             {
                 BAManagedWizardImpl sheet = new BAManagedWizardImpl(new RankingWithoutItsFieldsPage(), map.Application, new PropertySetClass());
                 sheet.Show();
@@ -53,7 +52,6 @@ namespace BATests
                 MapFixture.Find<TextBox>(MapFixture.Page<AdvancedReportNamePage>(sheet), "txtReportName").Text = "Ranking";
                 Assert.True(sheet.Finish());
             }
-            finally { BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", null); }
 
             string report = File.ReadAllText(Directory.GetFiles(project.ReportsFolder.Path, "ReportTemplate.rpt", SearchOption.AllDirectories)[0]);
             Assert.Equal(5, report.Split('\n').Count(l => l.StartsWith("Rank ")));

@@ -16,8 +16,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", "false");
-            try
+            using (MapFixture.WithoutCrystalReports())
             {
                 BAManagedWizardImpl sheet = new BAManagedWizardImpl(new SummarizePointsComponent(), map.Application, new PropertySetClass());
                 sheet.Show();
@@ -40,7 +39,6 @@ namespace BATests
                 MapFixture.Find<TextBox>(reportName, "txtReportName").Text = "Points";
                 Assert.True(sheet.Finish());
             }
-            finally { BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("EnableCrystalReports", null); }
 
             string report = File.ReadAllText(Directory.GetFiles(project.ReportsFolder.Path, "SummarizePoints.rpt", SearchOption.AllDirectories)[0]);
             Assert.Contains("InputPointLayer = customers", report);

@@ -69,6 +69,18 @@ namespace dalraRa.GpFunctions
         }
     }
 
+    /// <summary>Writes a tool's output layer from its input layer's CSV file: the header with the columns added, then the
+    /// rows of the features given (by OID, which counts the file's rows from 1) with their values added.</summary>
+    internal static class LayerWriter
+    {
+        public static void Write(IFeatureClass input, string output, string addedColumns, IEnumerable<KeyValuePair<int, string>> rows)
+        {
+            string[] lines = File.ReadAllLines(((FeatureClassCsv)input).Path);
+            Directory.CreateDirectory(Path.GetDirectoryName(output));
+            File.WriteAllLines(output, new[] { lines[0] + addedColumns }.Concat(rows.Select(r => lines[r.Key] + r.Value)));
+        }
+    }
+
     /// <summary>The Average Drive Time report: how far the customers of each trade area drive to its store.</summary>
     public class GPAverageDTReport : GPReportFunction
     {
@@ -496,18 +508,9 @@ namespace dalraRa.GpFunctions
         {
         }
 
-        private IEnumerable<ESRI.ArcGIS.Geodatabase.IFeature> Features(string layerName, string selectedOnly)
+        private IEnumerable<IFeature> Features(string layerName, string selectedOnly)
         {
-            ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer(layerName);
-            ISelectionSet selection = ParamsSupport.GetText(selectedOnly) == "true" ? ((ESRI.ArcGIS.Carto.IFeatureSelection)layer).SelectionSet : null;
-            List<int> ids = new List<int>();
-            for (IEnumIDs e = selection == null ? null : selection.IDs; e != null; )
-            {
-                int id = e.Next();
-                if (id == -1) break;
-                ids.Add(id);
-            }
-            return layer.FeatureClass.Features.Where(f => selection == null || ids.Contains(f.OID));
+            return ParamsSupport.DecodeFeatureLayer(layerName).FeaturesOf(ParamsSupport.GetText(selectedOnly) == "true");
         }
 
         protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
@@ -535,14 +538,7 @@ namespace dalraRa.GpFunctions
                 ReportWriter.Write(this, folder, Path.GetFileName(folder), title.Length > 0 ? title : Path.GetFileName(folder), "SummarizePoints.rpt", Name, lines);
             }
             if (ParamsSupport.GetText("CreateFeatureClass") == "true")
-            {
-                // The boundaries' rows (the OIDs count from 1 in the file's order) with the count and sums of the points inside.
-                string[] rows = File.ReadAllLines(((FeatureClassCsv)boundaryLayer.FeatureClass).Path);
-                string output = ParamsSupport.GetText("OutputFeatureClass");
-                Directory.CreateDirectory(Path.GetDirectoryName(output));
-                File.WriteAllLines(output, rows.Select((r, i) => i == 0 ? r + ",POINT_COUNT" + string.Concat(fields.Select(f => ",SUM_" + f))
-                    : columns.ContainsKey(i) ? r + columns[i] : null).Where(r => r != null));
-            }
+                LayerWriter.Write(boundaryLayer.FeatureClass, ParamsSupport.GetText("OutputFeatureClass"), ",POINT_COUNT" + string.Concat(fields.Select(f => ",SUM_" + f)), columns);
         }
     }
 }
@@ -572,15 +568,7 @@ namespace dalraRa.GpFunctions
             ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer("InputBoundaryLayer");
             IFeatureClass fc = layer.FeatureClass;
             string way = ParamsSupport.GetText("All_Or_Single_Or_Selected");
-            List<IFeature> features = fc.Features.Where(f => way != "SINGLE" || f.OID.ToString() == ParamsSupport.GetText("Single_Site")).ToList();
-            if (way == "SELECTED")
-            {
-                List<int> ids = new List<int>();
-                IEnumIDs e = ((ESRI.ArcGIS.Carto.IFeatureSelection)layer).SelectionSet.IDs;
-                for (int id = e.Next(); id != -1; id = e.Next())
-                    ids.Add(id);
-                features = features.Where(f => ids.Contains(f.OID)).ToList();
-            }
+            List<IFeature> features = layer.FeaturesOf(way == "SELECTED").Where(f => way != "SINGLE" || f.OID.ToString() == ParamsSupport.GetText("Single_Site")).ToList();
             // A header row is "FIELD alias" (the alias quoted where it holds a space).
             string[][] headers = ParamsSupport.GetText("ReportMapSeriesHeadersAndFields").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries)
                 .Select(h => h.Split(new[] { ' ' }, 2)).ToArray();
@@ -651,13 +639,7 @@ namespace dalraRa.GpFunctions
                         + string.Concat(fields.Select(field => ", " + field + " " + value(f, field).ToString(System.Globalization.CultureInfo.InvariantCulture) + " (" + ranks[field][f] + ")"))));
             }
             if (ParamsSupport.GetText("CreateFeatureClass") == "true")
-            {
-                // The markets' rows (the OIDs count from 1 in the file's order) with their rank.
-                string[] rows = File.ReadAllLines(((FeatureClassCsv)fc).Path);
-                string output = ParamsSupport.GetText("OutputFeatureClass");
-                Directory.CreateDirectory(Path.GetDirectoryName(output));
-                File.WriteAllLines(output, new[] { rows[0] + ",Rank" }.Concat(ranked.Select((f, i) => rows[f.OID] + "," + (i + 1))));
-            }
+                LayerWriter.Write(fc, ParamsSupport.GetText("OutputFeatureClass"), ",Rank", ranked.Select((f, i) => new KeyValuePair<int, string>(f.OID, "," + (i + 1))));
         }
     }
 }

@@ -2,6 +2,7 @@
 // Not rebuilt: a run is recorded with its parameter values and reports success.
 using System.Collections.Generic;
 using System.Linq;
+using dalraRa.Common;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Geodatabase;
 using ESRI.ArcGIS.Geoprocessing;
@@ -69,12 +70,7 @@ namespace dalraRa.GpFunctions
             var businesses = p[3] as ESRI.ArcGIS.Carto.IFeatureLayer ?? (ESRI.ArcGIS.Carto.IFeatureLayer)dalraRa.Common.DBUtilities.OpenLayerFile((string)p[3]);
             int storeID = stores.FeatureClass.FindField((string)p[1]);
             string[] fields = ((string)p[5]).Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries);
-            var storeFeatures = stores.FeatureClass.Features.Where(f => (string)p[9] != "SINGLE" || System.Convert.ToString(f.get_Value(storeID)) == (string)p[11]).ToList();
-            if ((string)p[9] == "SELECTED")
-            {
-                ISelectionSet selection = ((ESRI.ArcGIS.Carto.IFeatureSelection)stores).SelectionSet;
-                storeFeatures = storeFeatures.Where(f => selection != null && ContainsID(selection, f.OID)).ToList();
-            }
+            var storeFeatures = stores.FeaturesOf((string)p[9] == "SELECTED").Where(f => (string)p[9] != "SINGLE" || System.Convert.ToString(f.get_Value(storeID)) == (string)p[11]).ToList();
             var lines = new List<string> { (string)p[21] };
             var rows = new List<string> { "STORE_ID,BUSINESS_OID,DISTANCE" + string.Concat(fields.Select(f => "," + f)) };
             foreach (IFeature store in storeFeatures)
@@ -100,15 +96,6 @@ namespace dalraRa.GpFunctions
             }
             if ((string)p[23] == "True")
                 System.IO.File.WriteAllLines((string)p[24], rows);
-        }
-
-        private static bool ContainsID(ISelectionSet selection, int oid)
-        {
-            IEnumIDs ids = selection.IDs;
-            for (int id = ids.Next(); id != -1; id = ids.Next())
-                if (id == oid)
-                    return true;
-            return false;
         }
 
         private static double Distance(ESRI.ArcGIS.Geometry.IPoint a, ESRI.ArcGIS.Geometry.IPoint b)

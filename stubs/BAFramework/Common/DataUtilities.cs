@@ -346,6 +346,16 @@ namespace dalraRa.Common
             return selection != null && selection.Count > 0 ? selection.Count : layer.FeatureClass.FeatureCount(null);
         }
 
+        /// <summary>The layer's features in its order: all, or only those in its selection (none when nothing is selected).</summary>
+        public static IEnumerable<IFeature> FeaturesOf(this IFeatureLayer layer, bool selectedOnly)
+        {
+            HashSet<int> selected = new HashSet<int>();
+            IEnumIDs ids = selectedOnly ? ((IFeatureSelection)layer).SelectionSet.IDs : null;
+            for (int id = ids == null ? -1 : ids.Next(); id != -1; id = ids.Next())
+                selected.Add(id);
+            return layer.FeatureClass.Features.Where(f => !selectedOnly || selected.Contains(f.OID));
+        }
+
         /// <summary>Splits a text into lines of at most maxSize characters, at the separator.</summary>
         public static IEnumerable<string> SplitStr(this string text, int maxSize, char separator)
         {

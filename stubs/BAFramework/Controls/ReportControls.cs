@@ -629,15 +629,8 @@ namespace dalraRa.Controls.GPControls
             CleanUp();
             IFeatureClass fc = RankLayer.Layer.FeatureClass;
             int id = fc.FindField(PrimaryField), name = fc.FindField(NameField ?? "");
-            List<int> selected = new List<int>();
-            if (UseSelectedFeatures)
-            {
-                IEnumIDs ids = ((IFeatureSelection)RankLayer.Layer).SelectionSet.IDs;
-                for (int oid = ids.Next(); oid != -1; oid = ids.Next())
-                    selected.Add(oid);
-            }
             string[] kept = m_selected.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries);
-            foreach (IFeature f in fc.Features.Where(f => !UseSelectedFeatures || selected.Contains(f.OID)))
+            foreach (IFeature f in RankLayer.Layer.FeaturesOf(UseSelectedFeatures))
             {
                 string value = Convert.ToString(f.get_Value(id), System.Globalization.CultureInfo.InvariantCulture);
                 m_ids.Add(value);
