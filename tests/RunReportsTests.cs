@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using dalraRa.Common;
 using dalraRa.Reports;
@@ -117,6 +118,31 @@ namespace BATests
 
             string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Best customers", "Best customers.rpt"));
             Assert.Contains("CustomerLayer = customers", report);
+        }
+
+        /// <summary>The page a branch of the page leads to for the value.</summary>
+        private static BAInterfaces.IBA9WizardPage Branch(BAInterfaces.IBA9WizardPage page, object value)
+        {
+            BaseWizardPage.LightWeightPageDelegate d = page as BaseWizardPage.LightWeightPageDelegate;
+            return (d != null ? d.Branches : ((BaseWizardPage)page).Branches).Single(b => Equals(b.Value, value)).Page;
+        }
+
+        /// <summary>Init joins the components' wizards under the report type page until it reaches the Batch reports,
+        /// whose templates page holds a WPF control that Mono cannot load.</summary>
+        [Fact, Trait("Process", "RunReports")]
+        public void TheRunReportsBranchesLeadToTheQuickReportsUpToTheBatchReportsPage()
+        {
+            MapFixture map = new MapFixture();
+            map.OpenProject();
+            RunReportsComponent run = new RunReportsComponent();
+            Assert.ThrowsAny<System.TypeLoadException>(() => run.Init(map.Application, new PropertySetClass()));
+
+            ReportTypePage type = Assert.IsType<ReportTypePage>(run.StartPages.Single());
+            SelectTradeAreasPage areas = Assert.IsType<SelectTradeAreasPage>(Branch(type, (int)ReportType.LoadReport));
+            BaseWizardPage.LightWeightPageDelegate quick = Assert.IsType<BaseWizardPage.LightWeightPageDelegate>(Branch(areas, 1));
+            Assert.Equal(typeof(ReportSummarizationOptionsPage), quick.PageType);
+            Assert.Single(areas.Branches);
+            Assert.Single(type.Branches);
         }
     }
 }

@@ -22,5 +22,7 @@ namespace dalraRa.Reports.res
         internal static string IDS_UNKNOWN_SELECTION_WAY { get { return ResourceManager.GetString("IDS_UNKNOWN_SELECTION_WAY"); } }
         internal static string IDS_AVAILABLE_FIELDS_TITLE { get { return ResourceManager.GetString("IDS_AVAILABLE_FIELDS_TITLE"); } }
         internal static string IDS_SELECTED_FIELDS_TITLE { get { return ResourceManager.GetString("IDS_SELECTED_FIELDS_TITLE"); } }
+        internal static string IDS_LOCATOR_MISSING_FIELD { get { return ResourceManager.GetString("IDS_LOCATOR_MISSING_FIELD"); } }
+        internal static string IDS_PREMIUM_REPORT_ERROR { get { return ResourceManager.GetString("IDS_PREMIUM_REPORT_ERROR"); } }
     }
 }

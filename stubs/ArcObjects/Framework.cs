@@ -48,6 +48,8 @@ namespace ESRI.ArcGIS.ArcMapUI
         IMap FocusMap { get; set; }
         IActiveView ActiveView { get; }
         IPageLayout PageLayout { get; }
+        /// <summary>Redraws the table of contents.</summary>
+        void UpdateContents();
     }
 
     public class MxDocumentClass : IMxDocument
@@ -58,6 +60,7 @@ namespace ESRI.ArcGIS.ArcMapUI
         public string Title { get { return "Untitled"; } }
         public IMap FocusMap { get; set; }
         public IPageLayout PageLayout { get; } = new PageLayoutClass();
+        public void UpdateContents() { }
     }
 }
 

@@ -15,7 +15,8 @@ namespace ESRI.ArcGIS.Geometry
         esriGeometryPolyline = 3,
         esriGeometryPolygon = 4,
         esriGeometryEnvelope = 5,
-        esriGeometryBag = 17
+        esriGeometryBag = 17,
+        esriGeometryAny = 18
     }
 
     public interface ISpatialReference

@@ -57,6 +57,13 @@ namespace ESRI.ArcGIS.esriSystem
                 m_order.RemoveAll(n => string.Equals(n, name, StringComparison.OrdinalIgnoreCase));
         }
 
+        public void SetProperties(object names, object values)
+        {
+            object[] n = (object[])names, v = (object[])values;
+            for (int i = 0; i < n.Length; i++)
+                SetProperty((string)n[i], v[i]);
+        }
+
         public void GetAllProperties(out object names, out object values)
         {
             names = m_order.ToArray();
@@ -161,5 +168,37 @@ namespace ESRI.ArcGIS.esriSystem
         esriDecimeters = 12,
         esriMinutes = 100,
         esriHours = 101
+    }
+}
+
+namespace ESRI.ArcGIS.esriSystem
+{
+    public enum esriLicenseProductCode { esriLicenseProductCodeEngine = 10, esriLicenseProductCodeBasic = 40, esriLicenseProductCodeStandard = 50, esriLicenseProductCodeAdvanced = 60 }
+    public enum esriLicenseStatus { esriLicenseAvailable = 10, esriLicenseUnavailable = 12, esriLicenseCheckedOut = 30 }
+
+    public interface IAoInitialize
+    {
+        esriLicenseStatus IsProductCodeAvailable(esriLicenseProductCode code);
+        esriLicenseStatus Initialize(esriLicenseProductCode code);
+        void Shutdown();
+    }
+
+    /// <summary>The host's licence manager: the stand-in has no licence server, so it refuses every product.</summary>
+    public class AoInitializeClass : IAoInitialize
+    {
+        public esriLicenseStatus IsProductCodeAvailable(esriLicenseProductCode code) { return esriLicenseStatus.esriLicenseUnavailable; }
+        public esriLicenseStatus Initialize(esriLicenseProductCode code) { return esriLicenseStatus.esriLicenseUnavailable; }
+        public void Shutdown() { }
+    }
+}
+
+namespace ESRI.ArcGIS
+{
+    public enum ProductCode { Engine, Desktop, Server }
+
+    /// <summary>Binds a stand-alone program to the installed ArcGIS runtime: the stand-in is already loaded.</summary>
+    public static class RuntimeManager
+    {
+        public static bool Bind(ProductCode code) { return true; }
     }
 }

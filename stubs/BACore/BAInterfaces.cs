@@ -35,7 +35,25 @@ namespace BAInterfaces
     {
         int Init(object application, IPropertySet propertySet);
         void Execute(IPropertySet resultProperties, IPropertySet wizardParams);
+        /// <summary>The page the component's wizard starts with.</summary>
+        IBA9WizardPage FirstWizardPage { get; }
     }
+
+    /// <summary>A page that knows the component it belongs to.</summary>
+    public interface IBA9WizardPage2 : IBA9WizardPage
+    {
+        IBA9Component Owner { get; set; }
+    }
+
+    /// <summary>What is done with reports once made (bits).</summary>
+    [System.Flags]
+    public enum esriBAReportCreationActions
+    {
+        esriBAReportCreationActionOpen = 1, esriBAReportCreationActionPrint = 2, esriBAReportCreationActionExport = 4,
+        esriBAReportCreationActionJoinDataToBoundary = 8
+    }
+
+    public enum esriBAMessageType { esriBAMsgInformation = 0x40, esriBAMsgWarning = 0x30, esriBAMsgError = 0x10 }
 
     /// <summary>A node of a component's page tree: a page, or a delegate that creates its page when reached.</summary>
     public interface IBA9WizardPage
@@ -278,7 +296,10 @@ namespace BAInterfaces
         tvcfNumbers = tvAllNumericFields,
         FIELD_ALL = tvfltNone,
         tvcfKeepNumericOnly = tvAllNumericFields,
-        tvcfKeepDoublesOnly = DOUBLE_FIELDS
+        tvcfKeepDoublesOnly = DOUBLE_FIELDS,
+        tvComboBoxFieldsFilterNumeric = tvAllNumericFields,
+        tvComboBoxFieldsFilterString = tvStringFields,
+        tvComboBoxFieldsFilterFloatingPoint = DOUBLE_FIELDS
     }
 
     /// <summary>An item kept on disk, that writes itself back.</summary>

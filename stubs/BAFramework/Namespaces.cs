@@ -48,10 +48,14 @@ namespace dalraRa.Shared
 namespace dalraRa.Common
 {
     /// <summary>The BA data set's data layer (BDS) as the report editor knows it: its file.</summary>
-    public class DesktopBdsReference
+    public class DesktopBdsReference : dalraRa.ReportTemplates.IBdsReference
     {
         public string BdsFile { get; set; }
         public string Name { get; set; }
+        /// <summary>The data layer's feature class, where a template parameter chose one.</summary>
+        [System.Xml.Serialization.XmlIgnore] public ESRI.ArcGIS.Geodatabase.IFeatureClass FeatureClass { get; set; }
+        public bool IsValid { get { return FeatureClass != null || !string.IsNullOrEmpty(BdsFile); } }
+        public DesktopBdsReference GetDesktopReference() { return this; }
 
         public static string GetBdsReferenceName(DesktopBdsReference bds) { return bds.Name; }
     }
@@ -64,7 +68,7 @@ namespace dalraRa.Common
     }
 
     /// <summary>The data layers of the BA data set; the default one is the map's BA data layer.</summary>
-    public class DesktopBdsService
+    public class DesktopBdsService : dalraRa.ReportTemplates.IBdsService
     {
         public System.Threading.Tasks.Task<DesktopBds> GetDefaultBds()
         {
@@ -81,10 +85,14 @@ namespace dalraRa.CommonPages.Util { class S3 {} }
 namespace dalraRa.Common
 {
     /// <summary>A layer of the focus map kept by its URI (its name in the map).</summary>
-    public class LayerReference
+    public class LayerReference : dalraRa.ReportTemplates.ILayerReference
     {
         public string Uri { get; set; }
 
+        /// <summary>The layer's name, as a template parameter shows it.</summary>
+        [System.Xml.Serialization.XmlIgnore] public string Text { get { return Uri; } set { Uri = value; } }
+
+        [System.Xml.Serialization.XmlIgnore]
         public ESRI.ArcGIS.Carto.IFeatureLayer FeatureLayer
         {
             get
@@ -93,6 +101,12 @@ namespace dalraRa.Common
                 ESRI.ArcGIS.ArcMapUI.IMxDocument document = application == null ? null : application.Document as ESRI.ArcGIS.ArcMapUI.IMxDocument;
                 return document == null ? null : Utilities.FindLayerInMapByName(Uri, document.FocusMap) as ESRI.ArcGIS.Carto.IFeatureLayer;
             }
+            set { Uri = value == null ? null : value.Name; }
         }
+
+        public ESRI.ArcGIS.Carto.IFeatureLayer GetFeatureLayer() { return FeatureLayer; }
+        public ESRI.ArcGIS.Geodatabase.IFeatureClass GetFeatureClass() { return FeatureLayer == null ? null : FeatureLayer.FeatureClass; }
     }
 }
+namespace dalraRa.Analysis { internal static class NamespaceHolder { } }
+namespace dalraRa.ExtendedTypes { internal static class NamespaceHolder { } }

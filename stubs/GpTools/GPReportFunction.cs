@@ -365,6 +365,8 @@ namespace dalraRa.Common
         public bool InvokedFromWizard { get; set; }
         public bool UseAnalysisExtent { get; set; } = true;
         public bool AddRptDataToBoundary { get; set; }
+        /// <summary>The boundary field that describes an area.</summary>
+        public string AreaDescField { get; set; }
         public string[] ResultReports { get; private set; } = new string[0];
         public List<ReportDataForAppending> DataForAppending { get; } = new List<ReportDataForAppending>();
 

@@ -13,7 +13,7 @@ namespace dalraRa.Reports
     public class FusionReportParametersPage : BaseStaticTextImagePage
     {
         string m_reportMetaName;
-        private ReportTemplates.Parameter[] m_parameters;
+        private dalraRa.ReportTemplates.Parameter[] m_parameters;
         private string m_parametersXml;
         private IContainer components;
         private SetOfParametersControl setOfParametersControl1;
@@ -35,10 +35,10 @@ namespace dalraRa.Reports
                 v.Name = m_reportMetaName;
                 if (m_parameters != null)
                 {
-                    foreach (ReportTemplates.Parameter p in m_parameters)
+                    foreach (dalraRa.ReportTemplates.Parameter p in m_parameters)
                     {
                         // clone the parameters
-                        ReportTemplates.Parameter p1 = (ReportTemplates.Parameter)ReportTemplates.MetaElement.CreateInstance(p.GetType());
+                        dalraRa.ReportTemplates.Parameter p1 = (dalraRa.ReportTemplates.Parameter)dalraRa.ReportTemplates.MetaElement.CreateInstance(p.GetType());
                         p1.Name = p.Name;
                         p1.Value = p.Value;
                         v.Parameters.Add(p1);
@@ -68,21 +68,21 @@ namespace dalraRa.Reports
 
             ReportingCoreBase.FileContainer container;
             string templatePath;
-            BAReportTemplates.FindTemplate(ReportTemplates.TemplateId.Parse(SelectedTemplateId), out container, out templatePath);
-            ReportTemplates.FusionReportMeta meta = ReportTemplates.FusionReportMeta.Deserialize(container, templatePath, null);
+            BAReportTemplates.FindTemplate(dalraRa.ReportTemplates.TemplateId.Parse(SelectedTemplateId), out container, out templatePath);
+            dalraRa.ReportTemplates.FusionReportMeta meta = dalraRa.ReportTemplates.FusionReportMeta.Deserialize(container, templatePath, null);
             m_reportMetaName = meta.Name;
 
             ParametersValues parameters = ParametersValues.FromXml(m_parametersXml);
             bool loadParameters = (parameters.Name == m_reportMetaName);
 
             var parametersMeta = meta.Parameters;
-            m_parameters = new ReportTemplates.Parameter[parametersMeta.Count];
+            m_parameters = new dalraRa.ReportTemplates.Parameter[parametersMeta.Count];
             int count = 0;
-            foreach (ReportTemplates.Parameter parameter in parametersMeta)
+            foreach (dalraRa.ReportTemplates.Parameter parameter in parametersMeta)
             {
                 parameter.SetValue(ParameterControl.OriginalValueProperty,
-                    ReportTemplates.CloneHelper.Clone(parameter.Value, parametersMeta));
-                ReportTemplates.Parameter p1;
+                    dalraRa.ReportTemplates.CloneHelper.Clone(parameter.Value, parametersMeta));
+                dalraRa.ReportTemplates.Parameter p1;
                 if (loadParameters && parameter != null && parameters.Parameters.TryGetValue(parameter.Name, out p1))
                 {
                     // set the value only if in the parametersXml  
@@ -111,8 +111,8 @@ namespace dalraRa.Reports
 
             // FX3.54306 - Make sure the stores field aliases match store fields
             var calculators = FusionReportsComponent.Meta.Calculators;
-            var locators = calculators.ToArray().Where(x => x is ReportTemplates.LocatorMeta);
-            foreach (ReportTemplates.LocatorMeta locator in locators)
+            var locators = calculators.ToArray().Where(x => x is dalraRa.ReportTemplates.LocatorMeta);
+            foreach (dalraRa.ReportTemplates.LocatorMeta locator in locators)
             {
                 var fc = locator.Stores.GetFeatureClass();
                 if (fc == null)
@@ -185,14 +185,14 @@ namespace dalraRa.Reports
         }
 
         // This class is used to serialize/deserialize parameters
-        class ParametersValues : ReportTemplates.MetaElement
+        class ParametersValues : dalraRa.ReportTemplates.MetaElement
         {
-            private static readonly ReportTemplates.MetaProperty ParametersProperty;
+            private static readonly dalraRa.ReportTemplates.MetaProperty ParametersProperty;
 
             static ParametersValues()
             {
                 Type type = typeof(ParametersValues);
-                ParametersProperty = ReportTemplates.MetaProperty.Register("Parameters", type, typeof(ReportTemplates.MetaCollection<ReportTemplates.Parameter>));
+                ParametersProperty = dalraRa.ReportTemplates.MetaProperty.Register("Parameters", type, typeof(dalraRa.ReportTemplates.MetaCollection<dalraRa.ReportTemplates.Parameter>));
                 RegisterType(type);
             }
 
@@ -210,11 +210,11 @@ namespace dalraRa.Reports
 
             public ParametersValues() 
             {
-                Parameters = new ReportTemplates.MetaCollection<ReportTemplates.Parameter>();
+                Parameters = new dalraRa.ReportTemplates.MetaCollection<dalraRa.ReportTemplates.Parameter>();
             }
-            public ReportTemplates.MetaCollection<ReportTemplates.Parameter> Parameters
+            public dalraRa.ReportTemplates.MetaCollection<dalraRa.ReportTemplates.Parameter> Parameters
             {
-                get { return (ReportTemplates.MetaCollection<ReportTemplates.Parameter>)GetValue(ParametersProperty); }
+                get { return (dalraRa.ReportTemplates.MetaCollection<dalraRa.ReportTemplates.Parameter>)GetValue(ParametersProperty); }
                 private set { SetValue(ParametersProperty, value); }
             }
             public string ToXml()

@@ -7,6 +7,7 @@ using System.Diagnostics.CodeAnalysis;
 
 using dalraRa.Repository;
 using dalraRa.ReportTemplates;
+using dalraRa.Common;
 
 using FileContainer = dalraRa.ReportingCoreBase.FileContainer;
 using FileBasedFileContainer = dalraRa.ReportingCoreBase.FileBasedFileContainer;

@@ -118,6 +118,12 @@ namespace dalraRa.Common
         public string Category { get; set; }
         /// <summary>Whether reports may show the variable.</summary>
         public bool CanBeUsedInReports { get; set; }
+        public int Decimals { get; set; }
+        public ESRI.ArcGIS.Geodatabase.esriFieldType? FieldType { get; set; }
+        public double IndexBase { get; set; }
+        public string Derivative { get; set; }
+        public string DataCollection { get; set; }
+        public string Percentage { get; set; }
     }
 
     /// <summary>The BA data's variables: the numeric fields of the map's BA data store layer (the layer whose BA
@@ -148,6 +154,7 @@ namespace dalraRa.Common
     public static class AGOUtilities
     {
         public static bool SignedInWithOrganizationalAccount { get { return false; } }
+        public static bool SignedIn { get { return false; } }
 
         /// <summary>The signed-in user's name: nobody is signed in.</summary>
         public static string AGOUserName { get { return null; } }

@@ -17,6 +17,8 @@ namespace dalraRa.Common
         protected IPropertySet m_wizardParams;
         protected IPropertySet m_resultProperties;
         protected BaseWizardPage m_firstWizardPage;
+        /// <summary>The property set Init was handed (the wizard's parameters).</summary>
+        protected IPropertySet m_propertySet { get { return m_wizardParams; } }
         private readonly List<IBA9WizardPage> m_rootPages = new List<IBA9WizardPage>();
 
         /// <summary>The first pages of the wizard (the first that holds is shown).</summary>
@@ -136,6 +138,8 @@ namespace dalraRa.Common
         {
             get { return m_rootPages.Count > 0 ? (IEnumerable<IBA9WizardPage>)m_rootPages : new IBA9WizardPage[] { m_firstWizardPage }; }
         }
+
+        public IBA9WizardPage FirstWizardPage { get { return StartPages.First(); } }
 
         /// <summary>The window with the online credits a run spent, where the component makes one.</summary>
         public CreditsWindow CreditsWindow { get; set; }

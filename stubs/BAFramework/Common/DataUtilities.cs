@@ -8,6 +8,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using System.Windows.Forms;
 using BAInterfaces;
 using ESRI.ArcGIS.Carto;
 using ESRI.ArcGIS.esriSystem;
@@ -32,6 +33,7 @@ namespace dalraRa.Common
         BusinessDataSource = 8,
         EN_ALLFEATURE = 9,
         FeatureLayer = esriFeatureLayer,
+        Layer = esriFeatureLayer,
         tbFeatureLayers = esriFeatureLayer,
         Polygon = 11,
         dtTradeArea = Polygon,
@@ -139,7 +141,8 @@ namespace dalraRa.Common
             ltTrades = Trade_Area,
             SITE_POINT_LAYER = Target,
             ltStoreLayerName = Target,
-            Customer = esriAnalysisLayer
+            Customer = esriAnalysisLayer,
+            Area = Trade_Area, Business = esriAnalysisLayer, BusinessLocation = Target
         }
 
         public enum HullType { Simple = 0, Amoeba = 1, Detailed = 2, Splines = 3 }
@@ -184,6 +187,11 @@ namespace dalraRa.Common
 
         public string IDField { get { return Get("IDField") ?? Get("StoreIDField") ?? ""; } }
         public string StoreIDField { get { return Get("StoreIDField") ?? ""; } }
+        /// <summary>The field that names a trade area (a feature of an area layer).</summary>
+        public string AreaIDField { get { return Get("AreaIDField") ?? ""; } }
+        public string RingIDField { get { return Get("RingIDField") ?? ""; } }
+        /// <summary>The field holding a trade area's ring size.</summary>
+        public string RingDefField { get { return Get("RingDefField") ?? ""; } }
         public string NameField { get { return Get("NameField") ?? ""; } }
         /// <summary>The field describing a trade area's ring.</summary>
         public string RingDescField { get { return Get("RingDescField") ?? ""; } }
@@ -227,6 +235,26 @@ namespace dalraRa.Common
         public static IFeatureClass OpenFeatureClass(string path)
         {
             return new FeatureClassCsv(path);
+        }
+
+        /// <summary>The feature class that the GP parameter of that name (in the array) gives as its path, or null.</summary>
+        public static IFeatureClass GetFeatureClassFromParams(IArray parameters, string name)
+        {
+            for (int i = 0; parameters != null && i < parameters.Count; i++)
+            {
+                var p = parameters.get_Element(i) as ESRI.ArcGIS.Geoprocessing.IGPParameter;
+                if (p != null && p.Name == name && p.Value != null && File.Exists(p.Value.GetAsText()))
+                    return OpenFeatureClass(p.Value.GetAsText());
+            }
+            return null;
+        }
+
+        /// <summary>The focus map's layer of the feature class (the same one, or one read from the same file).</summary>
+        public static IFeatureLayer FindFeatureLayerByFeatureClass(ESRI.ArcGIS.ArcMapUI.IMxDocument document, IFeatureClass featureClass)
+        {
+            ESRI.ArcGIS.Carto.IMap map = document.FocusMap;
+            return Enumerable.Range(0, map.LayerCount).Select(map.get_Layer).OfType<IFeatureLayer>().FirstOrDefault(l => l.FeatureClass == featureClass
+                || DBUtilities.GetFeatureClassPath(l.FeatureClass) == DBUtilities.GetFeatureClassPath(featureClass));
         }
     }
 
@@ -386,6 +414,7 @@ namespace dalraRa.Common
         /// <summary>The data set the BA settings name ("CurrentDataset"), the USA one by default.</summary>
         /// <summary>Whether the BA data set is installed here (it is, as a layer of the map).</summary>
         public static bool IsDatasetAvailable { get { return true; } }
+        public static bool DatasetExists { get { return IsDatasetAvailable; } }
 
         /// <summary>Whether the analyses use the portal's data: not without signing in.</summary>
         public static bool UseOnlineData { get { return AGOUtilities.SignedInWithOrganizationalAccount && GlobalProperties.PreferOnlineData; } }
@@ -478,6 +507,13 @@ namespace dalraRa.Common
 
         public static bool IsGeoprocessingBackgroundEnabled { get { return false; } }
 
+        /// <summary>The map's feature layers of the geometry (any, for esriGeometryAny).</summary>
+        public static IEnumerable<IFeatureLayer> FindLayers(ESRI.ArcGIS.Carto.IMap map, esriGeometryType geometryType)
+        {
+            return Enumerable.Range(0, map.LayerCount).Select(map.get_Layer).OfType<IFeatureLayer>()
+                .Where(l => geometryType == esriGeometryType.esriGeometryAny || l.FeatureClass.ShapeType == geometryType);
+        }
+
         public static string GetErrorMessage(Exception ex) { return ex.Message; }
 
         public static IProjectExplorer ProjectExplorer { get; set; }
@@ -567,6 +603,23 @@ namespace dalraRa.Common
 
     public static class WizardUtilities
     {
+        /// <summary>The nearest control of the type that holds the control.</summary>
+        public static T FindParentControlOfType<T>(Control control) where T : Control
+        {
+            for (Control c = control == null ? null : control.Parent; c != null; c = c.Parent)
+                if (c is T)
+                    return (T)c;
+            return null;
+        }
+
+        /// <summary>The controls of the type (at any depth) held by the control's parent.</summary>
+        public static IEnumerable<T> GetSiblingControlsOfType<T>(Control control) where T : Control
+        {
+            Func<Control, IEnumerable<Control>> all = null;
+            all = c => c.Controls.Cast<Control>().SelectMany(x => new[] { x }.Concat(all(x)));
+            return all(control.Parent ?? control).OfType<T>().ToList();
+        }
+
         /// <summary>The units the BA settings name ("DefaultUnits"), else miles.</summary>
         public static esriUnits GetDefaultUnits()
         {

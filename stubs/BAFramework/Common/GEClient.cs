@@ -8,8 +8,9 @@ namespace dalraRa.Common.GEClient
     /// <summary>A country whose data the portal serves.</summary>
     public class CountryInfo
     {
-        public string ID { get; set; }
-        public string Name { get; set; }
+        public string id { get; set; }
+        public string name { get; set; }
+        public List<GEHierarchy> Hierarchies { get; } = new List<GEHierarchy>();
     }
 
     public static class Geoenrichment
@@ -22,6 +23,14 @@ namespace dalraRa.Common.GEClient
 
         /// <summary>Whether the portal shares report templates: not without signing in.</summary>
         public static bool SupportSharedTemplates { get { return false; } }
+
+        /// <summary>The countries the portal serves: none without signing in.</summary>
+        public static IEnumerable<CountryInfo> Countries { get { return Enumerable.Empty<CountryInfo>(); } }
+
+        public static IEnumerable<Variable> GetSummarizationsEx(CountryInfo country, GEHierarchy hierarchy, string[] columns, ArcGISOnline.ArcGISOnlineInfo info, bool includeHidden, bool useCache)
+        {
+            return Enumerable.Empty<Variable>();
+        }
 
         public static IEnumerable<Variable> GetAllCountrySummarizations(CountryInfo country)
         {
@@ -60,6 +69,14 @@ namespace dalraRa.Common.GEClient
     public static class CreditsSlidingPopupHelper
     {
         public static void HideProgressor() { }
+    }
+}
+
+namespace dalraRa.Common.GEClient.ArcGISOnline
+{
+    /// <summary>The ArcGIS Online account a request is made with: none is signed in.</summary>
+    public class ArcGISOnlineInfo
+    {
     }
 }
 

@@ -208,6 +208,12 @@ namespace dalraRa.Common
 
     public static class GPFunctionUtilities
     {
+        /// <summary>Hands the layer to the tool's parameter (by its name in the map).</summary>
+        public static void SetFeatureLayer(ESRI.ArcGIS.Carto.IFeatureLayer layer, ESRI.ArcGIS.Geoprocessing.IGPParameter parameter)
+        {
+            ((BaseGPFunction.GPParameterClass)parameter).Value = new BaseGPFunction.GPObjectValue(layer, layer == null ? "" : layer.Name);
+        }
+
         public const string MGS_ERROR_ANALYSIS_ALREADY_EXIST = "An analysis with this name already exists in the project.";
         public const string MSG_SUCCESSEFULL_DEFERED = "The task was deferred; run it from the project's deferred tasks.";
         public const string MSG_SUCCESSEFULL_MODIFIED_DEFERED = "The deferred task was modified.";

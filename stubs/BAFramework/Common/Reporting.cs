@@ -72,6 +72,11 @@ namespace dalraRa.Common
         }
 
         /// <summary>Whether the portal's data is preferred to the local BA data ("PreferOnlineData" setting).</summary>
+        public static bool EnableEditingSpecialReports
+        {
+            get { return Equals(BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("EnableEditingSpecialReports"), true); }
+        }
+
         public static bool PreferOnlineData
         {
             get { return "true".Equals(BAPropertiesUtilities.GetBAGlobalProperties().GetProperty("PreferOnlineData") as string, StringComparison.OrdinalIgnoreCase); }
@@ -112,6 +117,12 @@ namespace dalraRa.Common
         public static string GetNameTemplate(string name)
         {
             return name.TrimEnd('0', '1', '2', '3', '4', '5', '6', '7', '8', '9', '_');
+        }
+
+        /// <summary>The path in the folder of the name, numbered where the folder holds it already.</summary>
+        public static string GetFreeFilename(string folder, string name)
+        {
+            return System.IO.Path.Combine(folder, GetDefaultName(folder, name));
         }
 
         public static string GetFreeFilenameWithoutPath(string folder, string name)
@@ -204,5 +215,40 @@ namespace dalraRa.BAMetadata
         public enum MESSAGEBOX_TYPE { MB_YESNO = 4 }
 
         public enum RESPONCE_CODE { RESPONCE_YES = 6, RESPONCE_NO = 7 }
+    }
+}
+
+namespace dalraRa.Common
+{
+    public enum RegistryRoots { HKeyCurrentUser, HKeyLocalMachine }
+
+    /// <summary>The BA settings kept in the registry, and the data set's folder settings.</summary>
+    public static class BARegistryUtilities
+    {
+        public const string BA_KEY_PATH = @"Software\dalraRa\BusinessAnalyst";
+        public const string BA_DATASETS_KEY_NAME = "Datasets";
+
+        /// <summary>The key under the root, or null where it does not exist.</summary>
+        public static Microsoft.Win32.RegistryKey GetKey(RegistryRoots root, string path)
+        {
+            return (root == RegistryRoots.HKeyCurrentUser ? Microsoft.Win32.Registry.CurrentUser : Microsoft.Win32.Registry.LocalMachine).OpenSubKey(path);
+        }
+
+        /// <summary>Gives a folder setting of the data set that has none its default: a folder of the data set's
+        /// folder in the repository ("FusionTemplatesDir" is "Data/ID/FusionTemplates"), made where it is missing.</summary>
+        public static void CheckDatasetProperty(string name)
+        {
+            IBA9PropertySet properties = BAPropertiesUtilities.GetCurrentDatasetProperties();
+            if (properties.GetProperty(name) == null && name.EndsWith("Dir"))
+                properties.SetProperty(name, System.IO.Path.Combine(Repository.BARepository.Default.Root, "Data", DatasetUtilities.CurrentDatasetID, name.Substring(0, name.Length - 3)));
+            if (properties.GetProperty(name) is string)
+                System.IO.Directory.CreateDirectory((string)properties.GetProperty(name));
+        }
+
+        public static object GetDatasetProperty(string name)
+        {
+            CheckDatasetProperty(name);
+            return BAPropertiesUtilities.GetCurrentDatasetProperties().GetProperty(name);
+        }
     }
 }

@@ -162,6 +162,18 @@ namespace dalraRa.Common
             return UtilitiesDesktop.GetApplication();
         }
 
+        /// <summary>The BA data set's report patterns (blank templates) folder.</summary>
+        public static string GetTemplatePatternsFolderPath()
+        {
+            return (string)BARegistryUtilities.GetDatasetProperty("PatternsDir");
+        }
+
+        /// <summary>The BA extension's analysis extent, or null where the extent is not to be used.</summary>
+        public static ESRI.ArcGIS.Geometry.IGeometry GetAnalysisExtentFromBAExtension(bool useAnalysisExtent)
+        {
+            return useAnalysisExtent ? GetCurrentAnalysisExtent() : null;
+        }
+
         public static string GetReportTemplatesFolderPath()
         {
             return Repository.BARepository.Default.ReportTemplatesFolder.Path;
@@ -408,6 +420,8 @@ namespace dalraRa.Common
             return BAShared.BAControls.Win32.MessageBox(owner == null ? IntPtr.Zero : owner.Handle, caption + Environment.NewLine + text, title, flags);
         }
 
+        public static void ShowErrorMessage(int hWnd, string message) { ShowErrorMessage(new IntPtr(hWnd), message); }
+
         public static void ShowErrorMessage(IntPtr hWnd, string message)
         {
             Utilities.ShowMessage(hWnd, message, (int)MessageBoxIcon.Error);
@@ -562,6 +576,7 @@ namespace dalraRa.Common
     public class WindowObject : IWin32Window
     {
         public WindowObject(int hWnd) { Handle = new IntPtr(hWnd); }
+        public WindowObject(IntPtr hWnd) { Handle = hWnd; }
         public IntPtr Handle { get; private set; }
     }
 

@@ -27,6 +27,9 @@ namespace dalraRa.Common
     [AttributeUsage(AttributeTargets.Property)]
     public class WizardParamPropertyAttribute : Attribute
     {
+        public WizardParamPropertyAttribute() { }
+        public WizardParamPropertyAttribute(string customName) { CustomName = customName; }
+
         public object DefaultValue { get; set; }
 
         /// <summary>The name the value is kept under instead of "PageName.Property" (shared by pages).</summary>
@@ -108,7 +111,7 @@ namespace dalraRa.Common
         }
     }
 
-    public class BaseWizardPage : WizardPageResults, IBA9WizardPage
+    public class BaseWizardPage : WizardPageResults, IBA9WizardPage2
     {
         /// <summary>Stands for a page in the tree until the wizard reaches it, then creates it.</summary>
         public class LightWeightPageDelegate : IBA9WizardPage

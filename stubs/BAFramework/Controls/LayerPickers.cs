@@ -245,6 +245,7 @@ namespace dalraRa.Controls.Controls
         }
 
         public IDataset SelectedDataset { get { return m_selected as IDataset; } }
+        public ILayer SelectedLayer { get { return m_selected; } }
 
         public string SelectedName
         {
@@ -443,13 +444,17 @@ namespace dalraRa.Controls.GPControls
 
         /// <summary>The chosen field's name, "" when none; setting a name the list lacks leaves the choice as it is.</summary>
         /// <summary>Selects the first field whose name holds the text (or equals it, where asked).</summary>
-        public void SelectSimilarFieldName(string name, bool ignoreCase, bool wholeName)
+        public bool SelectSimilarFieldName(string name, bool ignoreCase, bool wholeName)
         {
             StringComparison c = ignoreCase ? StringComparison.OrdinalIgnoreCase : StringComparison.Ordinal;
-            string field = FieldNames.FirstOrDefault(n => wholeName ? string.Equals(n, name, c) : n.IndexOf(name, c) >= 0);
+            string field = name == null ? null : FieldNames.FirstOrDefault(n => wholeName ? string.Equals(n, name, c) : n.IndexOf(name, c) >= 0);
             if (field != null)
                 SelectedFieldName = field;
+            return field != null;
         }
+
+        /// <summary>The chosen field's alias, "" when none.</summary>
+        public string SelectedFieldAlias { get { return SelectedFieldName.Length == 0 ? "" : SelectedName; } }
 
         public string SelectedFieldName
         {

@@ -364,7 +364,8 @@ namespace dalraRa.Common
         {
             LimitWithinDistance = 0, LimitByNumber = 1, UseSelected = 2, LimitByPercentage = 3,
             LimitResultsToClosest = LimitWithinDistance, LimitResultsToNearest = LimitByNumber,
-            UseSelectedRecords = UseSelected, LimitResultsToPercent = LimitByPercentage
+            UseSelectedRecords = UseSelected, LimitResultsToPercent = LimitByPercentage,
+            ByDistance = LimitWithinDistance, ByNumber = LimitByNumber, ByAddress = 4, ByRectangle = 5, All = 6
         }
 
         public SelectionWay Way { get; set; }
@@ -658,5 +659,97 @@ namespace dalraRa.Common
         public IFeatureLayer Layer { get; private set; }
         public bool IsValid { get { return Layer != null && Layer.FeatureClass != null; } }
         public int FeatureCount() { return Layer.FeatureClass.FeatureCount(null); }
+    }
+}
+
+namespace dalraRa.Controls.Controls
+{
+    public enum SitesFilterType { All, ByCategory, ByNameAddress, ByGeography, InputIDField, InputNameField }
+
+    /// <summary>Which stores of a layer a report takes: all, or one given by the value of its ID or name field.</summary>
+    public class SitesFilterControl : UserControl
+    {
+        /// <summary>A field of the layer and the value chosen among those its features hold.</summary>
+        public class FieldValueCombo : ComboBox
+        {
+            private string m_field;
+            internal IFeatureLayer Layer { get; set; }
+
+            public string FieldName
+            {
+                get { return m_field; }
+                set
+                {
+                    m_field = value;
+                    Items.Clear();
+                    int i = Layer == null || value == null ? -1 : Layer.FeatureClass.FindField(value);
+                    if (i >= 0)
+                        Items.AddRange(Layer.FeatureClass.Features.Select(f => f.get_Value(i)).Distinct().ToArray());
+                }
+            }
+
+            public new object SelectedValue { get { return SelectedItem; } set { SelectedItem = value; } }
+        }
+
+        private readonly ComboBox m_type = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
+        private IFeatureLayer m_layer;
+
+        public SitesFilterControl()
+        {
+            m_type.Items.AddRange(Enum.GetNames(typeof(SitesFilterType)));
+            m_type.SelectedIndex = 0;
+            IDField.Top = m_type.Bottom + 3;
+            NameField.Top = IDField.Bottom + 3;
+            Controls.AddRange(new Control[] { m_type, IDField, NameField });
+            Height = NameField.Bottom + 3;
+        }
+
+        public FieldValueCombo IDField { get; } = new FieldValueCombo();
+        public FieldValueCombo NameField { get; } = new FieldValueCombo();
+
+        public IFeatureLayer FeatureLayer
+        {
+            get { return m_layer; }
+            set
+            {
+                m_layer = IDField.Layer = NameField.Layer = value;
+                IDField.FieldName = IDField.FieldName;
+                NameField.FieldName = NameField.FieldName;
+            }
+        }
+
+        public SitesFilterType FilterType
+        {
+            get { return (SitesFilterType)m_type.SelectedIndex; }
+            set { m_type.SelectedIndex = (int)value; }
+        }
+    }
+}
+
+namespace dalraRa.Views.BusinessLocationSelection
+{
+    /// <summary>Which businesses around the stores a locator lists: a way, a distance and its unit, or a number.</summary>
+    public class BusinessLocationFilterControl : UserControl
+    {
+        private readonly ComboBox m_way = new ComboBox { DropDownStyle = ComboBoxStyle.DropDownList, Width = 200 };
+        private readonly NumericUpDown m_value = new NumericUpDown { Maximum = 100000, DecimalPlaces = 2, Top = 27 };
+
+        public BusinessLocationFilterControl()
+        {
+            m_way.Items.AddRange(Enum.GetNames(typeof(dalraRa.Common.BusinessLocationSelector.SelectionWay)));
+            m_way.SelectedIndex = 0;
+            Controls.AddRange(new Control[] { m_way, m_value });
+            Height = m_value.Bottom + 3;
+        }
+
+        public dalraRa.Common.BusinessLocationSelector.SelectionWay SelectionWay
+        {
+            get { return (dalraRa.Common.BusinessLocationSelector.SelectionWay)Enum.Parse(typeof(dalraRa.Common.BusinessLocationSelector.SelectionWay), (string)m_way.SelectedItem); }
+            set { m_way.SelectedItem = value.ToString(); }
+        }
+
+        public double Distance { get { return (double)m_value.Value; } set { m_value.Value = (decimal)value; } }
+        public int NumberOfBusinesses { get { return (int)m_value.Value; } set { m_value.Value = value; } }
+        public ESRI.ArcGIS.esriSystem.esriUnits DistanceUnit { get; set; } = ESRI.ArcGIS.esriSystem.esriUnits.esriMiles;
     }
 }

@@ -140,7 +140,6 @@ namespace dalraRa.ReportingRuntime
         }
 
         public List<ReportTableInfo> DataTableInfos { get; set; } = new List<ReportTableInfo>();
-        public List<dalraRa.ReportTemplates.ReportParameter> Parameters { get; set; } = new List<dalraRa.ReportTemplates.ReportParameter>();
 
         /// <summary>The description in the template's folder, or null where it has none.</summary>
         public static ReportTemplateMetadata Load(string folder)
@@ -169,6 +168,12 @@ namespace dalraRa.ReportingRuntime
         private string m_folder;
 
         public void Load(dalraRa.ReportingCoreBase.FileBasedFileContainer container) { m_folder = container.Folder; }
+
+        /// <summary>The variables of the BA data set a report can show: each one's name and alias.</summary>
+        public static IEnumerable<KeyValuePair<string, string>> DatasetReportVariables
+        {
+            get { return DataCollectionHelper.GetVariables().Select(v => new KeyValuePair<string, string>(v.Name, v.Alias)).ToList(); }
+        }
 
         /// <summary>The report's data tables the template describes, as tables (CSV files of the report's folder).</summary>
         public IEnumerable<ESRI.ArcGIS.Geodatabase.ITable> SaveITables(ReportTemplateMetadata metadata, string reportPath, bool overwrite)
@@ -501,29 +506,10 @@ namespace dalraRa.ReportingCoreBase
                 throw new FileNotFoundException("No report template", path);
         }
     }
-
-    /// <summary>The files of a report template kept in a folder.</summary>
-    public class FileBasedFileContainer
-    {
-        public FileBasedFileContainer(string folder) { Folder = folder; }
-        public string Folder { get; private set; }
-    }
 }
 
 namespace dalraRa.ReportTemplates
 {
-    /// <summary>A parameter a report template asks for.</summary>
-    [XmlInclude(typeof(LayerParameter))]
-    public class ReportParameter
-    {
-        public string Name { get; set; }
-    }
-
-    /// <summary>A layer the template reports on.</summary>
-    public class LayerParameter : ReportParameter
-    {
-    }
-
     public class SearchParameters
     {
     }
@@ -534,66 +520,6 @@ namespace dalraRa.ReportTemplates
         public System.Threading.Tasks.Task<IList<dalraRa.Reports.ReportTemplates.PortalReports.PortalConnection.UserItem>> GetSharedReportTemplatesAsync(SearchParameters parameters)
         {
             throw new InvalidOperationException("Not signed in to the portal.");
-        }
-    }
-
-    /// <summary>What a report template's folder says of it: its name, type and category, and its description file.</summary>
-    public class FusionReportMetaHeader
-    {
-        public string Name { get; private set; }
-        public string Type { get; private set; }
-        public string Category { get; private set; }
-        public string Directory { get; private set; }
-        public string FileName { get; private set; }
-
-        /// <summary>The header of the template in the folder, or null where the folder holds no template.</summary>
-        public static FusionReportMetaHeader FromDirectory(string folder)
-        {
-            dalraRa.ReportingRuntime.ReportTemplateMetadata metadata = dalraRa.ReportingRuntime.ReportTemplateMetadata.Load(folder);
-            if (metadata == null)
-                return null;
-            return new FusionReportMetaHeader
-            {
-                Name = Path.GetFileName(folder),
-                Type = metadata.Type ?? "Custom",
-                Category = metadata.Category ?? "",
-                Directory = folder,
-                FileName = dalraRa.ReportingRuntime.ReportTemplateMetadata.FILE_NAME
-            };
-        }
-    }
-
-    /// <summary>A report template's description: its static images among others.</summary>
-    public class FusionReportMeta
-    {
-        public class StaticImage
-        {
-            public string Name { get; set; }
-        }
-
-        public List<StaticImage> StaticImages { get; private set; }
-
-        /// <summary>The parameters the template asks for (the layers it reports on among them).</summary>
-        public List<ReportParameter> Parameters { get; private set; }
-
-        /// <summary>Reads the template's description file in its folder.</summary>
-        public static FusionReportMeta Deserialize(string folder, string fileName)
-        {
-            FusionReportMeta meta = Deserialize(new dalraRa.ReportingCoreBase.FileBasedFileContainer(folder), null);
-            dalraRa.ReportingRuntime.ReportTemplateMetadata metadata = dalraRa.ReportingRuntime.ReportTemplateMetadata.Load(folder);
-            meta.Parameters = metadata == null ? new List<ReportParameter>() : metadata.Parameters;
-            return meta;
-        }
-
-        /// <summary>Reads the template's images: the image files of its folder.</summary>
-        public static FusionReportMeta Deserialize(dalraRa.ReportingCoreBase.FileBasedFileContainer container, object options)
-        {
-            string[] images = { ".png", ".jpg", ".bmp", ".gif" };
-            return new FusionReportMeta
-            {
-                StaticImages = Directory.GetFiles(container.Folder).Where(f => images.Contains(Path.GetExtension(f).ToLowerInvariant()))
-                    .Select(f => new StaticImage { Name = Path.GetFileName(f) }).ToList()
-            };
         }
     }
 }

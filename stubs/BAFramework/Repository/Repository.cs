@@ -42,6 +42,9 @@ namespace dalraRa.Repository
 
         public string Root { get; private set; }
 
+        /// <summary>The user's BA folder, under which a report extension keeps its own templates: the repository's.</summary>
+        public static string HomePath { get { return Default.Root; } }
+
         /// <summary>The report templates shared by all projects.</summary>
         public BAFolder ReportTemplatesFolder
         {
@@ -261,6 +264,9 @@ namespace dalraRa.Repository
         public BAMultiLayerItem(BAFolder folder, string path) : base(folder, path) { }
 
         public string MainLayerPath { get { return System.IO.Path.Combine(FullName, Name + ".lyr"); } }
+
+        /// <summary>Whether the map reloads the item's layers (their data changed).</summary>
+        public bool PendingReloadLayers { get; set; }
 
         /// <summary>Writes the item, and its main layer file (naming the feature class beside it) when it has none.</summary>
         public override void Save()

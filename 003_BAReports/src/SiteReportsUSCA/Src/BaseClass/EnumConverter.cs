@@ -1,6 +1,6 @@
 using System;
 using dalraRa.Controls.Controls;
-using dalraRa.Common.BusinessLocationSelector;
+using static dalraRa.Common.BusinessLocationSelector;
 using dalraRa.ReportTemplates;
 
 namespace dalraRa.Reports
