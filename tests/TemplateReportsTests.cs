@@ -128,7 +128,7 @@ namespace BATests
             string template = Directory.CreateDirectory(Path.Combine(Utilities.GetReportTemplatesFolderPath(), "Demographics")).FullName;
             File.WriteAllText(Path.Combine(template, "template.xml"), "<ReportTemplateMetadata><Title>Demographics</Title></ReportTemplateMetadata>");
             string exports = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ba-exports-" + System.Guid.NewGuid().ToString("N"))).FullName;
-            var output = new BaseGPFunction.GPParameterClass { Name = "OutputFeatureClass", Value = new GPStringClass() };
+            var output = new GPParameterClass { Name = "OutputFeatureClass", Value = new GPStringClass() };
             output.Value.SetAsText(DBUtilities.GetFeatureClassPath(m_map.Layer("trade_areas").FeatureClass));
             var parameters = new ArrayClass();
             parameters.Add(output);

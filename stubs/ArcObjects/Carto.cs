@@ -70,6 +70,21 @@ namespace ESRI.ArcGIS.Carto
     }
 
     public interface IFeatureRenderer { }
+
+    /// <summary>Draws every feature with one symbol.</summary>
+    public interface ISimpleRenderer : IFeatureRenderer
+    {
+        string Label { get; set; }
+        ESRI.ArcGIS.Display.ISymbol Symbol { get; set; }
+        string Description { get; set; }
+    }
+
+    public class SimpleRendererClass : ISimpleRenderer
+    {
+        public string Label { get; set; }
+        public ESRI.ArcGIS.Display.ISymbol Symbol { get; set; }
+        public string Description { get; set; }
+    }
     public interface IRendererFields { int FieldCount { get; } string get_Field(int index); void set_Field(int index, string name); }
     public interface IChartRenderer : IFeatureRenderer { }
     public interface IDotDensityRenderer : IFeatureRenderer { }

@@ -105,6 +105,49 @@ namespace ESRI.ArcGIS.Display
     {
         public double Size { get; set; }
     }
+
+    public interface ISymbol { }
+    public interface IColor { }
+
+    public interface IRgbColor : IColor
+    {
+        int Red { get; set; }
+        int Green { get; set; }
+        int Blue { get; set; }
+        bool UseWindowsDithering { get; set; }
+    }
+
+    public class RgbColorClass : IRgbColor
+    {
+        public int Red { get; set; }
+        public int Green { get; set; }
+        public int Blue { get; set; }
+        public bool UseWindowsDithering { get; set; }
+    }
+
+    public interface ILineSymbol : ISymbol
+    {
+        double Width { get; set; }
+    }
+
+    public enum esriSimpleFillStyle { esriSFSSolid = 0, esriSFSNull = 1, esriSFSHollow = esriSFSNull }
+
+    /// <summary>A fill of one colour and style, with an outline.</summary>
+    public interface ISimpleFillSymbol : ISymbol
+    {
+        IColor Color { get; set; }
+        esriSimpleFillStyle Style { get; set; }
+        ILineSymbol Outline { get; set; }
+    }
+
+    public class SimpleFillSymbolClass : ISimpleFillSymbol
+    {
+        private class LineSymbol : ILineSymbol { public double Width { get; set; } }
+
+        public IColor Color { get; set; }
+        public esriSimpleFillStyle Style { get; set; }
+        public ILineSymbol Outline { get; set; } = new LineSymbol { Width = 1 };
+    }
 }
 
 namespace ESRI.ArcGIS.Version

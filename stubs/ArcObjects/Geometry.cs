@@ -38,6 +38,22 @@ namespace ESRI.ArcGIS.Geometry
         void Project(ISpatialReference spatialReference);
     }
 
+    public enum esriGeometryDimension { esriGeometry0Dimension = 1, esriGeometry1Dimension = 2, esriGeometry2Dimension = 4 }
+
+    /// <summary>Overlay of geometries; the geometry stand-ins do not implement it (there is no geometry engine).</summary>
+    public interface ITopologicalOperator2
+    {
+        bool IsKnownSimple { get; set; }
+        IGeometry Intersect(IGeometry other, esriGeometryDimension dimension);
+        IGeometry Union(IGeometry other);
+        void Simplify();
+    }
+
+    public interface IArea
+    {
+        double Area { get; }
+    }
+
     public interface IPoint : IGeometry
     {
         double X { get; set; }

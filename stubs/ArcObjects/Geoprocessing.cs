@@ -181,9 +181,33 @@ namespace ESRI.ArcGIS.Geoprocessing
     /// <summary>A parameter whose value may be set.</summary>
     public interface IGPParameterEdit : IGPParameter
     {
+        new IGPDataType DataType { get; set; }
+        esriGPParameterDirection Direction { get; set; }
+        new string Name { get; set; }
+        new string DisplayName { get; set; }
+        esriGPParameterType ParameterType { get; set; }
+        ESRI.ArcGIS.esriSystem.UID ControlCLSID { get; set; }
+        void AddDependency(string name);
     }
 
     public enum esriGPParameterDirection { esriGPParameterDirectionInput = 0, esriGPParameterDirectionOutput = 1 }
+    public enum esriGPParameterType { esriGPParameterTypeRequired = 0, esriGPParameterTypeOptional = 1, esriGPParameterTypeDerived = 2 }
+
+    /// <summary>A tool's parameter: its name, data type, value, direction and the parameters it depends on.</summary>
+    public class GPParameterClass : IGPParameterEdit
+    {
+        private string m_displayName;
+        public string Name { get; set; }
+        public string DisplayName { get { return m_displayName ?? Name; } set { m_displayName = value; } }
+        public IGPDataType DataType { get; set; }
+        public IGPValue Value { get; set; }
+        public bool Required { get; set; }
+        public esriGPParameterDirection Direction { get; set; }
+        public esriGPParameterType ParameterType { get; set; }
+        public ESRI.ArcGIS.esriSystem.UID ControlCLSID { get; set; }
+        public List<string> Dependencies { get; } = new List<string>();
+        public void AddDependency(string name) { Dependencies.Add(name); }
+    }
 
     public interface IGPUtilities
     {

@@ -45,6 +45,9 @@ namespace BAInterfaces
         IBA9Component Owner { get; set; }
     }
 
+    public enum esriBAReportTemplateType { esriBAReportTemplateCustom = 0, esriBAReportTemplateStandard = 1, esriSummaryType = 2 }
+    public enum esriBAReportTemplateVersion { enumBAReportTemplateVersion2007 = 2, esriBAReportTemplateVersion3x = 3 }
+
     /// <summary>What is done with reports once made (bits).</summary>
     [System.Flags]
     public enum esriBAReportCreationActions
@@ -145,6 +148,9 @@ namespace BAInterfaces
 
         bool ItemExists(string name, string type);
 
+        /// <summary>Deletes the item of that name and its files.</summary>
+        void DeleteItem(string name, string type);
+
         /// <summary>Makes an item of the folder (the type names the kind of item).</summary>
         IBAFolderItem CreateItem(string name, string type);
 
@@ -172,7 +178,8 @@ namespace BAInterfaces
 
     public interface IBAFolderItem
     {
-        string Name { get; }
+        /// <summary>The item's name; setting it renames the item.</summary>
+        string Name { get; set; }
         string Comments { get; set; }
         IPropertySet Parameters { get; set; }
         IBAFolder Folder { get; }

@@ -1,5 +1,5 @@
 using System;
-using dalraRa.BAInterfaces;
+using BAInterfaces;
 using dalraRa.Common;
 using dalraRa.Repository;
 using ESRI.ArcGIS.Framework;

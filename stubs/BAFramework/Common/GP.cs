@@ -42,14 +42,6 @@ namespace dalraRa.Common
             public void Empty() { Value = null; Text = ""; }
         }
 
-        public class GPParameterClass : IGPParameterEdit
-        {
-            public string Name { get; set; }
-            public string DisplayName { get { return Name; } }
-            public IGPDataType DataType { get; set; }
-            public IGPValue Value { get; set; }
-            public bool Required { get; set; }
-        }
 
         /// <summary>Sets and reads a tool's parameters by name; a name the tool lacks is an error.</summary>
         public class GPParametersSupport
@@ -211,7 +203,7 @@ namespace dalraRa.Common
         /// <summary>Hands the layer to the tool's parameter (by its name in the map).</summary>
         public static void SetFeatureLayer(ESRI.ArcGIS.Carto.IFeatureLayer layer, ESRI.ArcGIS.Geoprocessing.IGPParameter parameter)
         {
-            ((BaseGPFunction.GPParameterClass)parameter).Value = new BaseGPFunction.GPObjectValue(layer, layer == null ? "" : layer.Name);
+            ((GPParameterClass)parameter).Value = new BaseGPFunction.GPObjectValue(layer, layer == null ? "" : layer.Name);
         }
 
         public const string MGS_ERROR_ANALYSIS_ALREADY_EXIST = "An analysis with this name already exists in the project.";

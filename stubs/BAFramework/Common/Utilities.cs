@@ -65,7 +65,7 @@ namespace dalraRa.Common
         atStandartTradeArea = TradeAreaBased
     }
 
-    public enum DatasetActions { Unknown = 0, New = 1, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8, AddItems = 9, RemoveItems = 10 }
+    public enum DatasetActions { Unknown = 0, None = Unknown, New = 1, Create = New, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8, AddItems = 9, RemoveItems = 10 }
 
     /// <summary>The file kinds a layer picker may open, as the older pages name them.</summary>
     public static class L_UI
@@ -167,6 +167,8 @@ namespace dalraRa.Common
         {
             return (string)BARegistryUtilities.GetDatasetProperty("PatternsDir");
         }
+
+        public static string GetTemplatePatternsFolderName() { return GetTemplatePatternsFolderPath(); }
 
         /// <summary>The BA extension's analysis extent, or null where the extent is not to be used.</summary>
         public static ESRI.ArcGIS.Geometry.IGeometry GetAnalysisExtentFromBAExtension(bool useAnalysisExtent)
@@ -599,7 +601,7 @@ namespace dalraRa.Common
     public class SessionParameters
     {
         public string Comments { get; set; }
-        public IPropertySet Parameters { get; set; }
+        [System.Xml.Serialization.XmlIgnore] public IPropertySet Parameters { get; set; }
     }
 
     /// <summary>Asks for an item's name and comments.</summary>

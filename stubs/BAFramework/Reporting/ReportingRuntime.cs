@@ -106,7 +106,7 @@ namespace dalraRa.ReportingRuntime
     }
 
     /// <summary>The template a report is made from, as its folder's template.xml describes it.</summary>
-    public class ReportTemplateMetadata
+    public class ReportTemplateMetadata : SessionParameters
     {
         public const string FILE_NAME = "template.xml";
 
@@ -141,6 +141,32 @@ namespace dalraRa.ReportingRuntime
 
         public List<ReportTableInfo> DataTableInfos { get; set; } = new List<ReportTableInfo>();
 
+        /// <summary>Whether the template serves a special report only.</summary>
+        public bool IsSpecial { get; set; }
+        public esriBAReportTemplateVersion Version { get; set; } = esriBAReportTemplateVersion.esriBAReportTemplateVersion3x;
+        /// <summary>The BA data layer (.bds) a 3.x template is edited with.</summary>
+        public string BdsFileName { get; set; }
+        /// <summary>The template's folder, where it was read from.</summary>
+        [XmlIgnore] public string FolderPath { get; private set; }
+        [XmlIgnore] public TemplateInfoView TemplateInfo { get { return new TemplateInfoView(this); } }
+
+        /// <summary>The template as the template manager sees it: its title, kind ("Summary" is a summary pattern,
+        /// else custom) and version, whether it is special, and its data layer.</summary>
+        public class TemplateInfoView
+        {
+            private readonly ReportTemplateMetadata m_owner;
+            internal TemplateInfoView(ReportTemplateMetadata owner) { m_owner = owner; }
+
+            public string Title { get { return m_owner.Title; } set { m_owner.Title = value; } }
+            public bool IsSpecial { get { return m_owner.IsSpecial; } }
+            public esriBAReportTemplateVersion Version { get { return m_owner.Version; } }
+            public string BdsFileName { get { return m_owner.BdsFileName; } set { m_owner.BdsFileName = value; } }
+            public esriBAReportTemplateType Type
+            {
+                get { return m_owner.Type == "Summary" ? esriBAReportTemplateType.esriSummaryType : esriBAReportTemplateType.esriBAReportTemplateCustom; }
+            }
+        }
+
         /// <summary>The description in the template's folder, or null where it has none.</summary>
         public static ReportTemplateMetadata Load(string folder)
         {
@@ -148,7 +174,17 @@ namespace dalraRa.ReportingRuntime
             if (!File.Exists(file))
                 return null;
             using (Stream s = File.OpenRead(file))
-                return (ReportTemplateMetadata)new XmlSerializer(typeof(ReportTemplateMetadata)).Deserialize(s);
+            {
+                var metadata = (ReportTemplateMetadata)new XmlSerializer(typeof(ReportTemplateMetadata)).Deserialize(s);
+                metadata.FolderPath = folder;
+                return metadata;
+            }
+        }
+
+        public void Serialize(string folder)
+        {
+            using (Stream s = File.Create(Path.Combine(folder, FILE_NAME)))
+                new XmlSerializer(typeof(ReportTemplateMetadata)).Serialize(s, this);
         }
     }
 
@@ -371,6 +407,13 @@ namespace dalraRa.ReportingRuntime
             ExportReport(reportFileName, path, format, hWnd, silent);
         }
 
+        /// <summary>The BA data layer files (.bds) of that name in the repository's data folder.</summary>
+        public static IEnumerable<string> FindBds(string fileName)
+        {
+            string data = Path.Combine(dalraRa.Repository.BARepository.Default.Root, "Data");
+            return Directory.Exists(data) ? Directory.EnumerateFiles(data, fileName, SearchOption.AllDirectories) : Enumerable.Empty<string>();
+        }
+
         /// <summary>The description of the repository's template of that name, or null.</summary>
         public static ReportTemplateMetadata FindReportTemplateMetadata(string templateName)
         {
@@ -474,6 +517,24 @@ namespace dalraRa.ReportingRuntime
                 if (doc == null)
                     return null;
                 return Enumerable.Range(0, doc.FocusMap.LayerCount).Select(doc.FocusMap.get_Layer).OfType<IFeatureLayer>().FirstOrDefault(l => l.Name == DataLayerName);
+            }
+        }
+    }
+}
+
+namespace dalraRa.ReportingRuntime
+{
+    /// <summary>Asks where the BA data layer file a template was made with is now.</summary>
+    public static class LocateBdsFileForm
+    {
+        public static DialogResult Show(ref string fileName)
+        {
+            using (var dialog = new OpenFileDialog { Filter = "BA data layer (*.bds)|*.bds", FileName = fileName ?? "" })
+            {
+                DialogResult result = dialog.ShowDialog();
+                if (result == DialogResult.OK)
+                    fileName = dialog.FileName;
+                return result;
             }
         }
     }

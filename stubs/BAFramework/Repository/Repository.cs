@@ -163,6 +163,15 @@ namespace dalraRa.Repository
 
         public bool ItemExists(string name, string type) { return GetItem(name, type) != null; }
 
+        public void DeleteItem(string name, string type)
+        {
+            string path = System.IO.Path.Combine(Path, name);
+            if (Directory.Exists(path))
+                Directory.Delete(path, true);
+            else if (File.Exists(path))
+                File.Delete(path);
+        }
+
         IBAFolderItem IBAFolder.CreateItem(string name, string type) { return CreateItem(name, ""); }
 
         public IArray GetItemsNames(object filter)
@@ -218,7 +227,20 @@ namespace dalraRa.Repository
         public BAProject Project { get { return ParentFolder == null ? null : ParentFolder.Project; } }
         public BAProject Parent { get { return Project; } }
         public string FullName { get; private set; }
-        public string Name { get { return Path.GetFileName(FullName.TrimEnd(Path.DirectorySeparatorChar)); } }
+        /// <summary>The item's name; setting it moves the item's file or folder to the new name.</summary>
+        public string Name
+        {
+            get { return Path.GetFileName(FullName.TrimEnd(Path.DirectorySeparatorChar)); }
+            set
+            {
+                string target = Path.Combine(Path.GetDirectoryName(FullName.TrimEnd(Path.DirectorySeparatorChar)), value);
+                if (Directory.Exists(FullName))
+                    Directory.Move(FullName, target);
+                else
+                    File.Move(FullName, target);
+                FullName = target;
+            }
+        }
         public bool IsValid { get { return File.Exists(FullName) || Directory.Exists(FullName); } }
         public virtual string Comments { get; set; }
         public IPropertySet Parameters { get; set; }
