@@ -164,6 +164,13 @@ namespace ESRI.ArcGIS.Catalog
         bool IsValid { get; }
     }
 
+    /// <summary>The catalog's selection: its objects one after another.</summary>
+    public interface IEnumGxObject
+    {
+        void Reset();
+        IGxObject Next();
+    }
+
     public interface IGxObjectUI
     {
         int SmallImage { get; }
@@ -204,6 +211,11 @@ namespace ESRI.ArcGIS.Framework
         void HideDialog();
     }
 
+    public interface IProgressDialogFactory
+    {
+        ESRI.ArcGIS.esriSystem.IStepProgressor Create(ESRI.ArcGIS.esriSystem.ITrackCancel trackCancel, int hWnd);
+    }
+
     /// <summary>The map program's progress dialog: a step progressor with a title (no window here).</summary>
     public class ProgressDialogClass : ESRI.ArcGIS.esriSystem.StepProgressorClass, IProgressDialog2
     {
@@ -213,7 +225,7 @@ namespace ESRI.ArcGIS.Framework
         public void HideDialog() { Hide(); }
     }
 
-    public class ProgressDialogFactoryClass
+    public class ProgressDialogFactoryClass : IProgressDialogFactory
     {
         /// <summary>A progress dialog that reports to the cancel tracker.</summary>
         public ESRI.ArcGIS.esriSystem.IStepProgressor Create(ESRI.ArcGIS.esriSystem.ITrackCancel trackCancel, int hWnd)

@@ -116,6 +116,7 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IFeatureWorkspace
     {
         ITable OpenTable(string name);
+        IFeatureClass OpenFeatureClass(string name);
     }
 
     public enum esriRelCardinality { esriRelCardinalityOneToOne = 1, esriRelCardinalityOneToMany = 2, esriRelCardinalityManyToMany = 3 }
@@ -150,6 +151,7 @@ namespace ESRI.ArcGIS.Geodatabase
     public interface IWorkspaceFactory
     {
         IUID GetClassID();
+        IWorkspace OpenFromFile(string path, int hWnd);
     }
 
     /// <summary>The stand-in's one kind of workspace: a folder of CSV files.</summary>
@@ -157,6 +159,7 @@ namespace ESRI.ArcGIS.Geodatabase
     {
         public const string CLSID = "{5B0A7C5E-1D43-4E61-9A39-CC3D4A0C0F11}";
         public IUID GetClassID() { return new UIDClass { Value = CLSID }; }
+        public IWorkspace OpenFromFile(string path, int hWnd) { return System.IO.Directory.Exists(path) ? new CsvWorkspace(path) : null; }
     }
 
     public interface IWorkspace
@@ -165,11 +168,20 @@ namespace ESRI.ArcGIS.Geodatabase
         IWorkspaceFactory WorkspaceFactory { get; }
     }
 
-    public class CsvWorkspace : IWorkspace
+    public class CsvWorkspace : IWorkspace, IFeatureWorkspace
     {
         public CsvWorkspace(string path) { PathName = path; }
         public string PathName { get; private set; }
         public IWorkspaceFactory WorkspaceFactory { get { return new CsvWorkspaceFactoryClass(); } }
+
+        /// <summary>The CSV file of that name in the folder, or null.</summary>
+        public IFeatureClass OpenFeatureClass(string name)
+        {
+            string path = System.IO.Path.Combine(PathName, name);
+            return System.IO.File.Exists(path) ? new FeatureClassCsv(path) : null;
+        }
+
+        public ITable OpenTable(string name) { return (ITable)OpenFeatureClass(name); }
     }
 
     public interface IDataset

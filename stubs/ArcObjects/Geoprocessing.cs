@@ -30,6 +30,7 @@ namespace ESRI.ArcGIS.esriSystem
         int MinRange { get; set; }
         int MaxRange { get; set; }
         int Position { get; set; }
+        int StepValue { get; set; }
         void Step();
         void Show();
         void Hide();
@@ -77,8 +78,9 @@ namespace ESRI.ArcGIS.esriSystem
         public int MinRange { get; set; }
         public int MaxRange { get; set; }
         public int Position { get; set; }
+        public int StepValue { get; set; } = 1;
         public bool Visible { get; private set; }
-        public void Step() { Position++; }
+        public void Step() { Position += StepValue; }
         public void Show() { Visible = true; }
         public void Hide() { Visible = false; }
     }

@@ -45,6 +45,28 @@ namespace BAInterfaces
         IBA9Component Owner { get; set; }
     }
 
+    /// <summary>A report pattern (a blank template a custom template is made from): its names, what it shows and its preview.</summary>
+    public interface IBATemplatePatternItem
+    {
+        string DisplayName { get; }
+        string Title { get; }
+        string Description { get; }
+        /// <summary>How many fields the pattern's table shows (-1: any number).</summary>
+        int FieldsCount { get; }
+        /// <summary>The preview image (a GDI bitmap handle).</summary>
+        int Bitmap { get; }
+        string FullPath { get; }
+    }
+
+    public interface IBATemplatePatternItem3 : IBATemplatePatternItem
+    {
+        string PatternCategory { get; }
+    }
+
+    /// <summary>Which layers a layer picker lists: the BA data layers, feature layers only.</summary>
+    [System.Flags]
+    public enum enumBALayersFilter : short { AsBDS = 0x4000, GeolayerOnly = 0x10 }
+
     public enum esriBAReportTemplateType { esriBAReportTemplateCustom = 0, esriBAReportTemplateStandard = 1, esriSummaryType = 2 }
     public enum esriBAReportTemplateVersion { enumBAReportTemplateVersion2007 = 2, esriBAReportTemplateVersion3x = 3 }
 
@@ -281,6 +303,17 @@ namespace BAInterfaces
     {
         string ReportPath { get; }
         string ReportFilename { get; }
+        /// <summary>The folder holding the report's files.</summary>
+        string ReportFolder { get; }
+    }
+
+    /// <summary>What the catalog asks of the reports' part for a report item: export, properties, data, open.</summary>
+    public interface IBAReportsCatalogUI
+    {
+        void ExportReports(object selection, int hWnd);
+        void DisplayProperties(IBAReportItem item, int hWnd);
+        void ExportReportsData(object selection, int hWnd);
+        bool OpenReport(string filename, string projName, object application);
     }
 
     public enum tvComboBoxFieldsFilters
@@ -313,6 +346,8 @@ namespace BAInterfaces
     public interface IBAPersistentItem
     {
         void Save();
+        /// <summary>What the item's folder says of it (a report's metadata), or null.</summary>
+        object Metadata { get; }
     }
 
     public static class BAResultProperties

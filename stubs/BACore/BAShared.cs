@@ -8,6 +8,9 @@ namespace BAShared
 
 namespace BDSLib
 {
+    /// <summary>The BA data store's workspaces: the stand-in's data layers are CSV files, so a folder of them.</summary>
+    public class BDSWorkspaceFactoryClass : ESRI.ArcGIS.Geodatabase.CsvWorkspaceFactoryClass { }
+
     /// <summary>Reads a BA data store layer's variable descriptions (aliases, categories).</summary>
     public interface IBDSReader
     {

@@ -77,6 +77,7 @@ namespace BAUnmanagedControls
 namespace CRAXDRT
 {
     public enum CROpenReportMethod { crOpenReportByDefault = 0, crOpenReportByTempCopy = 1 }
+    public enum CRExportFormatType { crEFTPortableDocFormat = 31, crEFTExcel97 = 36, crEFTWordForWindows = 14, crEFTRichText = 35 }
 
     /// <summary>The report renderer.</summary>
     public class Application

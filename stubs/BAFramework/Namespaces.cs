@@ -109,4 +109,6 @@ namespace dalraRa.Common
     }
 }
 namespace dalraRa.Analysis { internal static class NamespaceHolder { } }
+namespace esriBA.BABusinessObjects { internal static class NamespaceHolder { } }
+namespace TerritoryDesign { internal static class NamespaceHolder { } }
 namespace dalraRa.ExtendedTypes { internal static class NamespaceHolder { } }

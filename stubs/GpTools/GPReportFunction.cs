@@ -645,3 +645,18 @@ namespace dalraRa.GpFunctions
         }
     }
 }
+
+namespace dalraRa.GpFunctions
+{
+    /// <summary>The simple rings tool (rings of given radii around stores), not rebuilt: the reports' part only names it
+    /// (for its strings); a run is recorded.</summary>
+    public class GPSimpleRing : BaseGPFunction
+    {
+        public GPSimpleRing() : base("GPSimpleRing", "InputFeatureLayer*", "Radii") { }
+
+        protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
+        {
+            StandInLog.Add("GP tool " + Name + " ran");
+        }
+    }
+}

@@ -164,9 +164,9 @@ namespace dalraRa.Reports
 			}
 			finally
 			{
-				Marshal.ReleaseComObject(trackCancel);
-				Marshal.ReleaseComObject(progressDialogFactory);
-				Marshal.ReleaseComObject(stepProgressor);
+				ComRegistry.ReleaseComObject(trackCancel);
+				ComRegistry.ReleaseComObject(progressDialogFactory);
+				ComRegistry.ReleaseComObject(stepProgressor);
 
 				trackCancel = null;
 				progressDialogFactory = null;
@@ -259,7 +259,7 @@ namespace dalraRa.Reports
 		{
 			IApplication app = obj as IApplication;
 
-			return ReportUtilities.OpenReport(filename, app, projName);
+			return ReportUtilities.OpenReportFile(filename, app);
 		}
 
 	}

@@ -171,6 +171,9 @@ namespace dalraRa.Common
 
     public static class Win32
     {
+        /// <summary>Frees a GDI object (a bitmap handle); the stand-in hands out none to free.</summary>
+        public static bool DeleteObject(IntPtr handle) { return handle != IntPtr.Zero; }
+
         public static int MessageBox(IntPtr hWnd, string text, string caption, int flags)
         {
             return BAShared.BAControls.Win32.MessageBox(hWnd, text, caption, flags);

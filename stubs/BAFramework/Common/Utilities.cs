@@ -46,7 +46,7 @@ namespace dalraRa.Common
         }
     }
 
-    public enum ItemActions { Create = 1, View = 2, Manage = 3, Assign = 4, New = Create, Open = View, SaveAs = 5 }
+    public enum ItemActions { Create = 1, View = 2, Manage = 3, Assign = 4, New = Create, Open = View, SaveAs = 5, ActionNew = Create, ActionManageBrowsingMode = Manage, ActionManageExistingItem = 6 }
 
     /// <summary>The report wizard's "MainWay": creating a report is the Create action.</summary>
     public enum ReportOperationChoices { CreateReport = ItemActions.Create }
@@ -65,7 +65,7 @@ namespace dalraRa.Common
         atStandartTradeArea = TradeAreaBased
     }
 
-    public enum DatasetActions { Unknown = 0, None = Unknown, New = 1, Create = New, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8, AddItems = 9, RemoveItems = 10 }
+    public enum DatasetActions { Unknown = 0, None = Unknown, New = 1, Create = New, ManageModifyExisting = 4, ManageRenameItem = 3, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8, AddItems = 9, RemoveItems = 10 }
 
     /// <summary>The file kinds a layer picker may open, as the older pages name them.</summary>
     public static class L_UI

@@ -277,6 +277,9 @@ namespace dalraRa.Common
         public virtual bool OnNext() { return true; }
         public virtual bool OnBack() { return true; }
 
+        /// <summary>The page Back returns to, where the page names one (a page reached from several); null: the one before.</summary>
+        public virtual IBA9WizardPage QueryBackPage() { return null; }
+
         /// <summary>Writes the page's state and results: what the wizard does after OnNext and on Finish. What the page
         /// keeps reaches the results too (components read the options the pages keep from their results); a result of
         /// the same name wins.</summary>

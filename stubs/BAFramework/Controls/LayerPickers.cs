@@ -59,6 +59,9 @@ namespace dalraRa.Controls
 
     public static class ControlUtilities
     {
+        /// <summary>Fits a grid's scrolling to the Windows theme: the stand-in grid has no theme to fit.</summary>
+        public static void NormalizeC1FlexGrid(C1.Win.C1FlexGrid.C1FlexGrid grid) { }
+
         /// <summary>The icon of a kind of repository item (a blank 16x16 placeholder: the product's icons are not here).</summary>
         public static System.Windows.Media.ImageSource GetRepositoryItemIcon(string resourceName)
         {

@@ -39,6 +39,8 @@ namespace dalraRa.ReportingRuntime
         public string DisplayName { get; set; }
         public string Extension { get; set; }
         public string FileExtenstion { get { return Extension; } }
+        /// <summary>The renderer's export format.</summary>
+        public CRAXDRT.CRExportFormatType crxFormat { get; set; }
         public override string ToString() { return DisplayName; }
     }
 
@@ -67,6 +69,29 @@ namespace dalraRa.ReportingRuntime
         string SubTitle { get; }
         ReportInfo Report { get; }
         SubItemInfoCollection SubItemInfos { get; }
+        /// <summary>The report's data tables (files of its folder).</summary>
+        IReportTableInfos Tables { get; }
+    }
+
+    public interface IReportTableInfo
+    {
+        string FileName { get; }
+    }
+
+    public interface IReportTableInfos
+    {
+        int Count { get; }
+        IReportTableInfo get_item(int index);
+    }
+
+    public class ReportTableFile : IReportTableInfo
+    {
+        public string FileName { get; set; }
+    }
+
+    public class ReportTableFileCollection : List<ReportTableFile>, IReportTableInfos
+    {
+        public IReportTableInfo get_item(int index) { return this[index]; }
     }
 
     /// <summary>What a report folder holds, kept in its ReportMetadata.xml.</summary>
@@ -84,6 +109,8 @@ namespace dalraRa.ReportingRuntime
         public string SubTitle { get; set; }
         public ReportInfo Report { get; set; }
         public SubItemInfoCollection SubItemInfos { get; set; }
+        public ReportTableFileCollection DataTables { get; set; } = new ReportTableFileCollection();
+        IReportTableInfos IReportMetadata.Tables { get { return DataTables; } }
         /// <summary>The report's files in other formats.</summary>
         public List<string> ExportedReports { get; set; }
 
@@ -146,6 +173,8 @@ namespace dalraRa.ReportingRuntime
         public esriBAReportTemplateVersion Version { get; set; } = esriBAReportTemplateVersion.esriBAReportTemplateVersion3x;
         /// <summary>The BA data layer (.bds) a 3.x template is edited with.</summary>
         public string BdsFileName { get; set; }
+        /// <summary>The logo the template shows (a file of its folder).</summary>
+        public string LogoFileName { get; set; }
         /// <summary>The template's folder, where it was read from.</summary>
         [XmlIgnore] public string FolderPath { get; private set; }
         [XmlIgnore] public TemplateInfoView TemplateInfo { get { return new TemplateInfoView(this); } }
@@ -161,6 +190,7 @@ namespace dalraRa.ReportingRuntime
             public bool IsSpecial { get { return m_owner.IsSpecial; } }
             public esriBAReportTemplateVersion Version { get { return m_owner.Version; } }
             public string BdsFileName { get { return m_owner.BdsFileName; } set { m_owner.BdsFileName = value; } }
+            public string LogoFileName { get { return m_owner.LogoFileName ?? ""; } }
             public esriBAReportTemplateType Type
             {
                 get { return m_owner.Type == "Summary" ? esriBAReportTemplateType.esriSummaryType : esriBAReportTemplateType.esriBAReportTemplateCustom; }
@@ -311,10 +341,10 @@ namespace dalraRa.ReportingRuntime
 
         private static readonly ExportFormatDescription[] Formats =
         {
-            new ExportFormatDescription { num = 0, DisplayName = "Adobe Acrobat (PDF)", Extension = ".pdf" },
-            new ExportFormatDescription { num = 1, DisplayName = "Microsoft Excel (XLS)", Extension = ".xls" },
-            new ExportFormatDescription { num = 2, DisplayName = "Microsoft Word (DOC)", Extension = ".doc" },
-            new ExportFormatDescription { num = 3, DisplayName = "Rich Text Format (RTF)", Extension = ".rtf" }
+            new ExportFormatDescription { num = 0, DisplayName = "Adobe Acrobat (PDF)", Extension = ".pdf", crxFormat = CRAXDRT.CRExportFormatType.crEFTPortableDocFormat },
+            new ExportFormatDescription { num = 1, DisplayName = "Microsoft Excel (XLS)", Extension = ".xls", crxFormat = CRAXDRT.CRExportFormatType.crEFTExcel97 },
+            new ExportFormatDescription { num = 2, DisplayName = "Microsoft Word (DOC)", Extension = ".doc", crxFormat = CRAXDRT.CRExportFormatType.crEFTWordForWindows },
+            new ExportFormatDescription { num = 3, DisplayName = "Rich Text Format (RTF)", Extension = ".rtf", crxFormat = CRAXDRT.CRExportFormatType.crEFTRichText }
         };
 
         public static readonly int SUPPORTED_FORMATS_COUNT = Formats.Length;
@@ -400,6 +430,12 @@ namespace dalraRa.ReportingRuntime
         public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd, string excelMacros, string excelMacrosFunctionName)
         {
             ExportReport(reportFileName, path, format, hWnd, false);
+        }
+
+        /// <summary>Exports the report to the file named (else to the path).</summary>
+        public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd, string excelMacros, string excelMacrosFunctionName, string outputFileName)
+        {
+            ExportReport(reportFileName, outputFileName ?? path, format, hWnd, false);
         }
 
         public static void ExportReport(string reportFileName, string path, int format, IntPtr hWnd, string excelMacros, string excelMacrosFunctionName, object options, bool silent)

@@ -48,7 +48,7 @@ namespace dalraRa.Repository
         /// <summary>The report templates shared by all projects.</summary>
         public BAFolder ReportTemplatesFolder
         {
-            get { return new BAFolder(Root, "Report Templates", null, (f, p) => new BAReportTemplateItem(f, p)); }
+            get { return new BAReportTemplatesFolder(Root); }
         }
 
         IBAProject IBARepository.GetProject(string name) { return GetProject(name); }
@@ -247,6 +247,9 @@ namespace dalraRa.Repository
         public string ItemTypeCategory { get; set; }
         public string ItemTypeName { get; set; }
 
+        object IBAPersistentItem.Metadata { get { return PersistentMetadata; } }
+        protected virtual object PersistentMetadata { get { return null; } }
+
         /// <summary>Writes the item's folder and its item.xml.</summary>
         public virtual void Save()
         {
@@ -404,6 +407,8 @@ namespace dalraRa.Repository
         }
 
         public string ReportPath { get { return FullName; } }
+        public string ReportFolder { get { return FullName; } }
+        protected override object PersistentMetadata { get { return Metadata; } }
     }
 
     /// <summary>Edits a multi-layer item's name and comments.</summary>
@@ -422,5 +427,55 @@ namespace dalraRa.Repository
         public bool AutoChangeItem { get; set; }
         public bool IsDirty { get { return m_item == null || ItemName != m_item.Name || ItemComments != m_item.Comments; } }
         public string Comments { get { return ItemComments; } }
+    }
+}
+
+namespace dalraRa.Repository
+{
+    /// <summary>A report pattern: a folder of the data set's patterns folder, described by its template.xml (title,
+    /// category, and the fields of its table); preview.bmp is its picture.</summary>
+    public class BATemplatePatternItem : IBATemplatePatternItem3
+    {
+        private readonly ReportingRuntime.ReportTemplateMetadata m_metadata;
+
+        protected BATemplatePatternItem(string name, string baseName, string fullName)
+        {
+            DisplayName = name;
+            BaseName = baseName;
+            FullPath = fullName;
+            m_metadata = ReportingRuntime.ReportTemplateMetadata.Load(fullName) ?? new ReportingRuntime.ReportTemplateMetadata { Name = name };
+        }
+
+        public string DisplayName { get; private set; }
+        public string BaseName { get; private set; }
+        public string FullPath { get; set; }
+        public virtual string Title { get { return string.IsNullOrEmpty(m_metadata.Title) ? DisplayName : m_metadata.Title; } }
+        public virtual string Description { get { return Title; } }
+        public virtual int FieldsCount { get { return m_metadata.DataTableInfos.Sum(t => t.Fields.Count); } }
+        public virtual string PatternCategory { get { return m_metadata.Category; } }
+
+        public virtual int Bitmap
+        {
+            get
+            {
+                using (var bitmap = new System.Drawing.Bitmap(System.IO.Path.Combine(FullPath, "preview.bmp")))
+                    return bitmap.GetHbitmap().ToInt32();
+            }
+        }
+
+        /// <summary>The pattern in the folder; a folder that is no pattern (no template.xml) is refused.</summary>
+        public static BATemplatePatternItem Create(string folder)
+        {
+            if (!File.Exists(System.IO.Path.Combine(folder, ReportingRuntime.ReportTemplateMetadata.FILE_NAME)))
+                throw new ArgumentException("Not a report pattern: " + folder);
+            string name = System.IO.Path.GetFileName(folder.TrimEnd(System.IO.Path.DirectorySeparatorChar));
+            return new BATemplatePatternItem(name, name, folder);
+        }
+    }
+
+    /// <summary>The repository's report templates folder.</summary>
+    public class BAReportTemplatesFolder : BAFolder
+    {
+        internal BAReportTemplatesFolder(string parent) : base(parent, "Report Templates", null, (f, p) => new BAReportTemplateItem(f, p)) { }
     }
 }
