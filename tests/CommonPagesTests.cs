@@ -152,4 +152,61 @@ namespace BATests
             Assert.Equal("STORE_ID", results.GetProperty("TradeAreaLayerIDField"));
         }
     }
+
+    /// <summary>The common base pages that no component of the three parts adds, each shown as the wizard shows it.</summary>
+    public class CommonBasePagesTests
+    {
+        private readonly MapFixture m_map = new MapFixture();
+        private readonly PropertySetClass m_wizardParams = new PropertySetClass(), m_results = new PropertySetClass();
+
+        [Fact]
+        public void TheHullTypeChosenGivesTheAnalysisAndRingTypesAndItsHullIsShownAgain()
+        {
+            HullTypePage page = m_map.Show(new HullTypePage(), m_wizardParams, m_results);
+            MapFixture.Find<RadioButton>(page, "optDetailed").Checked = true;
+            MapFixture.Find<CheckBox>(page, "chkDonut").Checked = true;
+            Assert.True(m_map.Next(page));
+            Assert.Equal((int)MetadataValues.HullType.Detailed, m_results.GetProperty("AnalysisType"));
+            Assert.Equal(1, m_results.GetProperty("RingTypeIndex"));
+
+            HullTypePage again = m_map.Show(new HullTypePage(), m_wizardParams, new PropertySetClass());
+            Assert.True(MapFixture.Find<RadioButton>(again, "optDetailed").Checked);
+        }
+
+        [Fact]
+        public void CustomerRingsMustGrowAndStayWithinAHundredPercent()
+        {
+            CustomersPercentagePage page = m_map.Show(new CustomersPercentagePage(), m_wizardParams, m_results);
+            var rings = MapFixture.Find<dalraRa.Controls.Controls.RingRadiusesCtrl>(page, "ringPercentageControl");
+            rings.Radii = new System.Collections.ArrayList { 40.0, 120.0 };
+            Assert.False(m_map.NextEnabled);
+            rings.Radii = new System.Collections.ArrayList { 70.0, 30.0 };
+            Assert.False(m_map.NextEnabled);
+            rings.Radii = new System.Collections.ArrayList { 30.0, 70.0 };
+            Assert.True(m_map.NextEnabled);
+            Assert.True(m_map.Next(page));
+            Assert.Equal(new System.Collections.ArrayList { 30.0, 70.0 }, ((RingsDefinition)m_results.GetProperty("RingsDefinition")).Rings.Rings);
+        }
+
+        private class CreationWayPage : dalraRa.CommonPages.BasePages.BaseCreationWayPage
+        {
+            public CreationWayPage()
+            {
+                CreateRadioButton("optRings", "Rings", "Simple rings (miles)", "Rings around the stores", null);
+                CreateRadioButton("optDriveTime", "DriveTime", "Drive time", "Areas reached in a drive time", null);
+            }
+        }
+
+        [Fact]
+        public void TheWayChosenNamesTheItemAndItsReportAndAChangeClearsTheNamesGiven()
+        {
+            m_results.SetProperty("ItemName", "Old rings");
+            CreationWayPage page = m_map.Show(new CreationWayPage(), m_wizardParams, m_results);
+            MapFixture.Find<RadioButton>(page, "optRings").Checked = true;
+            Assert.True(m_map.Next(page));
+            Assert.Equal("Simple rings", m_results.GetProperty("DefaultName"));
+            Assert.Equal("Simple rings Report", m_results.GetProperty("DefaultReportName"));
+            Assert.Equal("", m_results.GetProperty("ItemName"));
+        }
+    }
 }

@@ -23,7 +23,7 @@ namespace dalraRa.Reports
                 if (System.IO.Directory.Exists(ExportPath))
                     DialogResult = DialogResult.OK;
                 else
-                    MessageBox.Show(this, "The folder does not exist: " + ExportPath, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    dalraRa.Common.MsgUtilities.ShowErrorMessage(Handle, "The folder does not exist: " + ExportPath);
             };
             Controls.AddRange(new Control[] { new Label { Text = "Reports:", Location = new Point(12, 8), AutoSize = true }, m_reports,
                 new Label { Text = "Copy their data tables to folder:", Location = new Point(12, 112), AutoSize = true }, m_path, ok, cancel });

@@ -25,7 +25,7 @@ namespace dalraRa.Reports
                 if (System.IO.Directory.Exists(ExportPath))
                     DialogResult = DialogResult.OK;
                 else
-                    MessageBox.Show(this, "The folder does not exist: " + ExportPath, Text, MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                    dalraRa.Common.MsgUtilities.ShowErrorMessage(Handle, "The folder does not exist: " + ExportPath);
             };
             Controls.AddRange(new Control[] { new Label { Text = "Export to folder:", Location = new Point(12, 8), AutoSize = true }, m_path,
                 new Label { Text = "Format:", Location = new Point(12, 56), AutoSize = true }, m_format, ok, cancel });
