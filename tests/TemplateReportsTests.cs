@@ -118,6 +118,7 @@ namespace BATests
             Assert.True(templates.TemplateExists(header.Id).Result);
             Assert.False(templates.TemplateExists(new dalraRa.ReportTemplates.TemplateId("None", "Custom", null)).Result);
             Assert.Contains("metadata.xml", templates.OpenTemplate(header.Id).Result.Container.Names);
+            Assert.Null(templates.GetDefaultTemplate().Result.Name);
             Assert.Contains(connection.GetVariablesService().GetReportVariables().Result, v => v.Key == "TOTPOP");
             Assert.Null(connection.GetDataCollectionsService());
         }

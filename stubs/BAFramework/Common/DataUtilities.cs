@@ -352,13 +352,23 @@ namespace dalraRa.Common
         }
     }
 
-    /// <summary>A BA data set (the demographic data the reports draw on): installed with no tasks of its own.</summary>
+    /// <summary>A BA data set (the demographic data the reports draw on): installed with its Reports task only, which
+    /// has no settings and no sub-tasks.</summary>
     public class BADataset : BACommonInterfacesLib.IDSTasks, BACommonInterfacesLib.IDSDataset
     {
+        private class ReportsTask : BACommonInterfacesLib.IDSTask, BACommonInterfacesLib.IDSSimpleProperties, BACommonInterfacesLib.IDSTasks
+        {
+            public BACommonInterfacesLib.IDSSimpleProperties SimpleProperties { get { return this; } }
+            public BACommonInterfacesLib.IDSTasks SubTasks { get { return this; } }
+            public string GetValueByName(string name) { return null; }
+            public BACommonInterfacesLib.IDSTask FindTaskByID(string id) { return null; }
+            public BACommonInterfacesLib.IDSTask FindTaskByType(string type) { return null; }
+        }
+
         public string ID { get; set; }
         public BACommonInterfacesLib.IDSTasks Tasks { get { return this; } }
-        public BACommonInterfacesLib.IDSTask FindTaskByID(string id) { return null; }
-        public BACommonInterfacesLib.IDSTask FindTaskByType(string type) { return null; }
+        public BACommonInterfacesLib.IDSTask FindTaskByID(string id) { return id == "Reports" ? new ReportsTask() : null; }
+        public BACommonInterfacesLib.IDSTask FindTaskByType(string type) { return type == "Reports" ? new ReportsTask() : null; }
 
         /// <summary>The data set's preset data folder.</summary>
         public string PresetDataDir { get { return Path.Combine(Repository.BARepository.Default.Root, "Data", ID, "Preset"); } }
