@@ -105,7 +105,11 @@ namespace dalraRa.Common
         }
 
         public ESRI.ArcGIS.Carto.IFeatureLayer GetFeatureLayer() { return FeatureLayer; }
-        public ESRI.ArcGIS.Geodatabase.IFeatureClass GetFeatureClass() { return FeatureLayer == null ? null : FeatureLayer.FeatureClass; }
+        public ESRI.ArcGIS.Geodatabase.IFeatureClass GetFeatureClass()
+        {
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = FeatureLayer;
+            return layer == null ? null : layer.FeatureClass;
+        }
     }
 }
 namespace dalraRa.Analysis { internal static class NamespaceHolder { } }

@@ -252,9 +252,9 @@ namespace dalraRa.Common
         /// <summary>The focus map's layer of the feature class (the same one, or one read from the same file).</summary>
         public static IFeatureLayer FindFeatureLayerByFeatureClass(ESRI.ArcGIS.ArcMapUI.IMxDocument document, IFeatureClass featureClass)
         {
-            ESRI.ArcGIS.Carto.IMap map = document.FocusMap;
-            return Enumerable.Range(0, map.LayerCount).Select(map.get_Layer).OfType<IFeatureLayer>().FirstOrDefault(l => l.FeatureClass == featureClass
-                || DBUtilities.GetFeatureClassPath(l.FeatureClass) == DBUtilities.GetFeatureClassPath(featureClass));
+            string path = DBUtilities.GetFeatureClassPath(featureClass);
+            return UtilitiesDesktop.FindLayers(document.FocusMap, esriGeometryType.esriGeometryAny)
+                .FirstOrDefault(l => l.FeatureClass == featureClass || DBUtilities.GetFeatureClassPath(l.FeatureClass) == path);
         }
     }
 

@@ -65,7 +65,7 @@ namespace dalraRa.Common
         atStandartTradeArea = TradeAreaBased
     }
 
-    public enum DatasetActions { Unknown = 0, None = Unknown, New = 1, Create = New, ManageModifyExisting = 4, ManageRenameItem = 3, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8, AddItems = 9, RemoveItems = 10 }
+    public enum DatasetActions { Unknown = 0, None = Unknown, New = 1, Create = New, ManageModifyExisting = Modify, ManageRenameItem = Rename, Copy = 2, Rename = 3, Modify = 4, Delete = 5, Extract = 6, Analysis = 7, EditDataset = 8, AddItems = 9, RemoveItems = 10 }
 
     /// <summary>The file kinds a layer picker may open, as the older pages name them.</summary>
     public static class L_UI

@@ -544,10 +544,7 @@ namespace dalraRa.ReportTemplates
             var meta = new FusionReportMeta { Name = container.Name, Title = container.Name };
             if (container.Contains(fileName))
             {
-                var document = new XmlDocument();
-                using (Stream s = container.OpenRead(fileName))
-                    document.Load(s);
-                meta.ReadXml(document.DocumentElement, null);
+                meta.ReadXml(FusionReportMetaHeader.ReadRoot(container, fileName), null);
             }
             foreach (CalculatorMeta c in meta.Calculators)
                 c.Owner = meta;
@@ -568,6 +565,15 @@ namespace dalraRa.ReportTemplates
         public string FileName { get; private set; }
         /// <summary>Whether the template serves a special report only (not listed to be run on its own).</summary>
         public bool IsSpecial { get; private set; }
+
+        /// <summary>The root element of the container's XML file.</summary>
+        internal static XmlElement ReadRoot(FileContainer container, string fileName)
+        {
+            var document = new XmlDocument();
+            using (Stream s = container.OpenRead(fileName))
+                document.Load(s);
+            return document.DocumentElement;
+        }
 
         internal static string MetaFileName(FileContainer container)
         {
@@ -597,10 +603,7 @@ namespace dalraRa.ReportTemplates
         {
             if (container == null || !container.Contains(fileName))
                 return null;
-            var document = new XmlDocument();
-            using (Stream s = container.OpenRead(fileName))
-                document.Load(s);
-            XmlElement root = document.DocumentElement;
+            XmlElement root = ReadRoot(container, fileName);
             string name = root.GetAttribute("Name");
             return new FusionReportMetaHeader
             {

@@ -1,11 +1,9 @@
 using System;
 using System.Linq;
 using System.Windows.Forms;
-using dalraRa.Common;
 using dalraRa.Controls.GPControls;
 using dalraRa.ReportTemplates;
 using Carto = ESRI.ArcGIS.Carto;
-using Geodatabase = ESRI.ArcGIS.Geodatabase;
 
 namespace dalraRa.Reports
 {
@@ -37,7 +35,7 @@ namespace dalraRa.Reports
         }
 
         /// <summary>Lists the fields of the layer now chosen in this parameter's field pickers, keeping the fields
-        /// chosen where the layer has them, else the field its BA metadata names for the role.</summary>
+        /// chosen where the layer has them.</summary>
         public void UpdateControlAtChangingParameterItDependsFrom()
         {
             var fields = m_parameter as FieldsParameter;
@@ -45,9 +43,9 @@ namespace dalraRa.Reports
             {
                 var layerParam = SetOfParametersControl.FindParameterByName(fields.LayerParameter) as LayerParameter;
                 Carto.IFeatureLayer layer = layerParam == null ? null : UnpackLayer(layerParam.Value);
-                var metadata = layer == null ? null : new MetadataValues(layer);
+                // A fields parameter names no field role, so no field of the layer's metadata is preferred.
                 foreach (var item in m_fieldsControlToIndexOfFieldMeta.Where(x => x.Key is TVCombobox))
-                    UpdateFieldControl((TVCombobox)item.Key, fields, item.Value.IndexOfFieldMeta, layer, GetFieldFromMetadata(metadata, FieldRole.None));
+                    UpdateFieldControl((TVCombobox)item.Key, fields, item.Value.IndexOfFieldMeta, layer, null);
             }
             else if (m_parameter is LocatorStoresFilterParameter)
                 OnPropertyChanged(m_parameter, LocatorStoresFilterParameter.IDFieldProperty);
