@@ -53,7 +53,7 @@ namespace BATests
                 Assert.True(sheet.Finish());
             }
 
-            string report = File.ReadAllText(Directory.GetFiles(project.ReportsFolder.Path, "ReportTemplate.rpt", SearchOption.AllDirectories)[0]);
+            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Ranking", "ReportTemplate.rpt"));
             Assert.Equal(5, report.Split('\n').Count(l => l.StartsWith("Rank ")));
             Assert.Contains("Rank 1: 060370002001", report);
             Assert.DoesNotContain("060370004002", report);

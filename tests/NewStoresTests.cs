@@ -54,6 +54,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
+            string earlier = Directory.CreateDirectory(Path.Combine(project.ReportsFolder.Path, "Earlier report")).FullName;
             BAManagedWizardImpl sheet = ToNamePage(map, false);
             MapFixture.Find<CheckBox>(sheet.CurrentPage, "cbCreateReports").Checked = true;
             Assert.True(sheet.Next());
@@ -65,7 +66,8 @@ namespace BATests
             MapFixture.Find<TextBox>(report, "txtReportTitle").Text = "Where to open";
             Assert.True(sheet.Finish());
 
-            string file = Path.Combine(project.ReportsFolder.Path, "Centers report\\" + dalraRa.GpFunctions.GPNewStore.MEAN_STORE_REPORT_FILE);
+            string file = Path.Combine(project.ReportsFolder.Path, "Centers report", dalraRa.GpFunctions.GPNewStore.MEAN_STORE_REPORT_FILE);
+            Assert.True(Directory.Exists(earlier));
             string text = File.ReadAllText(file);
             Assert.Contains("report: Where to open", text);
             Assert.Contains("InputFeatureLayer = stores", text);

@@ -217,7 +217,7 @@ namespace dalraRa.Reports
                                 if (!reportItem.Metadata.Report.FromOnline)
                                 {
                                     string templateName = resultReports[i].Remove(resultReports[i].LastIndexOf("_"));
-                                    templateName = templateName.Substring(templateName.LastIndexOf("\\") + 1);
+                                    templateName = System.IO.Path.GetFileName(templateName);
                                     ReportTemplateMetadata templateMetadata = ReportFrameworkUtilities.FindReportTemplateMetadata(templateName);
                                     try
                                     {

@@ -86,7 +86,7 @@ namespace dalraRa.Reports
 				IBAProject prj = Utilities.GetActiveProject(m_application);
 				IBAReportsFolder	repF = prj.ReportsFolder;
 
-				string reportFileName = Path.Combine(repF.Path,reportName + @"\report.rpt");
+				string reportFileName = Path.Combine(repF.Path,reportName, "report.rpt");
 				string reportPath = Path.Combine(repF.Path, reportName);
 
 				//if exists, remove

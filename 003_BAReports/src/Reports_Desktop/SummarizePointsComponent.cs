@@ -142,7 +142,7 @@ namespace dalraRa.Reports
 				if (outputReport)
 				{
 					IBAReportsFolder reportsFolder = project.ReportsFolder;
-					reportFileName = Path.Combine(reportsFolder.Path,reportName+"\\SummarizePoints.rpt");
+					reportFileName = Path.Combine(reportsFolder.Path,reportName, "SummarizePoints.rpt");
 					string reportFolder = Path.Combine(reportsFolder.Path,reportName);
 					if (Directory.Exists(reportFolder))
 					{

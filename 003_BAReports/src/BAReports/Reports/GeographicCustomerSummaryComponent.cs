@@ -69,7 +69,7 @@ namespace dalraRa.Reports
 
                     IBAProject baProject = dalraRa.Common.Utilities.GetActiveProject(m_application);
                     IBAReportsFolder reportsFolder = baProject.ReportsFolder;
-                    reportFilePath = System.IO.Path.Combine(reportsFolder.Path, reportName + @"\report.pdf");
+                    reportFilePath = System.IO.Path.Combine(reportsFolder.Path, reportName, "report.pdf");
 
                     string dir = System.IO.Path.Combine(reportsFolder.Path, reportName);
                     if (System.IO.Directory.Exists(dir))
@@ -116,7 +116,7 @@ namespace dalraRa.Reports
 
                 if (m_useDefinedFolder)
                 {
-                    ps.SetValueAsText("ReportFile", reportFilePath + @"\Report.rpt");
+                    ps.SetValueAsText("ReportFile", System.IO.Path.Combine(reportFilePath, "Report.rpt"));
                 }
                 else
                 {

@@ -530,8 +530,8 @@ namespace dalraRa.Reports
                 }
 
                 IReportMetadata metadata;
-                if (File.Exists(Path.GetDirectoryName(filename) + "\\ReportMetadata.xml"))
-                    metadata = ReportMetadata.DeserializeFromFile(Path.GetDirectoryName(filename) + "\\ReportMetadata.xml");
+                if (File.Exists(Path.Combine(Path.GetDirectoryName(filename), "ReportMetadata.xml")))
+                    metadata = ReportMetadata.DeserializeFromFile(Path.Combine(Path.GetDirectoryName(filename), "ReportMetadata.xml"));
                 else
                     metadata = ReportMetadata.Deserialize(Path.GetDirectoryName(filename));
                 

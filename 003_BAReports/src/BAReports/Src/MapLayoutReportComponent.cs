@@ -308,7 +308,7 @@ namespace dalraRa.Reports
                     double dbResolution = (double)GetProperty("ImageFormatResolution", resultProperties);
                     paramsSupport.SetDoubleValue("ImagesFormatResolution", dbResolution);
 
-                    string strPath = (string)GetProperty("ImagesFolder", resultProperties) + @"\Images";
+                    string strPath = Path.Combine((string)GetProperty("ImagesFolder", resultProperties), "Images");
                     if (Directory.Exists(strPath))
                     {
                         int i = 2;

@@ -209,8 +209,8 @@ namespace dalraRa.Reports
                 {
                     if (outputReportName != "")
                     {
-                        reportName = System.IO.Path.Combine(reportsFolder.Path, outputReportName + @"\ReportTemplate.rpt");
-                        excelName = System.IO.Path.Combine(reportsFolder.Path, outputReportName + @"\Report.xls");
+                        reportName = System.IO.Path.Combine(reportsFolder.Path, outputReportName, "ReportTemplate.rpt");
+                        excelName = System.IO.Path.Combine(reportsFolder.Path, outputReportName, "Report.xls");
                         BAOutputFormatTypes currentOutputFormat;
 
                         BAPropertiesUtilities.GetBAGlobalProperties();
@@ -218,11 +218,11 @@ namespace dalraRa.Reports
 
                         if (currentOutputFormat == BAOutputFormatTypes.PERSONAL_GEODATABASE)
                         {
-                            databaseName = System.IO.Path.Combine(reportsFolder.Path, outputReportName + @"\Report.mdb\BenchmarkReport");
+                            databaseName = System.IO.Path.Combine(reportsFolder.Path, outputReportName, "Report.mdb", "BenchmarkReport");
                         }
                         else
                         {
-                            databaseName = System.IO.Path.Combine(reportsFolder.Path, outputReportName + @"\Report.db");
+                            databaseName = System.IO.Path.Combine(reportsFolder.Path, outputReportName, "Report.db");
                         }
 
                         ReportsPath = System.IO.Path.Combine(reportsFolder.Path, outputReportName);

@@ -33,7 +33,7 @@ namespace dalraRa.Reports
 			string value = (string)resultProperties.GetProperty("ReportName");
 			IBAProject activeProject = Utilities.GetActiveProject((object)app);
 			IBAReportsFolder reportsFolder = activeProject.ReportsFolder;
-			return Path.Combine(reportsFolder.Path, value + "\\" + rptOutputFileName);
+			return Path.Combine(reportsFolder.Path, value, rptOutputFileName);
 		}
 
 		public static string ReportFilePath2(IPropertySet resultProperties, string rptOutputFileName, IApplication app)
@@ -41,7 +41,7 @@ namespace dalraRa.Reports
 			string value = (string)resultProperties.GetProperty("ReportName");
 			IBAProject activeProject = Utilities.GetActiveProject((object)app);
 			IBAReportsFolder reportsFolder = activeProject.ReportsFolder;
-			return Path.Combine(reportsFolder.Path, value + "\\" + rptOutputFileName);
+			return Path.Combine(reportsFolder.Path, value, rptOutputFileName);
 		}
 
 		public static void PrepareReport(IPropertySet resultProperties, string rptOutputFileName, IApplication app)

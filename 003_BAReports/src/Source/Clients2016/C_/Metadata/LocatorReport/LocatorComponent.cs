@@ -173,7 +173,7 @@ namespace dalraRa.Reports
         {
           BAInterfaces.IBAReportsFolder reportsFolder = activeProject.ReportsFolder;
 
-          reportFile = System.IO.Path.Combine(reportsFolder.Path, reportName + "\\Report.rpt");
+          reportFile = System.IO.Path.Combine(reportsFolder.Path, reportName, "Report.rpt");
 
           outputFolder = System.IO.Path.Combine(reportsFolder.Path, reportName);
           if (System.IO.Directory.Exists(outputFolder))

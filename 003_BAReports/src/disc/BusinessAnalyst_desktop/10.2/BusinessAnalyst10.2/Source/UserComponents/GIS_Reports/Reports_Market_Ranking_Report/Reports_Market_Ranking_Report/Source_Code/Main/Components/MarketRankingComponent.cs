@@ -171,7 +171,7 @@ namespace dalraRa.Reports
                 {
                     BAInterfaces.IBAReportsFolder repFolder =
                                       rep.GetProject(Utilities.GetProjectProperty(m_application)).ReportsFolder;
-                    repFile = Path.Combine(repFolder.Path, reportName + "\\ReportTemplate.rpt");
+                    repFile = Path.Combine(repFolder.Path, reportName, "ReportTemplate.rpt");
                     
                     string reportFolder = Path.Combine(repFolder.Path, reportName);
                     if (Directory.Exists(reportFolder))
