@@ -12,18 +12,24 @@ namespace BATests
     public class LocatorTests
     {
         [Fact]
-        public void TheScriptGetsTheStoresBusinessesAndDistancesAndTheReportLandsInTheProject()
+        public void TheScriptGetsTheOneStorePickedByItsIDWithItsBusinessesAndTheReportLandsInTheProject()
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
+            // Stores 11-15, whose IDs are not their OIDs (1-5).
+            string shops = Path.Combine(project.ReportsFolder.Path, "..", "shops.csv");
+            File.WriteAllLines(shops, new[] { "STORE_ID,NAME,X,Y", "11,A,0,0", "12,B,18,-2", "13,C,-3,0", "14,D,10,12", "15,E,1,1" });
+            map.Map.AddLayer(new ESRI.ArcGIS.Carto.FeatureLayerClass { FeatureClass = new ESRI.ArcGIS.Geodatabase.FeatureClassCsv(shops) });
             // The Crystal Reports output page hands Execute no report formats; the report formats' pages do.
             using (MapFixture.WithoutCrystalReports())
             {
                 BAManagedWizardImpl sheet = new BAManagedWizardImpl(new LocatorComponent(), map.Application, new PropertySetClass());
                 sheet.Show();
                 LocatorStoreLayerPage stores = MapFixture.Page<LocatorStoreLayerPage>(sheet);
-                MapFixture.Find<LayersCombo>(stores, "ctlStoreLayer").SelectedName = "stores";
+                MapFixture.Find<LayersCombo>(stores, "ctlStoreLayer").SelectedName = "shops";
                 MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(stores, "ctlStoreIDField").SelectedFieldName = "STORE_ID";
+                MapFixture.Find<RadioButton>(stores, "rbSingle").Checked = true;
+                MapFixture.Find<ComboBox>(stores, "cmbSingle").SelectedItem = "14";
                 Assert.True(sheet.Next());
                 LocatorBusinessLayerPage businesses = MapFixture.Page<LocatorBusinessLayerPage>(sheet);
                 MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "customers";
@@ -45,11 +51,12 @@ namespace BATests
             }
 
             object[] run = dalraRa.GpFunctions.GPScriptEngine.Runs.Last(r => r.Script == "LocatorReportScript").Parameters;
-            Assert.Equal("stores", ((ESRI.ArcGIS.Carto.IFeatureLayer)run[0]).Name);
+            Assert.Equal("shops", ((ESRI.ArcGIS.Carto.IFeatureLayer)run[0]).Name);
             Assert.Equal("STORE_ID", run[1]);
-            Assert.Equal(new object[] { "ALL", "LIMIT_TO_NEAREST_LOCATIONS", "2", "STRAIGHT_LINE_DISTANCE" }, new[] { run[9], run[12], run[15], run[16] });
-            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Nearby", "Report.rpt"));
-            Assert.Contains("Store 1:", report);
+            Assert.Equal(new object[] { "SINGLE", "14", "LIMIT_TO_NEAREST_LOCATIONS", "2", "STRAIGHT_LINE_DISTANCE" }, new[] { run[9], run[11], run[12], run[15], run[16] });
+            string[] report = File.ReadAllLines(Path.Combine(project.ReportsFolder.Path, "Nearby", "Report.rpt"));
+            Assert.Equal(new[] { "Store 14:" }, report.Where(l => l.StartsWith("Store ")));
+            Assert.Equal(new[] { "5", "6" }, report.Where(l => l.StartsWith("  ")).Select(l => l.Trim().Split('\t')[0]));
         }
 
         [Fact]

@@ -104,7 +104,7 @@ namespace BATests
         }
 
         [Fact]
-        public void TheCustomerDemographicComparisonComesFromTheRegistryAndWritesItsReport()
+        public void TheCustomerDemographicComparisonComesFromTheRegistryWritesItsReportExportsAndOpensIt()
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
@@ -114,10 +114,13 @@ namespace BATests
             MapFixture.Find<LayersCombo>(MapFixture.Page<CustGeoSummary1Page>(sheet), "cbCustomers").SelectedName = "customers";
             Assert.True(sheet.Next());
             MapFixture.Find<TextBox>(MapFixture.Page<AdvancedReportNamePage>(sheet), "txtReportName").Text = "Best customers";
+            MapFixture.Find<CheckBox>(MapFixture.Page<AdvancedReportNamePage>(sheet), "chExport").Checked = true;
             Assert.True(sheet.Finish());
 
-            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Best customers", "Best customers.rpt"));
-            Assert.Contains("CustomerLayer = customers", report);
+            string report = Path.Combine(project.ReportsFolder.Path, "Best customers", "Best customers.rpt");
+            Assert.Contains("CustomerLayer = customers", File.ReadAllText(report));
+            Assert.StartsWith("Exported as ", File.ReadAllText(Path.ChangeExtension(report, ".pdf")));
+            Assert.StartsWith("Report viewer: opened " + report, dalraRa.StandInLog.Entries.Last());
         }
 
         /// <summary>The page a branch of the page leads to for the value.</summary>

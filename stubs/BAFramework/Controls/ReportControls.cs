@@ -424,6 +424,7 @@ namespace dalraRa.Controls.GPControls
         private readonly RadioButton m_single = new RadioButton { Name = "rbSingle", Text = "One store:", Location = new Point(0, 44), Width = 90 };
         private readonly ComboBox m_ids = new ComboBox { Name = "cmbSingle", DropDownStyle = ComboBoxStyle.DropDownList, Location = new Point(92, 44), Width = 168 };
         private IFeatureLayer m_layer;
+        private string m_idField;
 
         public GPPointsFilterCtrl()
         {
@@ -431,7 +432,12 @@ namespace dalraRa.Controls.GPControls
             Controls.AddRange(new Control[] { m_all, m_selected, m_single, m_ids });
         }
 
-        public string IDFieldName { get; set; }
+        /// <summary>The store layer's ID field, whose values the "one store" list offers.</summary>
+        public string IDFieldName
+        {
+            get { return m_idField; }
+            set { m_idField = value; FillIDs(); }
+        }
 
         /// <summary>The store layer: its selection decides whether "selected stores" can be chosen.</summary>
         public IFeatureLayer Layer
@@ -444,11 +450,20 @@ namespace dalraRa.Controls.GPControls
                 m_selected.Enabled = selection != null && selection.Count > 0;
                 if (!m_selected.Enabled && m_selected.Checked)
                     m_all.Checked = true;
-                m_ids.Items.Clear();
-                int id = value == null || string.IsNullOrEmpty(IDFieldName) ? -1 : value.FeatureClass.FindField(IDFieldName);
-                if (id >= 0)
-                    m_ids.Items.AddRange(value.FeatureClass.Features.Select(f => (object)Convert.ToString(f.get_Value(id))).ToArray());
+                FillIDs();
             }
+        }
+
+        /// <summary>The ID of the store picked for "one store" (the first listed until one is picked).</summary>
+        public string IDValue { get { return (string)m_ids.SelectedItem; } }
+
+        private void FillIDs()
+        {
+            m_ids.Items.Clear();
+            int id = m_layer == null || string.IsNullOrEmpty(m_idField) ? -1 : m_layer.FeatureClass.FindField(m_idField);
+            if (id >= 0)
+                m_ids.Items.AddRange(m_layer.FeatureClass.Features.Select(f => (object)Convert.ToString(f.get_Value(id))).ToArray());
+            m_ids.SelectedIndex = m_ids.Items.Count > 0 ? 0 : -1;
         }
 
         public string Result

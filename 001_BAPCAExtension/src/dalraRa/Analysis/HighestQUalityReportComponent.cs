@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 using System.Runtime.InteropServices;
 using ESRI.ArcGIS.Carto;
@@ -5,6 +6,8 @@ using ESRI.ArcGIS.esriSystem;
 using dalraRa.Common;
 using dalraRa.GpFunctions;
 using dalraRa.Reports;
+using dalraRa.ReportingRuntime;
+using dalraRa.Repository;
 
 namespace dalraRa.Analysis
 {
@@ -33,6 +36,8 @@ namespace dalraRa.Analysis
             }
         }
 
+        public override int Bitmap { get { return LoadBitmap; } }
+
         public override int Init(object Application, IPropertySet propertySet)
         {
             int retVal = base.Init(Application, propertySet);
@@ -53,6 +58,15 @@ namespace dalraRa.Analysis
             ps.SetDEFolderValue("OutputFolder", Utilities.GetActiveProject(m_application).ReportsFolder.Path);
             BaseReportsComponent.PopulateReportFormatsValue(this, resultProperties, function.ParameterInfo, ps);
             ExecuteGPFunction(function, function.ParameterInfo);
+
+            string report = BAReportItem.Create(function.ReportFolder).ReportFilename;
+            ReportCreationActions actions = (ReportCreationActions)GetProperty("ReportCreationActions", resultProperties);
+            if ((actions & ReportCreationActions.Export) != 0)
+                ReportFrameworkUtilities.ExportReport(report, (string)GetProperty("ReportExportPath", resultProperties), (int)GetProperty("ReportExportFormat", resultProperties), new IntPtr(m_application.hWnd), false);
+            if ((actions & ReportCreationActions.Print) != 0)
+                ReportUtilities.PrintReport(report, (string)GetProperty("PrinterName", resultProperties), Convert.ToInt16(GetProperty("NumberOfCopies", resultProperties)), (bool)GetProperty("CollateCopies", resultProperties));
+            if ((actions & ReportCreationActions.View) != 0)
+                ReportUtilities.OpenReportFile(report, m_application);
         }
     }
 }

@@ -274,6 +274,7 @@ namespace dalraRa.Reports
 			ps.SetProperty("StoresIDField", this.StoreIDFldName);
 			ps.SetProperty("StoresNameField", this.StoreNameFldName);
 			ps.SetProperty("StoresWay", this.StoreFilter);
+			ps.SetProperty("StoresIDValue", this.gpPointsFilterCtrl1.IDValue);
 		}
 		protected override void WriteResults()
 		{
@@ -282,6 +283,7 @@ namespace dalraRa.Reports
 			this.m_resultProperties.SetProperty("StoresIDField", this.StoreIDFldName);
 			this.m_resultProperties.SetProperty("StoresNameField", this.StoreNameFldName);
 			this.m_resultProperties.SetProperty("StoresWay", this.StoreFilter);
+			this.m_resultProperties.SetProperty("StoresIDValue", this.gpPointsFilterCtrl1.IDValue);
 		}
 
 		protected virtual void UpdateEnabledStatus()
