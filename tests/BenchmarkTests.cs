@@ -67,8 +67,9 @@ namespace BATests
             return m_map.Show((T)(d != null ? d.Page : page), m_wizardParams, m_results);
         }
 
-        [Fact]
-        public void TheReportSetsTheTradeAreasAgainstTheirAverageAsThePreviewShowed()
+        /// <summary>Walks the component's pages from the demographic fields page (all of them, against the average, with the
+        /// preview) to Execute; gives the preview's rows (name, SUM:TOTPOP, its index) and the report's text.</summary>
+        private string Report(out string[][] preview)
         {
             BenchmarkComponent benchmark = new BenchmarkComponent();
             benchmark.Init(m_map.Application, new PropertySetClass());
@@ -86,24 +87,44 @@ namespace BATests
             MapFixture.Find<CheckBox>(options, "m_checkBoxGeneratePreview").Checked = true;
             Assert.True(m_map.Next(options));
 
-            BenchmarkPreviewPage preview = Show<BenchmarkPreviewPage>(After(options));
-            ListView table = MapFixture.Find<ListView>(preview, "lvPreview");
+            BenchmarkPreviewPage page = Show<BenchmarkPreviewPage>(After(options));
+            ListView table = MapFixture.Find<ListView>(page, "lvPreview");
             string[] columns = table.Columns.Cast<ColumnHeader>().Select(c => c.Text).ToArray();
-            int population = System.Array.IndexOf(columns, "SUM:TOTPOP"), index = System.Array.IndexOf(columns, "SUM:TOTPOP Index");
-            string[][] rows = table.Items.Cast<ListViewItem>().Select(i => i.SubItems.Cast<ListViewItem.ListViewSubItem>().Select(x => x.Text).ToArray()).ToArray();
-            Assert.Equal(new[] { "trade_areas - 1", "3395", "147" }, new[] { rows[0][0], rows[0][population], rows[0][index] });
-            Assert.Equal(new[] { "Benchmark (Average)", "2315", "100" }, new[] { rows[3][0], rows[3][population], rows[3][index] });
-            Assert.True(m_map.Next(preview));
+            int[] shown = { 0, System.Array.IndexOf(columns, "SUM:TOTPOP"), System.Array.IndexOf(columns, "SUM:TOTPOP Index") };
+            preview = table.Items.Cast<ListViewItem>().Select(i => shown.Select(c => i.SubItems[c].Text).ToArray()).ToArray();
+            Assert.True(m_map.Next(page));
 
-            BenchmarkOutputSettingsCRPage output = Show<BenchmarkOutputSettingsCRPage>(After(preview));
+            BenchmarkOutputSettingsCRPage output = Show<BenchmarkOutputSettingsCRPage>(After(page));
             MapFixture.Find<TextBox>(output, "tbReportName").Text = "Benchmark";
             Assert.True(m_map.Next(output));
 
             benchmark.Execute(m_results, m_wizardParams);
+            return File.ReadAllText(Path.Combine(m_project.ReportsFolder.Path, "Benchmark", "ReportTemplate.rpt"));
+        }
 
-            string report = File.ReadAllText(Path.Combine(m_project.ReportsFolder.Path, "Benchmark", "ReportTemplate.rpt"));
+        [Fact]
+        public void TheReportSetsTheTradeAreasAgainstTheirAverageAsThePreviewShowed()
+        {
+            string[][] rows;
+            string report = Report(out rows);
+            Assert.Equal(new[] { "trade_areas - 1", "3395", "147" }, rows[0]);
+            Assert.Equal(new[] { "Benchmark (Average)", "2315", "100" }, rows[3]);
             Assert.Contains("trade_areas - 2\t2\t\t\t2210\t", report);
             Assert.Contains("IN_BENCHMARK_OPTIONS = USE_AVERAGE", report);
+        }
+
+        [Fact]
+        public void WithTheSelectedAreasTheReportSetsThoseAgainstTheirOwnAverageAsThePreviewShowed()
+        {
+            ((BenchmarkSelectTAImproved.TradeAreaData)((object[])m_results.GetProperty("BenchmarkTACollections"))[0]).UseSelectedOption =
+                BenchmarkSelectTAImproved.TradeAreaData.SelectFeatures.useSelected;
+            m_map.Layer("trade_areas").SelectFeatures(1, 3);
+            string[][] rows;
+            string report = Report(out rows);
+            Assert.Equal(new[] { "trade_areas - 3", "Benchmark (Average)" }, rows.Skip(1).Select(r => r[0]));
+            Assert.DoesNotContain("trade_areas - 2", report);
+            Assert.Contains("trade_areas - 3\t3\t\t\t1340\t", report);
+            Assert.Contains("Benchmark (Average)\t\t\t\t2367.5\t", report);
         }
     }
 }

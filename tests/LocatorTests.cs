@@ -25,8 +25,9 @@ namespace BATests
                 MapFixture.Find<LayersCombo>(stores, "ctlStoreLayer").SelectedName = "stores";
                 MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(stores, "ctlStoreIDField").SelectedFieldName = "STORE_ID";
                 Assert.True(sheet.Next());
+                // Polygon businesses: each block group is located at its polygon's centre.
                 LocatorBusinessLayerPage businesses = MapFixture.Page<LocatorBusinessLayerPage>(sheet);
-                MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "customers";
+                MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "block_groups";
                 MapFixture.Find<RadioButton>(businesses, "rbNearest").Checked = true;
                 MapFixture.Find<NumericUpDown>(businesses, "numNumber").Value = 2;
                 Assert.True(sheet.Next());
@@ -48,8 +49,12 @@ namespace BATests
             Assert.Equal("stores", ((ESRI.ArcGIS.Carto.IFeatureLayer)run[0]).Name);
             Assert.Equal("STORE_ID", run[1]);
             Assert.Equal(new object[] { "ALL", "LIMIT_TO_NEAREST_LOCATIONS", "2", "STRAIGHT_LINE_DISTANCE" }, new[] { run[9], run[12], run[15], run[16] });
-            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Nearby", "Report.rpt"));
-            Assert.Contains("Store 1:", report);
+            string file = Path.Combine(project.ReportsFolder.Path, "Nearby", "Report.rpt");
+            // Store 3 at (18, -2): block group 4 is centred there, block group 6 at (21, 12).
+            Assert.Contains(string.Join(System.Environment.NewLine, "Store 3:", "  4\t0", "  6\t14.32"), File.ReadAllText(file));
+            // What View does: the report opens through the metadata written beside it.
+            ReportUtilities.OpenReportFile(file, map.Application);
+            Assert.Contains("Report viewer: opened " + file + " (LocatorReportScript - Locator analysis)", dalraRa.StandInLog.Entries);
         }
 
         [Fact]

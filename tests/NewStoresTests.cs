@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -11,8 +12,9 @@ namespace BATests
 {
     public class NewStoresTests
     {
-        /// <summary>Walks the customer page (clusters or not) and the weighting page (by SALES) to the name page.</summary>
-        private static BAManagedWizardImpl ToNamePage(MapFixture map, bool clusters)
+        /// <summary>Walks the customer page (clusters or not) and the weighting page (by SALES, per store where a store ID
+        /// field is given) to the name page.</summary>
+        private static BAManagedWizardImpl ToNamePage(MapFixture map, bool clusters, string storeID = null)
         {
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new NewStoresComponent(), map.Application, new PropertySetClass());
             sheet.Show();
@@ -23,6 +25,8 @@ namespace BATests
             PercentageWayPage weight = MapFixture.Page<PercentageWayPage>(sheet);
             MapFixture.Find<RadioButton>(weight, "optByWeight").Checked = true;
             MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(weight, "cmbWeightField").SelectedFieldName = "SALES";
+            if (storeID != null)
+                MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(weight, "cmbStoreID").SelectedFieldName = storeID;
             Assert.True(sheet.Next());
             AnalysisNamePage name = MapFixture.Page<AnalysisNamePage>(sheet);
             MapFixture.Find<TextBox>(name, "txtName").Text = "";
@@ -50,6 +54,20 @@ namespace BATests
         }
 
         [Fact]
+        public void TheOutputLayerHoldsEachStoresCenterOfItsCustomersWeightedBySales()
+        {
+            MapFixture map = new MapFixture();
+            dalraRa.Repository.BAProject project = map.OpenProject();
+            Assert.True(ToNamePage(map, false, "STORE_ID").Finish());
+
+            string[] centers = File.ReadAllLines(Path.Combine(project.AnalysesFolder.Path, "Centers", "Centers.csv"));
+            // Store 2's customers: (9, 14) with sales 180, (12, 11) 60, (8, 9) 220, (4, 6) 55.
+            string x = (4320 / 515.0).ToString(CultureInfo.InvariantCulture), y = (5490 / 515.0).ToString(CultureInfo.InvariantCulture);
+            Assert.Equal(4, centers.Length);
+            Assert.Contains("2," + x + "," + y + ",4,515", centers);
+        }
+
+        [Fact]
         public void AskedForAReportTheToolGetsTheStoresAndWritesItWithTheTitle()
         {
             MapFixture map = new MapFixture();
@@ -71,6 +89,10 @@ namespace BATests
             Assert.Contains("InputFeatureLayer = stores", text);
             Assert.Contains("IDField = STORE_ID", text);
             Assert.Contains("DistanceCalculateMethod = esriStraightLine", text);
+            Assert.Contains("1," + (16640.5 / 2045.5).ToString(CultureInfo.InvariantCulture), text);
+            // What View does: the report opens through the metadata written beside it.
+            ReportUtilities.OpenReportFile(file, map.Application);
+            Assert.Contains("Report viewer: opened " + file + " (GPNewStore - Where to open)", dalraRa.StandInLog.Entries);
         }
     }
 }

@@ -149,18 +149,12 @@ namespace BABusinessObjectsLib
         public void Start(ITrackCancel trackCancel)
         {
             string[] fields = SelectedDemographyFields ?? new string[0];
-            IFeatureClass bds = BDSFeatureLayer.FeatureClass;
-            // A demographic field is named as the data layer summarizes it ("SUM:TOTPOP"): the layer's field is the part after the colon.
-            int[] index = fields.Select(f => bds.FindField(f.Substring(f.IndexOf(':') + 1))).ToArray();
-            List<IFeature> data = bds.Features.ToList();
             m_values.Clear();
             foreach (KeyValuePair<int, IGeometry> area in m_areas)
             {
                 if (trackCancel != null && !trackCancel.Continue())
                     throw new CancelException();
-                SpatialFilterClass inside = new SpatialFilterClass { Geometry = area.Value };
-                IFeature[] met = data.Where(inside.Matches).ToArray();
-                m_values[area.Key] = index.Select(i => i < 0 ? 0 : met.Sum(f => Convert.ToDouble(f.get_Value(i) is DBNull ? 0 : f.get_Value(i)))).ToArray();
+                m_values[area.Key] = Sum(BDSFeatureLayer.FeatureClass, fields, area.Value);
             }
             m_average = Enumerable.Range(0, fields.Length).Select(j => m_values.Count == 0 ? 0 : m_values.Values.Average(v => v[j])).ToArray();
             m_median = Enumerable.Range(0, fields.Length).Select(j => Median(m_values.Values.Select(v => v[j]))).ToArray();
@@ -168,6 +162,16 @@ namespace BABusinessObjectsLib
                 : m_option == esriBABenchmarkOptions.esriBAUseAverage ? m_average
                 : m_option == esriBABenchmarkOptions.esriBAUseMedian ? m_median : null;
             m_order = Order().ToArray();
+        }
+
+        /// <summary>Each field of the BA data layer summed over the data features the area meets (a feature counts whole).
+        /// A field may be named as the data layer summarizes it ("SUM:TOTPOP"): the layer's field is the part after the colon.</summary>
+        public static double[] Sum(IFeatureClass bds, string[] fields, IGeometry area)
+        {
+            int[] index = fields.Select(f => bds.FindField(f.Substring(f.IndexOf(':') + 1))).ToArray();
+            SpatialFilterClass inside = new SpatialFilterClass { Geometry = area };
+            IFeature[] met = bds.Features.Where(inside.Matches).ToArray();
+            return index.Select(i => i < 0 ? 0 : met.Sum(f => Convert.ToDouble(f.get_Value(i) is DBNull ? 0 : f.get_Value(i)))).ToArray();
         }
 
         private static double Median(IEnumerable<double> values)
@@ -453,7 +457,7 @@ namespace dalraRa.GpFunctions
                     continue;
                 IFeatureClass fc = layer.FeatureClass;
                 int id = fc.FindField(f.Length > 1 ? f[1] : ""), store = fc.FindField(f.Length > 2 ? f[2] : ""), desc = fc.FindField(f.Length > 3 ? f[3] : "");
-                foreach (IFeature feature in fc.Features)
+                foreach (IFeature feature in layer.FeaturesOf(f.Length > 4 && f[4] == "SELECTED"))
                 {
                     string areaID = id >= 0 ? Convert.ToString(feature.get_Value(id)) : feature.OID.ToString();
                     if ((f.Length > 5 && f[4] == "SINGLE" && areaID != f[5]) || removed.Contains(GetUniqueTAName(layer, areaID)))

@@ -42,7 +42,6 @@ namespace dalraRa.GpFunctions
     {
         public static void Write(BaseGPFunction tool, string folder, string name, string title, string fileName, string templateName, IEnumerable<string> lines)
         {
-            Directory.CreateDirectory(folder);
             StringBuilder text = new StringBuilder();
             text.AppendLine(tool.Name + " report: " + title);
             foreach (string line in lines)
@@ -52,20 +51,26 @@ namespace dalraRa.GpFunctions
                 IGPParameter p = (IGPParameter)tool.ParameterInfo.get_Element(i);
                 text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
             }
+            Write(tool.Name, folder, name, title, fileName, templateName, tool.ParamsSupport.GetText("ReportFormats"), text.ToString());
+        }
 
-            ReportMetadata metadata = new ReportMetadata { SubTitle = tool.Name };
+        /// <summary>Writes the report file's text, a copy per format (a ';' list) and the metadata, for the tool or script named.</summary>
+        public static void Write(string toolName, string folder, string name, string title, string fileName, string templateName, string formats, string text)
+        {
+            Directory.CreateDirectory(folder);
+            ReportMetadata metadata = new ReportMetadata { SubTitle = toolName };
             metadata.Report.Title = title;
             metadata.Report.TemplateName = templateName;
             metadata.Report.FileName = fileName;
-            File.WriteAllText(Path.Combine(folder, fileName), text.ToString());
-            foreach (string format in tool.ParamsSupport.GetText("ReportFormats").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            File.WriteAllText(Path.Combine(folder, fileName), text);
+            foreach (string format in formats.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string file = Path.Combine(folder, name + "." + format);
-                File.WriteAllText(file, text.ToString());
+                File.WriteAllText(file, text);
                 metadata.ExportedReports.Add(file);
             }
             metadata.Serialize(folder);
-            StandInLog.Add("GP tool " + tool.Name + " wrote " + folder);
+            StandInLog.Add("GP tool " + toolName + " wrote " + folder);
         }
     }
 
@@ -179,8 +184,9 @@ namespace dalraRa.GpFunctions
 
 namespace dalraRa.GpFunctions
 {
-    /// <summary>The New Store (mean store center) tool: writes its output point feature class (the weighted mean
-    /// center of the customers, or of each cluster) and, when asked, its report file.</summary>
+    /// <summary>The New Store (mean store center) tool: writes its output point feature class (the mean center of the
+    /// customers, the selected ones where asked, weighted by the weight field where one is named: one for all, one per
+    /// value of the link field, or one per cluster) and, when asked, its report file listing the centers, with its metadata.</summary>
     public class GPNewStore : BaseGPFunction
     {
         public const string IN_NEED_REPORT_OUTPUT = "NeedReportOutput";
@@ -208,14 +214,39 @@ namespace dalraRa.GpFunctions
                 IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
                 text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
             }
+            ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer("CustomerLayer");
+            int link = layer.FeatureClass.FindField(ParamsSupport.GetText("LinkField")), weight = layer.FeatureClass.FindField(ParamsSupport.GetText("CustomerWeightField"));
+            List<IFeature> customers = layer.FeaturesOf(ParamsSupport.GetText("UseSelectedFeatures") == "true").ToList();
+            Func<IFeature, double> w = f => weight < 0 ? 1 : Convert.ToDouble(f.get_Value(weight), System.Globalization.CultureInfo.InvariantCulture);
+            Func<IEnumerable<IFeature>, ESRI.ArcGIS.Geometry.IPoint> mean = g => new ESRI.ArcGIS.Geometry.PointClass(
+                g.Sum(f => w(f) * ((ESRI.ArcGIS.Geometry.IPoint)f.Shape).X) / g.Sum(w), g.Sum(f => w(f) * ((ESRI.ArcGIS.Geometry.IPoint)f.Shape).Y) / g.Sum(w));
+            Func<IFeature, string> group = f => link < 0 ? "1" : Convert.ToString(f.get_Value(link));
+            if (ParamsSupport.GetText("InMakeClusters") == "true")
+            {
+                // k-means: the first customers are the first centers; each customer joins its nearest center until none moves.
+                ESRI.ArcGIS.Geometry.IPoint[] centers = customers.Take(int.Parse(ParamsSupport.GetText("InClustersCount"))).Select(f => (ESRI.ArcGIS.Geometry.IPoint)f.Shape).ToArray();
+                Dictionary<IFeature, int> cluster = new Dictionary<IFeature, int>();
+                for (bool moved = true; moved; centers = cluster.GroupBy(c => c.Value).OrderBy(g => g.Key).Select(g => mean(g.Select(c => c.Key))).ToArray())
+                {
+                    Dictionary<IFeature, int> next = customers.ToDictionary(f => f, f => Enumerable.Range(0, centers.Length).OrderBy(i => GPScriptEngine.Distance(centers[i], (ESRI.ArcGIS.Geometry.IPoint)f.Shape)).First());
+                    moved = customers.Any(f => !cluster.ContainsKey(f) || cluster[f] != next[f]);
+                    cluster = next;
+                }
+                group = f => (cluster[f] + 1).ToString();
+            }
+            // A row per center: its ID (the link field's value or the cluster's number), X, Y, its customers and their weight.
+            string[] rows = customers.GroupBy(group).Select(g => new { g.Key, at = mean(g), n = g.Count(), weight = g.Sum(w) })
+                .Select(c => string.Join(",", c.Key, c.at.X.ToString(System.Globalization.CultureInfo.InvariantCulture), c.at.Y.ToString(System.Globalization.CultureInfo.InvariantCulture),
+                    c.n, c.weight.ToString(System.Globalization.CultureInfo.InvariantCulture))).ToArray();
             string output = ParamsSupport.GetText("OutputFeatureClass");
             Directory.CreateDirectory(Path.GetDirectoryName(output));
-            File.WriteAllText(output, "ID,X,Y" + Environment.NewLine);
+            File.WriteAllLines(output, new[] { "ID,X,Y,CUSTOMERS,WEIGHT" }.Concat(rows));
             string report = ParamsSupport.GetText(OUT_REPORT_FILE);
             if (ParamsSupport.GetText(IN_NEED_REPORT_OUTPUT) == "true" && report.Length > 0)
             {
-                Directory.CreateDirectory(Path.GetDirectoryName(report));
-                File.WriteAllText(report, Name + " report: " + ParamsSupport.GetText(IN_REPORT_TITLE) + Environment.NewLine + text);
+                string folder = Path.GetDirectoryName(report);
+                ReportWriter.Write(this, folder, Path.GetFileName(folder), ParamsSupport.GetText(IN_REPORT_TITLE), Path.GetFileName(report), REPORT_TEMPLATE_FOLDER_NAME,
+                    new[] { "ID,X,Y,CUSTOMERS,WEIGHT" }.Concat(rows));
             }
             StandInLog.Add("GP tool " + Name + " wrote " + output + Environment.NewLine + text);
         }
@@ -239,8 +270,9 @@ namespace dalraRa.GpFunctions
 
         protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
         {
-            GPScriptEngine.WriteOverlay((ESRI.ArcGIS.Carto.IFeatureLayer)ParamsSupport.GetObject("OverlayLayer"),
-                ParamsSupport.GetText("SelectedSummarizations").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries), ParamsSupport.GetText("OutputFeatureClass"));
+            GPScriptEngine.WriteOverlay(ParamsSupport.DecodeFeatureLayer("OverlayLayer"), ParamsSupport.DecodeFeatureLayer("InputFeatureLayer"),
+                ParamsSupport.GetText("SelectedSummarizations").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries),
+                ParamsSupport.GetText("SpatialOverlayAppendData") == "true", ParamsSupport.GetText("UseSelectedFeatures") == "true", ParamsSupport.GetText("OutputFeatureClass"));
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the geoprocessing engine's script runs (the product's Python scripts such as "FindSimilarScript").
-// Not rebuilt: a run is recorded with its parameter values and reports success.
+// Not rebuilt: a run is recorded with its parameter values and reports success; the overlay and locator scripts write their outputs.
 using System.Collections.Generic;
 using System.Linq;
 using dalraRa.Common;
@@ -52,13 +52,21 @@ namespace dalraRa.GpFunctions
         /// <summary>The scripts run, in order, with their parameter values.</summary>
         public static readonly List<ScriptRun> Runs = new List<ScriptRun>();
 
-        /// <summary>Writes an overlay's output: the overlay layer's features (as its CSV file holds them), with a column
-        /// for each summarized variable (left blank: the summarizing engine is not rebuilt).</summary>
-        public static void WriteOverlay(ESRI.ArcGIS.Carto.IFeatureLayer overlay, string[] variables, string output)
+        /// <summary>Writes an overlay's output: the overlay layer's features (all, or the selected ones), as its CSV file holds
+        /// them, with a column per variable holding the BA data layer's values summed over the data features each meets (as the
+        /// benchmark engine sums them); where asked to append, the overlay layer's features take those fields and values too.</summary>
+        public static void WriteOverlay(ESRI.ArcGIS.Carto.IFeatureLayer overlay, ESRI.ArcGIS.Carto.IFeatureLayer bds, string[] variables, bool append, bool selectedOnly, string output)
         {
-            string[] lines = System.IO.File.ReadAllLines(((ESRI.ArcGIS.Geodatabase.FeatureClassCsv)overlay.FeatureClass).Path);
-            System.IO.Directory.CreateDirectory(System.IO.Path.GetDirectoryName(output));
-            System.IO.File.WriteAllLines(output, lines.Select((l, i) => l + string.Concat(variables.Select(v => "," + (i == 0 ? v : "")))));
+            IFeatureClass fc = overlay.FeatureClass;
+            var sums = overlay.FeaturesOf(selectedOnly).ToDictionary(f => f, f => BABusinessObjectsLib.BenchmarkReportBuilderClass.Sum(bds.FeatureClass, variables, f.Shape));
+            for (int i = 0; append && i < variables.Length; i++)
+            {
+                fc.AddField(new FieldClass { Name = variables[i], Type = esriFieldType.esriFieldTypeDouble });
+                foreach (var s in sums)
+                    s.Key.set_Value(fc.FindField(variables[i]), s.Value[i]);
+            }
+            LayerWriter.Write(fc, output, string.Concat(variables.Select(v => "," + v)),
+                sums.Select(s => new KeyValuePair<int, string>(s.Key.OID, string.Concat(s.Value.Select(v => "," + v.ToString(System.Globalization.CultureInfo.InvariantCulture))))));
         }
 
         /// <summary>The locator script: for each store (all, the selected or one), the business locations it selects (within a
@@ -76,7 +84,7 @@ namespace dalraRa.GpFunctions
             foreach (IFeature store in storeFeatures)
             {
                 var at = (ESRI.ArcGIS.Geometry.IPoint)store.Shape;
-                var near = businesses.FeatureClass.Features.Select(b => new { b, d = Distance(at, (ESRI.ArcGIS.Geometry.IPoint)b.Shape) }).OrderBy(x => x.d).ToList();
+                var near = businesses.FeatureClass.Features.Select(b => new { b, d = Distance(at, Location(b.Shape)) }).OrderBy(x => x.d).ToList();
                 if ((string)p[12] == "LIMIT_WITHIN_DISTANCE")
                     near = near.Where(x => x.d <= double.Parse((string)p[13], System.Globalization.CultureInfo.InvariantCulture)).ToList();
                 else if ((string)p[12] == "LIMIT_TO_NEAREST_LOCATIONS")
@@ -90,17 +98,33 @@ namespace dalraRa.GpFunctions
                 }
             }
             if ((string)p[20] == "True")
-            {
-                System.IO.Directory.CreateDirectory((string)p[22]);
-                System.IO.File.WriteAllLines(System.IO.Path.Combine((string)p[22], "Report.rpt"), lines);
-            }
+                ReportWriter.Write("LocatorReportScript", (string)p[22], System.IO.Path.GetFileName((string)p[22]), (string)p[21], "Report.rpt", "LocatorReportScript",
+                    (string)p[7], string.Join(System.Environment.NewLine, lines));
             if ((string)p[23] == "True")
                 System.IO.File.WriteAllLines((string)p[24], rows);
         }
 
-        private static double Distance(ESRI.ArcGIS.Geometry.IPoint a, ESRI.ArcGIS.Geometry.IPoint b)
+        internal static double Distance(ESRI.ArcGIS.Geometry.IPoint a, ESRI.ArcGIS.Geometry.IPoint b)
         {
             return System.Math.Sqrt((a.X - b.X) * (a.X - b.X) + (a.Y - b.Y) * (a.Y - b.Y));
+        }
+
+        /// <summary>Where a business is: at its point, or at the centre (centroid) of its polygon.</summary>
+        private static ESRI.ArcGIS.Geometry.IPoint Location(ESRI.ArcGIS.Geometry.IGeometry shape)
+        {
+            var polygon = shape as ESRI.ArcGIS.Geometry.IPolygon;
+            if (polygon == null)
+                return (ESRI.ArcGIS.Geometry.IPoint)shape;
+            double area = 0, x = 0, y = 0;
+            foreach (var ring in polygon.Rings)
+                for (int i = 0, j = ring.Count - 1; i < ring.Count; j = i++)
+                {
+                    double cross = ring[j][0] * ring[i][1] - ring[i][0] * ring[j][1];
+                    area += cross;
+                    x += (ring[j][0] + ring[i][0]) * cross;
+                    y += (ring[j][1] + ring[i][1]) * cross;
+                }
+            return new ESRI.ArcGIS.Geometry.PointClass(x / (3 * area), y / (3 * area));
         }
 
         public static IGeoProcessorResult Run(string script, IVariantArray parameters)
@@ -108,8 +132,10 @@ namespace dalraRa.GpFunctions
             ScriptRun run = new ScriptRun { Script = script, Parameters = Enumerable.Range(0, parameters == null ? 0 : parameters.Count).Select(parameters.get_Element).ToArray() };
             Runs.Add(run);
             // The overlay script (overlay layer, append, selected only, variables, output, extent) writes its output layer.
+            // It sums the BA data layer of the map, the data set the BA extension works with.
             if (script == "SpatialOverlayScript")
-                WriteOverlay((ESRI.ArcGIS.Carto.IFeatureLayer)run.Parameters[0], ((string)run.Parameters[3]).Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries), (string)run.Parameters[4]);
+                WriteOverlay((ESRI.ArcGIS.Carto.IFeatureLayer)run.Parameters[0], Utilities.GetBDSLayer(), ((string)run.Parameters[3]).Split(new[] { ';' }, System.StringSplitOptions.RemoveEmptyEntries),
+                    (string)run.Parameters[1] == "True", (string)run.Parameters[2] == "True", (string)run.Parameters[4]);
             if (script == "LocatorReportScript")
                 WriteLocatorReport(run.Parameters);
             StandInLog.Add("GP engine ran " + script + "(" + string.Join(" | ", run.Parameters) + ")");
