@@ -31,8 +31,9 @@ namespace BATests
                 MapFixture.Find<RadioButton>(stores, "rbSingle").Checked = true;
                 MapFixture.Find<ComboBox>(stores, "cmbSingle").SelectedItem = "14";
                 Assert.True(sheet.Next());
+                // Polygon businesses: each block group is located at its polygon's centre.
                 LocatorBusinessLayerPage businesses = MapFixture.Page<LocatorBusinessLayerPage>(sheet);
-                MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "customers";
+                MapFixture.Find<LayersCombo>(businesses, "ctlBusinessLayer").SelectedName = "block_groups";
                 MapFixture.Find<RadioButton>(businesses, "rbNearest").Checked = true;
                 MapFixture.Find<NumericUpDown>(businesses, "numNumber").Value = 2;
                 Assert.True(sheet.Next());
@@ -54,9 +55,13 @@ namespace BATests
             Assert.Equal("shops", ((ESRI.ArcGIS.Carto.IFeatureLayer)run[0]).Name);
             Assert.Equal("STORE_ID", run[1]);
             Assert.Equal(new object[] { "SINGLE", "14", "LIMIT_TO_NEAREST_LOCATIONS", "2", "STRAIGHT_LINE_DISTANCE" }, new[] { run[9], run[11], run[12], run[15], run[16] });
-            string[] report = File.ReadAllLines(Path.Combine(project.ReportsFolder.Path, "Nearby", "Report.rpt"));
-            Assert.Equal(new[] { "Store 14:" }, report.Where(l => l.StartsWith("Store ")));
-            Assert.Equal(new[] { "5", "6" }, report.Where(l => l.StartsWith("  ")).Select(l => l.Trim().Split('\t')[0]));
+            string file = Path.Combine(project.ReportsFolder.Path, "Nearby", "Report.rpt");
+            Assert.Equal(new[] { "Store 14:" }, File.ReadAllLines(file).Where(l => l.StartsWith("Store ")));
+            // Store 14 at (10, 12): block group 3 is centred at (11, 12), block group 6 at (21, 12).
+            Assert.Contains(string.Join(System.Environment.NewLine, "Store 14:", "  3\t1", "  6\t11"), File.ReadAllText(file));
+            // What View does: the report opens through the metadata written beside it.
+            ReportUtilities.OpenReportFile(file, map.Application);
+            Assert.Contains("Report viewer: opened " + file + " (LocatorReportScript - Locator analysis)", dalraRa.StandInLog.Entries);
         }
 
         [Fact]
