@@ -2,8 +2,10 @@
 // it creates the map program's stand-in application, loads the CSV layers of data/ into the focus map with the BA
 // metadata the host would give them, opens a BA project folder, and runs the wizard of a component (named on the
 // command line, or picked from a list); after Finish it shows what the component wrote in the project folder.
+// With --catalog it plays the catalog's part instead: it lists the active project's reports and hands the ones picked
+// to the reports' catalog UI.
 //
-//   example.exe [ComponentClassName] [--projects DIR] [--project NAME]
+//   example.exe [ComponentClassName | --catalog] [--projects DIR] [--project NAME]
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -12,10 +14,12 @@ using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
+using BAInterfaces;
 using dalraRa.Common;
 using dalraRa.Repository;
 using ESRI.ArcGIS.ArcMapUI;
 using ESRI.ArcGIS.Carto;
+using ESRI.ArcGIS.Catalog;
 using ESRI.ArcGIS.esriSystem;
 using ESRI.ArcGIS.Framework;
 using ESRI.ArcGIS.Geodatabase;
@@ -31,15 +35,18 @@ namespace example
         private static int Main(string[] args)
         {
             string componentName = null, projectsDir = null, projectName = null;
+            bool catalog = false;
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--projects" && i + 1 < args.Length)
                     projectsDir = args[++i];
                 else if (args[i] == "--project" && i + 1 < args.Length)
                     projectName = args[++i];
+                else if (args[i] == "--catalog")
+                    catalog = true;
                 else if (args[i].StartsWith("--"))
                 {
-                    Console.Error.WriteLine("usage: example.exe [ComponentClassName] [--projects DIR] [--project NAME]");
+                    Console.Error.WriteLine("usage: example.exe [ComponentClassName | --catalog] [--projects DIR] [--project NAME]");
                     return 1;
                 }
                 else
@@ -65,6 +72,8 @@ namespace example
                 foreach (string file in Directory.GetFiles(template))
                     File.Copy(file, Path.Combine(Directory.CreateDirectory(Path.Combine(BARepository.Default.ReportTemplatesFolder.Path, Path.GetFileName(template))).FullName, Path.GetFileName(file)), true);
             BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("ActiveProject", projectName ?? "Default Project");
+            if (catalog)
+                return ShowCatalog(projectName ?? "Default Project");
 
             List<Assembly> parts = LoadParts();
             if (componentName != null)
@@ -227,10 +236,8 @@ namespace example
         private static int ShowPicker(List<Type> components, Dictionary<Type, string> captions)
         {
             int exitCode = 0;
-            var form = new Form { Text = "Business Analyst components", ClientSize = new Size(520, 400), StartPosition = FormStartPosition.CenterScreen };
-            var list = new ListBox { Location = new Point(8, 8), Size = new Size(504, 346), Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right, IntegralHeight = false };
-            var run = new Button { Text = "Run", Name = "runButton", Location = new Point(356, 364), Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
-            var close = new Button { Text = "Close", Location = new Point(437, 364), Anchor = AnchorStyles.Bottom | AnchorStyles.Right, DialogResult = DialogResult.Cancel };
+            var list = new ListBox();
+            var run = new Button { Text = "Run", Name = "runButton" };
             foreach (Type t in components)
                 list.Items.Add(t.Name + "  -  " + captions[t]);
             if (components.Count > 0)
@@ -245,11 +252,86 @@ namespace example
             };
             run.Click += runPicked;
             list.DoubleClick += runPicked;
-            form.Controls.AddRange(new Control[] { list, run, close });
-            form.AcceptButton = run;
+            RunListWindow("Business Analyst components", list, run);
+            return exitCode;
+        }
+
+        /// <summary>Runs a window of the list with the buttons under it (the last one answers Enter) and Close, which
+        /// (or Escape) ends it.</summary>
+        private static void RunListWindow(string title, ListBox list, params Button[] buttons)
+        {
+            var form = new Form { Text = title, ClientSize = new Size(520, 400), StartPosition = FormStartPosition.CenterScreen };
+            list.Location = new Point(8, 8);
+            list.Size = new Size(504, 346);
+            list.Anchor = AnchorStyles.Top | AnchorStyles.Bottom | AnchorStyles.Left | AnchorStyles.Right;
+            list.IntegralHeight = false;
+            var close = new Button { Text = "Close" };
+            close.Click += (s, e) => form.Close();
+            int right = 512;
+            foreach (Button button in buttons.Concat(new[] { close }).Reverse())
+            {
+                button.Location = new Point(right - button.Width, 364);
+                button.Anchor = AnchorStyles.Bottom | AnchorStyles.Right;
+                right -= button.Width + 6;
+            }
+            form.Controls.Add(list);
+            form.Controls.AddRange(buttons);
+            form.Controls.Add(close);
+            form.AcceptButton = buttons.Last();
             form.CancelButton = close;
             Application.Run(form);
-            return exitCode;
+        }
+
+        /// <summary>The catalog's part for the project's reports (the report folders of its Reports folder): Export,
+        /// Properties, Export data and Open hand the reports picked to the reports' catalog UI, as the catalog hands them
+        /// (an IEnumGxObject of report items; Properties and Open take the first).</summary>
+        private static int ShowCatalog(string projectName)
+        {
+            var reports = (BAFolder)BARepository.Default.GetProject(projectName).ReportsFolder;
+            List<BAReportItem> items = reports.Children.OfType<BAReportItem>().Where(r => Directory.Exists(r.FullName)).ToList();
+            Console.WriteLine("Reports of " + reports.Path + ":");
+            var list = new ListBox { SelectionMode = SelectionMode.MultiExtended };
+            foreach (BAReportItem item in items)
+            {
+                Console.WriteLine("  " + item.Name);
+                list.Items.Add(item.Name);
+            }
+            if (items.Count > 0)
+                list.SelectedIndex = 0;
+            IBAReportsCatalogUI ui = new dalraRa.Reports.BAReportsCatalogUI();
+            Func<string, Action<BAReportItem[]>, Button> action = (text, act) =>
+            {
+                var button = new Button { Text = text, Width = 90, Enabled = items.Count > 0 };
+                button.Click += (s, e) =>
+                {
+                    BAReportItem[] picked = list.SelectedIndices.Cast<int>().Select(i => items[i]).ToArray();
+                    if (picked.Length == 0)
+                        return;
+                    int logged = dalraRa.StandInLog.Entries.Count;
+                    Console.WriteLine(text + " " + string.Join(", ", picked.Select(r => r.Name)));
+                    try { act(picked); }
+                    catch (Exception ex) { MessageBox.Show(Inner(ex).Message, text); }
+                    foreach (string entry in dalraRa.StandInLog.Entries.Skip(logged))
+                        Console.WriteLine("  " + entry);
+                };
+                return button;
+            };
+            RunListWindow("Reports of " + projectName, list,
+                action("Export...", picked => ui.ExportReports(new Selection(picked), 0)),
+                action("Properties...", picked => ui.DisplayProperties(picked[0], 0)),
+                action("Export data...", picked => ui.ExportReportsData(new Selection(picked), 0)),
+                action("Open", picked => Console.WriteLine("  opened: " + ui.OpenReport(picked[0].ReportFilename, projectName, s_app))));
+            return 0;
+        }
+
+        /// <summary>The catalog's selection of report items.</summary>
+        private sealed class Selection : IEnumGxObject
+        {
+            private readonly IGxObject[] m_items;
+            private int m_next;
+            public Selection(IGxObject[] items) { m_items = items; }
+            public void Reset() { m_next = 0; }
+            public IGxObject Next() { return m_next < m_items.Length ? m_items[m_next++] : null; }
         }
 
         /// <summary>Runs the component's wizard; on Finish (OK) prints and shows the files it wrote under the repository.</summary>

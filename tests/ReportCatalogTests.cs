@@ -16,11 +16,12 @@ namespace BATests
     {
         private readonly MapFixture m_map = new MapFixture();
         private readonly string m_exports = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), "ba-catalog-" + Guid.NewGuid().ToString("N"))).FullName;
+        private readonly BAProject m_project;
         private readonly BAReportItem[] m_reports;
 
         public ReportCatalogTests()
         {
-            BAProject project = m_map.OpenProject();
+            BAProject project = m_project = m_map.OpenProject();
             m_reports = new[] { "North", "South" }.Select(name =>
             {
                 string folder = Directory.CreateDirectory(Path.Combine(project.ReportsFolder.Path, name)).FullName;
@@ -65,18 +66,37 @@ namespace BATests
             form.Controls.Find("btnOK", true).OfType<Button>().Single().PerformClick();
         }
 
-        [Fact]
-        public void TheReportsChosenAreExportedInTheFormatChosenUnderTheirNames()
+        /// <summary>Has the catalog UI export the selection to the export folder as Excel files.</summary>
+        private void ExportAsExcel(Selection selection)
         {
             WhenShown<ReportExportOptionsForm>(form =>
             {
                 form.Controls.Find("cmbExportFormat", true).OfType<ComboBox>().Single().SelectedIndex = 1;
                 Ok(form, m_exports);
             });
-            new BAReportsCatalogUI().ExportReports(new Selection(m_reports), 0);
+            new BAReportsCatalogUI().ExportReports(selection, 0);
+        }
+
+        [Fact]
+        public void TheReportsChosenAreExportedInTheFormatChosenUnderTheirNames()
+        {
+            ExportAsExcel(new Selection(m_reports));
 
             Assert.Equal(new[] { "North.xls", "South.xls" }, Directory.GetFiles(m_exports).Select(Path.GetFileName).OrderBy(f => f));
             Assert.Contains("North report", File.ReadAllText(Path.Combine(m_exports, "North.xls")));
+        }
+
+        [Fact]
+        public void AFusionReportOfTheProjectsReportsFolderIsExported()
+        {
+            var results = new ESRI.ArcGIS.esriSystem.PropertySetClass();
+            results.SetProperty("ReportName", "Overview");
+            results.SetProperty("ReportFormats", new[] { "pdf" });
+            results.SetProperty("ReportCreationActions", ReportCreationActions.Export);
+            new FusionReportsComponent { Meta = new dalraRa.ReportTemplates.FusionReportMeta { Title = "Store Overview" } }.Execute(results, null);
+            ExportAsExcel(new Selection((IGxObject)m_project.ReportsFolder.GetItem("Overview", null)));
+
+            Assert.Contains("Fusion report: Store Overview", File.ReadAllText(Path.Combine(m_exports, "Overview.xls")));
         }
 
         [Fact]

@@ -626,7 +626,8 @@ namespace dalraRa.ReportTemplates
 namespace dalraRa.ReportingRuntime
 {
     /// <summary>The Fusion report engine, which is not rebuilt: Run writes, in the output folder, the report in each
-    /// format asked for, listing the template's title and its parameters' values, and the report's metadata.</summary>
+    /// format asked for, listing the template's title and its parameters' values, and the report's metadata (its report
+    /// file: the first of those).</summary>
     public class FusionReportBuilder
     {
         private readonly dalraRa.ReportTemplates.FusionReportMeta m_meta;
@@ -658,6 +659,7 @@ namespace dalraRa.ReportingRuntime
                 File.WriteAllText(file, text.ToString());
                 CreatedMetadata.ExportedReports.Add(file);
             }
+            CreatedMetadata.Report.FileName = Path.GetFileName(CreatedMetadata.ExportedReports.FirstOrDefault());
             CreatedMetadata.Serialize(OutputFolder);
             StandInLog.Add("Fusion report engine wrote " + OutputFolder);
         }

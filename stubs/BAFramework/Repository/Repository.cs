@@ -89,7 +89,7 @@ namespace dalraRa.Repository
             return new BAFolder(this, name);
         }
 
-        public IBAReportsFolder ReportsFolder { get { return GetFolder("Reports"); } }
+        public IBAReportsFolder ReportsFolder { get { return new BAFolder(this, "Reports", (f, p) => new BAReportItem(f, p)); } }
         public IBAFolder AnalysesFolder { get { return new BAFolder(this, "Analyses", (f, p) => new BAMultiLayerItem(f, p)); } }
         public IBAFolder TradeAreasFolder { get { return new BAFolder(this, "Trade Areas", (f, p) => new BAMultiLayerItem(f, p)); } }
         public BAFolder SmartVariablesFolder { get { return new BAFolder(this, "Smart Variables", (f, p) => new BASmartVariablesItem(f, p)); } }
