@@ -39,6 +39,18 @@ namespace BATests
         }
 
         [Fact]
+        public void ARenamedTemplateIsReadBackWithItsNewTitle()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Utilities.GetReportTemplatesFolderPath(), "Stores")).FullName;
+            File.WriteAllText(Path.Combine(folder, "template.xml"), "<ReportTemplateMetadata><Title>Stores report</Title></ReportTemplateMetadata>");
+            typeof(PatternGroupFieldsPage).Assembly.GetType("dalraRa.Reports.ReportTemplateUtilities").GetMethod("RenameItem", BindingFlags.Static | BindingFlags.NonPublic)
+                .Invoke(null, new object[] { "Stores", "Shops", "Shops report", m_map.Application });
+
+            var template = (dalraRa.Repository.BAReportTemplateItem)dalraRa.Repository.BARepository.Default.ReportTemplatesFolder.GetItem("Shops", "");
+            Assert.Equal("Shops report", template.DisplayName);
+        }
+
+        [Fact]
         public void ThePatternsAreListedByCategoryAndTheOneChosenIsHandedOn()
         {
             Pattern("Demographic Summary", "Demographics");

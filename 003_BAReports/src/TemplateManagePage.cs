@@ -132,6 +132,11 @@ namespace dalraRa.Reports
             MSG_ALL_ITEMS_WILL_BE_DELETED = RMW.GetStr("IDS_MSG_MANAGE_TEMPLATES_DELETE", typeof(TemplateManagePage));
 		}
 
+		protected override IBAFolder Folder(IBAProject project)
+		{
+			return ReportTemplateUtilities.GetItemsFolder();
+		}
+
 		protected override ManageActionClass[] ItemsActions
 		{
 			get

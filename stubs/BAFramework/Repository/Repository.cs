@@ -374,6 +374,18 @@ namespace dalraRa.Repository
         }
 
         public ReportingRuntime.ReportTemplateMetadata Metadata { get; private set; }
+
+        /// <summary>The template's title, kept in its template.xml.</summary>
+        public override string Comments
+        {
+            get { return Metadata.Title; }
+            set
+            {
+                Metadata.Title = value;
+                Metadata.Serialize(FullName);
+            }
+        }
+
         public string DisplayName { get { return string.IsNullOrEmpty(Metadata.Title) ? Name : Metadata.Title; } }
         public string DisplayCategory { get { return Metadata.Category ?? ""; } }
     }
