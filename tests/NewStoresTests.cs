@@ -63,7 +63,9 @@ namespace BATests
             AdvancedReportNamePage report = MapFixture.Page<AdvancedReportNamePage>(sheet);
             MapFixture.Find<TextBox>(report, "txtReportName").Text = "Centers report";
             MapFixture.Find<TextBox>(report, "txtReportTitle").Text = "Where to open";
+            MapFixture.Find<CheckBox>(report, "chView").Checked = MapFixture.Find<CheckBox>(report, "chExport").Checked = true;
             Assert.True(sheet.Finish());
+            Assert.Contains(dalraRa.StandInLog.Entries, e => e.StartsWith("Renderer: exported") && e.Contains("Centers report"));
 
             string file = Path.Combine(project.ReportsFolder.Path, "Centers report\\" + dalraRa.GpFunctions.GPNewStore.MEAN_STORE_REPORT_FILE);
             string text = File.ReadAllText(file);

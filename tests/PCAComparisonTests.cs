@@ -22,11 +22,10 @@ namespace BATests
                 map.Application, new PropertySetClass());
             sheet.Show();
             PCAComparisonReportOptionsPage options = MapFixture.Page<PCAComparisonReportOptionsPage>(sheet);
-            ComboBox first = MapFixture.Find<ComboBox>(options, "m_comboBoxFirstSV"), second = MapFixture.Find<ComboBox>(options, "m_comboBoxSecondSV");
-            first.SelectedIndex = 1;
-            second.SelectedIndex = 1;
-            Assert.False(sheet.CanGoNext);
+            ComboBox second = MapFixture.Find<ComboBox>(options, "m_comboBoxSecondSV");
             second.SelectedIndex = 0;
+            Assert.False(sheet.CanGoNext);
+            second.SelectedIndex = 1;
             Assert.True(sheet.Next());
             AdvancedReportNamePage name = MapFixture.Page<AdvancedReportNamePage>(sheet);
             MapFixture.Find<TextBox>(name, "txtReportName").Text = "Income vs housing";
@@ -34,8 +33,8 @@ namespace BATests
             Assert.True(sheet.Finish());
 
             string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Income vs housing", "Income vs housing.pdf"));
-            Assert.Contains("PCA_ComparisonReport_FirstVcdPath = " + Path.Combine(project.SmartVariablesFolder.Path, "Income", "Clusters.vcd"), report);
-            Assert.Contains("PCA_ComparisonReport_SecondVcdPath = " + Path.Combine(project.SmartVariablesFolder.Path, "Housing", "Clusters.vcd"), report);
+            Assert.Contains("PCA_ComparisonReport_FirstVcdPath = " + Path.Combine(project.SmartVariablesFolder.Path, "Housing", "Clusters.vcd"), report);
+            Assert.Contains("PCA_ComparisonReport_SecondVcdPath = " + Path.Combine(project.SmartVariablesFolder.Path, "Income", "Clusters.vcd"), report);
             Assert.Contains("PCA_ComparisonReportTitle = Income vs housing", report);
         }
     }

@@ -344,7 +344,7 @@ namespace dalraRa.Common
             comments = Read(resultProperties, "ItemComments", "");
             deferTask = Read(resultProperties, "DeferTask", false);
             taskName = Read(resultProperties, "Deferred Task Name", "");
-            viewReport = (Read(resultProperties, "ReportCreationActions", 0) & 1) != 0;
+            viewReport = (Convert.ToInt32(Read<object>(resultProperties, "ReportCreationActions", 0)) & 1) != 0;
         }
 
         private static T Read<T>(IPropertySet properties, string name, T fallback)

@@ -244,7 +244,7 @@ namespace dalraRa.Common
         }
 
         /// <summary>Sets each [WizardParamProperty] from the wizard parameters: the stored value, else the default; a
-        /// property that can be null is told when it has neither.</summary>
+        /// property with neither is left as the page made it (one that can be null and holds none is told).</summary>
         protected virtual void ReadWizardParams()
         {
             IPropertySet wizardParams = m_wizardParams;
@@ -258,9 +258,15 @@ namespace dalraRa.Common
                 catch { }
                 if (value != null)
                     p.SetValue(this, ConvertTo(value, p.PropertyType), null);
-                else if (!p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null)
+                else if ((!p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null) && OwnValue(p) == null)
                     p.SetValue(this, null, null);
             }
+        }
+
+        private object OwnValue(PropertyInfo p)
+        {
+            try { return p.CanRead ? p.GetValue(this, null) : null; }
+            catch (TargetInvocationException) { return null; }
         }
 
         /// <summary>Called each time the page is shown, before it is activated: the page reads back what it kept in the
