@@ -35,6 +35,21 @@ namespace BATests
         }
 
         [Fact]
+        public void AnIDFieldThatRepeatsIsRefusedOnTheFirstNext()
+        {
+            MapFixture map = new MapFixture();
+            map.OpenProject();
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new MapLayoutReportComponent(), map.Application, new PropertySetClass());
+            sheet.Show();
+            MapSeriesPage series = MapFixture.Page<MapSeriesPage>(sheet);
+            MapFixture.Find<RadioButton>(series, "rbCreateMapSeries").Checked = true;
+            MapFixture.Find<LayersCombo>(series, "cmbBoundaryLayer").SelectedName = "trade_areas";
+            MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(series, "cmbIDField").SelectedFieldName = "RING";
+            Assert.False(sheet.Next());
+            Assert.Single(map.Messages);
+        }
+
+        [Fact]
         public void AMapSeriesMakesAPagePerBoundaryHeadedByTheFieldsChosen()
         {
             MapFixture map = new MapFixture();

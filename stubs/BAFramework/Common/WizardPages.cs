@@ -1,7 +1,7 @@
 // Stand-in for the product's own .NET framework (dalraRa.Common): the wizard page base classes and their life
 // cycle. The wizard calls Init once, OnLoad when the page is first shown, OnActivate each time it is shown,
-// OnNext (the page's own check) before leaving it forward, then SavePage, which writes the page's state into the
-// wizard parameters and its results into the result properties.
+// OnNext (the page's own check, whose base saves the page) before leaving it forward, then SavePage again, which
+// writes the page's state into the wizard parameters and its results into the result properties.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -280,7 +280,15 @@ namespace dalraRa.Common
         /// <summary>Called when the wizard closes, for every page it showed.</summary>
         public virtual void OnUnload() { }
         public virtual bool OnActivate() { return true; }
-        public virtual bool OnNext() { return true; }
+
+        /// <summary>The page's own check before it is left forward; the page is saved first (the pages check, after
+        /// base.OnNext(), what their WriteToPropertySet sets).</summary>
+        public virtual bool OnNext()
+        {
+            SavePage();
+            return true;
+        }
+
         public virtual bool OnBack() { return true; }
 
         /// <summary>The page Back returns to, where the page names one (a page reached from several); null: the one before.</summary>
