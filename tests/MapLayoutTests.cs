@@ -34,18 +34,24 @@ namespace BATests
             Assert.Contains("GPMapLayoutReport report", Report(project, "Layout"));
         }
 
+        /// <summary>Opens the wizard on a map series over the boundary layer with its ID field.</summary>
+        private static BAManagedWizardImpl MapSeries(MapFixture map, string layer, string idField)
+        {
+            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new MapLayoutReportComponent(), map.Application, new PropertySetClass());
+            sheet.Show();
+            MapSeriesPage series = MapFixture.Page<MapSeriesPage>(sheet);
+            MapFixture.Find<RadioButton>(series, "rbCreateMapSeries").Checked = true;
+            MapFixture.Find<LayersCombo>(series, "cmbBoundaryLayer").SelectedName = layer;
+            MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(series, "cmbIDField").SelectedFieldName = idField;
+            return sheet;
+        }
+
         [Fact]
         public void AnIDFieldThatRepeatsIsRefusedOnTheFirstNext()
         {
             MapFixture map = new MapFixture();
             map.OpenProject();
-            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new MapLayoutReportComponent(), map.Application, new PropertySetClass());
-            sheet.Show();
-            MapSeriesPage series = MapFixture.Page<MapSeriesPage>(sheet);
-            MapFixture.Find<RadioButton>(series, "rbCreateMapSeries").Checked = true;
-            MapFixture.Find<LayersCombo>(series, "cmbBoundaryLayer").SelectedName = "trade_areas";
-            MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(series, "cmbIDField").SelectedFieldName = "RING";
-            Assert.False(sheet.Next());
+            Assert.False(MapSeries(map, "trade_areas", "RING").Next());
             Assert.Single(map.Messages);
         }
 
@@ -54,12 +60,7 @@ namespace BATests
         {
             MapFixture map = new MapFixture();
             dalraRa.Repository.BAProject project = map.OpenProject();
-            BAManagedWizardImpl sheet = new BAManagedWizardImpl(new MapLayoutReportComponent(), map.Application, new PropertySetClass());
-            sheet.Show();
-            MapSeriesPage series = MapFixture.Page<MapSeriesPage>(sheet);
-            MapFixture.Find<RadioButton>(series, "rbCreateMapSeries").Checked = true;
-            MapFixture.Find<LayersCombo>(series, "cmbBoundaryLayer").SelectedName = "block_groups";
-            MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(series, "cmbIDField").SelectedFieldName = "BG_ID";
+            BAManagedWizardImpl sheet = MapSeries(map, "block_groups", "BG_ID");
             Assert.True(sheet.Next());
             MapFixture.Page<MapSeriesSettingsPage>(sheet);
             Assert.True(sheet.Next());
