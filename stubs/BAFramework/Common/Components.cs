@@ -235,10 +235,26 @@ namespace dalraRa.Common
         public void EnableNext(bool enable) { m_nextEnabled = enable; UpdateView(); }
         public void EnableFinish(bool enable) { m_finishEnabled = enable; UpdateView(); }
 
+        /// <summary>Shows the wizard; what kept it from showing its first page (a page Mono cannot load) is thrown.</summary>
+        public new DialogResult ShowDialog()
+        {
+            DialogResult result = base.ShowDialog();
+            if (m_startError != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(m_startError).Throw();
+            return result;
+        }
+
+        private Exception m_startError;
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            Start();
+            try { Start(); }
+            catch (Exception ex) when (Modal)
+            {
+                m_startError = ex;
+                DialogResult = DialogResult.Abort;
+            }
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
