@@ -34,6 +34,8 @@ namespace BATests
             MapFixture.Find<TextBox>(namePage, "txtReportName").Text = "";
             Assert.False(sheet.CanFinish);
             MapFixture.Find<TextBox>(namePage, "txtReportName").Text = "Rose";
+            Assert.True(sheet.Back() && sheet.Next());
+            Assert.Equal("Rose", MapFixture.Find<TextBox>(namePage, "txtReportName").Text);
             MapFixture.Find<CheckBox>(namePage, "chExport").Checked = true;
             Assert.True(sheet.Finish());
 

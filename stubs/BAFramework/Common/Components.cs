@@ -344,16 +344,19 @@ namespace dalraRa.Common
             m_history.Add(page);
             page.Wizard = this;
             page.GoPreviousPage = false;
+            Enter(page);
+        }
+
+        /// <summary>Shows the page: set up the first time, else its wizard values read back; then loaded and activated.</summary>
+        private void Enter(BaseWizardPage page)
+        {
             if (m_initialized.Add(page))
             {
                 page.CreateControl();
                 page.Init(m_application, WizardParams, ResultProperties);
             }
-            Enter(page);
-        }
-
-        private void Enter(BaseWizardPage page)
-        {
+            else
+                page.ReadWizardParams();
             m_nextEnabled = true;
             m_finishEnabled = false;
             UpdateView();

@@ -1,7 +1,8 @@
 // Stand-in for the product's own .NET framework (dalraRa.Common): the wizard page base classes and their life
-// cycle. The wizard calls Init once, OnLoad when the page is first shown, OnActivate each time it is shown,
-// OnNext (the page's own check, whose base saves the page) before leaving it forward, then SavePage again, which
-// writes the page's state into the wizard parameters and its results into the result properties.
+// cycle. The wizard calls Init the first time the page is shown (later, ReadWizardParams), OnLoad and OnActivate each
+// time it is shown, OnNext (the page's own check, whose base saves the page) before leaving it forward, then SavePage
+// again, which writes the page's state into the wizard parameters and its results into the result properties;
+// OnBack (whose base keeps the page's state in the wizard parameters) before leaving it back.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -245,7 +246,7 @@ namespace dalraRa.Common
 
         /// <summary>Sets each [WizardParamProperty] from the wizard parameters: the stored value, else the default; a
         /// property with neither is left as the page made it (one that can be null and holds none is told).</summary>
-        protected virtual void ReadWizardParams()
+        protected internal virtual void ReadWizardParams()
         {
             IPropertySet wizardParams = m_wizardParams;
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
@@ -289,7 +290,15 @@ namespace dalraRa.Common
             return true;
         }
 
-        public virtual bool OnBack() { return true; }
+        /// <summary>The page's own step before it is left back; its state is kept in the wizard parameters (not its
+        /// results), to be read back when it is shown again.</summary>
+        public virtual bool OnBack()
+        {
+            WriteToPropertySet(m_wizardParams);
+            WriteWizardParams();
+            WriteProperties(false);
+            return true;
+        }
 
         /// <summary>The page Back returns to, where the page names one (a page reached from several); null: the one before.</summary>
         public virtual IBA9WizardPage QueryBackPage() { return null; }
@@ -305,6 +314,12 @@ namespace dalraRa.Common
             WriteResults(m_resultProperties);
             WriteWizardParams();
             WriteResults();
+            WriteProperties(true);
+        }
+
+        /// <summary>Writes the [WizardParamProperty] values, and the [ResultProperty] ones where asked.</summary>
+        private void WriteProperties(bool results)
+        {
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!p.CanRead)
@@ -313,7 +328,7 @@ namespace dalraRa.Common
                 if (m_wizardParams != null && w != null)
                     m_wizardParams.SetProperty(w.CustomName ?? PageName + "." + p.Name, p.GetValue(this, null));
                 ResultPropertyAttribute r = (ResultPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(ResultPropertyAttribute));
-                if (r != null && m_resultProperties != null)
+                if (results && r != null && m_resultProperties != null)
                     m_resultProperties.SetProperty(r.LinkedTo ?? p.Name, p.GetValue(this, null));
             }
         }
