@@ -179,10 +179,10 @@ namespace dalraRa.Common
         private readonly List<BaseWizardPage> m_history = new List<BaseWizardPage>();
         private readonly HashSet<BaseWizardPage> m_initialized = new HashSet<BaseWizardPage>();
         private readonly Panel m_pagePanel = new Panel { Location = new Point(0, 0), Size = new Size(496, 340) };
-        private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton" };
-        private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton" };
-        private readonly Button m_finish = new Button { Text = "Finish", Location = new Point(330, 350), Name = "finishButton" };
-        private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel };
+        private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton", Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+        private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton", Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+        private readonly Button m_finish = new Button { Text = "Finish", Location = new Point(330, 350), Name = "finishButton", Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+        private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
         private bool m_nextEnabled, m_finishEnabled;
 
         public BAManagedWizardImpl(BaseComponent component, object application, IPropertySet wizardParams)
@@ -373,6 +373,8 @@ namespace dalraRa.Common
                 m_pagePanel.Controls.Clear();
                 page.Location = new Point(8, 8);
                 m_pagePanel.Controls.Add(page);
+                m_pagePanel.Size = new Size(Math.Max(496, page.Width + 16), Math.Max(340, page.Height + 10));
+                ClientSize = new Size(m_pagePanel.Width, m_pagePanel.Height + 44);
                 if (!string.IsNullOrEmpty(page.Caption))
                     Text = page.Caption;
             }
