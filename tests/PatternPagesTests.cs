@@ -46,6 +46,7 @@ namespace BATests
             Pattern("Market Profile", "Markets");
             Directory.CreateDirectory(Path.Combine(Utilities.GetTemplatePatternsFolderName(), "Not a pattern"));
             PatternSelectPage page = m_map.Show(new PatternSelectPage(), m_wizardParams, m_results);
+            Assert.Equal(new[] { "block_groups" }, MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(page, "cmbBDS").DatasetsList.Select(l => l.Name));
 
             var grid = MapFixture.Find<C1.Win.C1FlexGrid.C1FlexGrid>(page, "c1FlexGrid1");
             var rows = Enumerable.Range(0, grid.Rows.Count).Select(r => (string)grid.Rows[r][0]).ToList();

@@ -44,8 +44,9 @@ namespace BATests
             dalraRa.Repository.BAProject project = map.OpenProject();
             BAManagedWizardImpl sheet = new BAManagedWizardImpl(new AverageDriveTimeComponent(), map.Application, new PropertySetClass());
             sheet.Show();
-            SelectTAPage areas = MapFixture.Page<SelectTAPage>(sheet);
-            MapFixture.Find<LayersCombo>(areas, "cmbTALayer").SelectedName = "trade_areas";
+            LayersCombo areas = MapFixture.Find<LayersCombo>(MapFixture.Page<SelectTAPage>(sheet), "cmbTALayer");
+            Assert.Equal(new[] { "trade_areas" }, areas.DatasetsList.Select(l => l.Name));
+            Assert.Equal("trade_areas", areas.SelectedName);
             Assert.True(sheet.Next());
             StoreLayerAndDTUnitsPage units = MapFixture.Page<StoreLayerAndDTUnitsPage>(sheet);
             ComboBox unitsList = MapFixture.Find<ComboBox>(units, "cmbDTUnits");

@@ -96,8 +96,9 @@ namespace dalraRa.Common
     /// <summary>Layer filters that keep to kinds of layer, not to geometries.</summary>
     public enum BasicLayerFilters { Features = 4096 }
 
+    /// <summary>A trade area picker's filters: the layers shown by name; the layers whose BA metadata makes them trade areas.</summary>
     [Flags]
-    public enum LayersComboFilter { Layername = 8192, StandardType = 16384 }
+    public enum LayersComboFilter { Layername = 8192, StandardType = MetadataValues.LayerTypes.Trade_Area }
 
     public static class CBLFileType
     {

@@ -169,7 +169,8 @@ namespace dalraRa.Controls.Controls
         public delegate void SelectedDatasetChanged(object sender, EventArgs e);
         public event SelectedDatasetChanged OnSelectedDatasetChanged;
 
-        /// <summary>Which layers are listed: geometry bits (MetadataValues.LayerTypes Point, Line, Polygon); 0 leaves it to DatasetType.</summary>
+        /// <summary>Which layers are listed: geometry bits (MetadataValues.LayerTypes Point, Line, Polygon; none leaves it to
+        /// DatasetType), BA layer type bits (Target, esriAnalysisLayer, Trade_Area), enumBALayersFilter.AsBDS.</summary>
         public struct FilterType
         {
             public const int POLYGONFEATURELAYER = (int)(MetadataValues.LayerTypes.Polygon | MetadataValues.LayerTypes.Feature);
@@ -295,10 +296,17 @@ namespace dalraRa.Controls.Controls
             Reload();
         }
 
+        /// <summary>Whether the layer passes the filter: its BA layer type (stores, customers, trade areas) where the filter
+        /// names one, the BA data layer where it asks for it, and its geometry.</summary>
         private bool Accepts(ILayer layer)
         {
             IFeatureLayer fl = layer as IFeatureLayer;
             if (fl == null || fl.FeatureClass == null)
+                return false;
+            int baTypes = (int)m_filter & (int)(MetadataValues.LayerTypes.Target | MetadataValues.LayerTypes.esriAnalysisLayer | MetadataValues.LayerTypes.Trade_Area);
+            if (baTypes != 0 && ((int)new MetadataValues(fl).LayerType & baTypes) == 0)
+                return false;
+            if (((int)m_filter & (int)enumBALayersFilter.AsBDS) != 0 && !Utilities.IsLayerBDS(layer))
                 return false;
             int geometry = (int)m_filter & (int)(MetadataValues.LayerTypes.Point | MetadataValues.LayerTypes.Line | MetadataValues.LayerTypes.Polygon);
             if (geometry == 0)
