@@ -179,10 +179,10 @@ namespace dalraRa.Common
         private readonly List<BaseWizardPage> m_history = new List<BaseWizardPage>();
         private readonly HashSet<BaseWizardPage> m_initialized = new HashSet<BaseWizardPage>();
         private readonly Panel m_pagePanel = new Panel { Location = new Point(0, 0), Size = new Size(496, 340) };
-        private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton" };
-        private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton" };
-        private readonly Button m_finish = new Button { Text = "Finish", Location = new Point(330, 350), Name = "finishButton" };
-        private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel };
+        private readonly Button m_back = new Button { Text = "< Back", Location = new Point(170, 350), Name = "backButton", Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+        private readonly Button m_next = new Button { Text = "Next >", Location = new Point(250, 350), Name = "nextButton", Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+        private readonly Button m_finish = new Button { Text = "Finish", Location = new Point(330, 350), Name = "finishButton", Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
+        private readonly Button m_cancel = new Button { Text = "Cancel", Location = new Point(410, 350), Name = "cancelButton", DialogResult = DialogResult.Cancel, Anchor = AnchorStyles.Bottom | AnchorStyles.Right };
         private bool m_nextEnabled, m_finishEnabled;
 
         public BAManagedWizardImpl(BaseComponent component, object application, IPropertySet wizardParams)
@@ -235,10 +235,26 @@ namespace dalraRa.Common
         public void EnableNext(bool enable) { m_nextEnabled = enable; UpdateView(); }
         public void EnableFinish(bool enable) { m_finishEnabled = enable; UpdateView(); }
 
+        /// <summary>Shows the wizard; what kept it from showing its first page (a page Mono cannot load) is thrown.</summary>
+        public new DialogResult ShowDialog()
+        {
+            DialogResult result = base.ShowDialog();
+            if (m_startError != null)
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(m_startError).Throw();
+            return result;
+        }
+
+        private Exception m_startError;
+
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
-            Start();
+            try { Start(); }
+            catch (Exception ex) when (Modal)
+            {
+                m_startError = ex;
+                DialogResult = DialogResult.Abort;
+            }
         }
 
         protected override void OnFormClosed(FormClosedEventArgs e)
@@ -328,16 +344,19 @@ namespace dalraRa.Common
             m_history.Add(page);
             page.Wizard = this;
             page.GoPreviousPage = false;
+            Enter(page);
+        }
+
+        /// <summary>Shows the page: set up the first time, else its wizard values read back; then loaded and activated.</summary>
+        private void Enter(BaseWizardPage page)
+        {
             if (m_initialized.Add(page))
             {
                 page.CreateControl();
                 page.Init(m_application, WizardParams, ResultProperties);
             }
-            Enter(page);
-        }
-
-        private void Enter(BaseWizardPage page)
-        {
+            else
+                page.ReadWizardParams();
             m_nextEnabled = true;
             m_finishEnabled = false;
             UpdateView();
@@ -354,6 +373,8 @@ namespace dalraRa.Common
                 m_pagePanel.Controls.Clear();
                 page.Location = new Point(8, 8);
                 m_pagePanel.Controls.Add(page);
+                m_pagePanel.Size = new Size(Math.Max(496, page.Width + 16), Math.Max(340, page.Height + 10));
+                ClientSize = new Size(m_pagePanel.Width, m_pagePanel.Height + 44);
                 if (!string.IsNullOrEmpty(page.Caption))
                     Text = page.Caption;
             }

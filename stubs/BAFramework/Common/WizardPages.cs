@@ -1,7 +1,8 @@
 // Stand-in for the product's own .NET framework (dalraRa.Common): the wizard page base classes and their life
-// cycle. The wizard calls Init once, OnLoad when the page is first shown, OnActivate each time it is shown,
-// OnNext (the page's own check) before leaving it forward, then SavePage, which writes the page's state into the
-// wizard parameters and its results into the result properties.
+// cycle. The wizard calls Init the first time the page is shown (later, ReadWizardParams), OnLoad and OnActivate each
+// time it is shown, OnNext (the page's own check, whose base saves the page) before leaving it forward, then SavePage
+// again, which writes the page's state into the wizard parameters and its results into the result properties;
+// OnBack (whose base keeps the page's state in the wizard parameters) before leaving it back.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -244,8 +245,8 @@ namespace dalraRa.Common
         }
 
         /// <summary>Sets each [WizardParamProperty] from the wizard parameters: the stored value, else the default; a
-        /// property that can be null is told when it has neither.</summary>
-        protected virtual void ReadWizardParams()
+        /// property with neither is left as the page made it (one that can be null and holds none is told).</summary>
+        protected internal virtual void ReadWizardParams()
         {
             IPropertySet wizardParams = m_wizardParams;
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
@@ -258,9 +259,15 @@ namespace dalraRa.Common
                 catch { }
                 if (value != null)
                     p.SetValue(this, ConvertTo(value, p.PropertyType), null);
-                else if (!p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null)
+                else if ((!p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null) && OwnValue(p) == null)
                     p.SetValue(this, null, null);
             }
+        }
+
+        private object OwnValue(PropertyInfo p)
+        {
+            try { return p.CanRead ? p.GetValue(this, null) : null; }
+            catch (TargetInvocationException) { return null; }
         }
 
         /// <summary>Called each time the page is shown, before it is activated: the page reads back what it kept in the
@@ -274,8 +281,24 @@ namespace dalraRa.Common
         /// <summary>Called when the wizard closes, for every page it showed.</summary>
         public virtual void OnUnload() { }
         public virtual bool OnActivate() { return true; }
-        public virtual bool OnNext() { return true; }
-        public virtual bool OnBack() { return true; }
+
+        /// <summary>The page's own check before it is left forward; the page is saved first (the pages check, after
+        /// base.OnNext(), what their WriteToPropertySet sets).</summary>
+        public virtual bool OnNext()
+        {
+            SavePage();
+            return true;
+        }
+
+        /// <summary>The page's own step before it is left back; its state is kept in the wizard parameters (not its
+        /// results), to be read back when it is shown again.</summary>
+        public virtual bool OnBack()
+        {
+            WriteToPropertySet(m_wizardParams);
+            WriteWizardParams();
+            WriteProperties(false);
+            return true;
+        }
 
         /// <summary>The page Back returns to, where the page names one (a page reached from several); null: the one before.</summary>
         public virtual IBA9WizardPage QueryBackPage() { return null; }
@@ -291,6 +314,12 @@ namespace dalraRa.Common
             WriteResults(m_resultProperties);
             WriteWizardParams();
             WriteResults();
+            WriteProperties(true);
+        }
+
+        /// <summary>Writes the [WizardParamProperty] values, and the [ResultProperty] ones where asked.</summary>
+        private void WriteProperties(bool results)
+        {
             foreach (PropertyInfo p in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
             {
                 if (!p.CanRead)
@@ -299,7 +328,7 @@ namespace dalraRa.Common
                 if (m_wizardParams != null && w != null)
                     m_wizardParams.SetProperty(w.CustomName ?? PageName + "." + p.Name, p.GetValue(this, null));
                 ResultPropertyAttribute r = (ResultPropertyAttribute)Attribute.GetCustomAttribute(p, typeof(ResultPropertyAttribute));
-                if (r != null && m_resultProperties != null)
+                if (results && r != null && m_resultProperties != null)
                     m_resultProperties.SetProperty(r.LinkedTo ?? p.Name, p.GetValue(this, null));
             }
         }
