@@ -94,8 +94,7 @@ namespace BATests
             Assert.Contains("IDField = STORE_ID", text);
             Assert.Contains("DistanceCalculateMethod = esriStraightLine", text);
             Assert.Contains("1," + (16640.5 / 2045.5).ToString(CultureInfo.InvariantCulture), text);
-            // What View does: the report opens through the metadata written beside it.
-            ReportUtilities.OpenReportFile(file, map.Application);
+            // View opens the report through the metadata written beside it.
             Assert.Contains("Report viewer: opened " + file + " (GPNewStore - Where to open)", dalraRa.StandInLog.Entries);
         }
     }
