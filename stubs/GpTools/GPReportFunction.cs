@@ -234,19 +234,18 @@ namespace dalraRa.GpFunctions
                 }
                 group = f => (cluster[f] + 1).ToString();
             }
-            // A row per center: its ID (the link field's value or the cluster's number), X, Y, its customers and their weight.
-            string[] rows = customers.GroupBy(group).Select(g => new { g.Key, at = mean(g), n = g.Count(), weight = g.Sum(w) })
+            // The header, then a row per center: its ID (the link field's value or the cluster's number), X, Y, its customers and their weight.
+            string[] rows = new[] { "ID,X,Y,CUSTOMERS,WEIGHT" }.Concat(customers.GroupBy(group).Select(g => new { g.Key, at = mean(g), n = g.Count(), weight = g.Sum(w) })
                 .Select(c => string.Join(",", c.Key, c.at.X.ToString(System.Globalization.CultureInfo.InvariantCulture), c.at.Y.ToString(System.Globalization.CultureInfo.InvariantCulture),
-                    c.n, c.weight.ToString(System.Globalization.CultureInfo.InvariantCulture))).ToArray();
+                    c.n, c.weight.ToString(System.Globalization.CultureInfo.InvariantCulture)))).ToArray();
             string output = ParamsSupport.GetText("OutputFeatureClass");
             Directory.CreateDirectory(Path.GetDirectoryName(output));
-            File.WriteAllLines(output, new[] { "ID,X,Y,CUSTOMERS,WEIGHT" }.Concat(rows));
+            File.WriteAllLines(output, rows);
             string report = ParamsSupport.GetText(OUT_REPORT_FILE);
             if (ParamsSupport.GetText(IN_NEED_REPORT_OUTPUT) == "true" && report.Length > 0)
             {
                 string folder = Path.GetDirectoryName(report);
-                ReportWriter.Write(this, folder, Path.GetFileName(folder), ParamsSupport.GetText(IN_REPORT_TITLE), Path.GetFileName(report), REPORT_TEMPLATE_FOLDER_NAME,
-                    new[] { "ID,X,Y,CUSTOMERS,WEIGHT" }.Concat(rows));
+                ReportWriter.Write(this, folder, Path.GetFileName(folder), ParamsSupport.GetText(IN_REPORT_TITLE), Path.GetFileName(report), REPORT_TEMPLATE_FOLDER_NAME, rows);
             }
             StandInLog.Add("GP tool " + Name + " wrote " + output + Environment.NewLine + text);
         }
