@@ -5,7 +5,8 @@
 // With --catalog it plays the catalog's part instead: it lists the active project's reports and hands the ones picked
 // to the reports' catalog UI.
 //
-//   example.exe [ComponentClassName | --catalog] [--projects DIR] [--project NAME]
+//   example.exe [ComponentClassName | --catalog] [--projects DIR] [--project NAME] [--set NAME=VALUE]...
+// --set gives one of the BA settings the map program keeps (e.g. EnableCrystalReports=false), stored as the string given.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -36,6 +37,7 @@ namespace example
         {
             string componentName = null, projectsDir = null, projectName = null;
             bool catalog = false;
+            var settings = new List<string[]>();
             for (int i = 0; i < args.Length; i++)
             {
                 if (args[i] == "--projects" && i + 1 < args.Length)
@@ -44,9 +46,11 @@ namespace example
                     projectName = args[++i];
                 else if (args[i] == "--catalog")
                     catalog = true;
+                else if (args[i] == "--set" && i + 1 < args.Length && args[i + 1].IndexOf('=') > 0)
+                    settings.Add(args[++i].Split(new[] { '=' }, 2));
                 else if (args[i].StartsWith("--"))
                 {
-                    Console.Error.WriteLine("usage: example.exe [ComponentClassName | --catalog] [--projects DIR] [--project NAME]");
+                    Console.Error.WriteLine("usage: example.exe [ComponentClassName | --catalog] [--projects DIR] [--project NAME] [--set NAME=VALUE]...");
                     return 1;
                 }
                 else
@@ -72,6 +76,8 @@ namespace example
                 foreach (string file in Directory.GetFiles(template))
                     File.Copy(file, Path.Combine(Directory.CreateDirectory(Path.Combine(BARepository.Default.ReportTemplatesFolder.Path, Path.GetFileName(template))).FullName, Path.GetFileName(file)), true);
             BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("ActiveProject", projectName ?? "Default Project");
+            foreach (string[] setting in settings)
+                BAPropertiesUtilities.GetBAGlobalProperties().SetProperty(setting[0], setting[1]);
             if (catalog)
                 return ShowCatalog(projectName ?? "Default Project");
 

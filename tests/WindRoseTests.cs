@@ -28,7 +28,13 @@ namespace BATests
             Assert.True(sheet.Next());
             MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(MapFixture.Page<CLAssignFieldPage>(sheet), "cmbCustLayer").SelectedName = "customers";
             Assert.True(sheet.Next());
-            MapFixture.Find<TextBox>(MapFixture.Page<WindRoseParametersPage>(sheet), "tbSectorsNumber").Text = "8";
+            WindRoseParametersPage parameters = MapFixture.Page<WindRoseParametersPage>(sheet);
+            MapFixture.Find<TextBox>(parameters, "tbSectorsNumber").Text = "8";
+            dalraRa.Controls.GPControls.GPUseWeightFieldCtrl weight = MapFixture.Find<dalraRa.Controls.GPControls.GPUseWeightFieldCtrl>(parameters, "weightFieldCtrl");
+            weight.Controls.OfType<CheckBox>().Single().Checked = true;
+            dalraRa.Controls.GPControls.TVCombobox weightField = weight.Controls.OfType<dalraRa.Controls.GPControls.TVCombobox>().Single();
+            Assert.Contains("SALES", weightField.FieldNames);
+            weightField.SelectedFieldName = "SALES";
             Assert.True(sheet.Next());
             AdvancedReportNamePage namePage = MapFixture.Page<AdvancedReportNamePage>(sheet);
             MapFixture.Find<TextBox>(namePage, "txtReportName").Text = "";
@@ -45,7 +51,7 @@ namespace BATests
             Assert.Contains("SitesFilter = All_Sites", report);
             Assert.Contains("CustomerLayer = customers", report);
             Assert.Contains("InCustomerStoreIDField = STORE_ID", report);
-            Assert.Contains("CustomerWeightField = none", report);
+            Assert.Contains("CustomerWeightField = SALES", report);
             Assert.Contains("NumberOfSectors = 8", report);
             Assert.Contains("OutputFolder = " + project.ReportsFolder.Path, report);
             Assert.True(File.Exists(Path.Combine(project.ReportsFolder.Path, "Rose", "Rose.pdf")));

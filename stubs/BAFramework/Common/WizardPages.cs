@@ -245,7 +245,8 @@ namespace dalraRa.Common
         }
 
         /// <summary>Sets each [WizardParamProperty] from the wizard parameters: the stored value, else the default; a
-        /// property with neither is left as the page made it (one that can be null and holds none is told).</summary>
+        /// property with neither that can be null is set to the page's own value (what its getter gives, null where the
+        /// getter throws), so its setter runs and the page keeps its own choice.</summary>
         protected internal virtual void ReadWizardParams()
         {
             IPropertySet wizardParams = m_wizardParams;
@@ -259,8 +260,8 @@ namespace dalraRa.Common
                 catch { }
                 if (value != null)
                     p.SetValue(this, ConvertTo(value, p.PropertyType), null);
-                else if ((!p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null) && OwnValue(p) == null)
-                    p.SetValue(this, null, null);
+                else if (!p.PropertyType.IsValueType || Nullable.GetUnderlyingType(p.PropertyType) != null)
+                    p.SetValue(this, OwnValue(p), null);
             }
         }
 
