@@ -78,12 +78,13 @@ namespace BATests
         }
 
         [Fact]
-        public void TheReportsChosenAreExportedInTheFormatChosenUnderTheirNames()
+        public void TheReportsChosenAreExportedInTheFormatChosenUnderTheirNamesNumberedWhereTaken()
         {
             ExportAsExcel(new Selection(m_reports));
+            ExportAsExcel(new Selection(m_reports[0]));
 
-            Assert.Equal(new[] { "North.xls", "South.xls" }, Directory.GetFiles(m_exports).Select(Path.GetFileName).OrderBy(f => f));
-            Assert.Contains("North report", File.ReadAllText(Path.Combine(m_exports, "North.xls")));
+            Assert.Equal(new[] { "North.xls", "North_1.xls", "South.xls" }, Directory.GetFiles(m_exports).Select(Path.GetFileName).OrderBy(f => f));
+            Assert.Contains("North report", File.ReadAllText(Path.Combine(m_exports, "North_1.xls")));
         }
 
         [Fact]
@@ -118,13 +119,26 @@ namespace BATests
         }
 
         [Fact]
-        public void AReportsDataTablesAreCopiedToAFolderOfItsName()
+        public void TheDataTableOfAReportTheToolMadeIsCopiedToAFolderOfItsName()
         {
+            using (MapFixture.WithoutCrystalReports())
+            {
+                var sheet = new dalraRa.Common.BAManagedWizardImpl(new SummarizePointsComponent(), m_map.Application, new ESRI.ArcGIS.esriSystem.PropertySetClass());
+                sheet.Show();
+                SummarizePointsLayersPage layers = MapFixture.Page<SummarizePointsLayersPage>(sheet);
+                MapFixture.Find<dalraRa.Controls.Controls.LayersComboboxCtrl>(layers, "ctlBoundaryLayer").SelectedName = "block_groups";
+                MapFixture.Find<dalraRa.Controls.GPControls.TVCombobox>(layers, "ctlIDField").SelectedFieldName = "BG_ID";
+                Assert.True(sheet.Next() && sheet.Next());
+                MapFixture.Find<CheckBox>(MapFixture.Page<ReportAnalysisNamePage>(sheet), "cbCreateReports").Checked = true;
+                Assert.True(sheet.Next());
+                MapFixture.Find<TextBox>(sheet.CurrentPage, "txtReportName").Text = "Points in BGs";
+                Assert.True(sheet.Finish());
+            }
             WhenShown<ExportReportsDataForm>(form => Ok(form, m_exports));
-            new BAReportsCatalogUI().ExportReportsData(m_reports[1], 0);
+            new BAReportsCatalogUI().ExportReportsData(BAReportItem.Create(Path.Combine(m_project.ReportsFolder.Path, "Points in BGs")), 0);
 
-            Assert.Equal("ID,TOTPOP\n1,100\n", File.ReadAllText(Path.Combine(m_exports, "South", "Data.csv")));
-            Assert.False(Directory.Exists(Path.Combine(m_exports, "North")));
+            string[] copied = Directory.GetFiles(Path.Combine(m_exports, "Points in BGs"));
+            Assert.Matches(@"(?m)^060370001002: [1-9]\d* points$", File.ReadAllText(Assert.Single(copied)));
         }
 
         [Fact]

@@ -1,7 +1,8 @@
 // Stand-ins for the product's geoprocessing tools (dalraRa.GpFunctions). The engine is not rebuilt: a tool holds
 // and checks its named parameters, and running it writes its output where the caller reads it — for a report
 // tool, a report folder (OutputFolder/ReportName) with a report file listing the tool and its parameter values,
-// one file per requested format, and the ReportMetadata.xml the reports framework reads.
+// one file per requested format, the rows it computed as the report's data table, and the ReportMetadata.xml the
+// reports framework reads.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,25 +38,32 @@ namespace dalraRa.GpFunctions
     }
 
     /// <summary>Writes a report folder: the report file (the tool, its title, any lines of its own, then its parameter
-    /// values), a copy per requested format, and the ReportMetadata.xml the reports framework reads.</summary>
+    /// values), a copy per requested format, the lines as the report's data table, and the ReportMetadata.xml the
+    /// reports framework reads.</summary>
     internal static class ReportWriter
     {
-        public static void Write(BaseGPFunction tool, string folder, string name, string title, string fileName, string templateName, IEnumerable<string> lines)
+        /// <summary>The report's data table: the rows the tool computed for it, a file of the report folder.</summary>
+        public const string DataTableFileName = "ReportData.txt";
+
+        /// <summary>Writes the tool's report; its formats are the tool's ReportFormats unless given.</summary>
+        public static ReportMetadata Write(BaseGPFunction tool, string folder, string name, string title, string fileName, string templateName, IEnumerable<string> lines, string formats = null)
         {
+            string[] rows = lines.ToArray();
             StringBuilder text = new StringBuilder();
             text.AppendLine(tool.Name + " report: " + title);
-            foreach (string line in lines)
+            foreach (string line in rows)
                 text.AppendLine(line);
             for (int i = 0; i < tool.ParameterInfo.Count; i++)
             {
                 IGPParameter p = (IGPParameter)tool.ParameterInfo.get_Element(i);
                 text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
             }
-            Write(tool.Name, folder, name, title, fileName, templateName, tool.ParamsSupport.GetText("ReportFormats"), text.ToString());
+            return Write(tool.Name, folder, name, title, fileName, templateName, formats ?? tool.ParamsSupport.GetText("ReportFormats"), text.ToString(), rows);
         }
 
-        /// <summary>Writes the report file's text, a copy per format (a ';' list) and the metadata, for the tool or script named.</summary>
-        public static void Write(string toolName, string folder, string name, string title, string fileName, string templateName, string formats, string text)
+        /// <summary>Writes the report file's text, a copy per format (a ';' or ',' list), the rows as its data table where
+        /// there are any, and the metadata, for the tool or script named.</summary>
+        public static ReportMetadata Write(string toolName, string folder, string name, string title, string fileName, string templateName, string formats, string text, string[] rows)
         {
             Directory.CreateDirectory(folder);
             ReportMetadata metadata = new ReportMetadata { SubTitle = toolName };
@@ -63,14 +71,20 @@ namespace dalraRa.GpFunctions
             metadata.Report.TemplateName = templateName;
             metadata.Report.FileName = fileName;
             File.WriteAllText(Path.Combine(folder, fileName), text);
-            foreach (string format in formats.Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
+            foreach (string format in formats.Split(new[] { ';', ',' }, StringSplitOptions.RemoveEmptyEntries))
             {
                 string file = Path.Combine(folder, name + "." + format);
                 File.WriteAllText(file, text);
                 metadata.ExportedReports.Add(file);
             }
+            if (rows.Length > 0)
+            {
+                File.WriteAllLines(Path.Combine(folder, DataTableFileName), rows);
+                metadata.DataTables.Add(new ReportTableFile { FileName = DataTableFileName });
+            }
             metadata.Serialize(folder);
             StandInLog.Add("GP tool " + toolName + " wrote " + folder);
+            return metadata;
         }
     }
 
@@ -111,16 +125,9 @@ namespace dalraRa.GpFunctions
 
         protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
         {
-            StringBuilder text = new StringBuilder(Name + " report: " + ParamsSupport.GetText("ReportTitle") + Environment.NewLine);
-            for (int i = 0; i < ParameterInfo.Count; i++)
-            {
-                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
-                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
-            }
             string file = ParamsSupport.GetText("ReportFile");
-            Directory.CreateDirectory(Path.GetDirectoryName(file));
-            File.WriteAllText(file, text.ToString());
-            StandInLog.Add("GP tool " + Name + " wrote " + file);
+            string folder = Path.GetDirectoryName(file);
+            ReportWriter.Write(this, folder, Path.GetFileName(folder), ParamsSupport.GetText("ReportTitle"), Path.GetFileName(file), Name, new string[0]);
         }
     }
 
@@ -162,22 +169,9 @@ namespace dalraRa.GpFunctions
 
         protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
         {
-            string folder = ParamsSupport.GetText("PCAComparisonReport_Folder");
             string name = ParamsSupport.GetText("PCA_ComparisonReportName");
-            Directory.CreateDirectory(folder);
-            StringBuilder text = new StringBuilder(Name + " report: " + ParamsSupport.GetText("PCA_ComparisonReportTitle") + Environment.NewLine);
-            for (int i = 0; i < ParameterInfo.Count; i++)
-            {
-                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
-                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
-            }
-            foreach (string format in ParamsSupport.GetText("PCA_ComparisonReportFormats").Split(new[] { ';' }, StringSplitOptions.RemoveEmptyEntries))
-            {
-                string file = Path.Combine(folder, name + "." + format);
-                File.WriteAllText(file, text.ToString());
-                CreatedFiles.Add(file);
-            }
-            StandInLog.Add("GP tool " + Name + " wrote " + string.Join(", ", CreatedFiles));
+            CreatedFiles.AddRange(ReportWriter.Write(this, ParamsSupport.GetText("PCAComparisonReport_Folder"), name, ParamsSupport.GetText("PCA_ComparisonReportTitle"),
+                name + ".rpt", Name, new string[0], ParamsSupport.GetText("PCA_ComparisonReportFormats")).ExportedReports);
         }
     }
 }
@@ -327,20 +321,13 @@ namespace dalraRa.GpFunctions
 
         public void ProcessClusters(ITrackCancel trackCancel)
         {
-            StringBuilder text = new StringBuilder();
-            for (int i = 0; i < ParameterInfo.Count; i++)
-            {
-                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
-                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
-            }
             foreach (string kind in new[] { "Statistical", "Demographic" })
             {
                 if (kind == "Statistical" && ParamsSupport.GetText("PCA_CreateStatisticalReport") != "true")
                     continue;
-                string folder = ParamsSupport.GetText("PCA" + kind + "ReportFolder");
-                Directory.CreateDirectory(folder);
-                File.WriteAllText(Path.Combine(folder, ParamsSupport.GetText("PCA_" + kind + "ReportName") + ".rpt"),
-                    Name + " " + kind.ToLowerInvariant() + " report: " + ParamsSupport.GetText("PCA_" + kind + "ReportTitle") + Environment.NewLine + text);
+                string name = ParamsSupport.GetText("PCA_" + kind + "ReportName");
+                ReportWriter.Write(this, ParamsSupport.GetText("PCA" + kind + "ReportFolder"), name, ParamsSupport.GetText("PCA_" + kind + "ReportTitle"),
+                    name + ".rpt", Name, new string[0], ParamsSupport.GetText("PCA_" + kind + "ReportFormats"));
             }
             StandInLog.Add("GP tool " + Name + " processed the clusters of " + ClustersXmlFile);
         }

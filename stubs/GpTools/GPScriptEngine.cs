@@ -99,7 +99,7 @@ namespace dalraRa.GpFunctions
             }
             if ((string)p[20] == "True")
                 ReportWriter.Write("LocatorReportScript", (string)p[22], System.IO.Path.GetFileName((string)p[22]), (string)p[21], "Report.rpt", "LocatorReportScript",
-                    (string)p[7], string.Join(System.Environment.NewLine, lines));
+                    (string)p[7], string.Join(System.Environment.NewLine, lines), lines.ToArray());
             if ((string)p[23] == "True")
                 System.IO.File.WriteAllLines((string)p[24], rows);
         }

@@ -136,12 +136,13 @@ namespace dalraRa.Common
             return string.IsNullOrEmpty(name) ? template : name;
         }
 
-        /// <summary>The name, or "name_N" with the first N the folder does not hold yet.</summary>
+        /// <summary>The name, or "name_N" with the first N the folder does not hold yet (the number before a file name's
+        /// extension: "name_N.xls").</summary>
         public static string GetDefaultName(string folder, string baseName)
         {
             string name = baseName;
             for (int n = 1; Directory.Exists(Path.Combine(folder, name)) || File.Exists(Path.Combine(folder, name)); n++)
-                name = baseName + "_" + n;
+                name = Path.GetFileNameWithoutExtension(baseName) + "_" + n + Path.GetExtension(baseName);
             return name;
         }
 
