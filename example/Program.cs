@@ -71,13 +71,13 @@ namespace example
             if (string.IsNullOrEmpty(projectsDir))
                 projectsDir = Path.Combine(ExeFolder, "BA Projects");
             BARepository.Default = new BARepository(Path.GetFullPath(projectsDir));
+            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("ActiveProject", projectName ?? "Default Project");
+            foreach (string[] setting in settings)
+                BAPropertiesUtilities.GetBAGlobalProperties().SetProperty(setting[0], setting[1]);
             // The report templates the example ships go into the repository's templates folder.
             foreach (string template in Directory.GetDirectories(Path.Combine(ExeFolder, "data", "Report Templates")))
                 foreach (string file in Directory.GetFiles(template))
                     File.Copy(file, Path.Combine(Directory.CreateDirectory(Path.Combine(BARepository.Default.ReportTemplatesFolder.Path, Path.GetFileName(template))).FullName, Path.GetFileName(file)), true);
-            BAPropertiesUtilities.GetBAGlobalProperties().SetProperty("ActiveProject", projectName ?? "Default Project");
-            foreach (string[] setting in settings)
-                BAPropertiesUtilities.GetBAGlobalProperties().SetProperty(setting[0], setting[1]);
             if (catalog)
                 return ShowCatalog(projectName ?? "Default Project");
 

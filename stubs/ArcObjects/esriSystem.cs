@@ -20,7 +20,7 @@ namespace ESRI.ArcGIS.esriSystem
         void GetAllProperties(out object names, out object values);
     }
 
-    /// <summary>Named values; reading a name that was never set fails, as in the host.</summary>
+    /// <summary>Named values; reading a name that was never set fails with a COMException, as in the host.</summary>
     public class PropertySetClass : IXmlPropertySet2, IClone
     {
         public string SimpleGetProperty(string path)
@@ -40,7 +40,7 @@ namespace ESRI.ArcGIS.esriSystem
         {
             object value;
             if (name == null || !m_values.TryGetValue(name, out value))
-                throw new ArgumentException("Property not found: " + name);
+                throw new System.Runtime.InteropServices.COMException("Property not found: " + name);
             return value;
         }
 

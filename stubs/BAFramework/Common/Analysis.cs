@@ -301,7 +301,7 @@ namespace dalraRa.Common
         {
             object actions;
             try { actions = resultProperties.GetProperty("ReportCreationActions"); }
-            catch (ArgumentException) { actions = 0; }
+            catch (System.Runtime.InteropServices.COMException) { actions = 0; }
             BAFolder tasks = ((BAProject)Utilities.GetActiveProject(m_application)).GetFolder("Tasks");
             BAFolderItem task = new BAFolderItem(tasks, Path.Combine(tasks.Path, taskName));
             task.Parameters.SetProperty("ReportCreationActions", Convert.ToInt32(actions));
@@ -354,7 +354,7 @@ namespace dalraRa.Common
                 object v = properties.GetProperty(name);
                 return v is T ? (T)v : fallback;
             }
-            catch (ArgumentException) { return fallback; }
+            catch (System.Runtime.InteropServices.COMException) { return fallback; }
         }
 
         /// <summary>Makes the analysis item in the folder: its folder, and the layer file of its main layer, whose

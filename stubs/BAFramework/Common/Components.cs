@@ -43,7 +43,7 @@ namespace dalraRa.Common
         {
             object v;
             try { v = propertySet.GetProperty(name); }
-            catch (ArgumentException) { return false; }
+            catch (System.Runtime.InteropServices.COMException) { return false; }
             if (!(v is T))
                 return false;
             value = (T)v;
@@ -124,7 +124,7 @@ namespace dalraRa.Common
         public object GetProperty(string name, IPropertySet propertySet)
         {
             try { return propertySet.GetProperty(name); }
-            catch (ArgumentException e) { throw new BAException(e.Message); }
+            catch (System.Runtime.InteropServices.COMException e) { throw new BAException(e.Message); }
         }
 
         /// <summary>A result of the wizard.</summary>

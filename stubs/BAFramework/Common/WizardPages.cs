@@ -105,7 +105,7 @@ namespace dalraRa.Common
         {
             object v;
             try { v = GetResultProperty(name); }
-            catch (ArgumentException) { return false; }
+            catch (System.Runtime.InteropServices.COMException) { return false; }
             if (v is T)
                 value = (T)v;
             return v is T;

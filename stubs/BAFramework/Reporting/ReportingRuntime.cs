@@ -137,6 +137,21 @@ namespace dalraRa.ReportingRuntime
     {
         public const string FILE_NAME = "template.xml";
 
+        public ReportTemplateMetadata() { Parameters = new ESRI.ArcGIS.esriSystem.PropertySetClass(); }
+
+        /// <summary>The template's wizard parameters (Parameters), as its template.xml keeps them.</summary>
+        [XmlAnyElement("Parameters")]
+        public System.Xml.XmlElement ParametersElement
+        {
+            get
+            {
+                var document = new System.Xml.XmlDocument();
+                document.Load(dalraRa.Repository.BAFolderItem.ParametersXml(Parameters).CreateReader());
+                return document.DocumentElement;
+            }
+            set { dalraRa.Repository.BAFolderItem.ReadParameters(System.Xml.Linq.XElement.Parse(value.OuterXml), Parameters); }
+        }
+
         /// <summary>Where the template's map goes in the report.</summary>
         public class MapInfoSettings
         {
@@ -180,7 +195,7 @@ namespace dalraRa.ReportingRuntime
         [XmlIgnore] public TemplateInfoView TemplateInfo { get { return new TemplateInfoView(this); } }
 
         /// <summary>The template as the template manager sees it: its title, kind ("Summary" is a summary pattern,
-        /// else custom) and version, whether it is special, and its data layer.</summary>
+        /// "Fusion" a template of the Fusion engine, else custom) and version, whether it is special, and its data layer.</summary>
         public class TemplateInfoView
         {
             private readonly ReportTemplateMetadata m_owner;
@@ -193,7 +208,11 @@ namespace dalraRa.ReportingRuntime
             public string LogoFileName { get { return m_owner.LogoFileName ?? ""; } }
             public esriBAReportTemplateType Type
             {
-                get { return m_owner.Type == "Summary" ? esriBAReportTemplateType.esriSummaryType : esriBAReportTemplateType.esriBAReportTemplateCustom; }
+                get
+                {
+                    return m_owner.Type == "Summary" ? esriBAReportTemplateType.esriSummaryType
+                        : m_owner.Type == "Fusion" ? esriBAReportTemplateType.esriBAReportTemplateStandard : esriBAReportTemplateType.esriBAReportTemplateCustom;
+                }
             }
         }
 

@@ -45,10 +45,11 @@ namespace dalraRa.Repository
         /// <summary>The user's BA folder, under which a report extension keeps its own templates: the repository's.</summary>
         public static string HomePath { get { return Default.Root; } }
 
-        /// <summary>The report templates shared by all projects.</summary>
+        /// <summary>The report templates shared by all projects; its items have the active project, the one the pages
+        /// that list them work in.</summary>
         public BAFolder ReportTemplatesFolder
         {
-            get { return new BAReportTemplatesFolder(Root); }
+            get { return new BAReportTemplatesFolder(Root, GetProject(dalraRa.Common.Utilities.GetProjectProperty())); }
         }
 
         IBAProject IBARepository.GetProject(string name) { return GetProject(name); }
@@ -254,19 +255,35 @@ namespace dalraRa.Repository
         public virtual void Save()
         {
             Directory.CreateDirectory(FullName);
-            XElement parameters = new XElement("Parameters");
-            if (Parameters != null)
+            new XElement("Item", new XAttribute("Name", Name), new XElement("Comments", Comments ?? ""),
+                new XElement("Category", ItemTypeCategory ?? ""), new XElement("TypeName", ItemTypeName ?? ""), ParametersXml(Parameters))
+                .Save(System.IO.Path.Combine(FullName, ITEM_FILE));
+        }
+
+        /// <summary>The parameters as a file keeps them: a Parameter element (name, type, value) each, of those a text holds.</summary>
+        internal static XElement ParametersXml(IPropertySet parameters)
+        {
+            XElement xml = new XElement("Parameters");
+            if (parameters != null)
             {
                 object names, values;
-                Parameters.GetAllProperties(out names, out values);
+                parameters.GetAllProperties(out names, out values);
                 object[] n = (object[])names, v = (object[])values;
                 for (int i = 0; i < n.Length; i++)
                     if (v[i] == null || v[i] is string || v[i].GetType().IsPrimitive || v[i] is Enum)
-                        parameters.Add(new XElement("Parameter", new XAttribute("Name", n[i]), new XAttribute("Type", v[i] == null ? "" : v[i].GetType().FullName), Convert.ToString(v[i], CultureInfo.InvariantCulture)));
+                        xml.Add(new XElement("Parameter", new XAttribute("Name", n[i]), new XAttribute("Type", v[i] == null ? "" : v[i].GetType().FullName), Convert.ToString(v[i], CultureInfo.InvariantCulture)));
             }
-            new XElement("Item", new XAttribute("Name", Name), new XElement("Comments", Comments ?? ""),
-                new XElement("Category", ItemTypeCategory ?? ""), new XElement("TypeName", ItemTypeName ?? ""), parameters)
-                .Save(System.IO.Path.Combine(FullName, ITEM_FILE));
+            return xml;
+        }
+
+        /// <summary>Reads back into the set the parameters ParametersXml wrote.</summary>
+        internal static void ReadParameters(XElement xml, IPropertySet parameters)
+        {
+            foreach (XElement p in xml.Elements())
+            {
+                Type type = Type.GetType((string)p.Attribute("Type")) ?? typeof(string);
+                parameters.SetProperty((string)p.Attribute("Name"), type.IsEnum ? Enum.Parse(type, p.Value) : Convert.ChangeType(p.Value, type, CultureInfo.InvariantCulture));
+            }
         }
 
         private void Load(string itemFile)
@@ -275,11 +292,7 @@ namespace dalraRa.Repository
             Comments = (string)item.Element("Comments");
             ItemTypeCategory = (string)item.Element("Category");
             ItemTypeName = (string)item.Element("TypeName");
-            foreach (XElement p in item.Element("Parameters").Elements())
-            {
-                Type type = Type.GetType((string)p.Attribute("Type")) ?? typeof(string);
-                Parameters.SetProperty((string)p.Attribute("Name"), type.IsEnum ? Enum.Parse(type, p.Value) : Convert.ChangeType(p.Value, type, CultureInfo.InvariantCulture));
-            }
+            ReadParameters(item.Element("Parameters"), Parameters);
         }
     }
 
@@ -488,6 +501,6 @@ namespace dalraRa.Repository
     /// <summary>The repository's report templates folder.</summary>
     public class BAReportTemplatesFolder : BAFolder
     {
-        internal BAReportTemplatesFolder(string parent) : base(parent, "Report Templates", null, (f, p) => new BAReportTemplateItem(f, p)) { }
+        internal BAReportTemplatesFolder(string parent, BAProject project) : base(parent, "Report Templates", project, (f, p) => new BAReportTemplateItem(f, p)) { }
     }
 }
