@@ -51,14 +51,19 @@ namespace dalraRa.GpFunctions
             string[] rows = lines.ToArray();
             StringBuilder text = new StringBuilder();
             text.AppendLine(tool.Name + " report: " + title);
-            foreach (string line in rows)
+            foreach (string line in rows.Concat(ParameterLines(tool)))
                 text.AppendLine(line);
+            return Write(tool.Name, folder, name, title, fileName, templateName, formats ?? tool.ParamsSupport.GetText("ReportFormats"), text.ToString(), rows);
+        }
+
+        /// <summary>The tool's parameter values, a "name = value" line each.</summary>
+        public static IEnumerable<string> ParameterLines(BaseGPFunction tool)
+        {
             for (int i = 0; i < tool.ParameterInfo.Count; i++)
             {
                 IGPParameter p = (IGPParameter)tool.ParameterInfo.get_Element(i);
-                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
+                yield return p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText());
             }
-            return Write(tool.Name, folder, name, title, fileName, templateName, formats ?? tool.ParamsSupport.GetText("ReportFormats"), text.ToString(), rows);
         }
 
         /// <summary>Writes the report file's text, a copy per format (a ';' or ',' list), the rows as its data table where
@@ -202,12 +207,6 @@ namespace dalraRa.GpFunctions
 
         protected override void Run(ITrackCancel trackCancel, IGPMessages messages)
         {
-            StringBuilder text = new StringBuilder();
-            for (int i = 0; i < ParameterInfo.Count; i++)
-            {
-                IGPParameter p = (IGPParameter)ParameterInfo.get_Element(i);
-                text.AppendLine(p.Name + " = " + (p.Value == null ? "" : p.Value.GetAsText()));
-            }
             ESRI.ArcGIS.Carto.IFeatureLayer layer = ParamsSupport.DecodeFeatureLayer("CustomerLayer");
             int link = layer.FeatureClass.FindField(ParamsSupport.GetText("LinkField")), weight = layer.FeatureClass.FindField(ParamsSupport.GetText("CustomerWeightField"));
             List<IFeature> customers = layer.FeaturesOf(ParamsSupport.GetText("UseSelectedFeatures") == "true").ToList();
@@ -241,7 +240,7 @@ namespace dalraRa.GpFunctions
                 string folder = Path.GetDirectoryName(report);
                 ReportWriter.Write(this, folder, Path.GetFileName(folder), ParamsSupport.GetText(IN_REPORT_TITLE), Path.GetFileName(report), REPORT_TEMPLATE_FOLDER_NAME, rows);
             }
-            StandInLog.Add("GP tool " + Name + " wrote " + output + Environment.NewLine + text);
+            StandInLog.Add("GP tool " + Name + " wrote " + output + Environment.NewLine + string.Join(Environment.NewLine, ReportWriter.ParameterLines(this)));
         }
     }
 }
