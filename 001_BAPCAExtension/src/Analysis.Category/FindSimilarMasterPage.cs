@@ -555,6 +555,7 @@ namespace dalraRa.Analysis
 
             bool usePointSites = usePointSitesRbt.Checked;
             pointSitesPanel.Enabled = usePointSites;
+            cbPointLayers.Enabled = usePointSites;
             cbPolygonalLayers.Enabled = !usePointSites;
 
             if (usePointSites)
