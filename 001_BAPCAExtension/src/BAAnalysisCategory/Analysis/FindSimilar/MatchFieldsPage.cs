@@ -122,6 +122,7 @@ namespace dalraRa.Analysis
 			m_fieldsMap.AddFieldsPair(fsFields.Name, field.Name);
 			
 			UpdateAllTreeViews();
+			UpdateEnabledStatus();
 		}
 
 		private void unlinkButton_Click(object sender, System.EventArgs e)
@@ -134,6 +135,7 @@ namespace dalraRa.Analysis
 			m_fieldsMap.RemoveAt(selInd);
 
 			UpdateAllTreeViews();
+			UpdateEnabledStatus();
 		}
 
 		private void saveFMPFile_Click(object sender, System.EventArgs e)
