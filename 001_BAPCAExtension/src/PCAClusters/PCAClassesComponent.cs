@@ -37,7 +37,7 @@ namespace dalraRa.Analysis
         string HINT = "";
         string CAPTION = "Auto-Select Variables";
         #region constructor
-        private PCAClassesComponent()
+        public PCAClassesComponent()
         {
             HINT = RMW.GetStr("IDS_AUTO_SELECT_VARIABLES_HINT", this);
             CAPTION = RMW.GetStr("IDS_AUTO_SELECT_VARIABLES", this);

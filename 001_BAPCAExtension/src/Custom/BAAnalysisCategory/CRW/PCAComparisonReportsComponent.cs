@@ -30,7 +30,7 @@ namespace dalraRa.Analysis
         /// <summary>
         /// Constructor for the class.
         /// </summary>
-        private PCAComparisonReportsComponent()
+        public PCAComparisonReportsComponent()
         {
             HINT = RMW.GetStr("IDS_PCA_HINT_OF_PCA_COMRARISON_REPORT_COMPONENT", this);
             CAPTION = RMW.GetStr("IDS_PCA_CAPTION_OF_PCA_COMRARISON_REPORT_COMPONENT", this);
