@@ -191,6 +191,7 @@ namespace dalraRa.Analysis
                             {
                                 MultiLayerItemUtilities.DeleteItem(itemName, analysisFolder, m_application);
                                 Logger.Trace("BA9SpatialOverlayComponent: Failed to create Analysis");
+                                return;
                             }
 
                             IFeatureLayer layer = null;
