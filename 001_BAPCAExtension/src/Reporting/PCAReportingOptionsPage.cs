@@ -329,7 +329,8 @@ namespace dalraRa.Analysis
                 m_errorProvider.SetError(tbDemographicReportTemplateName, 
                     (String.IsNullOrEmpty(tbDemographicReportTemplateName.Text)) ? //empty?
                     RMW.GetStr("IDS_PCA_ERROR_MSG_VALUE_CANNOT_BE_EMPTY", this) :
-                    (Directory.Exists(Path.Combine(Utilities.GetReportTemplatesFolderPath(), tbDemographicReportTemplateName.Text.Trim()))) ?  //directory already exists?
+                    (tbDemographicReportTemplateName.Text.IndexOfAny(Path.GetInvalidPathChars()) < 0 &&
+                    Directory.Exists(Path.Combine(Utilities.GetReportTemplatesFolderPath(), tbDemographicReportTemplateName.Text.Trim()))) ?  //directory already exists?
                     RMW.GetStr("IDS_PCA_ERROR_MSG_REPORT_TEMPLATE_ALREADY_EXISTS", this) :
                     null);
             }
