@@ -518,7 +518,7 @@ namespace dalraRa.CommonPages
                     cursor.SetCursor(2);
 					try
 					{
-						string projectName = Common.Utilities.GetProjectProperty(m_application);
+						string projectName = SelectedProject;
 						RenameItem(item.Name, newName, newComments, projectName);
 						items.NotifyCollectionReset();
 		                UpdateEnabledStatus();
@@ -587,7 +587,7 @@ namespace dalraRa.CommonPages
 
             var dataitems = new System.Collections.Generic.List<Repository.BAFolderItem>(SelectedItems);
             DeleteItems(dataitems);
-            items.NotifyItemsRemoved(dataitems);
+            items.NotifyCollectionReset();
 
 			UpdateEnabledStatus();
 		}
