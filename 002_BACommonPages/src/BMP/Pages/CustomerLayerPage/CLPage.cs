@@ -55,6 +55,8 @@ namespace dalraRa.CommonPages
             }
             m_custLayer = cmbCustLayer.SelectedDataset as IGeoFeatureLayer;
             UpdateSelectedOption();
+            if (chkUseSelectedOnly.Enabled)
+                chkUseSelectedOnly.Checked = m_useSelected;
 
             UpdateEnabledStatus();
             return retVal;
