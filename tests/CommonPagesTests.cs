@@ -171,6 +171,7 @@ namespace BATests
 
             HullTypePage again = m_map.Show(new HullTypePage(), m_wizardParams, new PropertySetClass());
             Assert.True(MapFixture.Find<RadioButton>(again, "optDetailed").Checked);
+            Assert.True(MapFixture.Find<CheckBox>(again, "chkDonut").Checked);
         }
 
         [Fact]

@@ -39,10 +39,11 @@ namespace dalraRa.CommonPages
 					optDetailed.Checked = true;
                 if (m_hullType == (int)HullType.Splines || m_hullType == (int)HullType.Splines + (int)OverlapType.Donut)
                     optSplines.Checked = true;
-                if ((m_hullType & (int)OverlapType.Donut) > 0)
+                if ((value & (int)OverlapType.Donut) > 0)
 					chkDonut.Checked = true;
 				else
 					chkDonut.Checked = false;
+				m_hullType = value;
 			}
 		}
 		[ResultProperty(LinkedTo="RingTypeIndex")]
