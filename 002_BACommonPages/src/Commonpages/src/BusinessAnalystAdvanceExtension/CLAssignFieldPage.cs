@@ -618,7 +618,7 @@ namespace dalraRa.CommonPages
 			// Update the link fields.
 			cmbAssignField.Fields = m_custLayer as ITableFields;
 			UpdateSelectedOption();
-			if (m_assighField == null || m_assighField == "")
+			if (m_assighField != null && m_assighField != "")
 			{
 				cmbAssignField.SelectedFieldName = m_assighField;
 			}
