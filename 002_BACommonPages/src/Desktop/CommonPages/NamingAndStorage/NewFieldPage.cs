@@ -171,7 +171,7 @@ namespace dalraRa.CommonPages
       bool bRetVal = base.OnLoad();
 
       m_customerLayer = GetResultProperty("CustomersLayer") as IFeatureLayer;
-      m_customerLayerName = m_customerLayer.Name;
+      m_customerLayerName = m_customerLayer != null ? m_customerLayer.Name : null;
 
       existingField.FieldsFilter = BAInterfaces.tvComboBoxFieldsFilters.tvfltNone;	
       existingField.NoneFieldPresent = false;
@@ -311,7 +311,7 @@ namespace dalraRa.CommonPages
 
     private void newFieldBox_TextChanged(object sender, System.EventArgs e)
     {
-      if (newFieldBox.Text.Length > 0 && m_customerLayer.FeatureClass != null)
+      if (newFieldBox.Text.Length > 0 && m_customerLayer != null && m_customerLayer.FeatureClass != null)
       {
         IFields originalFields = m_customerLayer.FeatureClass.Fields;
         if (originalFields.FindField(newFieldBox.Text) < 0) // just in case it doesn't exist
