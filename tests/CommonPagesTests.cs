@@ -131,9 +131,9 @@ namespace BATests
         public void TradeAreaAssignPageRefusesAnEmptyExistingOrInvalidNewFieldName()
         {
             MapFixture map = new MapFixture();
-            PropertySetClass results = new PropertySetClass();
+            PropertySetClass wizardParams = new PropertySetClass(), results = new PropertySetClass();
             results.SetProperty("CustomersLayer", map.Layer("customers"));
-            TradeAreaAssignPage page = map.Show(new TradeAreaAssignPage(), results: results);
+            TradeAreaAssignPage page = map.Show(new TradeAreaAssignPage(), wizardParams, results);
             MapFixture.Find<RadioButton>(page, "optNewField").Checked = true;
             TextBox name = MapFixture.Find<TextBox>(page, "tbNewField");
 
@@ -150,6 +150,9 @@ namespace BATests
             Assert.Equal("ASSIGNED_STORE", assign.FieldName);
             Assert.True(assign.CreateField);
             Assert.Equal("STORE_ID", results.GetProperty("TradeAreaLayerIDField"));
+
+            map.Show(new TradeAreaAssignPage(), wizardParams, results);
+            Assert.False(map.NextEnabled);
         }
     }
 

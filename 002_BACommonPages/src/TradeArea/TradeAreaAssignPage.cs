@@ -275,7 +275,10 @@ namespace dalraRa.CommonPages
 			else
 				optExistingField.Checked = true;
 
-			UpdateEnabledStatus(true);
+			if (optNewField.Checked)
+				tbNewField_TextChanged(null, null);
+			else
+				UpdateEnabledStatus(true);
 
 			return success;
 		}
@@ -409,7 +412,7 @@ namespace dalraRa.CommonPages
 
 		private void tbNewField_TextChanged(object sender, EventArgs e)
 		{
-			if (tbNewField.Text.Length > 0 && (m_customerLayer.FeatureClass != null))
+			if (tbNewField.Text.Length > 0 && m_customerLayer != null && (m_customerLayer.FeatureClass != null))
 			{
 				ESRI.ArcGIS.Geodatabase.IFields fields = m_customerLayer.FeatureClass.Fields;
 				
