@@ -163,6 +163,12 @@ namespace dalraRa.Reports
 						}
 						this.m_Groupping.Add(aItem);
 					}
+					else
+					{
+						ArrayList aItem = new ArrayList(1);
+						aItem.Add(aDescr[0]);
+						this.m_Groupping.Add(aItem);
+					}
 				}
 			}
 		}
