@@ -23,7 +23,7 @@ namespace BATests
             MapFixture.Find<TextBox>(MapFixture.Page<AdvancedReportNamePage>(sheet), "txtReportName").Text = "Customers";
             Assert.True(sheet.Finish());
 
-            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Customers", "report.pdf"));
+            string report = File.ReadAllText(Path.Combine(project.ReportsFolder.Path, "Customers", "Report.rpt"));
             Assert.Contains("CustomerLayer = customers", report);
             Assert.Contains("UseSelectedFeatures = false", report);
             Assert.Contains("ReportTitle = Customers", report);

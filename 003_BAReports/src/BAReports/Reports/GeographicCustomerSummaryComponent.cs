@@ -69,7 +69,7 @@ namespace dalraRa.Reports
 
                     IBAProject baProject = dalraRa.Common.Utilities.GetActiveProject(m_application);
                     IBAReportsFolder reportsFolder = baProject.ReportsFolder;
-                    reportFilePath = System.IO.Path.Combine(reportsFolder.Path, reportName, "report.pdf");
+                    reportFilePath = System.IO.Path.Combine(reportsFolder.Path, reportName, "Report.rpt");
 
                     string dir = System.IO.Path.Combine(reportsFolder.Path, reportName);
                     if (System.IO.Directory.Exists(dir))
