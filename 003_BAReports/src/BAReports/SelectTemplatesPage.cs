@@ -558,33 +558,7 @@ namespace dalraRa.Reports
                 rbTree.Checked = m_blIsTreeView;
                 rbList.Checked = !rbTree.Checked;
 
-                if (true)
-                {
-                    var byCountry = new List<FusionReportMetaHeader>();
-
-                    foreach (var dir in Directory.EnumerateDirectories(Common.Utilities.GetReportTemplatesFolderPath()))
-                    {
-                        var header = FusionReportMetaHeader.FromDirectory(dir);
-                        if (header != null && header.Type == "Fusion")
-                        {
-                            byCountry.Add(header);
-                        }
-                    }
-
-                    foreach (var h in byCountry)
-                    {
-                        var meta = FusionReportMeta.Deserialize(h.Directory, h.FileName);
-                        var parameters = meta.Parameters;
-                        int layerParamsCount = parameters.Count(x => x is LayerParameter);
-
-                        //We don't want to have to worry about hierarchies right now
-                        if (layerParamsCount <= 1)
-                        {
-                            var item = new TemplateItem(h.Name, h.Name, h.Category);
-                            m_templates.Add(item);
-                        }
-                    }
-                }
+                AddFusionTemplates();
 
                 label3.Enabled = !m_busReportMode;
                 cbData.Enabled = !m_busReportMode;
@@ -668,6 +642,34 @@ namespace dalraRa.Reports
             get { return SelectedTemplates.Where(name => name.StartsWith("*")).ToArray(); }
         }
 
+
+        private void AddFusionTemplates()
+        {
+            var byCountry = new List<FusionReportMetaHeader>();
+
+            foreach (var dir in Directory.EnumerateDirectories(Common.Utilities.GetReportTemplatesFolderPath()))
+            {
+                var header = FusionReportMetaHeader.FromDirectory(dir);
+                if (header != null && header.Type == "Fusion")
+                {
+                    byCountry.Add(header);
+                }
+            }
+
+            foreach (var h in byCountry)
+            {
+                var meta = FusionReportMeta.Deserialize(h.Directory, h.FileName);
+                var parameters = meta.Parameters;
+                int layerParamsCount = parameters.Count(x => x is LayerParameter);
+
+                //We don't want to have to worry about hierarchies right now
+                if (layerParamsCount <= 1)
+                {
+                    var item = new TemplateItem(h.Name, h.Name, h.Category);
+                    m_templates.Add(item);
+                }
+            }
+        }
 
         void Addtemplate(TemplateItem ti)
         {
@@ -756,6 +758,7 @@ namespace dalraRa.Reports
                             {
                                 LockAllControls(false);
                             }
+                            AddFusionTemplates();
                         }
                     }
                 }
@@ -969,6 +972,7 @@ namespace dalraRa.Reports
                     {
                         LockAllControls(false);
                     }
+                    AddFusionTemplates();
                 }
             }
         }
