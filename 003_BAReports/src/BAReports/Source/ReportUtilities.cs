@@ -502,7 +502,7 @@ namespace dalraRa.Reports
             switch (action)
             {
                 case ReportShellAction.OpenAction:
-                    if (ShellExecute(new IntPtr(application.hWnd), "open", reportFilePath, "", "", 0).ToInt32() < 32)
+                    if (ShellExecute(new IntPtr(application.hWnd), "open", reportFilePath, "", "", 1).ToInt32() < 32)
                         throw new BAGPUserInfoException(80287, null, reportFilePath);
                     break;
             }
@@ -513,7 +513,7 @@ namespace dalraRa.Reports
             switch (action)
             {
                 case ReportShellAction.OpenAction:
-                    if (ShellExecute(IntPtr.Zero, "open", reportFilePath, "", "", 0).ToInt32() < 32)
+                    if (ShellExecute(hWnd, "open", reportFilePath, "", "", 1).ToInt32() < 32)
                         throw new BAGPUserInfoException (80287, null, reportFilePath);
                     break;
             }
@@ -609,6 +609,7 @@ namespace dalraRa.Reports
             catch (Exception ex)
             {
                 Common.Logger.Trace(ex.Message);
+                return false;
             }
 
             return true;
