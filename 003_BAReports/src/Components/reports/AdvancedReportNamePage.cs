@@ -819,7 +819,7 @@ private void txtTaskName_TextChanged(object sender, System.EventArgs e)
 {
     if (txtTaskName.Text == "")
         EP.SetError(txtTaskName, RMW.GetStr("IDS_PLEASE_SPECIFY_TASK", this));
-    else if (m_taskStorage.ItemExists(txtTaskName.Text))
+    else if (m_taskStorage != null && m_taskStorage.ItemExists(txtTaskName.Text))
         EP.SetError(txtTaskName, RMW.GetStr("IDS_TASK_WITH_THIS_NAME", this));
     else
         EP.SetError(txtTaskName, "");
