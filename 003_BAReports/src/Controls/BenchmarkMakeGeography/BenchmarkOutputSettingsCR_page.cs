@@ -1286,6 +1286,8 @@ namespace dalraRa.Reports
 		private void cbExportFormat_SelectedIndexChanged(object sender, System.EventArgs e)
 		{
 			ExportFormatDescription selectedFormat = (ExportFormatDescription)this.cbExportFormat.SelectedItem;
+			if (selectedFormat == null)
+				return;
 			m_ExportFormat = selectedFormat.num;
 		}
 	}
