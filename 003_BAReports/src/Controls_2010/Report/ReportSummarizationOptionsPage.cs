@@ -75,7 +75,7 @@ namespace dalraRa.Reports
 
             if (m_ReportForTradeArea)
             {
-                int summOptions = SummarizationOptions;
+                int summOptions = (int)m_summOptions;
                 if (summOptions == (int)BAInterfaces.esriBAReportSummarizationOptions.WholeLayer)
                     m_radioButtonWholeLayer.Checked = true;
                 else if (summOptions == (int)BAInterfaces.esriBAReportSummarizationOptions.Both)
