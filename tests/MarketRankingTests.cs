@@ -58,5 +58,21 @@ namespace BATests
             Assert.Contains("Rank 1: 060370002001", report);
             Assert.DoesNotContain("060370004002", report);
         }
+
+        [Fact]
+        public void TheFeatureLimitShownIsTheOneKeptWhenItIsTurnedOffAndOnAgain()
+        {
+            MapFixture map = new MapFixture();
+            PropertySetClass results = new PropertySetClass();
+            results.SetProperty("RankLayer", map.Layer("block_groups"));
+            MarketRankingDetailsPage details = map.Show(new MarketRankingDetailsPage(), null, results);
+            CheckBox limit = MapFixture.Find<CheckBox>(details, "cbNumLimit");
+            limit.Checked = true;
+            MapFixture.Find<NumericUpDown>(details, "tbNumLimit").Value = 3;
+            limit.Checked = false;
+            limit.Checked = true;
+            Assert.True(map.Next(details));
+            Assert.Equal(3, results.GetProperty("RankNumFeatures"));
+        }
     }
 }

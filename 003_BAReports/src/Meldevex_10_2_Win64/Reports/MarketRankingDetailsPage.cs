@@ -347,6 +347,8 @@ namespace dalraRa.Reports
 			this.tbNumLimit.Enabled = this.cbNumLimit.Checked;
 			if(!this.cbNumLimit.Checked)
 				this.m_numFeatures = int.MaxValue;
+			else
+				this.m_numFeatures = this.tbNumLimit.Value;
 			this.m_fluentChanges = true;
 		}
 
