@@ -179,7 +179,7 @@ namespace dalraRa.Reports
                             {
                                 this.ctlNameField.SelectedFieldName = s;
                             }
-                            if ((s == "") || (s != null))
+                            if ((s == "") || (s == null))
                             {
                                 this.ctlNameField.SelectSimilarFieldName("NAME", true, false);
                             }
@@ -355,7 +355,7 @@ namespace dalraRa.Reports
                     {
                         ctlNameField.SelectedFieldName = nameField;
                     }
-                    if ((nameField == "") || (nameField != null))
+                    if ((nameField == "") || (nameField == null))
                     {
                         ctlNameField.SelectSimilarFieldName("NAME", true, false);
                     }
