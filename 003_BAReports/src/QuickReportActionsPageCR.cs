@@ -525,7 +525,7 @@ namespace dalraRa.Reports
       chkInsertMap.Enabled = IsAnyMapSupportingReport();
       chkInsertMap.Checked = chkInsertMap.Enabled;
 
-		chkAddReportData.Visible = m_showAddAnalysisDataBackControls;
+		chkAddReportData.Visible = m_allowAddData && m_showAddAnalysisDataBackControls;
 
       UpdateEnableStatus();
       return ret;

@@ -323,7 +323,7 @@ namespace dalraRa.Reports
             chkInsertMap.Enabled = IsAnyMapSupportingReport();
             chkInsertMap.Checked = chkInsertMap.Enabled;
 
-            chkAddReportData.Visible = m_showAddAnalysisDataBackControls;
+            chkAddReportData.Visible = m_allowAddData && m_showAddAnalysisDataBackControls;
 
             if (!m_useStitchOptions)
             {
