@@ -319,6 +319,7 @@ namespace dalraRa.Reports
                 {
                     tvWeightField.SelectedIndex = 0;
                 }
+                cbUseWeight.Checked = !String.IsNullOrEmpty(m_weightFieldFromWizardParams) && tvWeightField.SelectedFieldName == m_weightFieldFromWizardParams;
             }
             else
             {
@@ -361,7 +362,7 @@ namespace dalraRa.Reports
             m_resultProperties.SetProperty("TradeAreaLayer", cmbTALayer.SelectedDataset);
             m_resultProperties.SetProperty("StoreIDField",   cmbStoreIDField.SelectedName);
             m_resultProperties.SetProperty("TADescription",   tvTADescField.SelectedName);
-            m_resultProperties.SetProperty("WeightField",   tvWeightField.SelectedName);
+            m_resultProperties.SetProperty("WeightField",   cbUseWeight.Checked ? tvWeightField.SelectedName : "");
             m_resultProperties.SetProperty("UseSelected",   bool.Parse(this.UseSelected));
         }
 
@@ -377,6 +378,9 @@ namespace dalraRa.Reports
             }
             else
             {
+                cmbStoreIDField.Enabled = true;
+                tvTADescField.Enabled = true;
+                tvWeightField.Enabled = cbUseWeight.Checked;
                 cmbStoreIDField.Fields = m_TALayer as ITableFields;
                 tvTADescField.Fields = m_TALayer as ITableFields;
                 tvWeightField.Fields = m_TALayer as ITableFields;
