@@ -391,6 +391,7 @@ namespace dalraRa.CommonPages
 				return ;
 			}
 
+			cmbStoreIDField.Enabled = true;
 			cmbStoreIDField.Fields = m_TALayer as ESRI.ArcGIS.Geodatabase.ITableFields;
 
 			dalraRa.Controls.ControlUtilities.SelectStoreIDField(cmbStoreIDField);

@@ -330,6 +330,7 @@ namespace dalraRa.Reports
 				return;
 
 			}
+			cmbStoreID.Enabled = true;
 			cmbStoreID.Fields = m_StoreLayer as ESRI.ArcGIS.Geodatabase.ITableFields;
 			ControlUtilities.SelectStoreIDField(cmbStoreID);
 		}
