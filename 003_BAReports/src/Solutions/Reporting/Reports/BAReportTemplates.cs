@@ -67,6 +67,10 @@ namespace dalraRa.Reports
 				var externPath = new string[path.Length - 1];
 				Array.Copy(path, 1, externPath, 0, externPath.Length);
 				var keyApp = keyExtern.OpenSubKey(path[0]);
+				if (keyApp == null)
+				{
+					return null;
+				}
 				var installDir = (string)keyApp.GetValue("InstallDir");
 				var installPath = Path.Combine(externPath);
 				var installAbsolutePath = Path.Combine(installDir, installPath);
