@@ -275,10 +275,7 @@ namespace dalraRa.CommonPages
 			else
 				optExistingField.Checked = true;
 
-			if (optNewField.Checked)
-				tbNewField_TextChanged(null, null);
-			else
-				UpdateEnabledStatus(true);
+			newFieldRadio_CheckedChanged(null, null);
 
 			return success;
 		}
