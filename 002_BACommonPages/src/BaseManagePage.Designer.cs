@@ -112,15 +112,6 @@ namespace dalraRa.CommonPages
 					System.Collections.Specialized.NotifyCollectionChangedAction.Reset));
 		}
 
-		public void NotifyItemsRemoved(System.Collections.IList items)
-		{
-			var e = CollectionChanged;
-			if (e != null)
-				e(this, new System.Collections.Specialized.NotifyCollectionChangedEventArgs(
-					System.Collections.Specialized.NotifyCollectionChangedAction.Remove,
-                    items));
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return itemsSource.GetEnumerator();
